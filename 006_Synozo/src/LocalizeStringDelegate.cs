@@ -1,0 +1,7 @@
+namespace Synozo
+{
+	/// <summary>
+	/// Delegate that returns the localized form of a string.
+	/// </summary>
+	public delegate string LocalizeStringDelegate(string NonlocalizedString);
+}

@@ -1,0 +1,561 @@
+#pragma warning disable 169, 162, 219, 618, 1570, 2002
+
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Schema;
+using System.Xml.XPath;
+using System.Xml.Xsl;
+using System.Xml.Xsl.Runtime;
+
+public static partial class FormatHCTrace {
+
+    /// <summary>
+    /// Renders one trace step as a clickable "interblock" table: its id, a row with the rule name,
+    /// a row with the rule text or "Compound rule", then the rows written by aj. The opening text
+    /// of the colour style comes before p, so p must supply the colour value.
+    /// </summary>
+    private static void w(XmlQueryRuntime runtime, XPathNavigator context, String curTemplate) {
+        XmlQueryItemSequence fs = null;
+        ElementContentIterator iter1 = default(ElementContentIterator);
+        XPathNavigator ctx_in = null;
+        ElementContentIterator iter2 = default(ElementContentIterator);
+        XPathNavigator ctx_is = null;
+        ElementContentIterator iter3 = default(ElementContentIterator);
+        XPathNavigator ctx_iv = null;
+        XmlQueryItemSequence ja = null;
+        ElementContentIterator iter4 = default(ElementContentIterator);
+        XPathNavigator ctx_jc = null;
+        ElementContentIterator iter5 = default(ElementContentIterator);
+        ElementContentIterator iter6 = default(ElementContentIterator);
+        XmlQueryItemSequence jf = null;
+        ElementContentIterator iter7 = default(ElementContentIterator);
+        XPathNavigator ctx_jh = null;
+        ElementContentIterator iter8 = default(ElementContentIterator);
+        ElementContentIterator iter9 = default(ElementContentIterator);
+        ElementContentIterator iter10 = default(ElementContentIterator);
+        XmlQueryOutput output = runtime.Output;
+        output.WriteStartElementLocalName("span");
+        output.WriteStartAttributeUnchecked("class");
+        output.WriteStringUnchecked("interblock");
+        output.WriteEndAttributeUnchecked();
+        output.WriteStartElementLocalName("table");
+        output.WriteStartAttributeUnchecked("cellpadding");
+        output.WriteStringUnchecked("0");
+        output.WriteEndAttributeUnchecked();
+        output.WriteStartAttributeUnchecked("cellspacing");
+        output.WriteStringUnchecked("0");
+        output.WriteEndAttributeUnchecked();
+        output.WriteStartAttributeUnchecked("style");
+        output.WriteStringUnchecked("cursor:pointer;color:");
+        // p writes the colour value into the open style attribute. It has to come before the
+        // optional text-align text so the declarations end up in order.
+        p(runtime, context);
+        XsltLibrary runtimeXsltFunctions = runtime.XsltFunctions;
+        double eqnumLeft = (double)0;
+        IList<XPathItem> eqnumRight = prmVernacularRTL(runtime);
+        fs = XmlQueryItemSequence.CreateOrReuse(fs, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        bool cond1 = runtimeXsltFunctions.EqualityOperator(eqnumLeft, eqnumRight, fs);
+        if (cond1) {
+            // Right-aligns the table text only when prmVernacularRTL equals "Y". The comparison
+            // goes through the XSLT equality operator, so it is true if any item in the
+            // parameter's value matches.
+            output.WriteStringUnchecked("; text-align:right;");
+        }
+        output.WriteEndAttributeUnchecked();
+        output.WriteStartAttributeUnchecked("id");
+        XmlQueryOutput val1 = output;
+        bool isCompound = false;
+        // Checks the child elements with name 22 for a type value (name 23) of "compound". The
+        // same check is repeated further down, and each branch reads the id and rule name from a
+        // different child.
+        iter1.Create(context, runtime.GetAtomizedName(22), runtime.GetAtomizedName(1));
+        while (iter1.MoveNext()) {
+            ctx_in = SyncToNavigator(ctx_in, iter1.Current);
+            if (ctx_in.MoveToAttribute(runtime.GetAtomizedName(23), runtime.GetAtomizedName(1)) && string.Equals(ctx_in.Value, "compound")) {
+                isCompound = true;
+                break;
+            }
+        }
+        // If no child carries attribute 35, the id attribute is written as empty rather than being
+        // left out.
+        String idValue = "";
+        // Compound steps take the id from the first child with name 22 that has attribute 35.
+        // Other steps take it from the first child with name 34 that has attribute 35.
+        if (isCompound) {
+            iter3.Create(context, runtime.GetAtomizedName(22), runtime.GetAtomizedName(1));
+            while (iter3.MoveNext()) {
+                ctx_iv = SyncToNavigator(ctx_iv, iter3.Current);
+                if (ctx_iv.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1))) {
+                    idValue = ctx_iv.Value;
+                    break;
+                }
+            }
+        } else {
+            iter2.Create(context, runtime.GetAtomizedName(34), runtime.GetAtomizedName(1));
+            while (iter2.MoveNext()) {
+                ctx_is = SyncToNavigator(ctx_is, iter2.Current);
+                if (ctx_is.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1))) {
+                    idValue = ctx_is.Value;
+                    break;
+                }
+            }
+        }
+        val1.WriteStringUnchecked(idValue);
+        output.WriteEndAttributeUnchecked();
+        String local = context.Prefix;
+        String local0 = context.LocalName;
+        // Builds the qualified name as "prefix:local" when a prefix exists, so the comparison
+        // succeeds only for an unprefixed WordSynthesisTrace element.
+        Boolean cond2 = string.Equals(local.Length > 0 ? local + ":" + local0 : local0, "WordSynthesisTrace");
+        if (cond2) {
+            // Only a synthesis trace gets this explanatory first row. Any other step goes straight
+            // to the rule-name row, which is written with checked calls because the element
+            // content may not have been started yet.
+            output.StartElementContentUnchecked();
+            output.WriteStartElementUnchecked("tr");
+            output.StartElementContentUnchecked();
+            output.WriteStartElementUnchecked("td");
+            output.StartElementContentUnchecked();
+            output.WriteStringUnchecked("Have found an analysis; now working on synthesizing that analysis.");
+            output.WriteEndElementUnchecked("td");
+            output.WriteEndElementUnchecked("tr");
+        }
+        output.WriteStartElementLocalName("tr");
+        output.WriteStartElementLocalName("td");
+        output.WriteStartAttributeUnchecked("style");
+        XsltLibrary runtimeXsltFunctions0 = runtime.XsltFunctions;
+        double eqnumLeft0 = (double)0;
+        IList<XPathItem> eqnumRight0 = prmVernacularRTL(runtime);
+        ja = XmlQueryItemSequence.CreateOrReuse(ja, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond3 = runtimeXsltFunctions0.EqualityOperator(eqnumLeft0, eqnumRight0, ja);
+        if (cond3) {
+            output.WriteStringUnchecked("direction:rtl");
+        }
+        // q appends to the style attribute after the optional direction:rtl. The attribute has to
+        // be closed only after q returns.
+        q(runtime);
+        output.WriteEndAttributeUnchecked();
+        bool isCompound0 = false;
+        iter4.Create(context, runtime.GetAtomizedName(22), runtime.GetAtomizedName(1));
+        while (iter4.MoveNext()) {
+            ctx_jc = SyncToNavigator(ctx_jc, iter4.Current);
+            if (ctx_jc.MoveToAttribute(runtime.GetAtomizedName(23), runtime.GetAtomizedName(1)) && string.Equals(ctx_jc.Value, "compound")) {
+                isCompound0 = true;
+                break;
+            }
+        }
+        // Compound steps leave this cell empty. Otherwise it shows the text of the first name-36
+        // child found under any name-34 child, or an empty string when none exists.
+        if (!isCompound0) {
+            output.StartElementContentUnchecked();
+            XmlQueryOutput val2 = output;
+            String ruleName = "";
+            iter5.Create(context, runtime.GetAtomizedName(34), runtime.GetAtomizedName(1));
+            while (iter5.MoveNext()) {
+                iter6.Create(iter5.Current, runtime.GetAtomizedName(36), runtime.GetAtomizedName(1));
+                if (iter6.MoveNext()) {
+                    ruleName = iter6.Current.Value;
+                    break;
+                }
+            }
+            val2.WriteStringUnchecked(ruleName);
+        }
+        // Closes the td and tr opened with WriteStartElementLocalName. The checked calls are
+        // needed here because whether element content was started depends on the compound branch.
+        output.WriteEndElement();
+        output.WriteEndElement();
+        output.WriteStartElementUnchecked("tr");
+        output.StartElementContentUnchecked();
+        output.WriteStartElementUnchecked("td");
+        output.WriteStartAttributeUnchecked("style");
+        XsltLibrary runtimeXsltFunctions1 = runtime.XsltFunctions;
+        double eqnumLeft1 = (double)0;
+        IList<XPathItem> eqnumRight1 = prmVernacularRTL(runtime);
+        jf = XmlQueryItemSequence.CreateOrReuse(jf, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond4 = runtimeXsltFunctions1.EqualityOperator(eqnumLeft1, eqnumRight1, jf);
+        if (cond4) {
+            output.WriteStringUnchecked("direction:rtl");
+        }
+        q(runtime);
+        output.WriteEndAttributeUnchecked();
+        output.StartElementContentUnchecked();
+        XmlQueryOutput val3 = output;
+        bool isCompound1 = false;
+        iter7.Create(context, runtime.GetAtomizedName(22), runtime.GetAtomizedName(1));
+        while (iter7.MoveNext()) {
+            ctx_jh = SyncToNavigator(ctx_jh, iter7.Current);
+            if (ctx_jh.MoveToAttribute(runtime.GetAtomizedName(23), runtime.GetAtomizedName(1)) && string.Equals(ctx_jh.Value, "compound")) {
+                isCompound1 = true;
+                break;
+            }
+        }
+        String ruleText;
+        // Compound steps show the fixed label. Otherwise the first name-38 grandchild under a
+        // name-37 child of a name-34 child is shown, and the found flag stops the outer loop after
+        // the first match.
+        if (isCompound1) {
+            ruleText = "Compound rule";
+        } else {
+            ruleText = "";
+            bool found = false;
+            iter8.Create(context, runtime.GetAtomizedName(34), runtime.GetAtomizedName(1));
+            while (!found && iter8.MoveNext()) {
+                iter9.Create(iter8.Current, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
+                while (iter9.MoveNext()) {
+                    iter10.Create(iter9.Current, runtime.GetAtomizedName(38), runtime.GetAtomizedName(1));
+                    if (iter10.MoveNext()) {
+                        ruleText = iter10.Current.Value;
+                        found = true;
+                        break;
+                    }
+                }
+            }
+        }
+        val3.WriteStringUnchecked(ruleText);
+        output.WriteEndElementUnchecked("td");
+        output.WriteEndElementUnchecked("tr");
+        // aj writes the remaining rows for this step inside the same table. It must run before the
+        // table and span are closed.
+        aj(runtime, context, curTemplate);
+        output.WriteEndElement();
+        output.WriteEndElement();
+    }
+
+    /// <summary>
+    /// Renders a successful step: a table coloured with sSuccessColor, with rows for the rule name,
+    /// the form, the gloss and the nested steps. The id comes from the context's own attribute 35,
+    /// or is empty when that attribute is missing.
+    /// </summary>
+    private static void x(XmlQueryRuntime runtime, XPathNavigator context) {
+        XmlQueryItemSequence fs = null;
+        XPathNavigator ctx_if = null;
+        XmlQueryItemSequence ctx_in = null;
+        ElementContentIterator iter1 = default(ElementContentIterator);
+        XmlQueryItemSequence iv = null;
+        ElementContentIterator iter2 = default(ElementContentIterator);
+        ElementContentIterator iter3 = default(ElementContentIterator);
+        XmlQueryItemSequence jd = null;
+        ElementContentIterator iter4 = default(ElementContentIterator);
+        ElementContentIterator iter5 = default(ElementContentIterator);
+        ElementContentIterator iter6 = default(ElementContentIterator);
+        ElementContentIterator iter7 = default(ElementContentIterator);
+        XmlQueryItemSequence ka = null;
+        XmlQueryNodeSequence ctx_ke = null;
+        ElementContentIterator iter8 = default(ElementContentIterator);
+        XmlQueryOutput output = runtime.Output;
+        output.WriteStartElementLocalName("span");
+        output.WriteStartAttributeUnchecked("class");
+        output.WriteStringUnchecked("interblock");
+        output.WriteEndAttributeUnchecked();
+        output.StartElementContentUnchecked();
+        output.WriteStartElementUnchecked("table");
+        output.WriteStartAttributeUnchecked("cellpadding");
+        output.WriteStringUnchecked("0");
+        output.WriteEndAttributeUnchecked();
+        output.WriteStartAttributeUnchecked("cellspacing");
+        output.WriteStringUnchecked("0");
+        output.WriteEndAttributeUnchecked();
+        output.WriteStartAttributeUnchecked("style");
+        output.WriteStringUnchecked("cursor:pointer;color:");
+        output.WriteStringUnchecked(sSuccessColor(runtime).Value);
+        XsltLibrary runtimeXsltFunctions = runtime.XsltFunctions;
+        double eqnumLeft = (double)0;
+        IList<XPathItem> eqnumRight = prmVernacularRTL(runtime);
+        fs = XmlQueryItemSequence.CreateOrReuse(fs, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond1 = runtimeXsltFunctions.EqualityOperator(eqnumLeft, eqnumRight, fs);
+        if (cond1) {
+            output.WriteStringUnchecked("; text-align:right;");
+        }
+        output.WriteEndAttributeUnchecked();
+        output.WriteStartAttributeUnchecked("id");
+        XmlQueryOutput val1 = output;
+        ctx_if = SyncToNavigator(ctx_if, context);
+        val1.WriteStringUnchecked(ctx_if.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1)) ? ctx_if.Value : "");
+        output.WriteEndAttributeUnchecked();
+        output.StartElementContentUnchecked();
+        output.WriteStartElementUnchecked("tr");
+        output.StartElementContentUnchecked();
+        output.WriteStartElementUnchecked("td");
+        output.WriteStartAttributeUnchecked("style");
+        XsltLibrary runtimeXsltFunctions0 = runtime.XsltFunctions;
+        double eqnumLeft0 = (double)0;
+        IList<XPathItem> eqnumRight0 = prmVernacularRTL(runtime);
+        ctx_in = XmlQueryItemSequence.CreateOrReuse(ctx_in, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond2 = runtimeXsltFunctions0.EqualityOperator(eqnumLeft0, eqnumRight0, ctx_in);
+        if (cond2) {
+            output.WriteStringUnchecked("direction:rtl");
+        }
+        q(runtime);
+        output.WriteEndAttributeUnchecked();
+        output.StartElementContentUnchecked();
+        XmlQueryOutput val2 = output;
+        iter1.Create(context, runtime.GetAtomizedName(36), runtime.GetAtomizedName(1));
+        // Writes the first name-36 child's text, or an empty string when there is none.
+        val2.WriteStringUnchecked(iter1.MoveNext() ? iter1.Current.Value : "");
+        output.WriteEndElementUnchecked("td");
+        output.WriteEndElementUnchecked("tr");
+        output.WriteStartElementUnchecked("tr");
+        output.StartElementContentUnchecked();
+        output.WriteStartElementUnchecked("td");
+        output.WriteStartAttributeUnchecked("style");
+        XsltLibrary runtimeXsltFunctions1 = runtime.XsltFunctions;
+        double eqnumLeft1 = (double)0;
+        IList<XPathItem> eqnumRight1 = prmVernacularRTL(runtime);
+        iv = XmlQueryItemSequence.CreateOrReuse(iv, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond3 = runtimeXsltFunctions1.EqualityOperator(eqnumLeft1, eqnumRight1, iv);
+        if (cond3) {
+            output.WriteStringUnchecked("direction:rtl");
+        }
+        q(runtime);
+        output.WriteEndAttributeUnchecked();
+        output.StartElementContentUnchecked();
+        XmlQueryOutput val3 = output;
+        String formValue = "";
+        iter2.Create(context, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
+        while (iter2.MoveNext()) {
+            iter3.Create(iter2.Current, runtime.GetAtomizedName(38), runtime.GetAtomizedName(1));
+            if (iter3.MoveNext()) {
+                formValue = iter3.Current.Value;
+                break;
+            }
+        }
+        val3.WriteStringUnchecked(formValue);
+        output.WriteEndElementUnchecked("td");
+        output.WriteEndElementUnchecked("tr");
+        output.WriteStartElementUnchecked("tr");
+        output.StartElementContentUnchecked();
+        output.WriteStartElementUnchecked("td");
+        output.WriteStartAttributeUnchecked("style");
+        XsltLibrary runtimeXsltFunctions2 = runtime.XsltFunctions;
+        double eqnumLeft2 = (double)0;
+        IList<XPathItem> eqnumRight2 = prmVernacularRTL(runtime);
+        jd = XmlQueryItemSequence.CreateOrReuse(jd, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        // This row uses direction:ltr when the vernacular is right-to-left, because it holds the
+        // gloss rather than vernacular text. o supplies the rest of the style in place of q.
+        Boolean cond4 = runtimeXsltFunctions2.EqualityOperator(eqnumLeft2, eqnumRight2, jd);
+        if (cond4) {
+            output.WriteStringUnchecked("direction:ltr");
+        }
+        o(runtime);
+        output.WriteEndAttributeUnchecked();
+        output.StartElementContentUnchecked();
+        XmlQueryOutput val4 = output;
+        String globalVarValue = "";
+        iter4.Create(context, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
+        while (iter4.MoveNext()) {
+            iter5.Create(iter4.Current, runtime.GetAtomizedName(39), runtime.GetAtomizedName(1));
+            if (iter5.MoveNext()) {
+                globalVarValue = iter5.Current.Value;
+                break;
+            }
+        }
+        // The search is done twice: once to test for a non-empty value and once to write it. An
+        // empty value writes a non-breaking space instead, so the cell keeps its height.
+        if (globalVarValue.Length > 0) {
+            String glossValue = "";
+            iter6.Create(context, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
+            while (iter6.MoveNext()) {
+                iter7.Create(iter6.Current, runtime.GetAtomizedName(39), runtime.GetAtomizedName(1));
+                if (iter7.MoveNext()) {
+                    glossValue = iter7.Current.Value;
+                    break;
+                }
+            }
+            val4.WriteStringUnchecked(glossValue);
+        } else {
+            val4.WriteStringUnchecked("\u00A0");
+        }
+        output.WriteEndElementUnchecked("td");
+        output.WriteEndElementUnchecked("tr");
+        output.WriteStartElementUnchecked("tr");
+        output.WriteStartElementLocalName("td");
+        XsltLibrary runtimeXsltFunctions3 = runtime.XsltFunctions;
+        double eqnumLeft3 = (double)0;
+        IList<XPathItem> eqnumRight3 = prmVernacularRTL(runtime);
+        ka = XmlQueryItemSequence.CreateOrReuse(ka, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond5 = runtimeXsltFunctions3.EqualityOperator(eqnumLeft3, eqnumRight3, ka);
+        if (cond5) {
+            output.WriteStartAttributeUnchecked("style");
+            output.WriteStringUnchecked("direction:ltr");
+            output.WriteEndAttributeUnchecked();
+        }
+        // Collects every name-37 child into one reused sequence and passes it to t, which renders
+        // the nested content in the last row.
+        ctx_ke = XmlQueryNodeSequence.CreateOrReuse(ctx_ke);
+        XmlQueryNodeSequence val5 = ctx_ke;
+        iter8.Create(context, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
+        while (iter8.MoveNext()) {
+            val5.AddClone(iter8.Current);
+        }
+        t(runtime, ctx_ke);
+        output.WriteEndElement();
+        output.WriteEndElementUnchecked("tr");
+        output.WriteEndElementUnchecked("table");
+        output.WriteEndElement();
+    }
+
+    /// <summary>
+    /// Writes the sentence explaining why a rule did not apply because of exception features. The
+    /// first part lists the stem's features, or says it has none. The second part lists the
+    /// features the rule needs, with r placing separators and a closing ".".
+    /// </summary>
+    private static void aa(XmlQueryRuntime runtime, XPathNavigator reason) {
+        ElementContentIterator iter1 = default(ElementContentIterator);
+        NodeKindContentIterator iter2 = default(NodeKindContentIterator);
+        XmlQueryNodeSequence a2 = null;
+        ElementContentIterator iter3 = default(ElementContentIterator);
+        XmlQueryItemSequence la = null;
+        XmlQueryNodeSequence cope = null;
+        ElementContentIterator iter4 = default(ElementContentIterator);
+        XmlQueryNodeSequence separator = null;
+        ElementContentIterator iter5 = default(ElementContentIterator);
+        ElementContentIterator iter6 = default(ElementContentIterator);
+        XmlQueryOutput output = runtime.Output;
+        bool hasFeatures = false;
+        // The stem counts as having features only when some name-45 child has at least one child
+        // element. A name-45 child with only text is treated the same as having none.
+        iter1.Create(reason, runtime.GetAtomizedName(45), runtime.GetAtomizedName(1));
+        while (iter1.MoveNext()) {
+            iter2.Create(iter1.Current, XPathNodeType.Element);
+            if (iter2.MoveNext()) {
+                hasFeatures = true;
+                break;
+            }
+        }
+        if (!hasFeatures) {
+            output.WriteString("The stem does not have any ");
+            output.WriteString("exception features");
+            output.WriteString(",");
+        } else {
+            output.WriteString("The stem has the following ");
+            output.WriteString("exception features");
+            output.WriteString(": ");
+            a2 = XmlQueryNodeSequence.CreateOrReuse(a2);
+            XmlQueryNodeSequence val1 = a2;
+            iter3.Create(reason, runtime.GetAtomizedName(45), runtime.GetAtomizedName(1));
+            while (iter3.MoveNext()) {
+                val1.AddClone(iter3.Current);
+            }
+            int wnumVal = (int)0;
+            int wnumInd = -1;
+            while (++wnumInd < ((ICollection<XPathNavigator>)a2).Count) {
+                XPathNavigator a4 = ((IList<XPathNavigator>)a2)[wnumInd];
+                wnumVal++;
+                output.WriteString(a4.Value);
+                // r gets the 1-based position, the total and the separators " and " and ",". For
+                // example, with 3 features it is called with (1,3), (2,3) and (3,3), which lets it
+                // choose the separator for each position.
+                r(runtime, (double)wnumVal, XsltConvert.ToDouble(((ICollection<XPathNavigator>)a2).Count), la = XmlQueryItemSequence.CreateOrReuse(la, (XPathItem)XmlILStorageConverter.StringToAtomicValue(" and ", 1, runtime)), ",");
+            }
+        }
+        output.WriteString(" but this rule only applies when the stem has at least one of the following ");
+        output.WriteString("exception features");
+        output.WriteString(": ");
+        cope = XmlQueryNodeSequence.CreateOrReuse(cope);
+        XmlQueryNodeSequence val2 = cope;
+        iter4.Create(reason, runtime.GetAtomizedName(46), runtime.GetAtomizedName(1));
+        while (iter4.MoveNext()) {
+            val2.AddClone(iter4.Current);
+        }
+        int wnumVal0 = (int)0;
+        int wnumInd0 = -1;
+        while (++wnumInd0 < ((ICollection<XPathNavigator>)cope).Count) {
+            XPathNavigator cop = ((IList<XPathNavigator>)cope)[wnumInd0];
+            wnumVal0++;
+            output.WriteString(cop.Value);
+            // Sets up the separator as a result tree fragment. While it is being built, output
+            // points at the fragment rather than the page, until EndRtfConstruction gives back the
+            // real writer.
+            runtime.StartRtfConstruction("file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Presentation/FormatHCTrace.xsl", out output);
+            bool isRequired = false;
+            iter5.Create(reason, runtime.GetAtomizedName(44), runtime.GetAtomizedName(1));
+            while (iter5.MoveNext()) {
+                if (string.Equals(iter5.Current.Value, "required")) {
+                    isRequired = true;
+                    break;
+                }
+            }
+            // If attribute 44 is "required", the separator is " and "; if it is "excluded", the
+            // separator is " or ". Any other value gives an empty fragment, so r gets no joining
+            // word.
+            if (isRequired) {
+                output.WriteStringUnchecked(" and ");
+            } else {
+                bool isExcluded = false;
+                iter6.Create(reason, runtime.GetAtomizedName(44), runtime.GetAtomizedName(1));
+                while (iter6.MoveNext()) {
+                    if (string.Equals(iter6.Current.Value, "excluded")) {
+                        isExcluded = true;
+                        break;
+                    }
+                }
+                if (isExcluded) {
+                    output.WriteStringUnchecked(" or ");
+                }
+            }
+            separator = XmlQueryNodeSequence.CreateOrReuse(separator, runtime.EndRtfConstruction(out output));
+            // The list ends with "." so the sentence closes after the last required feature. With
+            // no name-46 children, nothing follows the ": ".
+            r(runtime, (double)wnumVal0, XsltConvert.ToDouble(((ICollection<XPathNavigator>)cope).Count), separator, ".");
+        }
+    }
+
+    /// <summary>
+    /// Builds the outer borderless table. It starts from the document root, takes every name-31
+    /// child of each name-0 root element, and renders each one as a row through ac, whatever the
+    /// context node was.
+    /// </summary>
+    private static void ab(XmlQueryRuntime runtime, XPathNavigator context) {
+        XPathNavigator ctx_iw = null;
+        ElementContentIterator iter1 = default(ElementContentIterator);
+        ElementContentIterator iter2 = default(ElementContentIterator);
+        XmlQueryOutput output = runtime.Output;
+        output.WriteStartElementLocalName("table");
+        output.WriteStartAttributeUnchecked("border");
+        output.WriteStringUnchecked("0");
+        output.WriteEndAttributeUnchecked();
+        ctx_iw = SyncToNavigator(ctx_iw, context);
+        ctx_iw.MoveToRoot();
+        iter1.Create(ctx_iw, runtime.GetAtomizedName(0), runtime.GetAtomizedName(1));
+        while (iter1.MoveNext()) {
+            iter2.Create(iter1.Current, runtime.GetAtomizedName(31), runtime.GetAtomizedName(1));
+            while (iter2.MoveNext()) {
+                ac(runtime, iter2.Current);
+            }
+        }
+        output.WriteEndElement();
+    }
+
+    /// <summary>
+    /// Renders one row containing a bordered table with one top-aligned cell for each name-47
+    /// child, each drawn by x. With no such children the inner row is empty.
+    /// </summary>
+    private static void ac(XmlQueryRuntime runtime, XPathNavigator context) {
+        ElementContentIterator iter1 = default(ElementContentIterator);
+        XmlQueryOutput output = runtime.Output;
+        output.WriteStartElementLocalName("tr");
+        output.StartElementContentUnchecked();
+        output.WriteStartElementUnchecked("td");
+        output.StartElementContentUnchecked();
+        output.WriteStartElementUnchecked("table");
+        output.WriteStartAttributeUnchecked("border");
+        output.WriteStringUnchecked("1");
+        output.WriteEndAttributeUnchecked();
+        output.WriteStartElementLocalName("tr");
+        iter1.Create(context, runtime.GetAtomizedName(47), runtime.GetAtomizedName(1));
+        while (iter1.MoveNext()) {
+            output.WriteStartElementLocalName("td");
+            output.WriteStartAttributeUnchecked("valign");
+            output.WriteStringUnchecked("top");
+            output.WriteEndAttributeUnchecked();
+            x(runtime, iter1.Current);
+            output.WriteEndElement();
+        }
+        output.WriteEndElement();
+        output.WriteEndElementUnchecked("table");
+        output.WriteEndElementUnchecked("td");
+        output.WriteEndElement();
+    }
+}

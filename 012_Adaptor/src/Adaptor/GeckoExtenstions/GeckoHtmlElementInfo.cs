@@ -1,0 +1,25 @@
+using Gecko;
+
+namespace Adaptor.GeckoExtenstions
+{
+	/// <summary>
+	/// Pairs an element with its character offset and converts explicitly to GeckoNodeInfo with the
+	/// same offset.
+	/// </summary>
+	public class GeckoHtmlElementInfo
+	{
+		public GeckoHtmlElementInfo(GeckoHtmlElement element, int startOffset)
+		{
+			this.Element = element;
+			this.StartOffset = startOffset;
+		}
+		
+		public GeckoHtmlElement Element { get; private set; }
+		public int StartOffset { get; private set; }
+
+		public static explicit operator GeckoNodeInfo(GeckoHtmlElementInfo f)
+		{
+			return new GeckoNodeInfo(f.Element, f.StartOffset);
+		}
+	}
+}
