@@ -373,50 +373,50 @@ namespace Adaptor
 		/// <summary>Called when the document goes "Ready"</summary>
 		protected void HookupEventNotifications()
 		{
-			// ??= keeps the same delegate instances, so UnHookEventNorifications can remove
+			// Each handler is made only once, so UnHookEventNorifications can remove
 			// exactly what this adds. LoadDocument unhooks before each load, so repeated loads do
 			// not subscribe twice.
-			NavigateHandler ??= (s, e) =>
+			if (NavigateHandler == null) NavigateHandler = (s, e) =>
 			{
 				Navigate?.Invoke(this, e); UpdateDebugInfo();
 			};
 
-			ReadyStateChangedHandler ??= (s, e) =>
+			if (ReadyStateChangedHandler == null) ReadyStateChangedHandler = (s, e) =>
 			{
 				ReadyStateChanged?.Invoke(this, e); UpdateDebugInfo();
 			};
 
-			UpdateUIHandler ??= (s, e) =>
+			if (UpdateUIHandler == null) UpdateUIHandler = (s, e) =>
 			{
 				UpdateUI?.Invoke(this, e); UpdateDebugInfo();
 			};
 
-			HtmlKeyPressHandler ??= (s, e) =>
+			if (HtmlKeyPressHandler == null) HtmlKeyPressHandler = (s, e) =>
 			{
 				HtmlKeyPress?.Invoke(this, e); UpdateDebugInfo();
 			};
 
-			HtmlEventHandler ??= (s, e) =>
+			if (HtmlEventHandler == null) HtmlEventHandler = (s, e) =>
 			{
 				HtmlEvent?.Invoke(this, e); UpdateDebugInfo();
 			};
 
-			BeforeNavigateHandler ??= (s, e) =>
+			if (BeforeNavigateHandler == null) BeforeNavigateHandler = (s, e) =>
 			{
 				BeforeNavigate?.Invoke(this, e); UpdateDebugInfo();
 			};
 
-			BeforeShortcutHandler ??= (s, e) =>
+			if (BeforeShortcutHandler == null) BeforeShortcutHandler = (s, e) =>
 			{
 				BeforeShortcut?.Invoke(s, e); UpdateDebugInfo();
 			};
 
-			BeforePasteHandler ??= (s, e) =>
+			if (BeforePasteHandler == null) BeforePasteHandler = (s, e) =>
 			{
 				BeforePaste?.Invoke(this, e); UpdateDebugInfo();
 			};
 
-			ContentChangedHandler ??= (s, e) =>
+			if (ContentChangedHandler == null) ContentChangedHandler = (s, e) =>
 			{
 				ContentChanged?.Invoke(this, e); UpdateDebugInfo();
 			};
@@ -585,14 +585,14 @@ namespace Adaptor
 			}
 
 			m_loadEventHandled = false;
-			// ??= keeps one delegate instance per handler across loads, so the -= in
+			// Each handler is made only once and kept across loads, so the -= in
 			// HandleApplicationIdle removes exactly the instance added here.
-			LoadHandler ??= (s, e) =>
+			if (LoadHandler == null) LoadHandler = (s, e) =>
 			{
 				m_loadEventHandled = true;
 			};
 
-			NavigatingHandler ??= (s, e) =>
+			if (NavigatingHandler == null) NavigatingHandler = (s, e) =>
 			{
 				if (ReadyStateChanged != null)
 				{
@@ -600,7 +600,7 @@ namespace Adaptor
 				}
 			};
 
-			NavigatedHandler ??= (s, e) =>
+			if (NavigatedHandler == null) NavigatedHandler = (s, e) =>
 			{
 				if (ReadyStateChanged != null)
 				{
@@ -935,7 +935,7 @@ namespace Adaptor
 		}
 
 		/// <summary>Not supported by the Firefox adaptor</summary>
-		public HTMLDocument Document
+		HTMLDocument IHtmlEditorAdaptor.Document
 		{
 			get { throw new NotImplementedException(); }
 		}

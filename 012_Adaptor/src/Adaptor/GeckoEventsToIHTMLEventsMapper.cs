@@ -391,8 +391,8 @@ namespace Adaptor
             if (e.Button == GeckoMouseButton.None)
                 htmlEventObj.Button = 1;
 
-            htmlEventObj.ScreenX = e.ScreenY;
-            htmlEventObj.ScreenY = e.ScreenX;
+            htmlEventObj.ScreenX = e.ScreenX;
+            htmlEventObj.ScreenY = e.ScreenY;
             htmlEventObj.ClientX = e.ClientX;
             htmlEventObj.ClientY = e.ClientY;
             DoEvent(htmlEventObj, e);
@@ -446,8 +446,8 @@ namespace Adaptor
             htmlEventObj.Button = ConvertGeckoButtonValueToIHTMLEventObjButtonValue(e.Button);
             if (e.Button == GeckoMouseButton.None)
                 htmlEventObj.Button = 1;
-            htmlEventObj.ScreenX = e.ScreenY;
-            htmlEventObj.ScreenY = e.ScreenX;
+            htmlEventObj.ScreenX = e.ScreenX;
+            htmlEventObj.ScreenY = e.ScreenY;
             htmlEventObj.ClientX = e.ClientX;
             htmlEventObj.ClientY = e.ClientY;
             DoEvent(htmlEventObj, e);

@@ -1,4 +1,3 @@
-using HtmlEditorNetLib;
 using quavitra;
 
 namespace Adaptor

@@ -1120,7 +1120,7 @@ namespace Adaptor
             throw new NotImplementedException();
         }
 
-        public int Left(bool fMove, out MARKUP_CONTEXT_TYPE pContext, out IHTMLElement ppElement, ref int pcch, ref char pchText)
+        public int Left(bool fMove, ref MARKUP_CONTEXT_TYPE pContext, ref IHTMLElement ppElement, ref int pcch, ref char pchText)
         {
             // A pcch of -1 means read the whole run without copying anything. It is turned into
             // Int32.MaxValue so the read is unbounded, and pchText is not written.
@@ -1193,7 +1193,7 @@ namespace Adaptor
             return 0;
         }
 
-        public int Right(bool fMove, out MARKUP_CONTEXT_TYPE pContext, out IHTMLElement ppElement, ref int pcch, ref char pchText)
+        public int Right(bool fMove, ref MARKUP_CONTEXT_TYPE pContext, ref IHTMLElement ppElement, ref int pcch, ref char pchText)
         {
             bool readAllText = pcch == -1;
             ppElement = null;
@@ -1287,7 +1287,7 @@ namespace Adaptor
             return 0;
         }
 
-        public int CurrentScope(out IHTMLElement ppElemCurrent)
+        public int CurrentScope(ref IHTMLElement ppElemCurrent)
         {
             GeckoHtmlElement currentElement;
 
@@ -1309,7 +1309,7 @@ namespace Adaptor
             return 0;
         }
 
-        public void IsLeftOf(IMarkupPointer pPointerThat, out bool pfResult)
+        public void IsLeftOf(IMarkupPointer pPointerThat, ref bool pfResult)
         {
             var otherPointer = (MarkupPointerAdaptor)pPointerThat;
 
@@ -1373,7 +1373,8 @@ namespace Adaptor
         /// </summary>
         public void IsRightOf(IMarkupPointer pPointerThat, out bool pfResult)
         {
-            pPointerThat.IsLeftOf(this,out pfResult);
+            pfResult = false;
+            pPointerThat.IsLeftOf(this, ref pfResult);
         }
 
         public void IsRightOfOrEqualTo(IMarkupPointer pPointerThat, out bool pfResult)
@@ -1381,7 +1382,7 @@ namespace Adaptor
             throw new NotImplementedException();
         }
 
-        public void IsEqualTo(IMarkupPointer pPointerThat, out bool pfAreEqual)
+        public void IsEqualTo(IMarkupPointer pPointerThat, ref bool pfAreEqual)
         {
             throw new NotImplementedException();
         }

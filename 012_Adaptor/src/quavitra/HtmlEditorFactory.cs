@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using Adaptor;
 
 
 
@@ -40,7 +41,7 @@ namespace quavitra
 			bool firefox = IsFireFox();
 
 			// See if the caller has chosen a particular HTML engine
-			if (htmlEditorOptions != null && htmlEditorOptions.ForceEngine != HtmlEditorAdaptorOptions.ForceEngineType.Default)
+			if (htmlEditorOptions != null && htmlEditorOptions.ForceEngine != HtmlEditorAdaptorOptions.ForceEngineType.UseDefault)
 				firefox = htmlEditorOptions.ForceEngine == HtmlEditorAdaptorOptions.ForceEngineType.Firefox;
 
 			if (firefox)

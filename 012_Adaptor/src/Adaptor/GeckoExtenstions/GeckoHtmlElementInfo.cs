@@ -3,7 +3,7 @@ using Gecko;
 namespace Adaptor.GeckoExtenstions
 {
 	/// <summary>
-	/// Pairs an element with its character offset and converts explicitly to GeckoNodeInfo with the
+	/// Pairs an element with its character offset and converts implicitly to GeckoNodeInfo with the
 	/// same offset.
 	/// </summary>
 	public class GeckoHtmlElementInfo
@@ -17,7 +17,7 @@ namespace Adaptor.GeckoExtenstions
 		public GeckoHtmlElement Element { get; private set; }
 		public int StartOffset { get; private set; }
 
-		public static explicit operator GeckoNodeInfo(GeckoHtmlElementInfo f)
+		public static implicit operator GeckoNodeInfo(GeckoHtmlElementInfo f)
 		{
 			return new GeckoNodeInfo(f.Element, f.StartOffset);
 		}
