@@ -16,9 +16,32 @@ namespace Synozo
 			string projectsFolder = args.Length > 0 ? args[0] :
 				Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "SynozoProjects");
 			Directory.CreateDirectory(projectsFolder);
+			CopyMissingDataFiles(projectsFolder);
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			Application.Run(new MainForm(projectsFolder));
+		}
+
+		/// <summary>
+		/// The data files the parts ship beside the program and read from the projects folder
+		/// (the versification and the stylesheet).
+		/// </summary>
+		private static readonly string[] projectsFolderDataFiles = { "eng.vrs", "usfm.sty" };
+
+		/// <summary>
+		/// Copies each shipped data file into the projects folder when it is missing there, as an
+		/// installer would; a file already there (maybe changed by the user) is left alone.
+		/// </summary>
+		public static void CopyMissingDataFiles(string projectsFolder)
+		{
+			string programFolder = AppDomain.CurrentDomain.BaseDirectory;
+			foreach (string name in projectsFolderDataFiles)
+			{
+				string source = Path.Combine(programFolder, name);
+				string target = Path.Combine(projectsFolder, name);
+				if (File.Exists(source) && !File.Exists(target))
+					File.Copy(source, target);
+			}
 		}
 	}
 }
