@@ -15,7 +15,7 @@ namespace Utilities
 		private class WinFontFileFinder : FontFileFinder
 		{
 			[DllImport("shell32.dll", EntryPoint = "SHGetFolderPath")]
-			static extern int SHGetFolderPath(nint hwndOwner, int nFolder, nint hToken, uint dwFlags, [Out] StringBuilder pszPath);
+			static extern int SHGetFolderPath(IntPtr hwndOwner, int nFolder, IntPtr hToken, uint dwFlags, [Out] StringBuilder pszPath);
 			/// <summary>
 			/// The name group takes words and spaces up to an optional style and the "(TrueType)"
 			/// suffix, so "Arial Bold (TrueType)" gives "Arial".

@@ -6,7 +6,7 @@ namespace Utilities
     /// Maps Greek letters to fixed two-digit codes so text can be compared as digit strings;
     /// accented and breathing forms share their base letter's code.
     /// </summary>
-    public static class StringUtils
+    public static partial class StringUtils
     {
         /// <summary>
         /// tLength of zero or less returns the code string at its natural length; a positive

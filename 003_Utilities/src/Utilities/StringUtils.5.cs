@@ -25,7 +25,7 @@ namespace Utilities
 		/// <param name="idString">ActiveWS= OR ActiveObject=</param>
 		/// <param name="arguments">the Id of workspace or ActiveObject</param>
 		/// <returns></returns>
-		public static bool ParseUrl(string targetUrl, string idString, out string arguments)
+		public static bool ParseUrl(string targetUrl, string idString, ref string arguments)
 		{
 			// Default set arguments to String.Empty
 			arguments = String.Empty;

@@ -6,64 +6,12 @@ namespace Utilities
     public static partial class StringUtils
     {
         /// <summary>
-        /// The seven invisible Unicode controls that set or end right-to-left and left-to-right
-        /// direction: two marks (U+200E, U+200F), two embeddings (U+202A, U+202B), two overrides
-        /// (U+202D, U+202E) and U+202C, which closes the most recent embedding or override. They
-        /// are plain UTF-16 code units in the Basic Multilingual Plane, so each matches exactly one
-        /// char and no surrogate handling is needed. Element order carries no meaning for a
-        /// membership test. Adding or removing an entry changes which characters count as direction
-        /// controls everywhere this array is read.
-        /// </summary>
-        private static char[] bidiFormattingChars = new char[]
-        {
-              (char)0x200E, // LRM
-              (char)0x200F, // RLM
-              (char)0x202A, // LRE
-              (char)0x202B, // RLE
-              (char)0x202C, // PDF
-              (char)0x202D, // LRO
-              (char)0x202E // RLO
-        };
-
-        /// <summary>
-        /// A default UnicodeEncoding is UTF-16 little-endian, and GetBytes writes no byte-order
-        /// mark. Each char becomes two bytes, low byte first, so "ab" encodes as 61 00 62 00. Every
-        /// hash built from these bytes depends on that layout. Switching to another encoding, such
-        /// as UTF-8, or to big-endian would give different bytes for the same text, and hashes
-        /// stored earlier would no longer match.
-        /// </summary>
-        private static UnicodeEncoding UE = new UnicodeEncoding();
-
-        /// <summary>
         /// One MD5 instance is created once and shared across the whole static class. A
         /// HashAlgorithm instance holds internal state while it computes, so callers must not run
         /// it from more than one thread at the same time. The output is always 16 bytes, whatever
         /// the input length, including empty input.
         /// </summary>
         private static HashAlgorithm hashAlgorithm = MD5.Create();
-
-        /// <summary>
-        /// Maps a 4-bit value from 0 to 15 to its uppercase hex digit. A byte is written as two
-        /// digits: the high nibble first, then the low nibble. For example, 0x3C gives hexDigits[3]
-        /// = '3' and hexDigits[12] = 'C', producing "3C", so a 16-byte hash becomes 32 characters.
-        /// Changing to lowercase changes every string built from this table, and text compared with
-        /// strings made earlier would then differ.
-        /// </summary>
-        private static char[] hexDigits = new char[]
-        {
-            '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'A', 'B', 'C', 'D', 'E', 'F'
-        };
-
-        /// <summary>
-        /// A fixed 13-byte salt that is combined with password bytes before hashing. The same salt
-        /// is used for every password, so equal passwords give equal hashes. Changing its length or
-        /// any byte changes every hash it produces, and hashes stored earlier would then fail to
-        /// match.
-        /// </summary>
-        private static byte[] passwordSalt = new byte[]
-        {
-            0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0A, 0x0B, 0x0C, 0x0D
-        };
 
         // Sort keys for Hebrew letters and points, followed by Greek letters with their accented forms.
         private static GrkHebSortElement[] GrkHebSortElements = new GrkHebSortElement[]

@@ -69,11 +69,9 @@ public static partial class StringUtils {
 		ltrEmbedding, rtlEmbedding, popDirectionFormatting, ltrOverride, rtlOverride };
 
 	private static readonly UnicodeEncoding UE = new UnicodeEncoding();
-	private static readonly HashAlgorithm hashAlgorithm = HashAlgorithm.Create();
 	private static readonly char[] hexDigits = "0123456789ABCDEF".ToCharArray();
 	private static readonly byte[] passwordSalt = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0 };
 
-	private static GrkHebSortElement[] GrkHebSortElements;
 	private static Dictionary<int, GrkHebSortElement> grkHebSortDictionary;
 
 	/// <summary>
@@ -611,7 +609,7 @@ public static partial class StringUtils {
 	public static bool MatchAndReviseContexts(string currentText, string contextBefore,
 		string selection, string contextAfter, int positionBefore, bool[] okay,
 		bool maintainWordBoundaries, ref string contextBeforeRevised, ref string selectionRevised,
-		ref string contextAfterRevised, ref int positionBeforeRevised, out int positionAfterRevised)
+		ref string contextAfterRevised, ref int positionBeforeRevised, ref int positionAfterRevised)
 	{
 		ContextMatcher matcher = new ContextMatcher(currentText, contextBefore, selection, contextAfter, okay,
 			maintainWordBoundaries, positionBefore);
@@ -633,7 +631,7 @@ public static partial class StringUtils {
 	/// <param name="positionAfter">Stop position for matching after the selection</param>
 	public static void MatchContexts(string currentText, string contextBefore,
 		string selection, string contextAfter,
-		bool[] okay, ref int positionBefore, out int positionAfter)
+		bool[] okay, ref int positionBefore, ref int positionAfter)
 	{
 		ContextMatcher matcher = new ContextMatcher(currentText, contextBefore, selection, contextAfter, okay,
 			false, positionBefore);

@@ -26,6 +26,11 @@ namespace Utilities
 			this.size = size;
 		}
 
+		/// <summary>An unbounded cache: every value stays held until RemoveKey.</summary>
+		public WeakMRUCache() : this(int.MaxValue)
+		{
+		}
+
 		public TValue Get(TKey key, Func<TKey, TValue> func)
 		{
 			TValue ret;

@@ -7,6 +7,13 @@ namespace Utilities.Progress
     {
         NonCancelable,
         Cancelable,
-        Abortable
+        Abortable,
+        // Other names the callers use for the same modes.
+        NotCancelable = NonCancelable,
+        None = NonCancelable,
+        CanCancel = Cancelable,
+        CancelOnly = Cancelable,
+        cancelAllowed = Cancelable,
+        MarqueeNoUpdate = Cancelable
     }
 }

@@ -10,7 +10,14 @@ namespace Utilities.Winforms
 			Larger,
 			Smaller,
 			Actual,
-			NoAction
+			NoAction,
+			// Other names the callers use for the same actions.
+			ZoomIn = Larger,
+			ZoomOut = Smaller,
+			ZoomActual = Actual,
+			ZoomReset = Actual,
+			ZoomToFit = Actual,
+			None = NoAction
 		};
 
 		#region Event handlers (and related methods)
