@@ -75,7 +75,7 @@ namespace Synozo
 			// These values are written only after a successful zip, because an exception above
 			// skips them.
 			scrText.SetParameterValue(ScrText.ParamName.TextHasChanged, "F");
-			scrText.SetParameterValue(ScrText.ParamName.lastbackup, DateTime.Now.ToString("yyyyMMMdd"));
+			scrText.SetParameterValue(ScrText.ParamName.LastBackedUp, DateTime.Now.ToString("yyyyMMMdd"));
 			scrText.Save();
 
 			// The log entry is written only when at least one file went into the zip.

@@ -4,10 +4,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Linq;
 using Ionic.Zip;
-using Synozo.Users;
 using Utilities;
-using LogosTranslation;
-using Utilities.FileBackup;
 using System.Collections;
 
 namespace Synozo

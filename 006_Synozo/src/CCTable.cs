@@ -5,7 +5,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using NetLoc;
-using Palaso.Reporting;
 
 namespace Synozo
 {

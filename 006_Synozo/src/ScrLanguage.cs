@@ -426,14 +426,10 @@ namespace Synozo
 			// that will match the search string.
 			searchPattern.Append("(");
 			string regEx = null;
-			if (findReplaceOptions.IgnoreDiacritics)
-			{
-				// This overwrites the caller's option. Diacritics are ignored only when NFD keeps
-				// the same number of base characters as the text. Otherwise the search goes on as
-				// an exact diacritic match, and later calls with the same options object see
-				// false.
-				findReplaceOptions.IgnoreDiacritics = NumberBaseCharactersMatchInNFD(text);
-			}
+			// Diacritics are ignored only when NFD keeps the same number of base characters as
+			// the text. Otherwise this search goes on as an exact diacritic match; the caller's
+			// options are left as they are.
+			bool ignoreDiacritics = findReplaceOptions.IgnoreDiacritics && NumberBaseCharactersMatchInNFD(text);
 			// A "regex:" prefix passes the rest through unchanged. Case, diacritic and
 			// normalization handling are then skipped, but the word-boundary assertions still
 			// apply.
@@ -446,7 +442,7 @@ namespace Synozo
 			{
 				// Here we are matching diacritics before the regular character (e.g. Hebrew language does this).
 				// If the language follows the base character, then handle below.
-				if (findReplaceOptions.IgnoreDiacritics && !CharacterCategorizer.DiacriticsFollowBaseCharacters())
+				if (ignoreDiacritics && !CharacterCategorizer.DiacriticsFollowBaseCharacters())
 				{
 					// With diacritics written before the base, optional diacritics are allowed
 					// ahead of the first character.
@@ -458,7 +454,7 @@ namespace Synozo
 				// character sequences that match (for example it's possible to enter é as a single character
 				// or as e followed by ´). Normally this is not a problem since the search string is typically
 				// taken from the orthography in the text, which presumably will have the same form.
-				string normalizedSearch = findReplaceOptions.IgnoreDiacritics ?
+				string normalizedSearch = ignoreDiacritics ?
 																			searchFor.Normalize(NormalizationForm.FormD) :
 																			searchFor;
 
@@ -471,7 +467,7 @@ namespace Synozo
 					// With diacritics ignored, diacritics in the search string are dropped. Each
 					// base character is then followed by an optional diacritic run (below), so any
 					// marks match.
-					if (!findReplaceOptions.IgnoreDiacritics || !CharacterCategorizer.IsDiacritic(searchChar))
+					if (!ignoreDiacritics || !CharacterCategorizer.IsDiacritic(searchChar))
 					{
 						string charMatch;
 						if (findReplaceOptions.MatchCase)
@@ -493,7 +489,7 @@ namespace Synozo
 						}
 						searchPattern.Append(charMatch);
 
-						if (findReplaceOptions.IgnoreDiacritics)
+						if (ignoreDiacritics)
 						{
 							searchPattern.AppendFormat(@"[{0}]*",
 																						 CharacterCategorizer.DiacriticCharacterRegex);
@@ -535,7 +531,7 @@ namespace Synozo
 			// char indexes correspond to the matches (by counting base character and diacritics separately).
 			string textToSearch = null;
 			MatchCollection matches;
-			if (findReplaceOptions.IgnoreDiacritics)
+			if (ignoreDiacritics)
 			{
 				// When diacritics are ignored, only the part of the text from start onward is
 				// normalized, so match indexes are relative to start. The mapping below therefore
@@ -560,7 +556,7 @@ namespace Synozo
 				// This holds the length of the match, not an end position.
 				endGroupPos = currGroup.Groups[0].Length;
 
-				if (!findReplaceOptions.IgnoreDiacritics)
+				if (!ignoreDiacritics)
 				{
 					// Return a range pointing back to the original text
 					yield return new MatchRange(startGroupPos, endGroupPos);
@@ -992,15 +988,15 @@ namespace Synozo
 					// the list passed as the categorizer's "unwanted" list.
 					unwanted.AddRange(s.Split(new char[] { separator }, StringSplitOptions.RemoveEmptyEntries));
 				}
-				// A 3-character item with the separator in the middle, such as "A/a", is an
+				// A 3-character item with the separator in the middle, such as "a/A", is an
 				// explicit case pair. Only pairs that pass the test below are passed on as
 				// upper/lower mappings.
 				foreach (string currLine in line.Split(' '))
 					if (currLine.Length == 3 && currLine[1] == separator)
 					{
 						defined = true;
-						char upper = currLine[0];
-						char lower = currLine[2];
+						char upper = currLine[2];
+						char lower = currLine[0];
 						if (upper == lower || Char.ToUpperInvariant(upper) != lower)
 						{
 							upperChars += upper;

@@ -555,7 +555,7 @@ namespace Synozo
 							}
 							else if (svr.NodeType == XmlNodeType.Text)
 							{
-								if (svr.Name == ParamName.EthnologueCode.ToString())
+								if (lastRead == ParamName.EthnologueCode.ToString())
 								{
 									// avoid conversion to a kind of string
 									LanguageID = LanguageId.FromEthnologueCode(svr.Value);
@@ -1422,7 +1422,7 @@ namespace Synozo
 
 			// Deletes the settings file before the folder, then drops the project from the
 			// collection.
-			FileUtilities.SHDeleteFile(Path.Combine(SettingsDirectory, Name + ".SSF"));
+			FileUtilities.SHDeleteFile(SSFPath);
 			DeleteDirectory();
 			ScrTextCollection.Remove(this);
 			return true;
@@ -1459,7 +1459,7 @@ namespace Synozo
 			if (zipFile != null)
 				zipFile.Dispose();
 
-			string ssfPath = Path.Combine(SettingsDirectory, Name + ".SSF");
+			string ssfPath = SSFPath;
 			if (File.Exists(ssfPath))
 				File.Delete(ssfPath);
 
@@ -1511,6 +1511,7 @@ namespace Synozo
 				Save();
 				ProgressUtils.InvokeOnUIThread(() => writeLock.NotifyChange());
 			}
+			writeLock.Release();
 
 			return success;
 		}
@@ -1531,11 +1532,18 @@ namespace Synozo
 
 			// Both a lock on the book and administrator rights are required. Either failure stops
 			// the whole DeleteBooks loop.
-			if (!ProjectUser.AmAdministrator(this, true))
-				return false;
+			try
+			{
+				if (!ProjectUser.AmAdministrator(this, true))
+					return false;
 
-			string pathname = FileName(startingVerseRef.BookNum);
-			return FileUtilities.SHDeleteFile(pathname);
+				string pathname = FileName(startingVerseRef.BookNum);
+				return FileUtilities.SHDeleteFile(pathname);
+			}
+			finally
+			{
+				lck.Release();
+			}
 		}
 
 		/// <summary>
@@ -1714,8 +1722,9 @@ namespace Synozo
 					{
 						// FileName doesn't check for external deletion,
 						// so make sure BooksPresent is up to date.
-						if (BooksPresentSet.IsSelected(vref.BookNum))
-							BooksPresentSet.Remove(vref.BookNum);
+						BookSet present = BooksPresentSet;
+						present.Remove(vref.BookNum);
+						BooksPresentSet = present;
 						return "";
 					}
 					data = File.ReadAllBytes(filename);
@@ -1993,8 +2002,30 @@ namespace Synozo
 			Trace.TraceInformation("PutText {0} {1} {2}", Name, book, chapter ?? "");
 			// When notifications are suspended, no lock is obtained here, so the caller must pass
 			// one; otherwise the next check throws.
+			// A lock obtained here, and one widened to the whole project text, are released when
+			// the write is over, whether it succeeded or not.
+			ITextLock ownLock = null;
 			if (!suspendNotifications && textLock == null)
+			{
 				ProgressUtils.InvokeOnUIThread(delegate { textLock = ObtainLock(book, chapter); });
+				ownLock = textLock;
+			}
+			List<WriteLock> widenedLocks = new List<WriteLock>();
+			try
+			{
+				PutTextUnderLock(book, chapter, doMapOut, usfm, textLock, widenedLocks);
+			}
+			finally
+			{
+				widenedLocks.ForEach(l => l.Release());
+				if (ownLock != null)
+					ownLock.Release();
+			}
+		}
+
+		private void PutTextUnderLock(string book, string chapter, bool doMapOut, string usfm, ITextLock textLock,
+			List<WriteLock> widenedLocks)
+		{
 			if (textLock == null)
 				throw new InvalidOperationException("Text lock not available");
 			// Only a ScrTextLock carries the underlying WriteLock needed for the scope check and
@@ -2018,7 +2049,11 @@ namespace Synozo
 				if (!booksPresent.IsSelected(verseRef.BookNum))
 				{
 					if (!writeLock.Scope.Contains(WriteScope.ProjectText(Name)))
+					{
 						writeLock = WriteLockManager.Default.ObtainLock(WriteScope.ProjectText(Name));
+						if (writeLock != null)
+							widenedLocks.Add(writeLock);
+					}
 					if (writeLock == null)
 						throw new InvalidOperationException("Unable to lock all books");
 					extendingLock = true;

@@ -175,7 +175,7 @@ namespace Synozo
             expression = Regex.Replace(pattern, @"\\(\d+)", @"$$$1");
             // The written sequence \r\n becomes a real CR LF in the replacement.
             expression = expression.Replace(@"\r\n", "\r\n");
-            expression = expression.Replace(@"(?<!\)\t", "\t");
+            expression = Regex.Replace(expression, @"(?<!\\)\\t", "\t");
 
             return expression;
         }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Palaso.Code;
-using Palaso.Reporting;
 using NetLoc;
 using Utilities.Progress;
 using Utilities;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using NetLoc;
-using Palaso.Reporting;
 
 namespace Synozo.SBMerger
 {

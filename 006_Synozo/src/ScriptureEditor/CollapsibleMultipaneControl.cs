@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Diagnostics;
-using Palaso.Reporting;
 
 namespace Synozo.ScriptureEditor
 {

@@ -1,7 +1,6 @@
 #define TRACE
 
 using NetLoc;
-using Palaso.Reporting;
 using Synozo;
 using Synozo.ScriptureEditor;
 using Synozo.ScriptureEditor.CallerHighlighting;

@@ -1,4 +1,5 @@
 using Synozo.ProjectComments;
+using Synozo.Properties;
 using Utilities.Extensions;
 
 namespace Synozo.SharedSettings
