@@ -108,9 +108,10 @@ namespace Synozo
 		/// <param name="name">Versification name</param>
 		public ScrVers(string name)
 		{
-			// A null or empty name falls back to the Unknown instance's ToString(). This does not
-			// affect the static Unknown field itself, because unknownName is never empty.
-			this.name = (!string.IsNullOrEmpty(name)) ? name : Unknown.ToString();
+			// A null or empty name becomes the shared unknownName instance, so the versification
+			// is Unknown. This does not affect the static Unknown field itself, because
+			// unknownName is never empty.
+			this.name = (!string.IsNullOrEmpty(name)) ? name : unknownName;
 		}
 
 		/// <summary>

@@ -165,7 +165,7 @@ namespace Synozo
 			/// </summary>
 			public static void ReloadVersifications()
 			{
-				for (ScrVersType t = ScrVersType.Original; t < ScrVersType.Other24; t++)
+				for (ScrVersType t = ScrVersType.Original; t <= ScrVersType.Other24; t++)
 					ForceReload(new ScrVers(t.ToString()));
 			}
 
