@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using SILUBS.SharedScrUtils;
 
 namespace Synozo
 {
@@ -535,14 +534,15 @@ namespace Synozo
 							{
 								string[] figAtrributes = tokens[i].Text.Split('|');
 								int newOffset = state.VerseOffset;
-								// A figure text with seven '|'-separated parts yields the part at
-								// index 3 tagged "en_US" and the parts at index 4 to 6; each
-								// offset adds the part length plus one for its separator.
+								// A figure text with seven '|'-separated parts yields the caption
+								// (index 5) tagged "en_US" and the copyright and reference parts
+								// (index 4 and 6); each offset adds the part length plus one for
+								// its separator.
 								for (int j = 0; j < 7; j++)
 								{
-									if (j >= 4)
+									if (j == 4 || j == 6)
 										ret.Add(new SynozoTextToken(figAtrributes[j] + " ", state.VerseRef, newOffset, state.ParaTag, state.NoteTag, state.CharTag, TextType.Other, isStartOfParagraph, isStartOfNoteParagraph, state.CellStart));
-									else if (j == 3) //caption
+									else if (j == 5) //caption
 									{
 										//Assumption: caption is not localizable so enUS
 										var t = new SynozoTextToken(
