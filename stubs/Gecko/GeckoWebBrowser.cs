@@ -267,8 +267,12 @@ namespace Gecko
 		/// </summary>
 		public bool PressKey(Keys keyData)
 		{
-			return RaiseKey((uint)(keyData & Keys.KeyCode), '\0', (keyData & Keys.Control) != 0,
-				(keyData & Keys.Alt) != 0, (keyData & Keys.Shift) != 0);
+			Keys key = keyData & Keys.KeyCode;
+			bool ctrl = (keyData & Keys.Control) != 0;
+			bool shift = (keyData & Keys.Shift) != 0;
+			// With Ctrl a letter key still gives its character in keypress (as Ctrl+C gives 'c').
+			char keyChar = ctrl && key >= Keys.A && key <= Keys.Z ? (char)((shift ? 'A' : 'a') + (key - Keys.A)) : '\0';
+			return RaiseKey((uint)key, keyChar, ctrl, (keyData & Keys.Alt) != 0, shift);
 		}
 
 		/// <summary>Left-clicks node at offset: mousedown (whose default puts the caret there and focuses the page), mouseup, click.</summary>
