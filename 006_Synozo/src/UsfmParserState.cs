@@ -26,18 +26,13 @@ namespace Synozo
 		/// <summary>
 		/// True while the parser is on a special token (see the class summary).
 		/// </summary>
-		public bool SpecialToken;
+		internal bool SpecialToken;
 
 		public UsfmParserState(ScrStylesheet scrStylesheet, VerseRef verseRef)
 		{
 			this.scrStylesheet = scrStylesheet;
 			VerseRef = verseRef;
 			Stack = new List<UsfmParserElement>();
-		}
-
-		public ScrStylesheet ScrStylesheet
-		{
-			get { return scrStylesheet; }
 		}
 
 		public UsfmParserState Clone()
@@ -51,7 +46,7 @@ namespace Synozo
 		/// <summary>
 		/// The tag of the innermost open paragraph (or book line), or null.
 		/// </summary>
-		public ScrTag ParaTag
+		internal ScrTag ParaTag
 		{
 			get
 			{
