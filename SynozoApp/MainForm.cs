@@ -22,6 +22,9 @@ namespace Synozo
 			ToolStripMenuItem fileMenu = new ToolStripMenuItem("&File") { Name = "fileMenu" };
 			fileMenu.DropDownItems.Add(new ToolStripMenuItem("E&xit", null, (s, e) => Close()) { Name = "exitMenuItem" });
 			menu.Items.Add(fileMenu);
+			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools") { Name = "toolsMenu" };
+			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Debug Console", null, (s, e) => new Utilities.DebugConsole().Show(this)) { Name = "debugConsoleMenuItem" });
+			menu.Items.Add(toolsMenu);
 			MainMenuStrip = menu;
 			Controls.Add(menu);
 			Localizer.Ctrl(this);

@@ -184,9 +184,10 @@ namespace Utilities
 
         string FormatLine(string key, string value)
         {
-            // Line breaks are escaped so that a multi-line value survives as one line; GetData
-            // reverses this. A null value throws here.
-            return key + "=" + value.Replace("\r", @"\r").Replace("\n", @"\n");
+            // Line breaks are escaped so that a multi-line value survives as one line, and
+            // backslashes first so that a value holding "\n" (a path such as C:\new) reads back as
+            // written; GetData reverses this. A null value throws here.
+            return key + "=" + value.Replace(@"\", @"\\").Replace("\r", @"\r").Replace("\n", @"\n");
         }
 
         string GetSection(string line)
@@ -213,7 +214,32 @@ namespace Utilities
             {
                 return default(KeyValuePair<string, string>);
             }
-            return new KeyValuePair<string, string>(array[0], array[1].Replace(@"\r", "\r").Replace(@"\n", "\n"));
+            return new KeyValuePair<string, string>(array[0], Unescape(array[1]));
+        }
+
+        /// <summary>
+        /// Reverses FormatLine in one pass: \\, \r and \n become a backslash, CR and LF; any other
+        /// backslash stays as it is.
+        /// </summary>
+        static string Unescape(string value)
+        {
+            var sb = new StringBuilder(value.Length);
+            for (var i = 0; i < value.Length; ++i)
+            {
+                var c = value[i];
+                if (c == '\\' && i + 1 < value.Length)
+                {
+                    var next = value[i + 1];
+                    if (next == '\\' || next == 'r' || next == 'n')
+                    {
+                        sb.Append(next == 'r' ? '\r' : next == 'n' ? '\n' : '\\');
+                        ++i;
+                        continue;
+                    }
+                }
+                sb.Append(c);
+            }
+            return sb.ToString();
         }
     }
 }

@@ -19,6 +19,7 @@ namespace Utilities.Progress
 		private readonly ManualResetEvent actionStartedEvent = new ManualResetEvent(false);	// indicates when dlgt() has initialized the progress manager
 		private readonly ManualResetEvent actionCompletedEvent = new ManualResetEvent(false);	// indicates when the client method dlgt() has completed execution.
 		private volatile Exception exception;	// holds an exception that was thrown by dlgt
+		private volatile bool cancelled;	// mgr.Cancelled as it stood when the action ended (RunAction then resets mgr)
 		private bool cleanedup;		// set once we have cleaned up and called any delegate's EndInvoke
 		/// <summary>
 		/// Fixed at construction: with a debugger attached an explicit Thread is used, otherwise
@@ -123,8 +124,8 @@ namespace Utilities.Progress
 					// complete op with EndInvoke, even if you don't care about a return
 					// value.
 					dlgt.EndInvoke(ar);
-					// By having updated the management object (mgr) inside RunAction,
-					// its state will represent the state of things after action completes.
+					// RunAction keeps the manager's cancel flag in cancelled, so it
+					// represents the state of things after action completes.
 				}
 				else
 				{
@@ -135,10 +136,10 @@ namespace Utilities.Progress
 						throw exception;
 					}
 				}
-				if (mgr.Cancelled)
+				if (cancelled)
 				{
-					// The only flag that represents the completed state is our
-					// Manager object, mgr.Cancelled.
+					// The manager's cancel flag, kept by RunAction before it reset the
+					// manager, is the only record of a cancel.
 					cleanedup = true;
 					throw new ProgressCancelledException();
 				}
@@ -253,6 +254,7 @@ namespace Utilities.Progress
 			{
 				// Set on every exit path, so Wait and Completed do not block forever when the
 				// action throws.
+				cancelled = mgr.Cancelled;
 				actionCompletedEvent.Set();
 				mgr.Reset();
 			}

@@ -89,10 +89,11 @@ namespace Utilities.UndoRedo
 
         public void Undo()
         {
-            // Undo and redo both run the parts in the order given.
-            foreach (var itemChange in itemChanges)
+            // Undo runs the parts last to first, so each part is undone on the state it left;
+            // Redo runs them in the order given.
+            for (var i = itemChanges.Length - 1; i >= 0; i--)
             {
-                itemChange.Undo();
+                itemChanges[i].Undo();
             }
         }
 
