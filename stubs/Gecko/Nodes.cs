@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Text;
 using AngleSharp.Dom;
 using Gecko.DOM;
@@ -145,23 +146,23 @@ namespace Gecko
 
 		public GeckoNode AppendChild(GeckoNode child)
 		{
-			return Create(m_node.AppendChild(child.m_node));
+			return Create(DomCall.Run(() => m_node.AppendChild(child.m_node)));
 		}
 
 		public GeckoNode InsertBefore(GeckoNode newChild, GeckoNode before)
 		{
-			return Create(m_node.InsertBefore(newChild.m_node, before == null ? null : before.m_node));
+			return Create(DomCall.Run(() => m_node.InsertBefore(newChild.m_node, before == null ? null : before.m_node)));
 		}
 
 		public GeckoNode RemoveChild(GeckoNode child)
 		{
-			return Create(m_node.RemoveChild(child.m_node));
+			return Create(DomCall.Run(() => m_node.RemoveChild(child.m_node)));
 		}
 
 		/// <summary>Puts newChild where oldChild is and returns oldChild.</summary>
 		public GeckoNode ReplaceChild(GeckoNode newChild, GeckoNode oldChild)
 		{
-			return Create(m_node.ReplaceChild(newChild.m_node, oldChild.m_node));
+			return Create(DomCall.Run(() => m_node.ReplaceChild(newChild.m_node, oldChild.m_node)));
 		}
 
 		public GeckoNode CloneNode(bool deep)
@@ -188,6 +189,31 @@ namespace Gecko
 		nsIDOMNode nsIDOMNode.GetParentNodeAttribute()
 		{
 			return ParentNode;
+		}
+	}
+
+	/// <summary>Turns the DOM errors of AngleSharp into the COMException (HRESULT 0x8053xxxx) the engine gives.</summary>
+	static class DomCall
+	{
+		public static T Run<T>(Func<T> call)
+		{
+			try
+			{
+				return call();
+			}
+			catch (DomException e)
+			{
+				throw new COMException(e.Message, unchecked((int)0x80530000) | (int)e.Code);
+			}
+		}
+
+		public static void Run(Action call)
+		{
+			Run(() =>
+			{
+				call();
+				return 0;
+			});
 		}
 	}
 

@@ -72,56 +72,56 @@ namespace Gecko
 
 		public void SetStart(GeckoNode node, int offset)
 		{
-			m_range.StartWith(node.AngleSharpNode, offset);
+			DomCall.Run(() => m_range.StartWith(node.AngleSharpNode, offset));
 			Changed();
 		}
 
 		public void SetEnd(GeckoNode node, int offset)
 		{
-			m_range.EndWith(node.AngleSharpNode, offset);
+			DomCall.Run(() => m_range.EndWith(node.AngleSharpNode, offset));
 			Changed();
 		}
 
 		public void SetStartBefore(GeckoNode node)
 		{
-			m_range.StartBefore(node.AngleSharpNode);
+			DomCall.Run(() => m_range.StartBefore(node.AngleSharpNode));
 			Changed();
 		}
 
 		public void SetStartAfter(GeckoNode node)
 		{
-			m_range.StartAfter(node.AngleSharpNode);
+			DomCall.Run(() => m_range.StartAfter(node.AngleSharpNode));
 			Changed();
 		}
 
 		public void SetEndBefore(GeckoNode node)
 		{
-			m_range.EndBefore(node.AngleSharpNode);
+			DomCall.Run(() => m_range.EndBefore(node.AngleSharpNode));
 			Changed();
 		}
 
 		public void SetEndAfter(GeckoNode node)
 		{
-			m_range.EndAfter(node.AngleSharpNode);
+			DomCall.Run(() => m_range.EndAfter(node.AngleSharpNode));
 			Changed();
 		}
 
 		public void SelectNode(GeckoNode node)
 		{
-			m_range.Select(node.AngleSharpNode);
+			DomCall.Run(() => m_range.Select(node.AngleSharpNode));
 			Changed();
 		}
 
 		public void SelectNodeContents(GeckoNode node)
 		{
-			m_range.SelectContent(node.AngleSharpNode);
+			DomCall.Run(() => m_range.SelectContent(node.AngleSharpNode));
 			Changed();
 		}
 
 		/// <summary>Collapses the range to its start (true) or its end (false).</summary>
 		public void Collapse(bool toStart)
 		{
-			m_range.Collapse(toStart);
+			DomCall.Run(() => m_range.Collapse(toStart));
 			Changed();
 		}
 
@@ -140,7 +140,7 @@ namespace Gecko
 		/// <summary>Takes the range's content out of the document and returns it as a document fragment.</summary>
 		public GeckoNode ExtractContents()
 		{
-			GeckoNode fragment = GeckoNode.Create(m_range.ExtractContent());
+			GeckoNode fragment = GeckoNode.Create(DomCall.Run(() => m_range.ExtractContent()));
 			Changed();
 			return fragment;
 		}
@@ -148,21 +148,21 @@ namespace Gecko
 		/// <summary>Removes the range's content from the document; the range collapses where it was.</summary>
 		public void DeleteContents()
 		{
-			m_range.ClearContent();
+			DomCall.Run(() => m_range.ClearContent());
 			Changed();
 		}
 
 		/// <summary>Puts node at the start of the range.</summary>
 		public void InsertNode(GeckoNode node)
 		{
-			m_range.Insert(node.AngleSharpNode);
+			DomCall.Run(() => m_range.Insert(node.AngleSharpNode));
 			Changed();
 		}
 
 		/// <summary>Moves the range's content into newParent and puts newParent where the content was.</summary>
 		public void SurroundContents(GeckoNode newParent)
 		{
-			m_range.Surround(newParent.AngleSharpNode);
+			DomCall.Run(() => m_range.Surround(newParent.AngleSharpNode));
 			Changed();
 		}
 
