@@ -216,6 +216,8 @@ namespace Gecko.DOM
 	/// <summary>A drop-down list: its value is the value of the selected option.</summary>
 	public class GeckoSelectElement : GeckoHtmlElement
 	{
+		bool m_noneSelected;
+
 		internal GeckoSelectElement(IElement element) : base(element)
 		{
 		}
@@ -237,14 +239,19 @@ namespace Gecko.DOM
 					if (option.HasAttribute("selected"))
 						return OptionValue(option);
 				}
-				return first == null ? string.Empty : OptionValue(first);
+				// With no option chosen the first is shown, unless a value matching none was set.
+				return first == null || m_noneSelected ? string.Empty : OptionValue(first);
 			}
 			set
 			{
+				m_noneSelected = true;
 				foreach (IElement option in Element.GetElementsByTagName("option"))
 				{
-					if (OptionValue(option) == value)
+					if (m_noneSelected && OptionValue(option) == value)
+					{
 						option.SetAttribute("selected", "selected");
+						m_noneSelected = false;
+					}
 					else
 						option.RemoveAttribute("selected");
 				}

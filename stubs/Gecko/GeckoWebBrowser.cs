@@ -275,7 +275,10 @@ namespace Gecko
 			return RaiseKey((uint)key, keyChar, ctrl, (keyData & Keys.Alt) != 0, shift);
 		}
 
-		/// <summary>Left-clicks node at offset: mousedown (whose default puts the caret there and focuses the page), mouseup, click.</summary>
+		/// <summary>
+		/// Left-clicks node at offset: mousedown (whose default puts the caret there and focuses the page),
+		/// mouseup, click (whose default follows a link outside editable content).
+		/// </summary>
 		public void ClickNode(GeckoNode node, int offset)
 		{
 			ClickNode(node, offset, GeckoMouseButton.Left);
@@ -569,9 +572,29 @@ namespace Gecko
 			if (!up.DefaultPrevented && button == GeckoMouseButton.Left)
 				m_window.Selection.Notify(GeckoSelection.MouseUpReason);
 			if (button == GeckoMouseButton.Right)
+			{
 				OnDomContextMenu(MouseArgs("contextmenu", node, button, x, y, clicks));
-			else
-				OnDomClick(MouseArgs("click", node, button, x, y, clicks));
+				return;
+			}
+			var click = MouseArgs("click", node, button, x, y, clicks);
+			OnDomClick(click);
+			// A link outside editable content is followed.
+			if (click.DefaultPrevented || button != GeckoMouseButton.Left || EditingHost(node) != null)
+				return;
+			for (GeckoHtmlElement element = ElementOf(node); element != null; element = element.Parent)
+			{
+				var link = element as Gecko.DOM.GeckoAnchorElement;
+				if (link == null || string.IsNullOrEmpty(link.Href))
+					continue;
+				Uri target;
+				if (Url != null && Url.Scheme != "about" ? Uri.TryCreate(Url, link.Href, out target) : Uri.TryCreate(link.Href, UriKind.Absolute, out target))
+				{
+					// Only pages are followed (a javascript: or mailto: link opens nothing here).
+					if (target.Scheme == Uri.UriSchemeFile || target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps)
+						Navigate(target.ToString());
+				}
+				return;
+			}
 		}
 
 		bool RaiseKey(uint keyCode, char keyChar, bool ctrl, bool alt, bool shift)
