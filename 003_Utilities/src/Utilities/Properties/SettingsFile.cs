@@ -18,14 +18,19 @@ namespace Utilities.Properties
 		{
 			// UpgradeNeeded defaults to True in a fresh user settings file, so values are copied
 			// from the previous version once. The flag is then cleared and saved so the upgrade
-			// does not repeat.
-			if (UpgradeNeeded)
+			// does not repeat. Upgrade reloads the values and clearing the flag loads them again,
+			// which raises this event anew: upgrading keeps that from starting another upgrade.
+			if (UpgradeNeeded && !upgrading)
 			{
+				upgrading = true;
 				Upgrade();
 				UpgradeNeeded = false;
 				this.Save();
+				upgrading = false;
 			}
 		}
+
+		private bool upgrading;
 
 		private void SettingChangingEventHandler(object sender, global::System.Configuration.SettingChangingEventArgs e) 
 		{
