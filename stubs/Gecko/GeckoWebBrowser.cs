@@ -284,7 +284,10 @@ namespace Gecko
 			ClickNode(node, offset, GeckoMouseButton.Left);
 		}
 
-		/// <summary>Clicks node at offset with a button; a right click ends with a contextmenu event instead of click.</summary>
+		/// <summary>
+		/// Clicks node at offset with a button. A right click raises contextmenu instead of click: on Linux
+		/// between mousedown and mouseup (as GTK does), elsewhere after mouseup.
+		/// </summary>
 		public void ClickNode(GeckoNode node, int offset, GeckoMouseButton button)
 		{
 			RaiseClick(node, offset, button, 0, 0, 1);
@@ -567,13 +570,17 @@ namespace Gecko
 				m_window.Selection.Collapse(node, offset, GeckoSelection.MouseDownReason);
 				FocusElement(EditingHost(node) ?? m_document.Body);
 			}
+			// The context menu event comes with the button press on Linux (GTK), after the release elsewhere.
+			if (button == GeckoMouseButton.Right && Xpcom.IsLinux)
+				OnDomContextMenu(MouseArgs("contextmenu", node, button, x, y, clicks));
 			var up = MouseArgs("mouseup", node, button, x, y, clicks);
 			OnDomMouseUp(up);
 			if (!up.DefaultPrevented && button == GeckoMouseButton.Left)
 				m_window.Selection.Notify(GeckoSelection.MouseUpReason);
 			if (button == GeckoMouseButton.Right)
 			{
-				OnDomContextMenu(MouseArgs("contextmenu", node, button, x, y, clicks));
+				if (!Xpcom.IsLinux)
+					OnDomContextMenu(MouseArgs("contextmenu", node, button, x, y, clicks));
 				return;
 			}
 			var click = MouseArgs("click", node, button, x, y, clicks);
