@@ -1,4 +1,5 @@
 using quavitra;
+using Adaptor.GeckoExtenstions;
 namespace Adaptor
 {
 	/// <summary>

@@ -2,6 +2,7 @@ using System;
 using Gecko;
 using Gecko.DOM;
 using quavitra;
+using Adaptor.GeckoExtenstions;
 
 namespace Adaptor
 {

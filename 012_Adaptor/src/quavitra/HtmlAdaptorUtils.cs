@@ -128,7 +128,17 @@ namespace quavitra
 			}
 			else
 			{
-				var rtn = (string)data.GetData(System.Windows.Forms.DataFormats.Html, false);
+				object html = data.GetData(System.Windows.Forms.DataFormats.Html, false);
+				// Data this program put on the clipboard comes back as the stream it was set as.
+				var stream = html as IO.Stream;
+				if (stream != null)
+				{
+					var buffer = new IO.MemoryStream();
+					stream.Position = 0;
+					stream.CopyTo(buffer);
+					return Encoding.UTF8.GetString(buffer.ToArray());
+				}
+				var rtn = (string)html;
 				// Elsewhere the string holds one byte per char; narrowing each char back to a byte
 				// and decoding as UTF-8 recovers the text.
 				return Encoding.UTF8.GetString(rtn.ToCharArray().Select(x => (byte)x).ToArray());

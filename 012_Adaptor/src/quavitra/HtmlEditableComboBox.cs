@@ -136,7 +136,7 @@ namespace quavitra
 		private void AddItemToPage(string item)
 		{
 			IHTMLElement list = _htmlEditor.DocumentHTML.GetElementByID("comboitems");
-			list.insertAdjacentHTML("beforeEnd", "<option value=\"" + HttpUtility.HtmlAttributeEncode(item) + "\"></option>");
+			list.innerHTML = list.innerHTML + "<option value=\"" + HttpUtility.HtmlAttributeEncode(item) + "\"></option>";
 		}
 
 		/// <summary>The items offered in the box's list.</summary>

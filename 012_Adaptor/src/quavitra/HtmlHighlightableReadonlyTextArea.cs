@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
@@ -112,7 +113,7 @@ namespace quavitra
 
 				base.Font = value;
 
-                GetBodyElement().style.SetFontSize(value.SizeInPoints.ToString());
+                GetBodyElement().style.SetFontSize(value.SizeInPoints.ToString(CultureInfo.InvariantCulture));
                 GetBodyElement().style.SetFontFamily(value.Name);
 			}
 		}

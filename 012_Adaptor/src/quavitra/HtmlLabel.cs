@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 using Adaptor;
 
@@ -162,10 +163,8 @@ namespace quavitra
         #region Alterred Properties
         public override string Text
         {
-            // Reads innerHTML although the setter writes innerText, so markup characters come back
-            // escaped, e.g. "a<b" reads as "a&lt;b". Before the label is ready, returns the cached
-            // text or an empty string.
-            get { return IsLabelReady ? GetTextContainerElement().innerHTML ?? _cachedText : _cachedText ?? string.Empty; }
+            // Before the label is ready, returns the cached text or an empty string.
+            get { return IsLabelReady ? GetTextContainerElement().innerText ?? _cachedText : _cachedText ?? string.Empty; }
             set
             {
                 if (IsLabelReady)
@@ -209,7 +208,7 @@ namespace quavitra
                     // A null value falls back to the current Font.
                     Font newFont = value ?? Font;
                     // Example: a 9-point font gives "9pt".
-                    GetTextContainerElement().style.SetFontSize(newFont.SizeInPoints + "pt");
+                    GetTextContainerElement().style.SetFontSize(newFont.SizeInPoints.ToString(CultureInfo.InvariantCulture) + "pt");
                     GetTextContainerElement().style.SetFontFamily(newFont.FontFamily.Name);
                     GetTextContainerElement().style.SetFontWeight(newFont.Bold ? "bold" : "normal");
                     AutoSizeControl();
