@@ -172,13 +172,13 @@ namespace Synozo
 				{
 					AddIfFileExists(settingsFolderFiles, settingsFolder + scrText.Encoding);
 				}
-				AddIfFileExists(settingsFolderFiles, settingsFolder + scrText.Language + ".LDS");
+				AddIfFileExists(settingsFolderFiles, settingsFolder + scrText.Language + ".lds");
 				AddIfFileExists(settingsFolderFiles, settingsFolder + scrText.DefaultStylesheetName);
 				AddIfFileExists(settingsFolderFiles, scrText.Versification.PathName);
 			}
 
 			// The project's .SSF file is always included, even when settings are excluded.
-			AddIfFileExists(settingsFolderFiles, settingsFolder + scrText.Name + ".SSF");
+			AddIfFileExists(settingsFolderFiles, settingsFolder + scrText.Name + ".ssf");
 
 			return settingsFolderFiles;
 		}
@@ -247,8 +247,8 @@ namespace Synozo
 						"SimplifiedMenus_" + user.UserName + ".xml"));
 				}
 			}
-			AddIfFileExists(textFolderFiles, textFolder + "MAPIN.CCT");
-			AddIfFileExists(textFolderFiles, textFolder + "MAPOUT.CCT");
+			AddIfFileExists(textFolderFiles, textFolder + "mapin.cct");
+			AddIfFileExists(textFolderFiles, textFolder + "mapout.cct");
 			AddIfFileExists(textFolderFiles, textFolder + "hyphenatedWords.txt");
 			AddIfFileExists(textFolderFiles, textFolder + "spellingReport.ini");
 			AddIfFileExists(textFolderFiles, textFolder + "AutoCorrect.txt");

@@ -302,30 +302,32 @@ namespace Synozo
                     int currChar = 1;
                     byte data_cI;
                     
+                    // The marker (e.g. "c") follows the backslash; a mismatch ends the check early.
                     for ( ; currChar <= iMarkerLength; ++currChar)
                     {
-                        if (i + currChar >= iLimit)
+                        if (i + currChar > iLimit)
                         {
                             // Near the end of the buffer there is no room for the full marker.
-                            continue; // speedup; it will not match in this case
+                            break; // it will not match in this case
                         }
                         data_cI = data[i + currChar];
-                        if (data_cI != chapterMarker[currChar])
+                        if (data_cI != chapterMarker[currChar - 1])
                         {
+                            break;
                         }
                     }
-                    if (currChar < iLimit && data[i + currChar] == ' ')
+                    if (currChar > iMarkerLength && i + currChar <= iLimit && data[i + currChar] == ' ')
                     {
                         ++currChar;
 
                         //  record its position
                         int chapter = 0;
                         
-                        while (currChar < iLimit && data[currChar] >= '0' && data[currChar] <= '9')
+                        while (i + currChar <= iLimit && data[i + currChar] >= '0' && data[i + currChar] <= '9')
                         {
                             // Accumulates decimal digits. Subtracting 48 turns an ASCII digit into
                             // its value, so "12" gives 1*10+2 = 12.
-                            chapter = chapter * 10 + data[currChar] - 48;
+                            chapter = chapter * 10 + data[i + currChar] - 48;
                             ++ currChar;
                         }
                         int offset = i;
@@ -427,7 +429,7 @@ namespace Synozo
         /// notDone is 0 and allOk is -1. notFound, duplicate and outOfOrder follow as -2, -3 and
         /// -4, so they never collide with a real offset.
         /// </summary>
-        public enum ChapterStatus { notDone = 0, allOk = iStarting, notFound, duplicate, outOfOrder };
+        public enum ChapterStatus { notDone = 0, allOk = iStarting, notFound = iStarting - 1, duplicate = iStarting - 2, outOfOrder = iStarting - 3 };
         private const int iStarting = -1;
 	}
 
