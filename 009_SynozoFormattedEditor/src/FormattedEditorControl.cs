@@ -11,7 +11,7 @@ using System.Xml;
 using System.Threading;
 using System.Reflection;
 using System.Globalization;
-using Synozo.FormattedEditor.Adaptor;
+using Adaptor;
 using System.Drawing;
 using HtmlEditorFocusFixer = quavitra.HtmlEditorFocusFixer;
 using System.Runtime.CompilerServices;

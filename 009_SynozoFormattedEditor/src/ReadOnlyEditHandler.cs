@@ -3,7 +3,7 @@ using Utilities.Winforms;
 using Utilities;
 using quavitra;
 using Synozo.FormattedEditor.Properties;
-using Synozo.FormattedEditor.Adaptor;
+using Adaptor;
 
 namespace Synozo.FormattedEditor
 {

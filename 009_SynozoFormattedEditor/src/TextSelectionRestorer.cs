@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using Synozo.FormattedEditor.Adaptor;
+using Adaptor;
 using Utilities;
 using quavitra;
 
@@ -64,9 +64,8 @@ namespace Synozo.FormattedEditor
 
             // Save the context after--15 elements to the right of the selection
             sel = tr.duplicate();
-            // Collapsed to the start, so the after-context begins at the selection start and
-            // overlaps the selected text.
-            sel.collapse(true);
+            // Collapsed to the end, so the after-context begins where the selection ends.
+            sel.collapse(false);
             sel.moveEnd("character", 30);
             contextAfter = sel.text ?? "";
             // Filter out the IE7-specific pilcrow stuff, because we don't want to match it

@@ -183,4 +183,16 @@ namespace Synozo.FormattedEditor
 		}
 		#endregion
 	}
+
+	/// <summary>
+	/// Lets callers write xslts.FindXsltLocKeys(); XsltExtensions itself stays an instance class,
+	/// because its object is handed to the transforms.
+	/// </summary>
+	public static class XsltLocKeyExtensions
+	{
+		public static List<LocKey> FindXsltLocKeys(this string[] xslts)
+		{
+			return XsltExtensions.FindXsltLocKeys(xslts);
+		}
+	}
 }
