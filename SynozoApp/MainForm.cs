@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using NetLoc;
 
@@ -11,6 +12,13 @@ namespace Synozo
 	{
 		private readonly MenuStrip menu = new MenuStrip();
 		private readonly string projectsFolder;
+		private readonly ToolStripMenuItem projectMenu = new ToolStripMenuItem("&Project") { Name = "projectMenu" };
+		private readonly TextBox projectView = new TextBox
+		{
+			Name = "projectView", Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both,
+			WordWrap = false, Dock = DockStyle.Fill, Visible = false
+		};
+		private ScrText project;
 
 		public MainForm(string projectsFolder)
 		{
@@ -22,15 +30,62 @@ namespace Synozo
 			ToolStripMenuItem fileMenu = new ToolStripMenuItem("&File") { Name = "fileMenu" };
 			fileMenu.DropDownItems.Add(new ToolStripMenuItem("E&xit", null, (s, e) => Close()) { Name = "exitMenuItem" });
 			menu.Items.Add(fileMenu);
+			projectMenu.DropDownOpening += (s, e) => ListProjects();
+			ListProjects();
+			menu.Items.Add(projectMenu);
 			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools") { Name = "toolsMenu" };
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Debug Console", null, (s, e) => new Utilities.DebugConsole().Show(this)) { Name = "debugConsoleMenuItem" });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&HTML Test Tool", null, (s, e) => new quavitra.Tools.HtmlTestTool().Show(this)) { Name = "htmlTestToolMenuItem" });
 			menu.Items.Add(toolsMenu);
 			MainMenuStrip = menu;
+			Controls.Add(projectView);
 			Controls.Add(menu);
 			Localizer.Ctrl(this);
 		}
 
 		public string ProjectsFolder { get { return projectsFolder; } }
+
+		/// <summary>The project last opened from the Project menu, or null.</summary>
+		public ScrText Project { get { return project; } }
+
+		/// <summary>
+		/// One item per project of the projects folder (ScrTextCollection), in name order.
+		/// </summary>
+		private void ListProjects()
+		{
+			projectMenu.DropDownItems.Clear();
+			foreach (ScrText scrText in ScrTextCollection.ScrTexts(true, true))
+			{
+				ScrText item = scrText;
+				projectMenu.DropDownItems.Add(new ToolStripMenuItem(item.Name + " - " + item.FullName, null,
+					(s, e) => OpenProject(item)) { Name = "project_" + item.Name });
+			}
+			if (projectMenu.DropDownItems.Count == 0)
+				projectMenu.DropDownItems.Add(new ToolStripMenuItem(Localizer.Str("(no projects)")) { Enabled = false });
+		}
+
+		/// <summary>
+		/// Opens a project: for now a read-only view of its settings, its books and the first
+		/// chapter of its first book.
+		/// </summary>
+		public void OpenProject(ScrText scrText)
+		{
+			project = scrText;
+			Text = "Synozo - " + scrText.Name;
+			string[] books = scrText.BooksPresentSet.SelectedBookNumbers.Select(n => Canon.BookNumberToId(n)).ToArray();
+			string firstChapter = books.Length == 0 ? "" :
+				scrText.GetText(new VerseRef(books[0], "1", "0", scrText.Versification), true, true);
+			projectView.Text = string.Join("\r\n", new[]
+			{
+				scrText.Name + " - " + scrText.FullName,
+				Localizer.Str("Language") + ": " + scrText.Language,
+				Localizer.Str("Folder") + ": " + scrText.Directory,
+				Localizer.Str("Editable") + ": " + (scrText.Editable ? Localizer.Str("yes") : Localizer.Str("no")),
+				Localizer.Str("Books") + ": " + string.Join(" ", books),
+				"",
+				firstChapter.Replace("\r\n", "\n").Replace("\n", "\r\n")
+			});
+			projectView.Visible = true;
+		}
 	}
 }

@@ -17,6 +17,7 @@ namespace Synozo
 				Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "SynozoProjects");
 			Directory.CreateDirectory(projectsFolder);
 			CopyMissingDataFiles(projectsFolder);
+			ScrTextCollection.Initialize(projectsFolder);
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			Application.Run(new MainForm(projectsFolder));
@@ -24,9 +25,9 @@ namespace Synozo
 
 		/// <summary>
 		/// The data files the parts ship beside the program and read from the projects folder
-		/// (the versification and the stylesheet).
+		/// (the versification, the stylesheet and the English language settings).
 		/// </summary>
-		private static readonly string[] projectsFolderDataFiles = { "eng.vrs", "usfm.sty" };
+		private static readonly string[] projectsFolderDataFiles = { "eng.vrs", "usfm.sty", "English.lds" };
 
 		/// <summary>
 		/// Copies each shipped data file into the projects folder when it is missing there, as an
