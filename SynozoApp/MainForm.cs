@@ -28,6 +28,10 @@ namespace Synozo
 			Width = 800;
 			Height = 600;
 			ToolStripMenuItem fileMenu = new ToolStripMenuItem("&File") { Name = "fileMenu" };
+			ToolStripMenuItem importBooksItem = new ToolStripMenuItem("&Import Books...", null, (s, e) => { BookJobs.ChooseAndImportBooks(this, project); if (project != null) OpenProject(project); }) { Name = "importBooksMenuItem" };
+			ToolStripMenuItem backUpItem = new ToolStripMenuItem("&Back Up Project...", null, (s, e) => BookJobs.ChooseAndBackUp(this, project)) { Name = "backUpProjectMenuItem" };
+			fileMenu.DropDownItems.AddRange(new ToolStripItem[] { importBooksItem, backUpItem });
+			fileMenu.DropDownOpening += (s, e) => importBooksItem.Enabled = backUpItem.Enabled = project != null;
 			fileMenu.DropDownItems.Add(new ToolStripMenuItem("E&xit", null, (s, e) => Close()) { Name = "exitMenuItem" });
 			menu.Items.Add(fileMenu);
 			projectMenu.DropDownOpening += (s, e) => ListProjects();

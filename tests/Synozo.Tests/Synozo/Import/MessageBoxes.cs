@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace Synozo.Tests.Synozo.Import
+{
+	/// <summary>
+	/// Runs an action that may show message boxes, closing each box as it appears (a timer ticks in
+	/// the box's own modal loop) and returning their captions in order.
+	/// </summary>
+	public static class MessageBoxes
+	{
+		public static List<string> CloseWhile(Action action)
+		{
+			List<string> captions = new List<string>();
+			using (Timer timer = new Timer { Interval = 50 })
+			{
+				timer.Tick += (sender, e) =>
+				{
+					foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
+					{
+						if (form.Modal)
+						{
+							captions.Add(form.Text);
+							form.Close();
+						}
+					}
+				};
+				timer.Start();
+				action();
+				timer.Stop();
+			}
+			return captions;
+		}
+
+		private static IEnumerable<T> Cast<T>(this System.Collections.IEnumerable items)
+		{
+			foreach (object item in items)
+				yield return (T)item;
+		}
+	}
+}
