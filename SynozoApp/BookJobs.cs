@@ -20,6 +20,7 @@ namespace Synozo
 			{
 				dialog.Title = Localizer.Str("Import books");
 				dialog.Multiselect = true;
+				dialog.InitialDirectory = ScrTextCollection.SettingsDirectory;
 				dialog.Filter = Localizer.Str("Standard format files") + "|*.sfm;*.SFM;*.ptx;*.PTX;*.txt|" +
 					Localizer.Str("USX files") + "|*.usx;*.USX|" + Localizer.Str("All files") + "|*.*";
 				if (dialog.ShowDialog(owner) != DialogResult.OK)
@@ -83,6 +84,7 @@ namespace Synozo
 				dialog.Title = Localizer.Str("Back up project");
 				dialog.Filter = Localizer.Str("Zip files") + "|*.zip";
 				dialog.FileName = scrText.Name + ".zip";
+				dialog.InitialDirectory = ScrTextCollection.SettingsDirectory;
 				// Backup asks itself before replacing an existing file.
 				dialog.OverwritePrompt = false;
 				if (dialog.ShowDialog(owner) != DialogResult.OK)
