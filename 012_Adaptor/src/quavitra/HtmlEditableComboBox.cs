@@ -1,11 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Drawing;
-using System.Globalization;
 using System.Web;
 using System.Windows.Forms;
 using Adaptor;
-using NetLoc;
 
 namespace quavitra
 {
@@ -16,7 +13,7 @@ namespace quavitra
 	/// the item as the text. Text, selection and items set before the page is ready are applied
 	/// when it is.
 	/// </summary>
-	public class HtmlEditableComboBox : ContainerControl
+	public class HtmlEditableComboBox : HtmlInputBox
 	{
 		private const string _htmlPage = @"<html>
 				<head>
@@ -51,14 +48,9 @@ namespace quavitra
 				</head>
 				<body class=""fillpage""><input type=""text"" id=""combotext"" class=""fillpage"" list=""comboitems"" onchange=""OnChange(event)"" oninput=""OnInput(event)""/><datalist id=""comboitems""></datalist></body></html>";
 
-		protected HtmlEditorAdaptor _htmlEditor;
 		protected string _cachedText;
 		private int? _cachedSelectionStart;
 		private int _cachedSelectionLength;
-		private Font _unzoomedFont;
-
-		/// <summary>Raised when Alt+X is pressed in the box.</summary>
-		public event EventHandler AltXDown;
 
 		/// <summary>Raised when an item is picked from the list.</summary>
 		public event EventHandler SelectedIndexChanged;
@@ -121,16 +113,16 @@ namespace quavitra
 				SelectedIndexChanged(this, EventArgs.Empty);
 		}
 
-		protected bool IsComboReady
-		{
-			get { return _htmlEditor != null && _htmlEditor.ReadyState == "complete" && GetInputElement() != null; }
-		}
-
 		private HTMLInputTextAdaptor GetInputElement()
 		{
 			if (_htmlEditor == null || _htmlEditor.DocumentHTML == null)
 				return null;
 			return _htmlEditor.DocumentHTML.GetElementByID("combotext") as HTMLInputTextAdaptor;
+		}
+
+		protected override IHTMLElement InputElement
+		{
+			get { return GetInputElement(); }
 		}
 
 		private void AddItemToPage(string item)
@@ -142,16 +134,11 @@ namespace quavitra
 		/// <summary>The items offered in the box's list.</summary>
 		public HtmlEditableComboBoxItems Items { get; private set; }
 
-		public bool IsFirefox
-		{
-			get { return utils.IsFirefox(_htmlEditor); }
-		}
-
 		public override string Text
 		{
 			get
 			{
-				if (!IsComboReady)
+				if (!IsInputReady)
 					return _cachedText ?? string.Empty;
 				return GetInputElement().value ?? string.Empty;
 			}
@@ -161,7 +148,7 @@ namespace quavitra
 		/// <summary>Sets the text without touching the items of the list.</summary>
 		public void SetTextWithOutChangingComboOptions(string text)
 		{
-			if (!IsComboReady)
+			if (!IsInputReady)
 			{
 				_cachedText = text;
 				return;
@@ -172,7 +159,7 @@ namespace quavitra
 
 		public int SelectionStart
 		{
-			get { return IsComboReady ? GetInputElement().selectionStart : _cachedSelectionStart ?? 0; }
+			get { return IsInputReady ? GetInputElement().selectionStart : _cachedSelectionStart ?? 0; }
 			set { Select(value, 0); }
 		}
 
@@ -180,7 +167,7 @@ namespace quavitra
 		{
 			get
 			{
-				if (!IsComboReady)
+				if (!IsInputReady)
 					return _cachedSelectionLength;
 				HTMLInputTextAdaptor input = GetInputElement();
 				return input.selectionEnd - input.selectionStart;
@@ -191,7 +178,7 @@ namespace quavitra
 		/// <summary>Selects length characters from start (both clipped to the text).</summary>
 		public void Select(int start, int length)
 		{
-			if (!IsComboReady)
+			if (!IsInputReady)
 			{
 				_cachedSelectionStart = start;
 				_cachedSelectionLength = length;
@@ -202,87 +189,6 @@ namespace quavitra
 			start = Math.Max(0, Math.Min(start, textLength));
 			input.selectionStart = start;
 			input.selectionEnd = Math.Max(start, Math.Min(start + length, textLength));
-		}
-
-		public override Font Font
-		{
-			get { return base.Font; }
-			set
-			{
-				base.Font = value;
-				_unzoomedFont = null;
-				if (IsComboReady)
-					ApplyFont(Font);
-			}
-		}
-
-		private void ApplyFont(Font font)
-		{
-			IHTMLStyle style = GetInputElement().style;
-			style.SetFontSize(font.SizeInPoints.ToString(CultureInfo.InvariantCulture) + "pt");
-			style.SetFontFamily(font.FontFamily.Name);
-		}
-
-		public void ZoomLarger()
-		{
-			Zoom(Font.SizeInPoints + 1);
-		}
-
-		public void ZoomSmaller()
-		{
-			if (Font.SizeInPoints > 6)
-				Zoom(Font.SizeInPoints - 1);
-		}
-
-		/// <summary>Back to the font last set from outside.</summary>
-		public void ZoomActual()
-		{
-			if (_unzoomedFont != null)
-				Font = _unzoomedFont;
-		}
-
-		private void Zoom(float size)
-		{
-			Font unzoomed = _unzoomedFont ?? Font;
-			Font = new Font(Font.FontFamily, size, Font.Style);
-			_unzoomedFont = unzoomed;
-		}
-
-		/// <summary>Raises KeyDown for Enter; true when a handler took the key.</summary>
-		public bool EnterPressed()
-		{
-			var args = new KeyEventArgs(Keys.Return);
-			OnKeyDown(args);
-			return args.Handled || args.SuppressKeyPress;
-		}
-
-		/// <summary>Moves the focus to the next (or previous) control, as Tab does.</summary>
-		public void Tab(bool forward)
-		{
-			Control container = (Control)FindForm() ?? Parent;
-			if (container != null)
-				container.SelectNextControl(this, forward, true, true, true);
-		}
-
-		public void AltX()
-		{
-			if (AltXDown != null)
-				AltXDown(this, EventArgs.Empty);
-		}
-
-		/// <summary>Shows the box's context menu (Cut, Copy, Paste) at the mouse.</summary>
-		public void ShowContextMenu()
-		{
-			ContextMenuStrip menu = ContextMenuStrip;
-			if (menu == null)
-			{
-				menu = new ContextMenuStrip();
-				menu.Items.Add(Localizer.Str("Cut"), null, (s, e) => _htmlEditor.Cut());
-				menu.Items.Add(Localizer.Str("Copy"), null, (s, e) => _htmlEditor.Copy());
-				menu.Items.Add(Localizer.Str("Paste"), null, (s, e) => _htmlEditor.Paste());
-				ContextMenuStrip = menu;
-			}
-			menu.Show(this, PointToClient(Cursor.Position));
 		}
 
 		/// <summary>The items of the list; once the page is ready, each added item is shown in it.</summary>
@@ -298,7 +204,7 @@ namespace quavitra
 			protected override void InsertItem(int index, string item)
 			{
 				base.InsertItem(index, item);
-				if (_parent.IsComboReady)
+				if (_parent.IsInputReady)
 					_parent.AddItemToPage(item);
 			}
 		}

@@ -1,9 +1,6 @@
 using System;
-using System.Drawing;
-using System.Globalization;
 using System.Windows.Forms;
 using Adaptor;
-using NetLoc;
 
 namespace quavitra
 {
@@ -13,7 +10,7 @@ namespace quavitra
 	/// ready are kept and applied when it is. Keys the designer sees are passed on to the usual
 	/// WinForms events (Enter and Escape as KeyDown, Tab as a focus move).
 	/// </summary>
-	public abstract class HtmlTextBox : ContainerControl
+	public abstract class HtmlTextBox : HtmlInputBox
 	{
 		private const string _htmlPage = @"<html>
 				<head>
@@ -40,14 +37,9 @@ namespace quavitra
 				</head>
 				<body class=""fillpage""><textarea id=""textbox"" class=""fillpage""></textarea></body></html>";
 
-		protected HtmlEditorAdaptor _htmlEditor;
 		protected string _cachedText;
 		private int? _cachedSelectionStart;
 		private int _cachedSelectionLength;
-		private Font _unzoomedFont;
-
-		/// <summary>Raised when Alt+X is pressed in the box.</summary>
-		public event EventHandler AltXDown;
 
 		protected HtmlTextBox()
 		{
@@ -65,7 +57,7 @@ namespace quavitra
 
 		private void HtmlTextBox_ReadyStateChanged(object sender, ReadyStateChangedEventArgs e)
 		{
-			if (e.ReadyState != "complete" || GetTextAreaElement() == null)
+			if (e.ReadyState != "complete" || InputElement == null)
 				return;
 
 			_htmlEditor.ReadyStateChanged -= HtmlTextBox_ReadyStateChanged;
@@ -79,27 +71,20 @@ namespace quavitra
 			_cachedSelectionStart = null;
 		}
 
-		protected bool IsTextBoxReady
+		protected override IHTMLElement InputElement
 		{
-			get { return _htmlEditor != null && _htmlEditor.ReadyState == "complete" && GetTextAreaElement() != null; }
-		}
-
-		private IHTMLElement GetTextAreaElement()
-		{
-			if (_htmlEditor == null || _htmlEditor.DocumentHTML == null)
-				return null;
-			return _htmlEditor.DocumentHTML.GetElementByID("textbox");
+			get
+			{
+				if (_htmlEditor == null || _htmlEditor.DocumentHTML == null)
+					return null;
+				return _htmlEditor.DocumentHTML.GetElementByID("textbox");
+			}
 		}
 
 		/// <summary>A range over the textarea's current selection, in characters of Text.</summary>
 		private IHTMLTxtRange GetSelectedRange()
 		{
-			return ((IHTMLTextAreaElement)GetTextAreaElement()).GetTextAreaSelectedTextRange(_htmlEditor.HtmlDocument2);
-		}
-
-		public bool IsFirefox
-		{
-			get { return utils.IsFirefox(_htmlEditor); }
+			return ((IHTMLTextAreaElement)InputElement).GetTextAreaSelectedTextRange(_htmlEditor.HtmlDocument2);
 		}
 
 		/// <summary>The most characters a paste may bring the text to.</summary>
@@ -109,18 +94,18 @@ namespace quavitra
 		{
 			get
 			{
-				if (!IsTextBoxReady)
+				if (!IsInputReady)
 					return _cachedText ?? string.Empty;
-				return GetTextAreaElement().innerText ?? string.Empty;
+				return InputElement.innerText ?? string.Empty;
 			}
 			set
 			{
-				if (!IsTextBoxReady)
+				if (!IsInputReady)
 				{
 					_cachedText = value;
 					return;
 				}
-				GetTextAreaElement().innerText = value ?? string.Empty;
+				InputElement.innerText = value ?? string.Empty;
 				OnTextChanged(EventArgs.Empty);
 			}
 		}
@@ -129,7 +114,7 @@ namespace quavitra
 		{
 			get
 			{
-				if (!IsTextBoxReady)
+				if (!IsInputReady)
 					return _cachedSelectionStart ?? 0;
 				// Moving the start back to the beginning tells how far it was from it.
 				return -GetSelectedRange().moveStart("character", -Text.Length);
@@ -141,7 +126,7 @@ namespace quavitra
 		{
 			get
 			{
-				if (!IsTextBoxReady)
+				if (!IsInputReady)
 					return _cachedSelectionLength;
 				return GetSelectedRange().text.Length;
 			}
@@ -151,7 +136,7 @@ namespace quavitra
 		/// <summary>Selects length characters from start (both clipped to the text).</summary>
 		public void Select(int start, int length)
 		{
-			if (!IsTextBoxReady)
+			if (!IsInputReady)
 			{
 				_cachedSelectionStart = start;
 				_cachedSelectionLength = length;
@@ -169,90 +154,9 @@ namespace quavitra
 		{
 		}
 
-		public override Font Font
-		{
-			get { return base.Font; }
-			set
-			{
-				base.Font = value;
-				_unzoomedFont = null;
-				if (IsTextBoxReady)
-					ApplyFont(Font);
-			}
-		}
-
-		private void ApplyFont(Font font)
-		{
-			IHTMLStyle style = GetTextAreaElement().style;
-			style.SetFontSize(font.SizeInPoints.ToString(CultureInfo.InvariantCulture) + "pt");
-			style.SetFontFamily(font.FontFamily.Name);
-		}
-
-		public void ZoomLarger()
-		{
-			Zoom(Font.SizeInPoints + 1);
-		}
-
-		public void ZoomSmaller()
-		{
-			if (Font.SizeInPoints > 6)
-				Zoom(Font.SizeInPoints - 1);
-		}
-
-		/// <summary>Back to the font last set from outside.</summary>
-		public void ZoomActual()
-		{
-			if (_unzoomedFont != null)
-				Font = _unzoomedFont;
-		}
-
-		private void Zoom(float size)
-		{
-			Font unzoomed = _unzoomedFont ?? Font;
-			Font = new Font(Font.FontFamily, size, Font.Style);
-			_unzoomedFont = unzoomed;
-		}
-
-		/// <summary>Raises KeyDown for Enter; true when a handler took the key.</summary>
-		public bool EnterPressed()
-		{
-			var args = new KeyEventArgs(Keys.Return);
-			OnKeyDown(args);
-			return args.Handled || args.SuppressKeyPress;
-		}
-
 		public void EscapePressed()
 		{
 			OnKeyDown(new KeyEventArgs(Keys.Escape));
-		}
-
-		/// <summary>Moves the focus to the next (or previous) control, as Tab does.</summary>
-		public void Tab(bool forward)
-		{
-			Control container = (Control)FindForm() ?? Parent;
-			if (container != null)
-				container.SelectNextControl(this, forward, true, true, true);
-		}
-
-		public void AltX()
-		{
-			if (AltXDown != null)
-				AltXDown(this, EventArgs.Empty);
-		}
-
-		/// <summary>Shows the box's context menu (Cut, Copy, Paste) at the mouse.</summary>
-		public void ShowContextMenu()
-		{
-			ContextMenuStrip menu = ContextMenuStrip;
-			if (menu == null)
-			{
-				menu = new ContextMenuStrip();
-				menu.Items.Add(Localizer.Str("Cut"), null, (s, e) => _htmlEditor.Cut());
-				menu.Items.Add(Localizer.Str("Copy"), null, (s, e) => _htmlEditor.Copy());
-				menu.Items.Add(Localizer.Str("Paste"), null, (s, e) => _htmlEditor.Paste());
-				ContextMenuStrip = menu;
-			}
-			menu.Show(this, PointToClient(Cursor.Position));
 		}
 	}
 }
