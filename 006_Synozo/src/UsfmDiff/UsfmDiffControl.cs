@@ -68,7 +68,7 @@ namespace Synozo.UsfmDiff
 			// Remove tokens are left out; when it is false, the reverse.
 			foreach (var d in diff)
 			{
-				if (d.Op == DiffTokenOps.Equal)
+				if (d.Op == DiffTokenOps.None)
 				{
 					xmlWriter.WriteString(d.Token.ToUsfm());
 				}
