@@ -106,12 +106,6 @@ namespace Gecko
 			Changed();
 		}
 
-		public void SelectNode(GeckoNode node)
-		{
-			DomCall.Run(() => m_range.Select(node.AngleSharpNode));
-			Changed();
-		}
-
 		public void SelectNodeContents(GeckoNode node)
 		{
 			DomCall.Run(() => m_range.SelectContent(node.AngleSharpNode));
@@ -137,25 +131,10 @@ namespace Gecko
 			return GeckoNode.Create(m_range.CopyContent());
 		}
 
-		/// <summary>Takes the range's content out of the document and returns it as a document fragment.</summary>
-		public GeckoNode ExtractContents()
-		{
-			GeckoNode fragment = GeckoNode.Create(DomCall.Run(() => m_range.ExtractContent()));
-			Changed();
-			return fragment;
-		}
-
 		/// <summary>Removes the range's content from the document; the range collapses where it was.</summary>
 		public void DeleteContents()
 		{
 			DomCall.Run(() => m_range.ClearContent());
-			Changed();
-		}
-
-		/// <summary>Puts node at the start of the range.</summary>
-		public void InsertNode(GeckoNode node)
-		{
-			DomCall.Run(() => m_range.Insert(node.AngleSharpNode));
 			Changed();
 		}
 
@@ -252,11 +231,6 @@ namespace Gecko
 			get { return Last == null ? 0 : Last.EndOffset; }
 		}
 
-		public bool IsCollapsed
-		{
-			get { return m_ranges.TrueForAll(r => r.Collapsed); }
-		}
-
 		/// <summary>The range itself (not a copy): changing it changes the selection.</summary>
 		public GeckoRange GetRangeAt(int index)
 		{
@@ -319,13 +293,6 @@ namespace Gecko
 			if (Last == null)
 				throw DomError("CollapseToStart: no range");
 			Collapse(Last.StartContainer, Last.StartOffset);
-		}
-
-		public void CollapseToEnd()
-		{
-			if (Last == null)
-				throw DomError("CollapseToEnd: no range");
-			Collapse(Last.EndContainer, Last.EndOffset);
 		}
 
 		/// <summary>Selects all the children of node.</summary>
