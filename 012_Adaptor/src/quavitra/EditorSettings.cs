@@ -26,14 +26,13 @@ namespace quavitra
 	/// <summary>The colours and font new text is composed in, kept per editor.</summary>
 	public class ComposeSettings
 	{
+		/// <summary>Called with the editor the settings belong to; nothing of it is kept.</summary>
 		public ComposeSettings(IHtmlEditorAdaptor editor)
 		{
-			Editor = editor;
 			BackColor = Color.White;
 			ForeColor = Color.Black;
 		}
 
-		public IHtmlEditorAdaptor Editor { get; private set; }
 		public Color BackColor { get; set; }
 		public Color ForeColor { get; set; }
 		public Font DefaultFont { get; set; }
