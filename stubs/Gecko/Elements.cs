@@ -33,12 +33,6 @@ namespace Gecko.DOM
 		internal GeckoImageElement(IElement element) : base(element)
 		{
 		}
-
-		public string Src
-		{
-			get { return GetAttribute("src") ?? string.Empty; }
-			set { SetAttribute("src", value); }
-		}
 	}
 
 	/// <summary>A form.</summary>
