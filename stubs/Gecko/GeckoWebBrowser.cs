@@ -1,8 +1,7 @@
 // Stands in for the Gecko browser engine (Geckofx): the browser control. It keeps its page in an AngleSharp
 // DOM, lays nothing out (sizes and positions are plain constants) and paints the page's text in its client
 // area. The DOM events the code subscribes to are raised by the actions below (a key typed, a click at a
-// node, ...), which a person at the window or a test calls; their default actions edit the DOM. Nothing
-// here moves the mouse, turns its wheel or composes through an input method, so those events never come.
+// node, ...), which a person at the window or a test calls; their default actions edit the DOM.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
