@@ -34,15 +34,17 @@ namespace Gecko
 
 		public bool DefaultPrevented { get; private set; }
 
+		public bool PropagationStopped { get; private set; }
+
 		/// <summary>Keeps the browser from running the event's default action (typing, moving the caret, ...).</summary>
 		public void PreventDefault()
 		{
 			DefaultPrevented = true;
 		}
 
-		/// <summary>Events go only to the browser's handlers here, so there is nothing further to stop.</summary>
 		public void StopPropagation()
 		{
+			PropagationStopped = true;
 		}
 	}
 

@@ -72,6 +72,15 @@ namespace Gecko
 		/// <summary>When true the browser shows no context menu of its own (it never shows one here).</summary>
 		public bool NoDefaultContextMenu { get; set; }
 
+		/// <summary>True between SetInputFocus and RemoveInputFocus.</summary>
+		public bool HasInputFocus { get; private set; }
+
+		/// <summary>The element that has the focus in the page, or null.</summary>
+		public GeckoHtmlElement FocusedElement
+		{
+			get { return m_focusedElement; }
+		}
+
 		public nsIMarkupDocumentViewer GetMarkupDocumentViewer()
 		{
 			if (_MarkupDocumentViewer == null)
@@ -79,13 +88,15 @@ namespace Gecko
 			return _MarkupDocumentViewer;
 		}
 
-		/// <summary>On X11 the engine takes the input focus here; the stand-in has no window of its own to give it to.</summary>
+		/// <summary>Gives the page the keyboard input (on X11 the engine takes the input focus).</summary>
 		public void SetInputFocus()
 		{
+			HasInputFocus = true;
 		}
 
 		public void RemoveInputFocus()
 		{
+			HasInputFocus = false;
 		}
 
 		#endregion
@@ -111,6 +122,17 @@ namespace Gecko
 				return;
 			string html = uri.IsFile && File.Exists(uri.LocalPath) ? File.ReadAllText(uri.LocalPath) : string.Empty;
 			Show(html, uri);
+		}
+
+		/// <summary>Shows html as the page (address about:blank), with the same events as Navigate.</summary>
+		public void LoadHtml(string html)
+		{
+			Uri uri = new Uri("about:blank");
+			var navigating = new GeckoNavigatingEventArgs(uri);
+			OnNavigating(navigating);
+			if (navigating.Cancel)
+				return;
+			Show(html ?? string.Empty, uri);
 		}
 
 		/// <summary>Nothing to stop: pages load at once.</summary>
@@ -207,11 +229,15 @@ namespace Gecko
 		protected virtual void OnDomKeyUp(GeckoDomKeyEventArgs e) { Raise(DomKeyUp, this, e); }
 		protected virtual void OnDomMouseDown(GeckoDomMouseEventArgs e) { Raise(DomMouseDown, this, e); }
 		protected virtual void OnDomMouseUp(GeckoDomMouseEventArgs e) { Raise(DomMouseUp, this, e); }
+		protected virtual void OnDomMouseMove(GeckoDomMouseEventArgs e) { Raise(DomMouseMove, this, e); }
+		protected virtual void OnDomMouseScroll(GeckoDomMouseEventArgs e) { Raise(DomMouseScroll, this, e); }
 		protected virtual void OnDomClick(GeckoDomMouseEventArgs e) { Raise(DomClick, this, e); }
 		protected virtual void OnDomDoubleClick(GeckoDomMouseEventArgs e) { Raise(DomDoubleClick, this, e); }
 		protected virtual void OnDomContextMenu(GeckoDomMouseEventArgs e) { Raise(DomContextMenu, this, e); }
 		protected virtual void OnDomFocus(GeckoDomEventArgs e) { Raise(DomFocus, this, e); }
 		protected virtual void OnDomBlur(GeckoDomEventArgs e) { Raise(DomBlur, this, e); }
+		protected virtual void OnDomCompositionStart(GeckoDomEventArgs e) { Raise(DomCompositionStart, this, e); }
+		protected virtual void OnDomCompositionEnd(GeckoDomEventArgs e) { Raise(DomCompositionEnd, this, e); }
 
 		#endregion
 
@@ -265,6 +291,40 @@ namespace Gecko
 		public void ClickNode(GeckoNode node, int offset, GeckoMouseButton button)
 		{
 			RaiseClick(node, offset, button, 0, 0, 1);
+		}
+
+		/// <summary>Two left clicks at node and offset, then dblclick.</summary>
+		public void DoubleClickNode(GeckoNode node, int offset)
+		{
+			RaiseClick(node, offset, GeckoMouseButton.Left, 0, 0, 1);
+			RaiseClick(node, offset, GeckoMouseButton.Left, 0, 0, 2);
+			OnDomDoubleClick(MouseArgs("dblclick", node, GeckoMouseButton.Left, 0, 0, 2));
+		}
+
+		/// <summary>Moves the mouse over node (mousemove).</summary>
+		public void MoveMouseOver(GeckoNode node)
+		{
+			OnDomMouseMove(MouseArgs("mousemove", node, GeckoMouseButton.None, 0, 0, 0));
+		}
+
+		/// <summary>Turns the mouse wheel by lines (positive: down) over the focused element (DOMMouseScroll).</summary>
+		public void ScrollWheel(int lines)
+		{
+			GeckoHtmlElement target = KeyTarget();
+			var e = MouseArgs("DOMMouseScroll", target, GeckoMouseButton.None, 0, 0, lines);
+			OnDomMouseScroll(e);
+			if (!e.DefaultPrevented)
+				m_window.ScrollBy(0, lines * GeckoHtmlElement.LineHeight);
+		}
+
+		/// <summary>Types text through an input method: compositionstart, the text at the selection, compositionend.</summary>
+		public void Compose(string text)
+		{
+			var start = new GeckoDomEventArgs("compositionstart", KeyTarget());
+			OnDomCompositionStart(start);
+			if (!start.DefaultPrevented && IsSelectionEditable())
+				InsertTextAtSelection(text, GeckoSelection.KeyPressReason);
+			OnDomCompositionEnd(new GeckoDomEventArgs("compositionend", KeyTarget()));
 		}
 
 		/// <summary>Moves the page's focus to element: blur on the element that had it, then focus.</summary>
@@ -827,12 +887,16 @@ namespace Gecko
 				m_browser = browser;
 			}
 
+			public bool IsActive { get; private set; }
+
 			public void Activate()
 			{
+				IsActive = true;
 			}
 
 			public void Deactivate()
 			{
+				IsActive = false;
 			}
 
 			public nsIDOMElement GetFocusedElementAttribute()

@@ -82,6 +82,16 @@ namespace Gecko
 			get { return (NodeType)(int)m_node.NodeType; }
 		}
 
+		public string NodeName
+		{
+			get { return m_node.NodeName; }
+		}
+
+		public string NodeValue
+		{
+			get { return m_node.NodeValue; }
+		}
+
 		/// <summary>The text of the node and its descendants; setting it on an element replaces its children with one text node.</summary>
 		public virtual string TextContent
 		{
@@ -511,6 +521,11 @@ namespace Gecko
 		public GeckoNode CreateTextNode(string text)
 		{
 			return Create(Document.CreateTextNode(text));
+		}
+
+		public GeckoComment CreateComment(string data)
+		{
+			return (GeckoComment)Create(Document.CreateComment(data));
 		}
 
 		public GeckoRange CreateRange()

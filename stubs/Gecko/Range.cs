@@ -106,6 +106,12 @@ namespace Gecko
 			Changed();
 		}
 
+		public void SelectNode(GeckoNode node)
+		{
+			DomCall.Run(() => m_range.Select(node.AngleSharpNode));
+			Changed();
+		}
+
 		public void SelectNodeContents(GeckoNode node)
 		{
 			DomCall.Run(() => m_range.SelectContent(node.AngleSharpNode));
@@ -131,10 +137,25 @@ namespace Gecko
 			return GeckoNode.Create(m_range.CopyContent());
 		}
 
+		/// <summary>Takes the range's content out of the document and returns it as a document fragment.</summary>
+		public GeckoNode ExtractContents()
+		{
+			GeckoNode fragment = GeckoNode.Create(DomCall.Run(() => m_range.ExtractContent()));
+			Changed();
+			return fragment;
+		}
+
 		/// <summary>Removes the range's content from the document; the range collapses where it was.</summary>
 		public void DeleteContents()
 		{
 			DomCall.Run(() => m_range.ClearContent());
+			Changed();
+		}
+
+		/// <summary>Puts node at the start of the range.</summary>
+		public void InsertNode(GeckoNode node)
+		{
+			DomCall.Run(() => m_range.Insert(node.AngleSharpNode));
 			Changed();
 		}
 
@@ -231,6 +252,11 @@ namespace Gecko
 			get { return Last == null ? 0 : Last.EndOffset; }
 		}
 
+		public bool IsCollapsed
+		{
+			get { return m_ranges.TrueForAll(r => r.Collapsed); }
+		}
+
 		/// <summary>The range itself (not a copy): changing it changes the selection.</summary>
 		public GeckoRange GetRangeAt(int index)
 		{
@@ -293,6 +319,13 @@ namespace Gecko
 			if (Last == null)
 				throw DomError("CollapseToStart: no range");
 			Collapse(Last.StartContainer, Last.StartOffset);
+		}
+
+		public void CollapseToEnd()
+		{
+			if (Last == null)
+				throw DomError("CollapseToEnd: no range");
+			Collapse(Last.EndContainer, Last.EndOffset);
 		}
 
 		/// <summary>Selects all the children of node.</summary>
