@@ -125,6 +125,9 @@ namespace Adaptor
 		/// </summary>
 		public object GetAttribute(string strAttributeName, int lFlags)
 		{
+			// IE names the class attribute by its property name, className.
+			if (strAttributeName == "className")
+				strAttributeName = "class";
 			if (!m_wrappedElement.HasAttribute(strAttributeName))
 				return DBNull.Value;
 
