@@ -9,7 +9,7 @@ namespace Synozo.FormattedEditor
 
 	#region Public methods and helpers
 
-	public class HtmlUtilities
+	public static class HtmlUtilities
 	{
 		#region Public methods
 
@@ -44,7 +44,7 @@ namespace Synozo.FormattedEditor
 		/// <summary>
 		/// Return the start marker for the given range
 		/// </summary>
-		public static IMarkupPointer GetStartPointer(IHTMLTxtRange txtRange)
+		public static IMarkupPointer GetStartPointer(this IHTMLTxtRange txtRange)
 		{
 			// Kept outside the try so the catch can log which object failed the cast.
 			object doc = null;
@@ -85,7 +85,7 @@ namespace Synozo.FormattedEditor
 		/// Return a markup pointer to the single point at the end of the given range.
 		/// DOES NOT EXPAND THE RANGE the way GetEndMarker(IHTMLControlRange) seems to.
 		/// </summary>
-		public static IMarkupPointer GetEndPointer(IHTMLTxtRange txtRange)
+		public static IMarkupPointer GetEndPointer(this IHTMLTxtRange txtRange)
 		{
 			var services = (IMarkupServices2)txtRange.parentElement().document;
 			IMarkupPointer start, end;
@@ -110,7 +110,7 @@ namespace Synozo.FormattedEditor
 		/// <summary>
 		/// Given an element, creates a markup pointer immediately before it.
 		/// </summary>
-		public static IMarkupPointer GetStartPointer(IHTMLElement elem)
+		public static IMarkupPointer GetStartPointer(this IHTMLElement elem)
 		{
 			var services = (IMarkupServices2)elem.document;
 			IMarkupPointer start;
@@ -122,7 +122,7 @@ namespace Synozo.FormattedEditor
 		/// <summary>
 		/// Given an element, creates a markup pointer immediately after it.
 		/// </summary>
-		public static IMarkupPointer GetEndPointer(IHTMLElement elem)
+		public static IMarkupPointer GetEndPointer(this IHTMLElement elem)
 		{
 			var services = (IMarkupServices2)elem.document;
 			IMarkupPointer end;
@@ -292,7 +292,7 @@ namespace Synozo.FormattedEditor
 			return null;
 		}
 
-		public static IEnumerable<IHTMLElement> Ancestors(IHTMLElement elem, bool includeSelf)
+		public static IEnumerable<IHTMLElement> Ancestors(this IHTMLElement elem, bool includeSelf)
 		{
 			if (includeSelf)
 				yield return elem;
@@ -333,7 +333,7 @@ namespace Synozo.FormattedEditor
 			while (mctype != MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_None);
 		}
 
-		public static void IMarkupPointer_Left(IMarkupPointer pointer, bool fMove, out MARKUP_CONTEXT_TYPE pContext, out IHTMLElement ppElement, ref int pcch, out string pchText)
+		public static void IMarkupPointer_Left(this IMarkupPointer pointer, bool fMove, out MARKUP_CONTEXT_TYPE pContext, out IHTMLElement ppElement, ref int pcch, out string pchText)
 		{
 			// A negative pcch means no text is wanted; pchText is then null.
 			bool haveText = pcch >= 0;
@@ -351,7 +351,7 @@ namespace Synozo.FormattedEditor
 				throw new InvalidOperationException();
 		}
 
-		public static void IMarkupPointer_Right(IMarkupPointer pointer, bool fMove, out MARKUP_CONTEXT_TYPE pContext, out IHTMLElement ppElement, ref int pcch, out string pchText)
+		public static void IMarkupPointer_Right(this IMarkupPointer pointer, bool fMove, out MARKUP_CONTEXT_TYPE pContext, out IHTMLElement ppElement, ref int pcch, out string pchText)
 		{
 			bool haveText = pcch >= 0;
 			char[] chars = new char[pcch > 0 ? pcch : 1];
@@ -449,7 +449,7 @@ namespace Synozo.FormattedEditor
 				sel.moveEnd("character", -1);
 		}
 
-		public static IEnumerable<IHTMLDOMNode> ForwardDOM(IHTMLDOMNode start, bool includeSelf)
+		public static IEnumerable<IHTMLDOMNode> ForwardDOM(this IHTMLDOMNode start, bool includeSelf)
 		{
 			IHTMLDOMNode node = start;
 			do
