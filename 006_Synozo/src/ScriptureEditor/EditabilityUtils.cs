@@ -37,7 +37,7 @@ namespace Synozo.ScriptureEditor
 						return false;
 
 					charsMoved = -1;
-					pos.IMarkupPointer_Left(true, ref contextType, ref element, ref charsMoved, ref unused);
+					pos.IMarkupPointer_Left(true, out contextType, out element, ref charsMoved, out unused);
 					if (contextType == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_None || element is IHTMLBodyElement)
 						return false;
 				} while (contextType != MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_Text);
@@ -73,7 +73,7 @@ namespace Synozo.ScriptureEditor
 						return false;
 
 					charsMoved = -1;
-					pos.IMarkupPointer_Right(true, ref contextType, ref element, ref charsMoved, ref unused);
+					pos.IMarkupPointer_Right(true, out contextType, out element, ref charsMoved, out unused);
 					if (contextType == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_None || element is IHTMLBodyElement)
 						return false;
 				} while (contextType != MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_Text);
@@ -112,7 +112,7 @@ namespace Synozo.ScriptureEditor
 					return true;
 
 				charsMoved = -1;
-				start.IMarkupPointer_Right(true, ref contextType, ref element, ref charsMoved, ref unused);
+				start.IMarkupPointer_Right(true, out contextType, out element, ref charsMoved, out unused);
 				if (contextType == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_None || element is IHTMLBodyElement)
 					throw new ArgumentException("end before start");
 			} while (element == null || IsScopeEditable(element, defaultValue));

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using quavitra;
 using Synozo.FormattedEditor;
-using SOLTATRO.Windows.Forms.HtmlEditor;
 using Utilities;
 using Utilities.Progress;
 
@@ -57,7 +56,7 @@ namespace Synozo.ScriptureEditor
 				else
 					cchMax = maxUsfmLength - usfmAfter.Length;
 				bool isStartOfEditableText = IsStartOfEditableText(startAt);
-				HtmlUtilities.IMarkupPointer_Right(startAt, true, ref markupContextType, ref context, ref cchMax, ref str);
+				HtmlUtilities.IMarkupPointer_Right(startAt, true, out markupContextType, out context, ref cchMax, out str);
 
 				if (markupContextType == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_Text)
 				{
@@ -69,7 +68,7 @@ namespace Synozo.ScriptureEditor
 					if (isStartOfEditableText && stopAt != null && str == "\u00A0")
 					{
 						cchMax = 1024;
-						HtmlUtilities.IMarkupPointer_Right(startAt, false, ref markupContextType, ref context, ref cchMax, ref str);
+						HtmlUtilities.IMarkupPointer_Right(startAt, false, out markupContextType, out context, ref cchMax, out str);
 						if (markupContextType == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_Text)
 						{
 							if (str.EndsWith("\u00A0\u00A0\u00A0\u00A0\u00A0"))
@@ -78,7 +77,7 @@ namespace Synozo.ScriptureEditor
 									cchMax = 1024;
 								else
 									cchMax = maxUsfmLength - usfmAfter.Length;
-								HtmlUtilities.IMarkupPointer_Right(startAt, true, ref markupContextType, ref context, ref cchMax, ref str);
+								HtmlUtilities.IMarkupPointer_Right(startAt, true, out markupContextType, out context, ref cchMax, out str);
 								usfmAfter.Append(PostprocessUsfm(str.Substring(0, str.Length - 5)));
 							}
 						}
@@ -123,7 +122,7 @@ namespace Synozo.ScriptureEditor
 					// back inside so the pointer stays in the body, and end with a space.
 					if (context.tagName.ToLowerInvariant() == "body" || context.tagName.ToLowerInvariant() == "html")
 					{
-						HtmlUtilities.IMarkupPointer_Left(startAt, true, ref markupContextType, ref context, ref cchMax, ref str);
+						HtmlUtilities.IMarkupPointer_Left(startAt, true, out markupContextType, out context, ref cchMax, out str);
 						if (usfmAfter.Length > 0 && usfmAfter[usfmAfter.Length - 1] != ' ')
 							usfmAfter.Append(' ');
 						break;
@@ -189,7 +188,7 @@ namespace Synozo.ScriptureEditor
 			// Running off the end leaves the pointer past the last content, so step it back before
 			// the checks below.
 			if (markupContextType == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_None)
-				HtmlUtilities.IMarkupPointer_Left(startAt, false, ref markupContextType, ref context, ref cchMax, ref str);
+				HtmlUtilities.IMarkupPointer_Left(startAt, false, out markupContextType, out context, ref cchMax, out str);
 			bool wasText = markupContextType == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_Text;
 			// If the stop point is just before non-marker included elements, move through their
 			// openings so the pointer lands in the text. For editabletext, also step over its
@@ -197,7 +196,7 @@ namespace Synozo.ScriptureEditor
 			do
 			{
 				cchMax = 100;
-				HtmlUtilities.IMarkupPointer_Right(startAt, false, ref markupContextType, ref context, ref cchMax, ref str);
+				HtmlUtilities.IMarkupPointer_Right(startAt, false, out markupContextType, out context, ref cchMax, out str);
 				if (markupContextType == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_EnterScope)
 				{
 					string className = context.className;
@@ -207,11 +206,11 @@ namespace Synozo.ScriptureEditor
 					{
 						// we're in the middle of text, so advance through it
 						cchMax = 100;
-						HtmlUtilities.IMarkupPointer_Right(startAt, true, ref markupContextType, ref context, ref cchMax, ref str);
+						HtmlUtilities.IMarkupPointer_Right(startAt, true, out markupContextType, out context, ref cchMax, out str);
 						if (className == "editabletext")
 						{
 							cchMax = 1;
-							HtmlUtilities.IMarkupPointer_Right(startAt, true, ref markupContextType, ref context, ref cchMax, ref str);
+							HtmlUtilities.IMarkupPointer_Right(startAt, true, out markupContextType, out context, ref cchMax, out str);
 							break;
 						}
 						continue;
@@ -224,7 +223,7 @@ namespace Synozo.ScriptureEditor
 			if (str.Length > 0 && str[0] == '\uFEFF')
 			{
 				cchMax = 1;
-				HtmlUtilities.IMarkupPointer_Right(startAt, true, ref markupContextType, ref context, ref cchMax, ref str);
+				HtmlUtilities.IMarkupPointer_Right(startAt, true, out markupContextType, out context, ref cchMax, out str);
 			}
 			startAt.CurrentScope(ref parentElement);
 			// we're not exact if we stopped inside something we're deleting
@@ -263,7 +262,7 @@ namespace Synozo.ScriptureEditor
 			IHTMLElement context = null;
 			int cchMax = -1;
 			string str = null;
-			HtmlUtilities.IMarkupPointer_Left(pointer, false, ref markupContextType, ref context, ref cchMax, ref str);
+			HtmlUtilities.IMarkupPointer_Left(pointer, false, out markupContextType, out context, ref cchMax, out str);
 			return markupContextType == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_ExitScope;
 		}
 
@@ -355,7 +354,7 @@ namespace Synozo.ScriptureEditor
 
 			scrollPos = ((IHTMLElement2)editor.HtmlDocument2.GetBody()).GetScrollTop();
 
-			IHTMLTxtRange selection = editor.HtmlDocument2.GetSelection();
+			IHTMLTxtRange selection = HtmlUtilities.GetSelection(editor.HtmlDocument2);
 			if (selection == null)
 				return;
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using quavitra;
 using Synozo.FormattedEditor;
-using SOLTATRO.Windows.Forms.HtmlEditor;
 
 namespace Synozo.ScriptureEditor
 {
