@@ -191,8 +191,7 @@ namespace Synozo
 		private void ProcessVerse(UsfmToken token)
 		{
 			// a verse ends the character styles and an unclosed note before it
-			while (state.Stack.Count > 0 && (Top.Type == UsfmElementTypes.Char || Top.Type == UsfmElementTypes.Note))
-				Pop();
+			CloseCharStylesAndNote();
 
 			string altNumber = null;
 			string pubNumber = null;
@@ -303,8 +302,7 @@ namespace Synozo
 
 		private void ProcessNote(UsfmToken token)
 		{
-			while (state.Stack.Count > 0 && (Top.Type == UsfmElementTypes.Char || Top.Type == UsfmElementTypes.Note))
-				Pop();
+			CloseCharStylesAndNote();
 			string category = ReadCategory();
 			bool closed = IsNoteClosed(index);
 			Push(UsfmElementTypes.Note, token.Marker);
@@ -407,6 +405,12 @@ namespace Synozo
 		private void CloseCharStyles()
 		{
 			while (state.Stack.Count > 0 && Top.Type == UsfmElementTypes.Char)
+				Pop();
+		}
+
+		private void CloseCharStylesAndNote()
+		{
+			while (state.Stack.Count > 0 && (Top.Type == UsfmElementTypes.Char || Top.Type == UsfmElementTypes.Note))
 				Pop();
 		}
 
