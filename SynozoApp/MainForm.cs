@@ -11,7 +11,6 @@ namespace Synozo
 	public class MainForm : Form
 	{
 		private readonly MenuStrip menu = new MenuStrip();
-		private readonly string projectsFolder;
 		private readonly ToolStripMenuItem projectMenu = new ToolStripMenuItem("&Project") { Name = "projectMenu" };
 		private readonly TextBox projectView = new TextBox
 		{
@@ -20,9 +19,8 @@ namespace Synozo
 		};
 		private ScrText project;
 
-		public MainForm(string projectsFolder)
+		public MainForm()
 		{
-			this.projectsFolder = projectsFolder;
 			Name = "MainForm";
 			Text = "Synozo";
 			Width = 800;
@@ -46,8 +44,6 @@ namespace Synozo
 			Controls.Add(menu);
 			Localizer.Ctrl(this);
 		}
-
-		public string ProjectsFolder { get { return projectsFolder; } }
 
 		/// <summary>The project last opened from the Project menu, or null.</summary>
 		public ScrText Project { get { return project; } }

@@ -20,7 +20,7 @@ namespace Synozo
 			ScrTextCollection.Initialize(projectsFolder);
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
-			Application.Run(new MainForm(projectsFolder));
+			Application.Run(new MainForm());
 		}
 
 		/// <summary>

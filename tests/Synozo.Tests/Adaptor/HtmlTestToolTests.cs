@@ -24,7 +24,7 @@ namespace Synozo.Tests.Adaptor
 		[Fact]
 		public void MainFormMenuOpensTheToolWhichShowsTypedHtml()
 		{
-			var main = new MainForm(System.IO.Path.GetTempPath());
+			var main = new MainForm();
 			var tools = (ToolStripMenuItem)main.MainMenuStrip.Items["toolsMenu"];
 			ToolStripItem item = tools.DropDownItems["htmlTestToolMenuItem"];
 			HtmlTestTool tool = null;

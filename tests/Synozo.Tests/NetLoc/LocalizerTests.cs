@@ -33,7 +33,7 @@ namespace Synozo.Tests.NetLoc
 		[Fact]
 		public void LanguageChangeReappliesTheMainWindowsTexts()
 		{
-			using (MainForm form = new MainForm(Path.GetTempPath()))
+			using (MainForm form = new MainForm())
 			{
 				Localizer.Default.LanguageId = "fr";
 				Assert.Equal("Synozo (fr)", form.Text);

@@ -10,7 +10,7 @@ namespace Synozo.Tests.Utilities
 		[Fact]
 		public void ConsoleOpenedFromTheMainMenuRunsATypedSnippet()
 		{
-			using (MainForm main = new MainForm(System.IO.Path.GetTempPath()))
+			using (MainForm main = new MainForm())
 			{
 				main.Show();
 				ToolStripMenuItem item = (ToolStripMenuItem)((ToolStripMenuItem)main.MainMenuStrip.Items["toolsMenu"]).DropDownItems["debugConsoleMenuItem"];

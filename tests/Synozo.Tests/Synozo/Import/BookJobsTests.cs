@@ -26,7 +26,7 @@ namespace Synozo.Tests.Synozo.Import
 		{
 			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
 			folder.Initialize();
-			using (MainForm main = new MainForm(folder.Path))
+			using (MainForm main = new MainForm())
 			{
 				ToolStripMenuItem fileMenu = (ToolStripMenuItem)main.MainMenuStrip.Items["fileMenu"];
 				fileMenu.ShowDropDown();

@@ -24,7 +24,7 @@ namespace Synozo.Tests.Synozo.Projects
 			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
 			folder.WriteProject("XYZ", "");
 			folder.Initialize();
-			using (MainForm form = new MainForm(folder.Path))
+			using (MainForm form = new MainForm())
 			{
 				ToolStripMenuItem projectMenu = (ToolStripMenuItem)form.MainMenuStrip.Items["projectMenu"];
 				Assert.Equal(new[] { "ABC - ABC test", "XYZ - XYZ test" },
