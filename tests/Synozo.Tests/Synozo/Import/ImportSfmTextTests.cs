@@ -31,9 +31,7 @@ namespace Synozo.Tests.Synozo.Import
 		[Fact]
 		public void FileWithTwoBooksIsSplitMatchedAndImportedAsWholeBooks()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ScrText scrText = ScrTextCollection.Get("ABC");
+			ScrText scrText = folder.OpenMatthewProject();
 			string mark = "\\id MRK Mark\r\n\\c 1\r\n\\p\r\n\\v 1 Mark one.\r\n";
 			string luke = "\\id LUK Luke\r\n\\c 1\r\n\\p\r\n\\v 1 Luke one.\r\n";
 			string source = WriteSource("two.sfm", mark + luke);
@@ -57,9 +55,7 @@ namespace Synozo.Tests.Synozo.Import
 		[Fact]
 		public void ChapterImportReplacesOnlyTheChaptersTheFileHolds()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ScrText scrText = ScrTextCollection.Get("ABC");
+			ScrText scrText = folder.OpenMatthewProject();
 			string source = WriteSource("mat2.sfm", "\\id MAT New\r\n\\c 2\r\n\\p\r\n\\v 1 New two.\r\n");
 			ImportSfmText importer = new ImportSfmText(scrText);
 
@@ -77,9 +73,7 @@ namespace Synozo.Tests.Synozo.Import
 		[Fact]
 		public void IdenticalBookIsLeftOut()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ImportSfmText importer = new ImportSfmText(ScrTextCollection.Get("ABC"));
+			ImportSfmText importer = new ImportSfmText(folder.OpenMatthewProject());
 			string source = WriteSource("same.sfm", ProjectsFolder.Matthew);
 
 			List<SourceAndDestFileInfo> matched = importer.GetMatchingDestFiles(
@@ -92,9 +86,7 @@ namespace Synozo.Tests.Synozo.Import
 		[Fact]
 		public void FileWithoutIdLineIsRefused()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ImportSfmText importer = new ImportSfmText(ScrTextCollection.Get("ABC"));
+			ImportSfmText importer = new ImportSfmText(folder.OpenMatthewProject());
 			string source = WriteSource("noid.sfm", "\\c 1\r\n\\v 1 No book.\r\n");
 			List<PtwFileInfo> books = null;
 
@@ -108,9 +100,7 @@ namespace Synozo.Tests.Synozo.Import
 		[Fact]
 		public void UnknownBookIdStopsTheRestOfTheFile()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ImportSfmText importer = new ImportSfmText(ScrTextCollection.Get("ABC"));
+			ImportSfmText importer = new ImportSfmText(folder.OpenMatthewProject());
 			List<PtwFileInfo> books = new List<PtwFileInfo>();
 
 			List<string> boxes = MessageBoxes.CloseWhile(() => importer.ExtractBooks(
@@ -123,9 +113,7 @@ namespace Synozo.Tests.Synozo.Import
 		[Fact]
 		public void FileNotInTheProjectsEncodingIsSkipped()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ImportSfmText importer = new ImportSfmText(ScrTextCollection.Get("ABC"));
+			ImportSfmText importer = new ImportSfmText(folder.OpenMatthewProject());
 			string bad = Path.Combine(folder.Path, "bad.sfm");
 			File.WriteAllBytes(bad, new byte[] { (byte)'\\', (byte)'i', (byte)'d', (byte)' ', (byte)'M', (byte)'R', (byte)'K', 0xFF, 0xFE, 0x41 });
 			string good = WriteSource("good.sfm", "\\id LUK\r\n");

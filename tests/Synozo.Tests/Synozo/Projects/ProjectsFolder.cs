@@ -62,6 +62,17 @@ namespace Synozo.Tests.Synozo.Projects
 			return dir;
 		}
 
+		/// <summary>
+		/// Writes project ABC holding Matthew, initializes ScrTextCollection on this folder and
+		/// returns the project from it.
+		/// </summary>
+		public ScrText OpenMatthewProject()
+		{
+			WriteProject("ABC", "", "MAT", Matthew);
+			Initialize();
+			return ScrTextCollection.Get("ABC");
+		}
+
 		public string BookFile(string project, string bookId)
 		{
 			int bookNum = Canon.BookIdToNumber(bookId);

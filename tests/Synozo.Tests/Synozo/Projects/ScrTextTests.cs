@@ -66,9 +66,7 @@ namespace Synozo.Tests.Synozo.Projects
 		[Fact]
 		public void BookAndOneChapterAreRead()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ScrText scrText = ScrTextCollection.Get("ABC");
+			ScrText scrText = folder.OpenMatthewProject();
 
 			Assert.Equal(ProjectsFolder.Matthew, scrText.GetText(40));
 			Assert.Equal("\\c 2\r\n\\p\r\n\\v 1 Two a.\r\n",
@@ -78,9 +76,7 @@ namespace Synozo.Tests.Synozo.Projects
 		[Fact]
 		public void ChapterWrittenUnderALockIsBackedUpAndAnnounced()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ScrText scrText = ScrTextCollection.Get("ABC");
+			ScrText scrText = folder.OpenMatthewProject();
 			List<TextChangedEventArgs> changes = new List<TextChangedEventArgs>();
 			scrText.TextChanged += (sender, e) => changes.Add(e);
 
@@ -100,9 +96,7 @@ namespace Synozo.Tests.Synozo.Projects
 		[Fact]
 		public void NewBookIsAddedToBooksPresentAndSaved()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ScrText scrText = ScrTextCollection.Get("ABC");
+			ScrText scrText = folder.OpenMatthewProject();
 
 			ITextLock textLock = scrText.ObtainLock("MRK", null);
 			scrText.PutText("MRK", null, false, "\\id MRK\r\n\\c 1\r\n\\v 1 Mark.\r\n", textLock);
@@ -115,9 +109,7 @@ namespace Synozo.Tests.Synozo.Projects
 		[Fact]
 		public void SecondWriterIsRefusedWhileTheLockIsHeld()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ScrText scrText = ScrTextCollection.Get("ABC");
+			ScrText scrText = folder.OpenMatthewProject();
 
 			ITextLock first = scrText.ObtainLock("MAT", null);
 			CancelEventHandler keep = (sender, e) => e.Cancel = true;
@@ -134,9 +126,7 @@ namespace Synozo.Tests.Synozo.Projects
 		[Fact]
 		public void LockTakenByPutTextItselfIsReleased()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ScrText scrText = ScrTextCollection.Get("ABC");
+			ScrText scrText = folder.OpenMatthewProject();
 			List<WriteLock> notifiedLocks = new List<WriteLock>();
 			ChangeListenerDelegate listener = (lck, scope) => notifiedLocks.Add(lck);
 			WriteLockManager.Default.AddChangeListener(listener, false, WriteScope.ProjectText("ABC"),
@@ -157,9 +147,7 @@ namespace Synozo.Tests.Synozo.Projects
 		[Fact]
 		public void ChapterWithWrongNumberIsRefused()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ScrText scrText = ScrTextCollection.Get("ABC");
+			ScrText scrText = folder.OpenMatthewProject();
 			ITextLock textLock = scrText.ObtainLock("MAT", "2");
 
 			Assert.Throws<ChapterizationException>(() =>
@@ -198,9 +186,7 @@ namespace Synozo.Tests.Synozo.Projects
 		[Fact]
 		public void BooksPresentFollowsTheBookFiles()
 		{
-			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
-			folder.Initialize();
-			ScrText scrText = ScrTextCollection.Get("ABC");
+			ScrText scrText = folder.OpenMatthewProject();
 			File.WriteAllText(folder.BookFile("ABC", "LUK"), "\\id LUK\r\n\\c 1\r\n\\v 1 Luke.\r\n");
 
 			Assert.True(scrText.SetBooksPresent());
