@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using NetLoc;
 
@@ -25,21 +26,41 @@ namespace Synozo
 					Localizer.Str("USX files") + "|*.usx;*.USX|" + Localizer.Str("All files") + "|*.*";
 				if (dialog.ShowDialog(owner) != DialogResult.OK)
 					return;
-				DialogResult choice = MessageBox.Show(owner,
-					Localizer.Str("Replace the whole books? (No: only the chapters the files hold are replaced.)"),
-					Localizer.Str("Import books"), MessageBoxButtons.YesNoCancel);
-				if (choice == DialogResult.Cancel)
-					return;
-				List<int> imported = ImportBooks(scrText, dialog.FileNames, choice == DialogResult.Yes);
-				MessageBox.Show(owner, imported.Count == 0 ? Localizer.Str("No books were imported.") :
-					Localizer.Str("Imported:") + " " + string.Join(" ", imported.ConvertAll(Canon.BookNumberToId)),
-					Localizer.Str("Import books"));
+				ImportChosenBooks(owner, scrText, dialog.FileNames);
 			}
 		}
 
 		/// <summary>
-		/// Imports the books of the given files into the project: USX files one book each, SFM files
-		/// split into books, each matched to the project's book (identical books are left out).
+		/// Imports the chosen files, asking first whether SFM files replace whole books or only the
+		/// chapters they hold; USX files always replace whole books, so they are not asked about.
+		/// </summary>
+		public static void ImportChosenBooks(IWin32Window owner, ScrText scrText, string[] files)
+		{
+			bool replaceEntireBooks = true;
+			if (files.Any(file => !IsUsx(file)))
+			{
+				DialogResult choice = MessageBox.Show(owner,
+					Localizer.Str("Replace the whole books of the SFM files? (No: only the chapters they hold are replaced. USX files always replace whole books.)"),
+					Localizer.Str("Import books"), MessageBoxButtons.YesNoCancel);
+				if (choice == DialogResult.Cancel)
+					return;
+				replaceEntireBooks = choice == DialogResult.Yes;
+			}
+			List<int> imported = ImportBooks(scrText, files, replaceEntireBooks);
+			MessageBox.Show(owner, imported.Count == 0 ? Localizer.Str("No books were imported.") :
+				Localizer.Str("Imported:") + " " + string.Join(" ", imported.ConvertAll(Canon.BookNumberToId)),
+				Localizer.Str("Import books"));
+		}
+
+		private static bool IsUsx(string file)
+		{
+			return Path.GetExtension(file).Equals(".usx", StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
+		/// Imports the books of the given files into the project: USX files one whole book each, SFM
+		/// files split into books (whole books or their chapters), each matched to the project's book
+		/// (identical books are left out).
 		/// Returns the numbers of the books imported.
 		/// </summary>
 		public static List<int> ImportBooks(ScrText scrText, IEnumerable<string> files, bool replaceEntireBooks)
@@ -48,7 +69,7 @@ namespace Synozo
 			List<string> sfmFiles = new List<string>();
 			foreach (string file in files)
 			{
-				if (!Path.GetExtension(file).Equals(".usx", StringComparison.OrdinalIgnoreCase))
+				if (!IsUsx(file))
 				{
 					sfmFiles.Add(file);
 					continue;

@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
+using NetLoc;
 
 namespace Synozo
 {
@@ -13,21 +15,32 @@ namespace Synozo
 		[STAThread]
 		public static void Main(string[] args)
 		{
-			string projectsFolder = args.Length > 0 ? args[0] :
-				Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "SynozoProjects");
-			Directory.CreateDirectory(projectsFolder);
-			CopyMissingDataFiles(projectsFolder);
-			ScrTextCollection.Initialize(projectsFolder);
+			Start(args);
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			Application.Run(new MainForm());
 		}
 
 		/// <summary>
-		/// The data files the parts ship beside the program and read from the projects folder
-		/// (the versification, the stylesheet and the English language settings).
+		/// What the start does before the main window opens: the projects folder (made when missing,
+		/// with the shipped data files copied in) becomes the settings directory, and the interface
+		/// takes the language of the user's interface culture.
 		/// </summary>
-		private static readonly string[] projectsFolderDataFiles = { "eng.vrs", "usfm.sty", "English.lds" };
+		public static void Start(string[] args)
+		{
+			string projectsFolder = args.Length > 0 ? args[0] :
+				Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "SynozoProjects");
+			Directory.CreateDirectory(projectsFolder);
+			CopyMissingDataFiles(projectsFolder);
+			ScrTextCollection.Initialize(projectsFolder);
+			Localizer.Default.LanguageId = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+		}
+
+		/// <summary>
+		/// The data files the parts ship beside the program and read from the projects folder
+		/// (the English and Original versifications, the stylesheet and the English language settings).
+		/// </summary>
+		private static readonly string[] projectsFolderDataFiles = { "eng.vrs", "org.vrs", "usfm.sty", "English.lds" };
 
 		/// <summary>
 		/// Copies each shipped data file into the projects folder when it is missing there, as an

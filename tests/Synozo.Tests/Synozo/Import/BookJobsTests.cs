@@ -60,5 +60,25 @@ namespace Synozo.Tests.Synozo.Import
 			Assert.Contains("In the beginning.", scrText.GetText(43));
 			Assert.Contains("\\v 1 Mark.", scrText.GetText(41));
 		}
+
+		[Fact]
+		public void UsxFilesChosenInTheMainWindowReplaceWholeBooksWithoutAsking()
+		{
+			folder.WriteProject("ABC", "", "GEN", "\\id GEN\r\n\\c 1\r\n\\p\r\n\\v 1 Chapter one.\r\n\\c 2\r\n\\p\r\n\\v 1 Old two.\r\n");
+			Program.CopyMissingDataFiles(folder.Path);
+			folder.Initialize();
+			string usx = Path.Combine(folder.Path, "gen.usx");
+			File.WriteAllText(usx, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<usx version=\"2.0\"><book code=\"GEN\" style=\"id\">Genesis</book>" +
+				"<chapter number=\"2\" style=\"c\" /><para style=\"p\"><verse number=\"1\" style=\"v\" />New two.</para></usx>");
+			ScrText scrText = ScrTextCollection.Get("ABC");
+
+			List<string> boxes = MessageBoxes.CloseWhile(() => BookJobs.ImportChosenBooks(null, scrText, new[] { usx }));
+
+			// only the box saying what was imported: no whole-book/chapters question for USX
+			Assert.Equal(new[] { "Import books" }, boxes.ToArray());
+			string genesis = scrText.GetText(1);
+			Assert.Contains("New two.", genesis);
+			Assert.DoesNotContain("Chapter one.", genesis);
+		}
 	}
 }

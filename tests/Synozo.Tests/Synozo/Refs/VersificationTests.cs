@@ -39,6 +39,18 @@ namespace Synozo.Tests.Synozo.Refs
 		}
 
 		[Fact]
+		public void ShippedOriginalVersificationTakesTheEnglishMappings()
+		{
+			Versification.Table.ForceReload(ScrVers.Original);
+			foreach (string[] pair in new[] { new[] { "GEN 31:55", "GEN 32:1" }, new[] { "PSA 3:1", "PSA 3:2" }, new[] { "MAL 4:6", "MAL 3:24" } })
+			{
+				VerseRef vref = new VerseRef(pair[0], ScrVers.English);
+				vref.ChangeVersification(ScrVers.Original);
+				Assert.Equal(pair[1], vref.ToString());
+			}
+		}
+
+		[Fact]
 		public void ExcludedVersesAndVerseSegmentsComeFromExtensionLines()
 		{
 			folder.Write("oth.vrs", ScrVers.Other, "GEN 1:31 2:25", "MAT 1:25 17:27",
