@@ -70,6 +70,46 @@ namespace Synozo
 			return new ScriptureSelection(start, end, SelectedText, StartPosition, ContextBefore, ContextAfter);
 		}
 
+		/// <summary>
+		/// Moves white space at the end of the selected text into the text after it.
+		/// </summary>
+		public void TrimEnd()
+		{
+			string trimmed = SelectedText.TrimEnd();
+			ContextAfter = SelectedText.Substring(trimmed.Length) + ContextAfter;
+			SelectedText = trimmed;
+		}
+
+		/// <summary>
+		/// Widens the selection to whole words: its start back and its end forward over the word
+		/// characters (with diacritics and word-medial punctuation inside a word) of the text around
+		/// it. An empty selection just before a word takes that word.
+		/// </summary>
+		public void ExpandSelectionToNearestWord(CharacterCategorizer categorizer)
+		{
+			int before = ContextBefore.Length;
+			while (before > 0 && IsInWord(categorizer, ContextBefore, before - 1))
+				before--;
+			int after = 0;
+			while (after < ContextAfter.Length && IsInWord(categorizer, ContextAfter, after))
+				after++;
+
+			SelectedText = ContextBefore.Substring(before) + SelectedText + ContextAfter.Substring(0, after);
+			StartPosition -= ContextBefore.Length - before;
+			ContextBefore = ContextBefore.Substring(0, before);
+			ContextAfter = ContextAfter.Substring(after);
+		}
+
+		private static bool IsInWord(CharacterCategorizer categorizer, string text, int index)
+		{
+			char c = text[index];
+			if (categorizer.IsWordFormingCharacter(c) || categorizer.IsDiacritic(c))
+				return true;
+			// Medial punctuation (as in "don't") belongs to a word only between word characters.
+			return categorizer.IsWordMedialPunctuation(c) && index > 0 && index < text.Length - 1 &&
+				categorizer.IsWordFormingCharacter(text[index - 1]) && categorizer.IsWordFormingCharacter(text[index + 1]);
+		}
+
 		/// <summary>A copy of this selection, with copies of its references.</summary>
 		public ScriptureSelection Clone()
 		{

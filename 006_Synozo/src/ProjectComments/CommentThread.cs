@@ -610,10 +610,10 @@ namespace Synozo.ProjectComments
         private static readonly XmlSerializer ser = Memento.CreateXmlSerializer(typeof(CommentThread));
 
 		/// <summary>
-		/// Matches '&gt;' followed by a non-space run, with optional whitespace before and between;
-		/// the match keeps its leading whitespace until trimmed.
+		/// Matches '=' (the tag search's mark) followed by a non-space run, with optional whitespace
+		/// before and between; the match keeps its leading whitespace until trimmed.
 		/// </summary>
-		private static readonly Regex tagInCommentRegex = new Regex(@"\s*>\s*\S+");
+		private static readonly Regex tagInCommentRegex = new Regex(@"\s*=\s*\S+");
 
 		/// <summary>
 		/// An id value that the user left blank (as opposed to selecting "<Unassigned>" from the list).

@@ -1,5 +1,6 @@
 using System.Collections.Specialized;
 using System.Configuration;
+using Synozo.ProjectComments;
 
 namespace Synozo.Properties
 {
@@ -31,6 +32,14 @@ namespace Synozo.Properties
 		{
 			get { return (StringCollection)this["CommentEditorForm_MultiTexts"]; }
 			set { this["CommentEditorForm_MultiTexts"] = value; }
+		}
+
+		/// <summary>What the note editor keeps between notes.</summary>
+		[UserScopedSetting]
+		public CommentEditorFormMemento CommentEditorFormMemento
+		{
+			get { return (CommentEditorFormMemento)this["CommentEditorFormMemento"]; }
+			set { this["CommentEditorFormMemento"] = value; }
 		}
 	}
 }

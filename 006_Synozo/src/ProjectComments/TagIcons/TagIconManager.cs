@@ -267,6 +267,8 @@ namespace Synozo.ProjectComments.TagIcons
 		{
 			if (iconType == TagIconType.Grayed)
 				return GrayedIcon;
+			else if (iconType == TagIconType.Resolved)
+				return ResolvedIcon;
 			else
 				return ColorIcon;
 		}
@@ -285,8 +287,8 @@ namespace Synozo.ProjectComments.TagIcons
 		{
 			get
 			{
-				// The last character becomes "4", the same suffix the grayed file uses.
-				return Name.Substring(0, Name.Length - 1) + "4";
+				// The last character becomes "5", the suffix of the resolved file.
+				return Name.Substring(0, Name.Length - 1) + "5";
 			}
 		}
 
