@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Linq;
+using Synozo.ProjectComments;
+using Synozo.ProjectComments.TagIcons;
+using Synozo.Tests.Synozo.Projects;
+using Utilities;
+using Xunit;
+
+namespace Synozo.Tests.Synozo.ProjectComments
+{
+	/// <summary>
+	/// The notes of a project: threads of comments kept in Comments_&lt;user&gt;.xml, their status,
+	/// quick search and read marks.
+	/// </summary>
+	[Collection("Projects")]
+	public class NotesModelTests : IDisposable
+	{
+		private readonly ProjectsFolder folder = new ProjectsFolder();
+		private readonly DateTimeOffset start = new DateTimeOffset(2024, 3, 1, 10, 0, 0, TimeSpan.FromHours(2));
+
+		public void Dispose()
+		{
+			folder.Dispose();
+		}
+
+		private CommentThread NewThread(string user, string text)
+		{
+			var first = new Comment { User = user, DateTime = start, VerseRefStr = "MAT 1:2", SelectedText = "One",
+				StartPosition = 12, ContextBefore = "\\v 2 ", ContextAfter = " b.", Status = NoteStatus.Todo };
+			first.AddTextToContent(text, true);
+			var thread = new CommentThread { ScrTextName = "ABC" };
+			thread.Comments.Add(first);
+			return thread;
+		}
+
+		private static Comment Reply(CommentThread thread, string user, int minutes)
+		{
+			var reply = new Comment { Thread = thread.Id, User = user, VerseRefStr = thread.Comments[0].VerseRefStr,
+				DateTime = thread.CreationDate.AddMinutes(minutes) };
+			thread.Comments.Add(reply);
+			return reply;
+		}
+
+		[Fact]
+		public void ThreadSavedToTheUsersFileIsFoundAgainAfterAReload()
+		{
+			ScrText scrText = folder.OpenMatthewProject();
+			CommentThread thread = NewThread("Anna", "Check the spelling.");
+			Comment reply = Reply(thread, "Ben", 5);
+			reply.AddTextToContent("Done", false);
+			reply.TagsAdded = new[] { "2" };
+			thread.Comments[0].Type = NoteType.Conflict;
+			thread.AssignedUser = "Anna";
+
+			// As CommentManager writes and reads each user's file.
+			string path = Path.Combine(scrText.Directory, "Comments_Anna.xml");
+			Memento.SetXml(new CommentList(thread.Comments), path);
+			CommentList read = Memento.GetXml<CommentList>(path);
+
+			var again = new CommentThread { ScrTextName = "ABC" };
+			again.Comments.AddRange(read.OrderByDescending(c => c));
+			again.Comments.Sort();
+			Assert.Equal(thread.Comments.Select(c => c.Id), again.Comments.Select(c => c.Id));
+			Assert.Equal("MAT 1:2", again.VerseRef.Text);
+			Assert.Equal(new[] { "One", "\\v 2 ", " b." },
+				new[] { again.Comments[0].SelectedText, again.Comments[0].ContextBefore, again.Comments[0].ContextAfter });
+			Assert.Equal(12, again.Comments[0].StartPosition);
+			Assert.Equal("Check the spelling.", again.Comments[0].Contents.InnerText);
+			Assert.Equal(NoteStatus.Todo, again.Status);
+			Assert.Equal("Anna", again.AssignedUser);
+			Assert.Equal(new[] { 2 }, again.TagIds);
+			Assert.Equal(NoteType.Conflict, again.Type);
+			Assert.Equal(thread.LastComment.DateTime, again.LastComment.DateTime);
+		}
+
+		[Fact]
+		public void ReplyAndResolveChangeTheThreadsStatus()
+		{
+			folder.OpenMatthewProject();
+			CommentThread thread = NewThread("Anna", "Is this right?");
+			Assert.Equal(NoteStatus.Todo, thread.Status);
+
+			Comment reply = Reply(thread, "Ben", 1);
+			Assert.True(reply.IsBlank);
+			reply.AddTextToContent("Yes.", true);
+			Assert.Equal(NoteStatus.Todo, thread.Status);
+			Assert.Equal(TagIconType.Color, thread.IconType);
+
+			Reply(thread, "Ben", 2).Status = NoteStatus.Done;
+			Assert.Equal(NoteStatus.Done, thread.Status);
+			Assert.Equal(CommentThread.reviewedUser, thread.AssignedUser);
+
+			Comment resolve = Reply(thread, "Anna", 3);
+			resolve.Status = NoteStatus.Deleted;
+			Assert.False(resolve.IsBlank);
+			Assert.Equal(NoteStatus.Deleted, thread.Status);
+			Assert.Equal(TagIconType.Resolved, thread.IconType);
+		}
+
+		[Fact]
+		public void QuickSearchFindsTagsAssigneesAndText()
+		{
+			ScrText scrText = folder.OpenMatthewProject();
+			File.WriteAllText(Path.Combine(scrText.Directory, CommentTags.FileName),
+				"<CommentTags><Tag Id=\"1\" Name=\"To do\" /><Tag Id=\"2\" Name=\"Orthography\" Icon=\"01flag1\" /></CommentTags>");
+			CommentThread thread = NewThread("Anna", "Word split wrongly =spelling");
+			CommentThread other = NewThread("Anna", "Another thought.");
+			Reply(thread, "Ben", 1).TagsAdded = new[] { "2" };
+			thread.AssignedUser = "Carl";
+
+			Assert.True(thread.MeetsSearchCriteria("=spelling", "(Unassigned)", "(Team)"));
+			Assert.False(thread.MeetsSearchCriteria("=grammar", "(Unassigned)", "(Team)"));
+			Assert.True(thread.MeetsSearchCriteria("orthog", "(Unassigned)", "(Team)"));
+			Assert.False(other.MeetsSearchCriteria("orthog", "(Unassigned)", "(Team)"));
+			Assert.True(thread.MeetsSearchCriteria(">carl", "(Unassigned)", "(Team)"));
+			Assert.False(other.MeetsSearchCriteria(">carl", "(Unassigned)", "(Team)"));
+			Assert.True(other.MeetsSearchCriteria(">(Unassigned)", "(Unassigned)", "(Team)"));
+			Assert.True(other.MeetsSearchCriteria("another  thought", "(Unassigned)", "(Team)"));
+		}
+
+		[Fact]
+		public void ReadMarkIsKeptAcrossAReloadUntilAReplyComes()
+		{
+			folder.OpenMatthewProject();
+			ThreadStatus.RereadThreadStatus();
+			CommentThread thread = NewThread("Anna", "Please read.");
+			Assert.Equal(TagReadStatus.Unread, thread.ReadStatus);
+
+			Assert.True(ThreadStatus.MarkThreadRead(thread));
+			ThreadStatus.RereadThreadStatus();
+			Assert.Equal(TagReadStatus.Read, thread.ReadStatus);
+
+			Reply(thread, "Ben", 1);
+			Assert.Equal(TagReadStatus.Unread, thread.ReadStatus);
+		}
+	}
+}
