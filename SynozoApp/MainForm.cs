@@ -2,21 +2,24 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using NetLoc;
+using Synozo.ScriptureEditor;
 
 namespace Synozo
 {
 	/// <summary>
-	/// The main window: a menu from which each screen and job of the program is opened.
+	/// The main window: a menu from which each screen and job of the program is opened, and the
+	/// Scripture editor showing the open project.
 	/// </summary>
 	public class MainForm : Form
 	{
 		private readonly MenuStrip menu = new MenuStrip();
 		private readonly ToolStripMenuItem projectMenu = new ToolStripMenuItem("&Project") { Name = "projectMenu" };
-		private readonly TextBox projectView = new TextBox
-		{
-			Name = "projectView", Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both,
-			WordWrap = false, Dock = DockStyle.Fill, Visible = false
-		};
+		private readonly ScriptureEditorControl editor = new ScriptureEditorControl { Name = "editor", Dock = DockStyle.Fill, Visible = false };
+		private readonly ScriptureViewSource viewSource = new ScriptureViewSource(true);
+		private readonly ToolStrip toolStrip = new ToolStrip { Name = "toolStrip" };
+		private readonly ToolStripVerseControl verseControl = new ToolStripVerseControl { Name = "verseControl" };
+		private readonly ToolStripComboBox styleBox = new ToolStripComboBox { Name = "styleBox", Width = 200 };
+		private readonly ToolStripMenuItem viewMenu = new ToolStripMenuItem("&View") { Name = "viewMenu" };
 		private ScrText project;
 
 		public MainForm()
@@ -30,23 +33,44 @@ namespace Synozo
 			ToolStripMenuItem backUpItem = new ToolStripMenuItem("&Back Up Project...", null, (s, e) => BookJobs.ChooseAndBackUp(this, project)) { Name = "backUpProjectMenuItem" };
 			fileMenu.DropDownItems.AddRange(new ToolStripItem[] { importBooksItem, backUpItem });
 			fileMenu.DropDownOpening += (s, e) => importBooksItem.Enabled = backUpItem.Enabled = project != null;
+			ToolStripMenuItem saveItem = new ToolStripMenuItem("&Save", null, (s, e) => editor.Save(), Keys.Control | Keys.S) { Name = "saveMenuItem" };
+			ToolStripMenuItem revertItem = new ToolStripMenuItem("&Revert", null, (s, e) => editor.Revert()) { Name = "revertMenuItem" };
+			fileMenu.DropDownItems.AddRange(new ToolStripItem[] { saveItem, revertItem });
+			fileMenu.DropDownOpening += (s, e) => saveItem.Enabled = revertItem.Enabled = editor.Modified;
 			fileMenu.DropDownItems.Add(new ToolStripMenuItem("E&xit", null, (s, e) => Close()) { Name = "exitMenuItem" });
 			menu.Items.Add(fileMenu);
 			projectMenu.DropDownOpening += (s, e) => ListProjects();
 			ListProjects();
 			menu.Items.Add(projectMenu);
+			viewMenu.DropDownOpening += (s, e) => ListViews();
+			menu.Items.Add(viewMenu);
+			ToolStripMenuItem insertMenu = new ToolStripMenuItem("&Insert") { Name = "insertMenu" };
+			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Footnote", null, (s, e) => editor.InsertNote("f")) { Name = "insertFootnoteMenuItem" });
+			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Cross Reference", null, (s, e) => editor.InsertNote("x")) { Name = "insertCrossReferenceMenuItem" });
+			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Verse Number", null, (s, e) => editor.InsertVerseNumber()) { Name = "insertVerseNumberMenuItem" });
+			insertMenu.DropDownItems.Add(new ToolStripMenuItem("F&igure...", null, (s, e) => editor.InsertFigure()) { Name = "insertFigureMenuItem" });
+			menu.Items.Add(insertMenu);
 			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools") { Name = "toolsMenu" };
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Debug Console", null, (s, e) => new Utilities.DebugConsole().Show(this)) { Name = "debugConsoleMenuItem" });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&HTML Test Tool", null, (s, e) => new quavitra.Tools.HtmlTestTool().Show(this)) { Name = "htmlTestToolMenuItem" });
 			menu.Items.Add(toolsMenu);
 			MainMenuStrip = menu;
-			Controls.Add(projectView);
+			toolStrip.Items.AddRange(new ToolStripItem[] { verseControl, styleBox });
+			StyleComboBoxController.Setup(styleBox, editor);
+			verseControl.VerseControl.VerseRefChanged += (s, e) => editor.Reference = verseControl.VerseControl.VerseRef;
+			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
+			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave();
+			Controls.Add(editor);
+			Controls.Add(toolStrip);
 			Controls.Add(menu);
 			Localizer.Ctrl(this);
 		}
 
 		/// <summary>The project last opened from the Project menu, or null.</summary>
 		public ScrText Project { get { return project; } }
+
+		/// <summary>The editor of the open project.</summary>
+		public ScriptureEditorControl Editor { get { return editor; } }
 
 		/// <summary>
 		/// One item per project of the projects folder (ScrTextCollection), in name order.
@@ -65,27 +89,39 @@ namespace Synozo
 		}
 
 		/// <summary>
-		/// Opens a project: for now a read-only view of its settings, its books and the first
-		/// chapter of its first book.
+		/// Opens a project in the editor (the Standard view) at its first book, a chapter at a
+		/// time, after the changes to the text shown before are saved (or dropped) as the user
+		/// chooses.
 		/// </summary>
 		public void OpenProject(ScrText scrText)
 		{
+			if (!editor.PromptAndSave())
+				return;
 			project = scrText;
 			Text = "Synozo - " + scrText.Name;
-			string[] books = scrText.BooksPresentSet.SelectedBookNumbers.Select(n => Canon.BookNumberToId(n)).ToArray();
-			string firstChapter = books.Length == 0 ? "" :
-				scrText.GetText(new VerseRef(books[0], "1", "0", scrText.Versification), true, true);
-			projectView.Text = string.Join("\r\n", new[]
+			int firstBook = scrText.BooksPresentSet.SelectedBookNumbers.FirstOrDefault();
+			VerseRef start = new VerseRef(firstBook == 0 ? 1 : firstBook, 1, 1, scrText.Versification);
+			verseControl.VerseControl.BooksPresentSet = scrText.BooksPresentForVerseControl;
+			verseControl.VerseControl.VerseRef = start;
+			editor.LoadText(scrText, scrText, scrText, viewSource.GetViewByName("Standard"), start, true);
+			editor.Visible = true;
+		}
+
+		/// <summary>
+		/// One item per view of the view source; the one shown is checked, and choosing another
+		/// shows the text in it.
+		/// </summary>
+		private void ListViews()
+		{
+			viewMenu.DropDownItems.Clear();
+			foreach (ScriptureView view in viewSource.GetAllViews())
 			{
-				scrText.Name + " - " + scrText.FullName,
-				Localizer.Str("Language") + ": " + scrText.Language,
-				Localizer.Str("Folder") + ": " + scrText.Directory,
-				Localizer.Str("Editable") + ": " + (scrText.Editable ? Localizer.Str("yes") : Localizer.Str("no")),
-				Localizer.Str("Books") + ": " + string.Join(" ", books),
-				"",
-				firstChapter.Replace("\r\n", "\n").Replace("\n", "\r\n")
-			});
-			projectView.Visible = true;
+				ScriptureView item = view;
+				viewMenu.DropDownItems.Add(new ToolStripMenuItem(Localizer.Default[item.NameLocKey], null, (s, e) => editor.View = item)
+				{
+					Name = "view_" + item.Name, Enabled = project != null, Checked = editor.View != null && editor.View.Name == item.Name
+				});
+			}
 		}
 	}
 }

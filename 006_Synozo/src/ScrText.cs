@@ -2096,7 +2096,8 @@ namespace Synozo
 						// then simply omits it.
 						while (chapters.Count < verseRef.ChapterNum)
 							chapters.Add("");
-						chapters[verseRef.ChapterNum - 1] = usfm;
+						// the chapter ends its last line, so that the next chapter's \c starts one
+						chapters[verseRef.ChapterNum - 1] = usfm == "" || usfm.EndsWith("\n") ? usfm : usfm + "\r\n";
 						text = string.Join("", chapters.ToArray());
 					}
 					else

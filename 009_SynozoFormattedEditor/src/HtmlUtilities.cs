@@ -146,7 +146,7 @@ namespace Synozo.FormattedEditor
 		/// Walks left from the pointer and moves it as it goes, yielding each element whose end or
 		/// empty tag is crossed; comment nodes (nodeType 8) are skipped.
 		/// </summary>
-		public static IEnumerable<IHTMLElement> PreviousElements(IMarkupPointer start)
+		public static IEnumerable<IHTMLElement> PreviousElements(this IMarkupPointer start)
 		{
 			MARKUP_CONTEXT_TYPE mctype;
 			do
@@ -170,7 +170,7 @@ namespace Synozo.FormattedEditor
 		/// Walks right from the pointer and moves it, yielding each element whose start tag or
 		/// empty tag is entered; comment nodes are skipped.
 		/// </summary>
-		public static IEnumerable<IHTMLElement> NextElements(IMarkupPointer start)
+		public static IEnumerable<IHTMLElement> NextElements(this IMarkupPointer start)
 		{
 			MARKUP_CONTEXT_TYPE mctype;
 			do

@@ -185,14 +185,24 @@ namespace Synozo.FormattedEditor
 	}
 
 	/// <summary>
-	/// Lets callers write xslts.FindXsltLocKeys(); XsltExtensions itself stays an instance class,
-	/// because its object is handed to the transforms.
+	/// Lets callers write xslts.FindXsltLocKeys() and text.EscapeComment(); XsltExtensions itself
+	/// stays an instance class, because its object is handed to the transforms.
 	/// </summary>
 	public static class XsltLocKeyExtensions
 	{
 		public static List<LocKey> FindXsltLocKeys(this string[] xslts)
 		{
 			return XsltExtensions.FindXsltLocKeys(xslts);
+		}
+
+		public static string EscapeComment(this string data)
+		{
+			return XsltExtensions.EscapeComment(data);
+		}
+
+		public static string UnescapeComment(this string data)
+		{
+			return XsltExtensions.UnescapeComment(data);
 		}
 	}
 }

@@ -90,7 +90,7 @@ namespace Synozo.ScriptureEditor
 						annotation = annotation.SelectSingleNode("annot[last()]");
 						annotation.CreateAttribute("", "id", "", id);
 						annotation.CreateAttribute("", "style", "", a.Style);
-						if (a.ReadStatus == TagIcons.TagReadStatus.Unread)
+						if (a.ReadStatus == ProjectComments.TagIcons.TagReadStatus.Unread)
 							annotation.CreateAttribute("", "status", "", "unread");
 						if (a.Icon != null)
 						{
@@ -179,9 +179,9 @@ namespace Synozo.ScriptureEditor
 			// Mark the locations of the ends of fragments, which are allowed endpoints for annotations.
 			// Fragment boundaries always match annotations.
 			bool[] fragmentBoundaries = new bool[usfm.Length + 1];
-			foreach (TextFragment fragment in fragments)
+			foreach (TextFragment boundaryFragment in fragments)
 			{
-				for (int i = fragment.Offset; i <= fragment.Offset + fragment.Text.Length; i++)
+				for (int i = boundaryFragment.Offset; i <= boundaryFragment.Offset + boundaryFragment.Text.Length; i++)
 					fragmentBoundaries[i] = true;
 			}
 			fragmentBoundaries[0] = true;
@@ -194,10 +194,10 @@ namespace Synozo.ScriptureEditor
 			int annotStartLoc = scrsel.StartPosition;
 			int annotEndLoc = 0;
 			if (Utilities.StringUtils.MatchAndReviseContexts(usfm,
-				annot.ScriptureSelection.ContextBefore,
-				annot.ScriptureSelection.SelectedText,
-				annot.ScriptureSelection.ContextAfter,
-				annot.ScriptureSelection.StartPosition,
+				scrsel.ContextBefore,
+				scrsel.SelectedText,
+				scrsel.ContextAfter,
+				scrsel.StartPosition,
 				fragmentBoundaries, maintainWordBoundaries,
 				ref revisedBefore,
 				ref revisedSelectedText,
@@ -250,7 +250,7 @@ namespace Synozo.ScriptureEditor
 			{
 				node.CreateAttribute("", "icon", "", annot.Icon);
 			}
-			if (annot.ReadStatus == TagIcons.TagReadStatus.Unread)
+			if (annot.ReadStatus == ProjectComments.TagIcons.TagReadStatus.Unread)
 				node.CreateAttribute("", "status", "", "unread");
 			node.InsertAfter("<![CDATA[" + end + "]]>");
 			return id;

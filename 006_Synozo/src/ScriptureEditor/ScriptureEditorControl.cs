@@ -9,7 +9,9 @@ using NetLoc;
 using System.Drawing;
 using System.Diagnostics;
 using Synozo;
+#if SAFEMODE // waits for: SafeMode (SafeModeManager, SafeModeEditAdapter: not in the build yet)
 using Synozo.SafeMode;
+#endif
 using Synozo.FormattedEditor;
 using Synozo.ScriptureEditor.EditHandlers;
 
@@ -149,7 +151,7 @@ namespace Synozo.ScriptureEditor
 			string reason = null;
 			switch (editableState)
 			{
-				case UsfmEditorTextLoader.EditableStates.ProjectReadonly:
+				case UsfmEditorTextLoader.EditableStates.PermissionRefused:
 					// scrText.Editable tells the two cases apart. If the project is editable but
 					// the text is read-only, the block comes from the user's permissions.
 					if (scrText.Editable)
@@ -160,7 +162,7 @@ namespace Synozo.ScriptureEditor
 						reason = Localizer.Str("The project you are viewing is not editable. " + 
                             "It may be a resource text or Project > Project Properties and Settings > Advanced > Editing Enabled may not be ticked.");
 					break;
-				case UsfmEditorTextLoader.EditableStates.ViewReadonly:
+				case UsfmEditorTextLoader.EditableStates.Readonly:
 					reason = string.Format(Localizer.Str("The current view ({0}) is not editable."), Localizer.Default[View.NameLocKey]);
 					break;
                 default:
@@ -1055,9 +1057,11 @@ namespace Synozo.ScriptureEditor
 				AddFootnoteContextMenuItems(e.ContextMenuStrip);
 			}
 
+#if SAFEMODE // waits for: SafeMode (SafeModeManager, SafeModeEditAdapter: not in the build yet)
 			// Pass the context menu through the SafeMode filters
 			SafeModeEditAdapter.StoreRelevantComponents(e.ContextMenuStrip);
 			SafeModeManager.Default.SetupControl(e.ContextMenuStrip);
+#endif
 		}
 
 		void AddFootnoteContextMenuItems(ContextMenuStrip menu)

@@ -19,6 +19,14 @@ namespace Synozo.ScriptureEditor
         private ScriptureView defaultView;
 
         /// <summary>
+        /// The standard views alone.
+        /// </summary>
+        public ScriptureViewSource()
+            : this(true)
+        {
+        }
+
+        /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="includeStandardViews">if true: include the standard set of views with

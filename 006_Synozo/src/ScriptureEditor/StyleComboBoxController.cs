@@ -59,7 +59,7 @@ namespace Synozo.ScriptureEditor
 						// With no text selected the list offers markers to insert; with a
 						// selection it offers formats to apply, including the empty Clear
 						// formatting tag.
-						var modifier = new MarkerItemSource(scriptureEditorControl.ScrStylesheet, selection.SelectedText == "" ? MarkerItemSource.Modes.InsertMany : MarkerItemSource.Modes.ApplyFormat)
+						var modifier = new MarkerItemSource(scriptureEditorControl.ScrStylesheet, selection.SelectedText == "" ? MarkerItemSource.Modes.ParagraphThenCharacter : MarkerItemSource.Modes.CharacterThenParagraph)
 						{
 							IncludeSpecialStyles = false,
 							IncludeNotes = false,

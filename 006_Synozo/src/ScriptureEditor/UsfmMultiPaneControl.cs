@@ -7,6 +7,7 @@ using Synozo.FormattedEditor;
 using Synozo.ProjectComments;
 using Synozo.ScriptureEditor.CallerHighlighting;
 using Synozo.ScriptureEditor.EditHandlers;
+using LinkClickedEventArgs = Synozo.ScriptureEditor.EditHandlers.LinkClickedEventArgs;
 
 namespace Synozo.ScriptureEditor
 {
@@ -157,7 +158,10 @@ namespace Synozo.ScriptureEditor
             // Ignores changes that belong to another project unless that project's annotations are
             // shown for this one. A null ScrTextName always refreshes.
             if (e.ScrTextName != null && e.ScrTextName != scrText.Name
-                && !ConsultantNotesAnnotationSource.AreAnnotationsDisplayedFor(scrText.Name, e.ScrTextName))
+#if PROJECTNOTES // waits for: ConsultantNotesAnnotationSource (project notes, not in the build yet)
+                && !ConsultantNotesAnnotationSource.AreAnnotationsDisplayedFor(scrText.Name, e.ScrTextName)
+#endif
+                )
                 return;
 
             RefreshAnnotations();

@@ -40,8 +40,8 @@ namespace Synozo.ScriptureEditor
 
 		public static UsfmSelection CreateFromPointers(IMarkupPointer start, IMarkupPointer end)
 		{
-			IHTMLElement elem;
-			start.CurrentScope(out elem);
+			IHTMLElement elem = null;
+			start.CurrentScope(ref elem);
 			// Before runs from the start of the body to the selection start, and After runs from
 			// the selection end to the end of the document.
 			return new UsfmSelection(

@@ -107,7 +107,7 @@ namespace Synozo.ScriptureEditor
 
 			// Moving to a different base reference starts a fresh undo history. Reloading the same
 			// reference keeps the caret where it was.
-			SetSource(usfm, referenceChanged ? SetSourceProperties.ClearUndoHistory : SetSourceProperties.RestoreSelection);
+			SetSource(usfm, referenceChanged ? SetSourceProperties.KeepNeither : SetSourceProperties.KeepSelection);
 
 			// Cleared so the next selection change always raises ReferenceChanged, even if it
 			// lands on the same verse as before.
@@ -342,7 +342,7 @@ namespace Synozo.ScriptureEditor
 			get { return Source as string; }
 			set
 			{
-				SetSource(value, SetSourceProperties.None);
+				SetSource(value, SetSourceProperties.KeepSelectionAndUndo);
 			}
 		}
 

@@ -106,6 +106,20 @@ namespace Synozo.ScriptureEditor
         }
 
         /// <summary>
+        /// A converter for a book of a project: its stylesheet, versification, font, language,
+        /// note callers, direction and folders.
+        /// </summary>
+        public ViewUsfmXhtmlConverter(ScriptureView view, ScrText scrText, int bookNum,
+                                      IEnumerable<AnnotationSource> annotationSources)
+            : this(view, annotationSources, scrText.Name, bookNum, scrText.ScrStylesheet(bookNum),
+                  scrText.Versification, scrText.DefaultFont, scrText.DefaultFontFeatureSettings,
+                  scrText.DefaultHtmlLang, scrText.DefaultFontSize, scrText.Directory,
+                  ScrTextCollection.SettingsDirectory, scrText.LanguageEngine.FootnoteCallers,
+                  scrText.LanguageEngine.CrossReferenceCallers, scrText.RightToLeft, scrText.Vertical)
+        {
+        }
+
+        /// <summary>
         /// Convert USFM to XHTML.
         /// </summary>
         /// <param name="usfm"></param>
@@ -215,6 +229,9 @@ namespace Synozo.ScriptureEditor
             while (tagNodes.MoveNext())
             {
                 ScrTag tag = ScrStylesheet.GetTag(tagNodes.Current.GetAttribute("style", ""));
+                // a marker the stylesheet lacks has no tag; the USX already has it "unknown"
+                if (tag == null)
+                    continue;
                 if (!TagValidator.IsParagraphTagValid(usedTags, tag, true))
                     InsertStyleStatus(tagNodes.Current, "invalid");
             }
@@ -258,6 +275,8 @@ namespace Synozo.ScriptureEditor
                 {
                     // Now we have our parent, lets see if it validates for the paragraph check
                     ScrTag tag = ScrStylesheet.GetTag(tagNodes.Current.GetAttribute("style", ""));
+                    if (tag == null)
+                        continue;
                     List<string> tagParents = tag.OccursUnderList;
                     // An empty OccursUnder list means the tag is allowed under any parent.
                     if ((tagParents.Count > 0) && !tagParents.Contains(parent.GetAttribute("style", "")))

@@ -45,7 +45,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
                         // S_OK stops further handling only when the annotation takes the click.
                         // Otherwise S_FALSE lets other handlers see the event.
                         if (annot.Click(e.Button, isIcon, this.editorControl.HtmlEditor.Control, new Point(e.ClientX, e.ClientY)))
-                            return EvtIDs.S_OK;
+                            return HRESULT.S_OK;
                     }
                 }
             }
@@ -70,7 +70,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
                 }
             }
 
-            return EvtIDs.S_FALSE;
+            return HRESULT.S_FALSE;
         }
 
         /// <summary>

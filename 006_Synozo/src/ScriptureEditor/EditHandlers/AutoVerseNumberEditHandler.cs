@@ -23,16 +23,16 @@ namespace Synozo.ScriptureEditor.EditHandlers
 		{
 			// Only a space typed with nothing selected can finish a verse number.
 			if (e.EventType != "keypress" || e.keyCode != ' ')
-				return HandlerConstants.S_FALSE;
+				return HRESULT.S_FALSE;
 
 			IHTMLTxtRange range = HtmlUtilities.GetSelection(editorControl.HtmlEditor.HtmlDocument2);
 			if (range == null || range.text != null)
-				return HandlerConstants.S_FALSE;
+				return HRESULT.S_FALSE;
 
 			// Up to ten characters before the caret are enough to hold the number.
 			range.moveStart("character", -10);
 			if (range.text == null)
-				return HandlerConstants.S_FALSE;
+				return HRESULT.S_FALSE;
 			string usfm = UsfmHtmlUtilities.GetUsfmAfter(HtmlUtilities.GetStartPointer(range),
 				HtmlUtilities.GetEndPointer(range));
 
@@ -40,17 +40,17 @@ namespace Synozo.ScriptureEditor.EditHandlers
 			// after "\v ", a period or another digit.
 			Match mVerse = Regex.Match(usfm, @"(?<!(\\v |\.|\d))\d+[a-z]*([\-,]\d+[a-z]*)*$");
 			if (!mVerse.Success)
-				return HandlerConstants.S_FALSE;
+				return HRESULT.S_FALSE;
 			Match mFirstVerse = Regex.Match(mVerse.Value, @"^\d+");
 			if (!mFirstVerse.Success)
-				return HandlerConstants.S_FALSE;
+				return HRESULT.S_FALSE;
 			int versenum = int.Parse(mFirstVerse.Value);
 			VerseRef testRef = context.Reference.Clone();
 			if (versenum > testRef.Versification.LastVerse(testRef.BookNum, testRef.ChapterNum))
-				return HandlerConstants.S_FALSE;
+				return HRESULT.S_FALSE;
 
 			if (mVerse.Value.Contains("000"))
-				return HandlerConstants.S_FALSE;
+				return HRESULT.S_FALSE;
 
 			testRef.Verse = mVerse.Value;
 			ScrParserState state = new ScrParserState(context.ScrStylesheet, context.BaseReference);
@@ -60,30 +60,30 @@ namespace Synozo.ScriptureEditor.EditHandlers
 			{
 				state.UpdateState(toks, i);
 				if (state.VerseRef.Equals(testRef))
-					return HandlerConstants.S_FALSE;
+					return HRESULT.S_FALSE;
 			}
 
 			// Reformatting replaces the selection, so it is fetched again and checked against the
 			// matched number before "\v " goes in front of it.
 			range = HtmlUtilities.GetSelection(editorControl.HtmlEditor.HtmlDocument2);
 			if (range == null || range.text != null)
-				return HandlerConstants.S_FALSE;
+				return HRESULT.S_FALSE;
 			IHTMLTxtRange newText = range.duplicate();
 			newText.text = " ";
 			context.ReformatNow();
 			range = HtmlUtilities.GetSelection(editorControl.HtmlEditor.HtmlDocument2);
 			if (range == null || range.text != null)
-				return HandlerConstants.S_FALSE;
+				return HRESULT.S_FALSE;
 			range.move("character", -1);
 			range.moveStart("character", -mVerse.Length);
 			if (mVerse.Value != range.text)
-				return HandlerConstants.S_FALSE;
+				return HRESULT.S_FALSE;
 			newText = range.duplicate();
 			newText.collapse(true);
 			newText.text = @"\v ";
 			context.ReformatNow();
 			// The space was inserted by this handler, so the keypress is reported as handled.
-			return HandlerConstants.S_OK;
+			return HRESULT.S_OK;
 		}
 	}
 }

@@ -61,7 +61,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
 			{
 				IHTMLSelectionObject selection1 = htmlEditor.HtmlDocument2.GetSelection();
 				if (!(selection1 is IHTMLTxtRange))
-					return HandlerConstants.S_FALSE; // nothing selected - bail out
+					return HRESULT.S_FALSE; // nothing selected - bail out
 
 				IHTMLTxtRange range = (IHTMLTxtRange)selection1.createRange();
 				range.collapse(true);
@@ -74,11 +74,11 @@ namespace Synozo.ScriptureEditor.EditHandlers
 
 					InsertFigure();
 
-					return HandlerConstants.S_OK;
+					return HRESULT.S_OK;
 				}
 			}
 
-			return HandlerConstants.S_FALSE;
+			return HRESULT.S_FALSE;
 		}
 
 		private void InsertFigure()

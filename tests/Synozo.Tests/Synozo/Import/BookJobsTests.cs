@@ -25,6 +25,7 @@ namespace Synozo.Tests.Synozo.Import
 		public void MenuOffersTheJobsOnceAProjectIsOpen()
 		{
 			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
+			Program.CopyMissingDataFiles(folder.Path);
 			folder.Initialize();
 			using (MainForm main = new MainForm())
 			{

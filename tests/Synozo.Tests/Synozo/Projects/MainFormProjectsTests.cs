@@ -23,6 +23,7 @@ namespace Synozo.Tests.Synozo.Projects
 		{
 			folder.WriteProject("ABC", "", "MAT", ProjectsFolder.Matthew);
 			folder.WriteProject("XYZ", "");
+			Program.CopyMissingDataFiles(folder.Path);
 			folder.Initialize();
 			using (MainForm form = new MainForm())
 			{
@@ -33,8 +34,8 @@ namespace Synozo.Tests.Synozo.Projects
 				projectMenu.DropDownItems[0].PerformClick();
 
 				Assert.Equal("ABC", form.Project.Name);
-				string shown = form.Controls["projectView"].Text;
-				Assert.Contains("Books: MAT", shown);
+				Assert.Same(form.Project, form.Editor.ScriptureText);
+				string shown = form.Editor.UsfmPane.Usfm;
 				Assert.Contains("\\v 2 One b.", shown);
 				Assert.DoesNotContain("Two a.", shown);
 			}

@@ -1,0 +1,5 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- The reverse of the StandardNotes view: the same as the Standard view's. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+	<xsl:import href="view:Standard-Reverse.xslt"/>
+</xsl:stylesheet>
