@@ -53,6 +53,7 @@ namespace Synozo
 			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools") { Name = "toolsMenu" };
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Debug Console", null, (s, e) => new Utilities.DebugConsole().Show(this)) { Name = "debugConsoleMenuItem" });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&HTML Test Tool", null, (s, e) => new quavitra.Tools.HtmlTestTool().Show(this)) { Name = "htmlTestToolMenuItem" });
+			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Compare Texts...", null, (s, e) => CompareTextsForm.Open(this, project, editor)) { Name = "compareTextsMenuItem" });
 			menu.Items.Add(toolsMenu);
 			MainMenuStrip = menu;
 			toolStrip.Items.AddRange(new ToolStripItem[] { verseControl, styleBox });

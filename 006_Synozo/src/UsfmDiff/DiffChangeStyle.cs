@@ -12,7 +12,7 @@ namespace Synozo.UsfmDiff
         /// <summary>
         /// Marks changes by color; the other two use underline with strike-through or superscript.
         /// </summary>
-        RedGreen,
+        OneColorBackground,
         UnderlineStrikeThrough,
         Underlinesuperscript
     }

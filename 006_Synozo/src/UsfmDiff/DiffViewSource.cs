@@ -1,9 +1,19 @@
+using System.Collections.Generic;
 using Synozo.ScriptureEditor;
 
 namespace Synozo.UsfmDiff
 {
     public class DiffViewSource : ScriptureViewSource
     {
+        /// <summary>
+        /// The standard views, and the transform that marks the changes over them
+        /// (Synozo.DiffViews.Diff.xslt).
+        /// </summary>
+        public DiffViewSource()
+            : base(true, new List<string> { "Synozo.DiffViews." }, new List<string>())
+        {
+        }
+
         /// <summary>
         /// Gets view by name, and optional parameters
         /// </summary>
@@ -32,12 +42,17 @@ namespace Synozo.UsfmDiff
                     .diffremove { color: #C00000; text-decoration: none; vertical-align: text-top; font-size: 0.66em; }";
             }
 
+            // The diff transform imports the base view's forward transform and marks the changes.
+            string xsltForward = LoadFile("Diff.xslt").Replace("view:BaseView.xslt", "view:" + scriptureView.Name + ".xslt");
+
             // Rebuild the view using the new settings from above and the base view's settings.
             scriptureView = new ScriptureView(scriptureView.Name,
-                scriptureView.XsltForward,
+                xsltForward,
                 scriptureView.XsltReverse,
                 scriptureView.Css + diffStyles,
                 scriptureView.Settings);
+            scriptureView.XmlResolver = new ScriptureViewXmlResolver(this);
+            scriptureView.ViewSource = this;
 
             return scriptureView;
         }

@@ -48,6 +48,22 @@ namespace Synozo.UsfmDiff
 		    xslParams["UnchangedChapterPost"] = Localizer.Str(" unchanged");
 		}
 
+		/// <summary>
+		/// A converter for a book of a project (as ViewUsfmXhtmlConverter's), with its own USFM-to-USX
+		/// conversion.
+		/// </summary>
+		public DiffViewUsfmXhtmlConverter(ScriptureView view, ScrText scrText, int bookNum,
+			IEnumerable<AnnotationSource> annotationSources,
+			Func<string, XmlDocument> usfmToUsxDocument, bool forceNonReversible)
+			: this(view, annotationSources, scrText.Name, bookNum, scrText.ScrStylesheet(bookNum),
+				scrText.Versification, scrText.DefaultFont, scrText.DefaultFontFeatureSettings,
+				scrText.DefaultHtmlLang, scrText.DefaultFontSize, scrText.Directory,
+				ScrTextCollection.SettingsDirectory, scrText.LanguageEngine.FootnoteCallers,
+				scrText.LanguageEngine.CrossReferenceCallers, scrText.RightToLeft, scrText.Vertical,
+				usfmToUsxDocument, forceNonReversible)
+		{
+		}
+
 		public override bool Reversible
 		{
 		    // Forcing can only switch reversibility off; it never makes a non-reversible base

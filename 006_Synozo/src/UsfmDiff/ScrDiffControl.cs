@@ -84,7 +84,7 @@ namespace Synozo.UsfmDiff
 
             // If the text is not currently editable, the menu keeps only the items other listeners
             // added.
-            if (textLoader.UpdateEditableState() != UsfmEditorTextLoader.EditableState.Editable)
+            if (textLoader.UpdateEditableState() != UsfmEditorTextLoader.EditableStates.Editable)
                 return;
 
             ToolStripMenuItem miUndo = new ToolStripMenuItem(Localizer.Str("Undo Last Change"));
@@ -182,8 +182,7 @@ namespace Synozo.UsfmDiff
             bool byChapter, bool twoPane, bool hideRemovedText, ScriptureView view)
         {
             this.scrText = scrText;
-            // This class reads old text through the ScrDiffIGetText wrapper. The editor below
-            // receives the oldGetText argument as it was passed in.
+            // The old text is read through the ScrDiffIGetText wrapper, here and by the editor below.
             this.oldGetText = new ScrDiffIGetText(oldGetText);
             this.newGetText = newGetText;
             this.newPutText = newPutText;
@@ -197,7 +196,7 @@ namespace Synozo.UsfmDiff
             if (diffLoadableUsfmEditor != null)
                 diffLoadableUsfmEditor.Dispose();
 
-            diffLoadableUsfmEditor = new DiffLoadableUsfmEditor(scrText, view, oldGetText, uiUsfmPane1,
+            diffLoadableUsfmEditor = new DiffLoadableUsfmEditor(scrText, view, this.oldGetText, uiUsfmPane1,
                 twoPane ? uiUsfmPane2 : null);
             diffLoadableUsfmEditor.ByChapter = byChapter;
             diffLoadableUsfmEditor.HideUnchangedPara = hideUnchangedPara;
@@ -211,7 +210,7 @@ namespace Synozo.UsfmDiff
             textLoader = new UsfmEditorTextLoader(diffLoadableUsfmEditor, newGetText, 
                 view.XsltReverse == null ? null : newPutText, 
                 scrText.Versification, 
-                true,
+                view.Settings.DoMapping,
                 SaveRequested
                 );      
           
@@ -437,7 +436,7 @@ namespace Synozo.UsfmDiff
 
                 // A marker is only taken if text follows it. Trailing markers with no text after
                 // them are skipped, because there would be nowhere to place the caret.
-                if (node.nodeValue != null && node.nodeValue.ToString().StartsWith("diffid:") && seenText)
+                if (node.nodeType == 8 /* comment*/ && node.nodeValue != null && node.nodeValue.ToString().StartsWith("diffid:") && seenText)
                 {
                     foreach (IHTMLDOMNode n2 in HtmlUtilities.ForwardDOM(node, false))
                     {
@@ -788,7 +787,7 @@ namespace Synozo.UsfmDiff
             {
                 // The document source is written out as UTF-16, with the editor's document
                 // encoding set first.
-                uiUsfmPane1.HtmlEditor.DocumentEncoding = EncodingType.ftOEM;
+                uiUsfmPane1.HtmlEditor.DocumentEncoding = EncodingType.Unicode;
                 StreamWriter writer = new StreamWriter(path, false, Encoding.Unicode);
                 writer.WriteLine(uiUsfmPane1.HtmlEditor.GetDocumentSource());
                 writer.Close();
@@ -938,7 +937,7 @@ namespace Synozo.UsfmDiff
         private void UndoDiffChange(params string[] diffIds)
         {
 
-            if (textLoader.UpdateEditableState() != UsfmEditorTextLoader.EditableState.Editable)
+            if (textLoader.UpdateEditableState() != UsfmEditorTextLoader.EditableStates.Editable)
                 return;
 
             // When pane 1 is editable, the change is undone in place in its DOM. The changes are
@@ -1096,7 +1095,6 @@ namespace Synozo.UsfmDiff
             this.uiUsfmPane1.Location = new System.Drawing.Point(0, 0);
             this.uiUsfmPane1.Margin = new System.Windows.Forms.Padding(2);
             this.uiUsfmPane1.Name = "uiUsfmPane1";
-            this.uiUsfmPane1.Reference = null;
             this.uiUsfmPane1.Size = new System.Drawing.Size(453, 349);
             this.uiUsfmPane1.TabIndex = 0;
             // 
@@ -1110,7 +1108,6 @@ namespace Synozo.UsfmDiff
             this.uiUsfmPane2.Location = new System.Drawing.Point(0, 0);
             this.uiUsfmPane2.Margin = new System.Windows.Forms.Padding(2);
             this.uiUsfmPane2.Name = "uiUsfmPane2";
-            this.uiUsfmPane2.Reference = null;
             this.uiUsfmPane2.Size = new System.Drawing.Size(92, 96);
             this.uiUsfmPane2.TabIndex = 0;
             // 
