@@ -1095,6 +1095,7 @@ namespace Synozo.UsfmDiff
             this.uiUsfmPane1.Location = new System.Drawing.Point(0, 0);
             this.uiUsfmPane1.Margin = new System.Windows.Forms.Padding(2);
             this.uiUsfmPane1.Name = "uiUsfmPane1";
+            this.uiUsfmPane1.Reference = null;
             this.uiUsfmPane1.Size = new System.Drawing.Size(453, 349);
             this.uiUsfmPane1.TabIndex = 0;
             // 
@@ -1108,6 +1109,7 @@ namespace Synozo.UsfmDiff
             this.uiUsfmPane2.Location = new System.Drawing.Point(0, 0);
             this.uiUsfmPane2.Margin = new System.Windows.Forms.Padding(2);
             this.uiUsfmPane2.Name = "uiUsfmPane2";
+            this.uiUsfmPane2.Reference = null;
             this.uiUsfmPane2.Size = new System.Drawing.Size(92, 96);
             this.uiUsfmPane2.TabIndex = 0;
             // 
