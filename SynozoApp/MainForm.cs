@@ -59,6 +59,7 @@ namespace Synozo
 			StyleComboBoxController.Setup(styleBox, editor);
 			verseControl.VerseControl.VerseRefChanged += (s, e) => editor.Reference = verseControl.VerseControl.VerseRef;
 			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
+			editor.LinkClicked += (s, e) => FollowLink(e.ScrText, e.VerseRef);
 			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave();
 			Controls.Add(editor);
 			Controls.Add(toolStrip);
@@ -105,6 +106,18 @@ namespace Synozo
 			verseControl.VerseControl.VerseRef = start;
 			editor.LoadText(scrText, scrText, scrText, viewSource.GetViewByName("Standard"), start, true);
 			editor.Visible = true;
+		}
+
+		/// <summary>
+		/// A "link:prj:" link clicked in the editor: opens the project it names (if another) and
+		/// goes to its reference (if any).
+		/// </summary>
+		private void FollowLink(ScrText scrText, VerseRef verseRef)
+		{
+			if (scrText != null && scrText != project)
+				OpenProject(scrText);
+			if (verseRef != null && project != null && (scrText == null || scrText == project))
+				editor.Reference = verseRef;
 		}
 
 		/// <summary>

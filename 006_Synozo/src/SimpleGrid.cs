@@ -75,7 +75,7 @@ namespace Synozo
 		{
 			get
 			{
-				return dataTable.DataSource as IContainer;
+				return dataTable.DataSource;
 			}
 			set
 			{

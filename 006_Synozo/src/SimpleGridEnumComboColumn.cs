@@ -103,7 +103,7 @@ namespace Synozo
 
 			using (Graphics g = this.DataGridView.CreateGraphics())
 			{
-				foreach (Object item in Items)
+				foreach (Object item in (System.Collections.IEnumerable)DataSource)
 				{
 					// Measured with the header font, not the cell font.
 					SizeF textSize = g.MeasureString(item.ToString(), HeaderCell.InheritedStyle.Font);

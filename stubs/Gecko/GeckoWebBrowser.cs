@@ -430,6 +430,14 @@ namespace Gecko
 			e.Handled = true;
 		}
 
+		/// <summary>When the browser gets the focus, so does the element of its page that had it (as in Gecko).</summary>
+		protected override void OnGotFocus(EventArgs e)
+		{
+			base.OnGotFocus(e);
+			if (m_focusedElement != null)
+				OnDomFocus(new GeckoDomEventArgs("focus", m_focusedElement));
+		}
+
 		/// <summary>With no layout a click can't be placed in the text: it puts the caret at the end of the page.</summary>
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
@@ -567,8 +575,11 @@ namespace Gecko
 			OnDomMouseDown(down);
 			if (!down.DefaultPrevented && button == GeckoMouseButton.Left)
 			{
-				m_window.Selection.Collapse(node, offset, GeckoSelection.MouseDownReason);
+				// as in Gecko, the browser and the element have the focus before the caret moves
+				if (CanFocus && !Focused)
+					Focus();
 				FocusElement(EditingHost(node) ?? m_document.Body);
+				m_window.Selection.Collapse(node, offset, GeckoSelection.MouseDownReason);
 			}
 			// The context menu event comes with the button press on Linux (GTK), after the release elsewhere.
 			if (button == GeckoMouseButton.Right && Xpcom.IsLinux)
@@ -709,7 +720,7 @@ namespace Gecko
 			var textNode = container as IText;
 			if (textNode != null)
 			{
-				textNode.Insert(offset, text);
+				GeckoRange.InsertText(m_document.Document, textNode, offset, text);
 				m_window.Selection.Collapse(GeckoNode.Create(textNode), offset + text.Length, reason);
 			}
 			else

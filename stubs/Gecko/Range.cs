@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using AngleSharp.Dom;
 
@@ -14,10 +15,38 @@ namespace Gecko
 		readonly GeckoDocument m_document;
 		readonly IRange m_range;
 
+		/// <summary>The live ranges made over each page (see InsertText).</summary>
+		static readonly ConditionalWeakTable<IDocument, List<WeakReference<IRange>>> s_liveRanges =
+			new ConditionalWeakTable<IDocument, List<WeakReference<IRange>>>();
+
 		internal GeckoRange(GeckoDocument document, IRange range)
 		{
 			m_document = document;
 			m_range = range;
+			List<WeakReference<IRange>> ranges = s_liveRanges.GetOrCreateValue(document.Document);
+			ranges.RemoveAll(r => { IRange alive; return !r.TryGetTarget(out alive); });
+			ranges.Add(new WeakReference<IRange>(range));
+		}
+
+		/// <summary>
+		/// Puts text into a text node at offset, the live ranges that start after that place keeping
+		/// their places in the text, as in Gecko. (AngleSharp moves such a range's start past the text
+		/// and then its end once more, beyond the end of a collapsed one.)
+		/// </summary>
+		internal static void InsertText(IDocument document, IText textNode, int offset, string text)
+		{
+			var moved = new List<KeyValuePair<IRange, int>>();
+			foreach (WeakReference<IRange> reference in s_liveRanges.GetOrCreateValue(document))
+			{
+				IRange range;
+				if (reference.TryGetTarget(out range) && range.Head == textNode && range.Start > offset)
+					moved.Add(new KeyValuePair<IRange, int>(range, range.Start));
+			}
+			foreach (var pair in moved)
+				pair.Key.StartWith(textNode, offset);
+			textNode.Insert(offset, text);
+			foreach (var pair in moved)
+				pair.Key.StartWith(textNode, pair.Value + text.Length);
 		}
 
 		/// <summary>The AngleSharp range behind this one.</summary>

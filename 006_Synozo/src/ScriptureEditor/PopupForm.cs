@@ -21,8 +21,8 @@ namespace Synozo.ScriptureEditor
         public static void Display(Control control, Control parent, int x, int y, EventHandler formClosed)
         {
             // Calculate screen position
-            int dx = parent.PointToScreen(parent.Location).X + x;
-            int dy = parent.PointToScreen(parent.Location).Y + y;
+            int dx = parent.PointToScreen(Point.Empty).X + x;
+            int dy = parent.PointToScreen(Point.Empty).Y + y;
 
             // Display popup form
             PopupForm f = new PopupForm(control);

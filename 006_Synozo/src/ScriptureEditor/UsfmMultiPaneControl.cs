@@ -233,6 +233,8 @@ namespace Synozo.ScriptureEditor
                 paneControl.CreateContextMenu += (o, args) => CreateContextMenu(o, args);
                 paneControl.SetupStarted += paneControl_SetupStarted;
                 paneControl.LinkClicked += (s, e) => LinkClicked(s, e);
+                paneControl.KeyboardZoomEnabled = keyboardZoomEnabled;
+                paneControl.EnableDragAndDrop = enableDragAndDrop;
             }
         }
 
@@ -482,6 +484,8 @@ namespace Synozo.ScriptureEditor
                 // view. All converters share the same annotationSources list.
                 var paneViewConverter = new ViewUsfmXhtmlConverter(paneViews[paneIndex], scrText, baseVerseRef.BookNum, annotationSources);
                 panes[paneIndex].LoadUsfm(scrText, paneViews[paneIndex], paneViewConverter, paneViewConverter.ScrStylesheet, baseVerseRef, usfm);
+                // a pane's marker list handler exists once it has loaded
+                panes[paneIndex].UseMarkerPopup = useMarkerPopup;
             }
             // Editable is still false here. Panes become editable only through a later Editable
             // assignment or when a pane's setup reapplies the flag.

@@ -60,10 +60,10 @@ namespace Synozo.ScriptureEditor.EditHandlers
 			if (e.EventType == "keypress" && e.keyCode == ' ')
 			{
 				IHTMLSelectionObject selection1 = htmlEditor.HtmlDocument2.GetSelection();
-				if (!(selection1 is IHTMLTxtRange))
+				IHTMLTxtRange range = selection1 == null ? null : selection1.createRange() as IHTMLTxtRange;
+				if (range == null)
 					return HRESULT.S_FALSE; // nothing selected - bail out
 
-				IHTMLTxtRange range = (IHTMLTxtRange)selection1.createRange();
 				range.collapse(true);
 				// Backs up exactly the four characters of the figure marker.
 				range.moveStart("character", -4);
