@@ -33,8 +33,14 @@ namespace Utilities.Winforms
 			// Open a connection with the X Server, using the DISPLAY environment variable to figure out which one to use.
 			_display =  NativeX11Methods.XOpenDisplay(IntPtr.Zero);
 
-			// We need to close the X server connection we've opened
-			Application.ApplicationExit += (sender, e) => NativeX11Methods.XCloseDisplay(_display);
+			// We need to close the X server connection we've opened. ApplicationExit comes at the
+			// end of every Application.Run, so PortableModifierKeys opens it again when needed.
+			Application.ApplicationExit += (sender, e) =>
+			{
+				if (_display != IntPtr.Zero)
+					NativeX11Methods.XCloseDisplay(_display);
+				_display = IntPtr.Zero;
+			};
 
 			// Get the keycodes for the modifier keys
 			_leftShiftKeyCode = NativeX11Methods.XKeysymToKeycode(_display, 0xFFE1); // XK_Shift_L : MetaModifier.Shift
@@ -74,6 +80,8 @@ namespace Utilities.Winforms
 				// The key state is read from the X server at the moment of the call, not taken
 				// from the current event.
 				byte[] keys_return = new byte[32];
+				if (_display == IntPtr.Zero)
+					_display = NativeX11Methods.XOpenDisplay(IntPtr.Zero);
 				NativeX11Methods.XQueryKeyMap(_display, keys_return);
 
 				// Either the left or the right key sets the flag.
