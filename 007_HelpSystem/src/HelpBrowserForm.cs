@@ -266,13 +266,14 @@ namespace HelpSystem
 				// and the [1] index needs a '/' to be present.
 				var linkId = e.Target.Substring(5).Split('/')[0];
 				var parentId = e.Target.Substring(5).Split('/')[1];
-				var parentItem = helpManager.FindHelpItemByLink(parentId, helpManager.Language);
+				var parentItem = helpManager.FindHelpItemByLink(parentId, helpManager.Language, true);
+				// The topic holding the link is recorded as a history entry, as a search link does.
+				initialSelectionHelpId = parentItem.Id;
 				SaveState();
 				// Get the help to display by finding it with the linkId passed with the
 				// link. The linkId may be a translation so use the FindHelpItemByLink method
 				// so that we will find the translation in the current language.
-				initialSelectionHelpId = helpManager.FindHelpItemByLink(linkId, helpManager.Language).Id;
-				initialSelectionHelpId = parentItem.Id;
+				initialSelectionHelpId = helpManager.FindHelpItemByLink(linkId, helpManager.Language, true).Id;
 				if (uiSearch.Text != "")
 				{
 					// Setting the text to empty fires TextChanged, which restarts the search
@@ -294,7 +295,7 @@ namespace HelpSystem
 				var search = Uri.UnescapeDataString(e.Target.Substring(7).Split('/')[1]);
 				// The linked topic is recorded as a history entry before switching to the search.
 				// The text assignment below starts the timer, which then runs the search.
-				initialSelectionHelpId = helpManager.FindHelpItemByLink(linkId, helpManager.Language).Id;
+				initialSelectionHelpId = helpManager.FindHelpItemByLink(linkId, helpManager.Language, true).Id;
 				SaveState();
 				initialSelectionHelpId = "";
 				uiSearch.Text = search;
@@ -819,11 +820,11 @@ namespace HelpSystem
 					EmitRow(sb, hir, tempRow);
 			}
 
-			foreach (HelpDataSet.HelpItemsRow hir in helpManager.DataSet.HelpItems.Rows)
+			foreach (HelpDataSet.HelpItemsRow hir in ds.HelpItems.Rows)
 			{
 				if (hir.Language != helpManager.Language)
 					continue;
-				var tempRow = ds.HelpItems.FindById(hir.Id);
+				var tempRow = helpManager.DataSet.HelpItems.FindById(hir.Id);
 				if (tempRow == null)
 				{
 					var row = helpManager.DataSet.HelpItems.Select(string.Format("Question='{0}' AND Language='{1}'", hir.Question.Replace("'", "''"), hir.Language), "", DataViewRowState.CurrentRows);

@@ -1,5 +1,4 @@
 using Adaptor;
-using baseviews;
 using HelpSystem.Properties;
 using NetLoc;
 using quavitra;
@@ -14,7 +13,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Xsl;
 using Utilities;
-using Utilities.WinForms;
+using Utilities.Winforms;
 
 namespace HelpSystem
 {

@@ -537,9 +537,9 @@ namespace HelpSystem
 			if (!hasSpecialTag && searchString.IndexOf(searchTag, StringComparison.OrdinalIgnoreCase) >= 0)
 				return 0;
 
-			// This point is reached only when the search contains the tag, so it is at least as
-			// long as the tag. An item matches outright when nothing but the bare tag was typed.
-			if (hasSpecialTag && searchString.Substring(searchTag.Length).Trim().Length == 0)
+			// This point is reached with a tagged item only when the search contains the tag. The
+			// item matches outright when nothing but the bare tag was typed.
+			if (hasSpecialTag && searchString.Remove(searchString.IndexOf(searchTag, StringComparison.OrdinalIgnoreCase), searchTag.Length).Trim().Length == 0)
 			{
 				// For easier debugging, so you can see what items are in the "guide:", "tech", or "draft" tagged help items.
 				return 1;
