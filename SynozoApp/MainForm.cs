@@ -39,6 +39,10 @@ namespace Synozo
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Debug Console", null, (s, e) => new Utilities.DebugConsole().Show(this)) { Name = "debugConsoleMenuItem" });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&HTML Test Tool", null, (s, e) => new quavitra.Tools.HtmlTestTool().Show(this)) { Name = "htmlTestToolMenuItem" });
 			menu.Items.Add(toolsMenu);
+			ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help") { Name = "helpMenu" };
+			helpMenu.DropDownItems.Add(new ToolStripMenuItem("Help &Topics", null, (s, e) => HelpSystem.HelpBrowserForm.ShowHelp(this, "", "")) { Name = "helpTopicsMenuItem" });
+			menu.Items.Add(helpMenu);
+			menu.Items.Add(new ToolStripControlHost(new HelpSystem.HelpLauncherControl { Name = "helpLauncher" }) { Name = "helpLauncherHost", Alignment = ToolStripItemAlignment.Right });
 			MainMenuStrip = menu;
 			Controls.Add(projectView);
 			Controls.Add(menu);

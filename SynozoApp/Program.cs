@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using HelpSystem;
+using NetLoc;
 
 namespace Synozo
 {
@@ -18,6 +20,11 @@ namespace Synozo
 			Directory.CreateDirectory(projectsFolder);
 			CopyMissingDataFiles(projectsFolder);
 			ScrTextCollection.Initialize(projectsFolder);
+			HelpManager.Default = new HelpManager("Synozo", Path.Combine(projectsFolder, "SynozoHelp.xml"), InternetDisabler.Active)
+			{
+				Language = Localizer.Default.LanguageId, User = SynozoUser.UserName
+			};
+			UsageTracker.Default = new UsageTracker("Synozo", Localizer.Default, HelpManager.Default, Path.Combine(projectsFolder, "UsageData.xml"));
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			Application.Run(new MainForm());
