@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
+using HelpSystem;
 using NetLoc;
 
 namespace Synozo
@@ -34,6 +35,11 @@ namespace Synozo
 			CopyMissingDataFiles(projectsFolder);
 			ScrTextCollection.Initialize(projectsFolder);
 			Localizer.Default.LanguageId = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+			HelpManager.Default = new HelpManager("Synozo", Path.Combine(projectsFolder, "SynozoHelp.xml"), InternetDisabler.Active)
+			{
+				Language = Localizer.Default.LanguageId, User = SynozoUser.UserName
+			};
+			UsageTracker.Default = new UsageTracker("Synozo", Localizer.Default, HelpManager.Default, Path.Combine(projectsFolder, "UsageData.xml"));
 		}
 
 		/// <summary>
