@@ -362,10 +362,11 @@ namespace Utilities
                     }
                 }
             }
-            catch (System.IO.InvalidDataException)
+            catch (Exception e) when (e is InvalidDataException || e is IOException)
             {
-                // GZipStream raises InvalidDataException for data not in gzip format. The file is
-                // then read as plain XML, so files written by SetXml(t, path) load here too.
+                // GZipStream raises InvalidDataException (under Mono IOException) for data not in
+                // gzip format. The file is then read as plain XML, so files written by
+                // SetXml(t, path) load here too.
                 return GetXml<T>(path);
             }
         }

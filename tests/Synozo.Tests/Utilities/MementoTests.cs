@@ -1,3 +1,4 @@
+using System.IO;
 using Utilities;
 using Xunit;
 
@@ -26,6 +27,27 @@ namespace Synozo.Tests.Utilities
 			finally
 			{
 				Memento.Set<WindowState>(typeof(MementoTests), "grid", null);
+			}
+		}
+
+		[Fact]
+		public void PlainXmlFileIsReadByTheGZipReader()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				string path = Path.Combine(folder, "state.xml");
+				Memento.SetXml(new WindowState { Width = 800, Folder = "notes" }, path);
+
+				WindowState read = Memento.GetGZipXml<WindowState>(path);
+
+				Assert.Equal(800, read.Width);
+				Assert.Equal("notes", read.Folder);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
 			}
 		}
 	}
