@@ -411,11 +411,8 @@ public static partial class StringUtils {
 	/// <returns></returns>
 	public static string UnescapeText(string text)
 	{
-		string unescaped = text;
-		unescaped = unescaped.Replace("\\n", "\n");
-		unescaped = unescaped.Replace("\\r", "\r");
-		unescaped = unescaped.Replace("\\\\", "\\");
-		return unescaped;
+		// One pass from the left, so an escaped backslash followed by n or r stays as it was.
+		return Regex.Replace(text, @"\\([\\nr])", m => m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value == "r" ? "\r" : "\\");
 	}
 
 	/// <summary>
