@@ -529,9 +529,8 @@ namespace Utilities
                     // A shin as the last character, or followed by anything other than a sin dot,
                     // shin dot or dagesh, gives "#". The dot that decides the letter is consumed
                     // by advancing i, so it is not converted again.
-                    if (i == Strings.Len(tCodeForm))
-                        tChar = "#";
-                    else if (Strings.Mid(tCodeForm, i + 1, 1) == Strings.ChrW(1474).ToString())
+                    tChar = "#";
+                    if (Strings.Mid(tCodeForm, i + 1, 1) == Strings.ChrW(1474).ToString())
                     {
                         tChar = "&";
                         i++;
@@ -545,8 +544,8 @@ namespace Utilities
                     {
                         // With a dagesh between shin and dot, both marks are consumed together; a
                         // shin plus dagesh at the very end becomes "#". A dagesh followed by
-                        // something other than a dot leaves tChar as the Hebrew shin itself, and
-                        // the dagesh is then handled on the next pass.
+                        // something other than a dot also gives "#", and the dagesh is then
+                        // handled on the next pass.
                         if (i == Strings.Len(tCodeForm) - 1)
                         {
                             tChar = "#";

@@ -36,7 +36,7 @@ namespace Utilities
             scripts.Add(new TTFScriptRange("guru", "ltr", "", '\u0A00', '\u0A7F'));
             scripts.Add(new TTFScriptRange("jamo", "ltr", "ko", '\u1100', '\u11FF'));
             scripts.Add(new TTFScriptRange("hang", "ltr", "ko", '\uAC00', '\uD7AF'));
-            scripts.Add(new TTFScriptRange("hebr", "rtl", "he", '\u0590', '֟'));
+            scripts.Add(new TTFScriptRange("hebr", "rtl", "he", '\u0590', '\u05FF'));
             scripts.Add(new TTFScriptRange("kana", "ltr", "ja", '\u3040', '\u309F'));
             scripts.Add(new TTFScriptRange("knda", "ltr", "kn", '\u0C80', '\u0CFF'));
             // A second "kana" entry covers katakana; hiragana has its own entry above, so both
