@@ -609,17 +609,15 @@ namespace Gecko
 			GeckoHtmlElement target = KeyTarget();
 			var down = new GeckoDomKeyEventArgs("keydown", target, keyCode, 0, ctrl, alt, shift);
 			OnDomKeyDown(down);
-			bool done = false;
-			if (!down.DefaultPrevented)
-			{
-				var press = new GeckoDomKeyEventArgs("keypress", target, keyChar != '\0' ? 0 : keyCode, keyChar, ctrl, alt, shift);
-				OnDomKeyPress(press);
-				if (!press.DefaultPrevented)
-				{
-					DefaultKeyAction((Keys)keyCode, keyChar, ctrl, alt);
-					done = true;
-				}
-			}
+			// As in the engine, a keydown a handler marked Handled has its default prevented, and the
+			// keypress still follows a prevented keydown, with its default already prevented.
+			var press = new GeckoDomKeyEventArgs("keypress", target, keyChar != '\0' ? 0 : keyCode, keyChar, ctrl, alt, shift);
+			if (down.DefaultPrevented || down.Handled)
+				press.PreventDefault();
+			OnDomKeyPress(press);
+			bool done = !press.DefaultPrevented;
+			if (done)
+				DefaultKeyAction((Keys)keyCode, keyChar, ctrl, alt);
 			OnDomKeyUp(new GeckoDomKeyEventArgs("keyup", target, keyCode, 0, ctrl, alt, shift));
 			Invalidate();
 			return done;

@@ -34,7 +34,7 @@ namespace Utilities
 		}
 
 		/// <summary>Fills 32 bytes with one bit per keycode, set while that key is down.</summary>
-		[DllImport(libX11)]
+		[DllImport(libX11, EntryPoint = "XQueryKeymap")]
 		public static extern int XQueryKeyMap(IntPtr display, byte[] keys_return);
 
 		[DllImport(libX11)]

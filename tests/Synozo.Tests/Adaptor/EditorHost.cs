@@ -41,7 +41,9 @@ namespace Synozo.Tests.Adaptor
 					form.Close();
 				};
 				form.Shown += (s, e) => timer.Start();
-				Application.Run(form);
+				// A modal loop, as Mono raises ApplicationExit at the end of each Application.Run, and
+				// ControlExtensions closes its X display then (the program runs one loop).
+				form.ShowDialog();
 				timer.Dispose();
 				if (failure != null)
 					ExceptionDispatchInfo.Capture(failure).Throw();

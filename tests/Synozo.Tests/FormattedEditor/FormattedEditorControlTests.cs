@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Security;
+using System.Windows.Forms;
 using System.Xml;
 using quavitra;
 using Synozo.FormattedEditor;
@@ -13,9 +15,9 @@ namespace Synozo.Tests.FormattedEditor
 	/// </summary>
 	class TextEditorControl : FormattedEditorControl
 	{
-		public void Start()
+		public void Start(List<EditHandler> editHandlers = null)
 		{
-			Setup(null, EditorBaseHtml.Replace("{$CSS}", "p { margin: 0; }"), true);
+			Setup(editHandlers, EditorBaseHtml.Replace("{$CSS}", "p { margin: 0; }"), true);
 		}
 
 		public object CurrentSource
@@ -55,10 +57,10 @@ namespace Synozo.Tests.FormattedEditor
 	[Collection("UI")]
 	public class FormattedEditorControlTests
 	{
-		static void WithEditor(Action<TextEditorControl> steps)
+		static void WithEditor(Action<TextEditorControl> steps, bool undoKeys = false)
 		{
 			var editor = new TextEditorControl();
-			editor.Start();
+			editor.Start(undoKeys ? new List<EditHandler> { new UndoEditHandler(editor) } : null);
 			editor.SetSource("In the beginning", FormattedEditorControl.SetSourceProperties.KeepNeither);
 			// Pumped after the steps so the scroll restores they queued run before the form closes.
 			EditorHost.Run(editor, () => editor.SetupComplete, () =>
@@ -99,6 +101,27 @@ namespace Synozo.Tests.FormattedEditor
 				Assert.Equal("In the end", editor.CurrentSource);
 				Assert.False(editor.CanRedo);
 			});
+		}
+
+		[Fact]
+		public void CtrlZUndoesOneEdit()
+		{
+			WithEditor(editor =>
+			{
+				var browser = (Gecko.GeckoWebBrowser)editor.HtmlEditor.Control;
+				IHTMLTxtRange end = EditorTestUtil.RangeOf(editor.HtmlEditor, "beginning");
+				end.collapse(false);
+				end.select();
+				browser.TypeText(" was");
+				editor.Reformat();
+				browser.TypeText(" the Word");
+				editor.Reformat();
+
+				browser.PressKey(Keys.Control | Keys.Z);
+				editor.Reformat();
+
+				Assert.Equal("In the beginning was", editor.CurrentSource);
+			}, true);
 		}
 
 		[Fact]
