@@ -61,6 +61,7 @@ namespace Synozo
 						cellStart = false;
 				}
 
+				int refBefore = state.VerseRef.BBBCCCVVV;
 				UsfmParserElement topBefore = state.Stack.LastOrDefault();
 				if (!parser.ProcessToken())
 					break;
@@ -71,7 +72,10 @@ namespace Synozo
 				paraStart = pushed && (top.Type == UsfmElementTypes.Para || top.Type == UsfmElementTypes.Row);
 				if (pushed && top.Type == UsfmElementTypes.Cell)
 					cellStart = true;
-				if (!state.SpecialToken && (token.Type == UsfmTokenType.Verse || token.Type == UsfmTokenType.Chapter))
+				// A chapter marker that leaves the reference as it was (\c 1 after the introduction, already
+				// 1:0) goes on with the same verse's USFM, as ScrParser groups verses.
+				if (!state.SpecialToken && (token.Type == UsfmTokenType.Verse
+					|| (token.Type == UsfmTokenType.Chapter && state.VerseRef.BBBCCCVVV != refBefore)))
 					VerseOffset = 0;
 			}
 		}

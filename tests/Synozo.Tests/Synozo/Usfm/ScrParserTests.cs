@@ -140,6 +140,20 @@ namespace Synozo.Tests.Synozo.Usfm
 		}
 
 		[Fact]
+		public void OffsetsOfTheTextBeforeVerseOneFindItInVerseZerosUsfm()
+		{
+			ScrText scrText = folder.ScrText;
+			List<UsfmToken> tokens = scrText.Parser.GetUsfmTokens(Mat(1, 0), true, true);
+
+			ScriptureSelection heading = ScrParser.GetPublishableVernacularRanges(tokens,
+				new ScrParserState(scrText, Mat(1, 0))).Single(r => r.SelectedText.StartsWith("The beginning"));
+
+			Assert.Equal("MAT 1:0", heading.VerseRef.ToString());
+			string verseUsfm = scrText.Parser.GetVerseUsfmText(Mat(1, 0), true, true);
+			Assert.Equal("The beginning", verseUsfm.Substring(heading.StartPosition, "The beginning".Length));
+		}
+
+		[Fact]
 		public void ReferenceSettingsAreReadFromTheBooksMarkers()
 		{
 			ScriptureReferenceSettings settings = folder.ScrText.ReferenceSettings;
