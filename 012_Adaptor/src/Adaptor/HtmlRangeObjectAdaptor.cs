@@ -315,7 +315,8 @@ namespace Adaptor
 
 		/// <summary>
 		/// Like GetAllElementsAndAllDirectNodes, but nothing is yielded until startElement is
-		/// reached. After the first yielded element, direct non-element children are included too.
+		/// reached, and a yielded element's descendants are not. After the first yielded element,
+		/// direct non-element children are included too.
 		/// </summary>
 		internal IEnumerable<GeckoNode> GetAllElementsAndAllDirectNodesFromElementToEnd(GeckoHtmlElement element, GeckoHtmlElement startElement)
 		{
@@ -364,6 +365,9 @@ namespace Adaptor
 			{
 				yield return element;
 			}
+			// An element given holds its descendants' text, so they are not given again.
+			if (found)
+				yield break;
 			foreach (var node in element.ChildNodes)
 			{
 				if (node is GeckoHtmlElement)
@@ -597,7 +601,8 @@ namespace Adaptor
 						localLength -= element.GetElementLength();
 						if (element.GetElementLength() != 0)
 						{
-							if (((GeckoNode)startNode.Element).FirstChild.Equals(start.Node))
+							// Elements after the start element lie in the range from their beginning.
+							if (!startNode.Element.Equals(node) || ((GeckoNode)startNode.Element).FirstChild.Equals(start.Node))
 							{
 								htmlTextBuilder.Append(element.OuterHtml);
 							}

@@ -1344,7 +1344,7 @@ namespace Adaptor
                 // text, a br, or the start of the document means the two are not in this order.
                 for (MarkupPointerLocation.GeckoNodeAndScope node =
                         MarkupPointerLocation.CalculateNextLeftNode(location.LeftNode.CachedNode.Node, location.LeftNode.Scope);
-                     node.Scope != m_location.RightNode.Scope && node.CachedNode.Node != null && !node.CachedNode.Node.Equals(m_location.RightNode.CachedNode.Node);
+                     !(node.Scope == m_location.RightNode.Scope && m_location.RightNode.CachedNode.Node.Equals(node.CachedNode.Node));
                      node = MarkupPointerLocation.CalculateNextLeftNode(node.CachedNode.Node, node.Scope))
                 {
                     if (node.Scope == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_Text ||

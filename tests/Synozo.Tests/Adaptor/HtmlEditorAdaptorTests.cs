@@ -114,6 +114,47 @@ namespace Synozo.Tests.Adaptor
 			});
 		}
 	
+		[Fact]
+		public void HtmlTextOfARangePastTheFirstParagraphHoldsItsOwnText()
+		{
+			WithLoadedEditor((editor, gecko) =>
+			{
+				IHTMLTxtRange second = BodyRange(editor);
+				second.moveToElementText(editor.DocumentHTML.GetElementByID("second"));
+				Assert.Equal("<p id=\"second\">ab<!--note--><i>cd</i>ef</p>", second.htmlText);
+
+				IHTMLTxtRange across = BodyRange(editor);
+				across.move("character", 10);
+				across.moveEnd("character", 7);
+				Assert.Equal("worldab", across.text);
+				Assert.Equal("worldab", System.Text.RegularExpressions.Regex.Replace(across.htmlText, "<[^>]*>", ""));
+			});
+		}
+
+		[Fact]
+		public void MarkupPointersOnEitherSideOfAnEndTagAreInOrder()
+		{
+			WithLoadedEditor((editor, gecko) =>
+			{
+				IHTMLTxtRange d = BodyRange(editor);
+				d.move("character", 18);
+				d.moveEnd("character", 1);
+				IHTMLElement italic = d.parentElement();
+				var services = (IMarkupServices2)italic.document;
+				IMarkupPointer inside, after;
+				services.CreateMarkupPointer(out inside);
+				services.CreateMarkupPointer(out after);
+				inside.MoveAdjacentToElement(italic, _ELEMENT_ADJACENCY.ELEM_ADJ_BeforeEnd);
+				after.MoveAdjacentToElement(italic, _ELEMENT_ADJACENCY.ELEM_ADJ_AfterEnd);
+
+				bool insideIsLeft = false, afterIsLeft = true;
+				inside.IsLeftOf(after, ref insideIsLeft);
+				after.IsLeftOf(inside, ref afterIsLeft);
+				Assert.True(insideIsLeft);
+				Assert.False(afterIsLeft);
+			});
+		}
+
 		class RecordingDesigner : IHTMLEditDesigner
 		{
 			public readonly System.Collections.Generic.List<IHTMLEventObj> Seen = new System.Collections.Generic.List<IHTMLEventObj>();
