@@ -293,7 +293,7 @@ namespace Gecko
 			RaiseClick(node, offset, button, 0, 0, 1);
 		}
 
-		/// <summary>Two left clicks at node and offset, then dblclick.</summary>
+		/// <summary>Two left clicks at node and offset (the second selects the word there), then dblclick.</summary>
 		public void DoubleClickNode(GeckoNode node, int offset)
 		{
 			RaiseClick(node, offset, GeckoMouseButton.Left, 0, 0, 1);
@@ -580,6 +580,13 @@ namespace Gecko
 					Focus();
 				FocusElement(EditingHost(node) ?? m_document.Body);
 				m_window.Selection.Collapse(node, offset, GeckoSelection.MouseDownReason);
+				if (clicks == 2)
+				{
+					// The second press of a double click selects the word there, with the spaces
+					// after it (as Gecko does on Windows), and the control reports its double click.
+					SelectWord(node, offset);
+					OnDoubleClick(EventArgs.Empty);
+				}
 			}
 			// The context menu event comes with the button press on Linux (GTK), after the release elsewhere.
 			if (button == GeckoMouseButton.Right && Xpcom.IsLinux)
@@ -613,6 +620,26 @@ namespace Gecko
 				}
 				return;
 			}
+		}
+
+		void SelectWord(GeckoNode node, int offset)
+		{
+			var text = node.AngleSharpNode as IText;
+			if (text == null)
+				return;
+			string data = text.Data;
+			int start = Math.Min(offset, data.Length);
+			int end = start;
+			while (start > 0 && char.IsLetterOrDigit(data[start - 1]))
+				start--;
+			while (end < data.Length && char.IsLetterOrDigit(data[end]))
+				end++;
+			while (end < data.Length && data[end] == ' ')
+				end++;
+			GeckoRange word = m_document.CreateRange();
+			word.SetStart(node, start);
+			word.SetEnd(node, end);
+			m_window.Selection.Replace(word, GeckoSelection.MouseDownReason);
 		}
 
 		bool RaiseKey(uint keyCode, char keyChar, bool ctrl, bool alt, bool shift)

@@ -74,6 +74,7 @@
 				<xsl:apply-templates select="." mode="usfm"/>
 			</xsl:with-param>
 		</xsl:call-template>
+		<xsl:call-template name="textStart"/>
 		<xsl:apply-templates mode="formatted"/>
 	</xsl:template>
 
@@ -102,6 +103,7 @@
 				</xsl:with-param>
 			</xsl:call-template>
 		</span>
+		<xsl:call-template name="textStart"/>
 	</xsl:template>
 
 	<xsl:template match="figure" mode="formatted">
@@ -115,6 +117,7 @@
 			<xsl:text> </xsl:text>
 			<span class="figlink"><xsl:comment>link:fig:<xsl:value-of select="@file"/></xsl:comment>[<xsl:value-of select="@file"/>]</span>
 		</span>
+		<xsl:call-template name="textStart"/>
 	</xsl:template>
 
 	<!-- the first child is the "link:" comment that LinkClickedEditHandler follows -->
@@ -234,6 +237,15 @@
 	<xsl:template name="usfmComment">
 		<xsl:param name="usfm"/>
 		<xsl:comment>usfm:<xsl:value-of select="extensions:EscapeComment(string($usfm))"/></xsl:comment>
+	</xsl:template>
+
+	<!--
+		A byte order mark (which the editor drops from the USFM it reads) starts the text after a
+		verse number, caller or figure, so that a selection from the text's first letter starts in
+		that text and not at the end of the excluded text before it.
+	-->
+	<xsl:template name="textStart">
+		<xsl:text>&#xFEFF;</xsl:text>
 	</xsl:template>
 
 	<!-- chapter 1's place is the book's (cv1_0) unless the text has no book line -->

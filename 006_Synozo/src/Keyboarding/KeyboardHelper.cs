@@ -7,8 +7,8 @@ namespace Synozo.Keyboarding
 	/// <summary>
 	/// Switches the keyboard (an input language of the system) to a project's keyboard while a
 	/// control of that project has the focus. A project's keyboard is named by "keyboard" in the
-	/// [General] section of its language settings (.lds): an installed input language's culture
-	/// name (e.g. "en-US") or layout name.
+	/// [General] section of its language settings (.lds): an installed input language's layout
+	/// name (e.g. "US") or culture name (e.g. "en-US").
 	/// </summary>
 	public sealed class KeyboardHelper : IDisposable
 	{
@@ -86,12 +86,12 @@ namespace Synozo.Keyboarding
 			if (string.IsNullOrEmpty(keyboard))
 				return null;
 			return InputLanguage.InstalledInputLanguages.Cast<InputLanguage>().FirstOrDefault(
-				il => KeyboardName(il) == keyboard || il.LayoutName == keyboard);
+				il => il.LayoutName == keyboard || il.Culture.Name == keyboard);
 		}
 
 		private static string KeyboardName(InputLanguage inputLanguage)
 		{
-			return inputLanguage == null ? null : inputLanguage.Culture.Name;
+			return inputLanguage == null ? null : inputLanguage.LayoutName;
 		}
 	}
 }

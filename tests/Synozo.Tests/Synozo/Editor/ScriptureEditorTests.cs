@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using quavitra;
+using Synozo.Tests.Adaptor;
+using Synozo.Tests.FormattedEditor;
+using Synozo.Tests.Synozo.Usfm;
+using Xunit;
+
+namespace Synozo.Tests.Synozo.Editor
+{
+	/// <summary>
+	/// The Scripture editor in the main window, on a project opened from the Project menu and used
+	/// through the window's menus and boxes, as a person would.
+	/// </summary>
+	[Collection("UI")]
+	public class ScriptureEditorTests
+	{
+		private static ToolStripMenuItem MenuItem(EditorWindow w, string menu, string item)
+		{
+			ToolStripMenuItem top = (ToolStripMenuItem)w.Form.MainMenuStrip.Items[menu];
+			top.ShowDropDown();
+			ToolStripMenuItem found = (ToolStripMenuItem)top.DropDownItems[item];
+			top.HideDropDown();
+			return found;
+		}
+
+		[Fact]
+		public void WordTypedInTheChapterIsSavedToTheBookFile()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					w.ClickBefore(0, "Abraham was");
+					w.Browser(0).TypeText("Old ");
+					Assert.True(w.Editor.Modified);
+					MenuItem(w, "fileMenu", "saveMenuItem").PerformClick();
+
+					Assert.False(w.Editor.Modified);
+					string book = File.ReadAllText(w.Folder.BookFile("ABC", "MAT"));
+					Assert.Contains("\r\n\\v 2 Old Abraham was the father.", book);
+					// the chapter saved ends its line, so chapter 2 starts one
+					Assert.Contains("Text after.\r\n\\c 2\r\n", book);
+				});
+			}
+		}
+
+		[Fact]
+		public void ReferenceBoxFollowsTheEditorAndMovesIt()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					VerseControl box = ((ToolStripVerseControl)((ToolStrip)w.Form.Controls["toolStrip"]).Items["verseControl"]).VerseControl;
+					w.ClickBefore(0, "Abraham was");
+					Assert.Equal("MAT 1:2", box.VerseRef.ToString());
+
+					TextBox chapterVerse = (TextBox)box.Controls["uiChapterVerse"];
+					chapterVerse.Text = "2:1";
+					chapterVerse.Focus();
+					w.Browser(0).Focus();
+					EditorHost.Pump();
+					Assert.Equal("MAT 2:1", w.Editor.Reference.ToString());
+					Assert.StartsWith("\\c 2", w.Editor.UsfmPane.Usfm);
+				});
+			}
+		}
+
+		[Fact]
+		public void FootnoteInsertedAtTheSelectionQuotesIt()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					w.Browser(0).Focus();
+					EditorHost.Pump();
+					EditorTestUtil.RangeOf(w.Pane(0).HtmlEditor, "Poetry line").select();
+					MenuItem(w, "insertMenu", "insertFootnoteMenuItem").PerformClick();
+					Assert.Equal("\\v 3 Poetry line\\f + \\fr 1.3 \\fq Poetry line \\ft \\f* \\add added\\add* here.", w.Line("\\v 3"));
+				});
+			}
+		}
+
+		[Fact]
+		public void StyleBoxGivesTheParagraphAStyle()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					w.ClickBefore(0, "Text after");
+					ToolStripComboBox styleBox = (ToolStripComboBox)((ToolStrip)w.Form.Controls["toolStrip"]).Items["styleBox"];
+					Assert.Equal("p", ((ScrTag)styleBox.SelectedItem).Marker);
+
+					// the list the box drops down, as it does when opened
+					typeof(ToolStripComboBox).GetMethod("OnDropDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+						.Invoke(styleBox, new object[] { EventArgs.Empty });
+					styleBox.SelectedItem = styleBox.Items.Cast<ScrTag>().First(t => t.Marker == "q2");
+					EditorHost.Pump();
+					Assert.Equal(new[] { "\\q2", "\\v 4 \\fig A picture" }, w.Editor.UsfmPane.Usfm.Split(new[] { "\r\n" }, StringSplitOptions.None)
+						.SkipWhile(l => !l.StartsWith("\\v 3")).Skip(1).Take(2).Select(l => l.Substring(0, Math.Min(l.Length, 19))));
+				});
+			}
+		}
+
+		[Fact]
+		public void PreviewViewRefusesTyping()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					MenuItem(w, "viewMenu", "view_Preview").PerformClick();
+					EditorWindow.WaitFor(() => w.Editor.IsFullyLoaded);
+					Assert.Equal("Preview", w.Editor.View.Name);
+
+					var captions = w.CloseMessageBoxesWhile(() =>
+					{
+						w.ClickBefore(0, "Text after");
+						w.Browser(0).TypeText("x");
+					});
+					Assert.Equal(new[] { "Synozo" }, captions);
+					Assert.DoesNotContain("xText", w.Editor.UsfmPane.Usfm);
+					Assert.False(w.Editor.Modified);
+				});
+			}
+		}
+
+		[Fact]
+		public void CallerClickedGoesToTheEndOfItsNoteInTheNotesPane()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					w.Browser(0).Focus();
+					EditorHost.Pump();
+					var caller = w.Browser(0).Document.GetHtmlElementById("caller_1");
+					w.Browser(0).ClickNode(caller.FirstChild, 0);
+					EditorHost.Pump();
+
+					ScriptureSelection inNotes = w.Pane(1).Selection;
+					Assert.Equal("MAT 1:1", inNotes.VerseRef.ToString());
+					// "\v 1 The book of the \nd Lord\nd* begins." and the note "\f + \fr 1.1 \ft A note."
+					Assert.Equal(41 + 24, inNotes.StartPosition);
+				});
+			}
+		}
+
+		[Fact]
+		public void NoteEditedInTheNotesPaneReachesTheText()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					w.ClickBefore(1, "A note.");
+					w.Browser(1).TypeText("Edited ");
+					w.ClickBefore(0, "Text after");
+					Assert.Equal("\\v 1 The book of the \\nd Lord\\nd* begins.\\f + \\fr 1.1 \\ft Edited A note.\\f*", w.Line("\\v 1"));
+					Assert.Contains("\\ft Edited A note.", w.Pane(0).Usfm);
+				});
+			}
+		}
+
+		[Fact]
+		public void ClosingWithChangesAsksToSaveThem()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					w.ClickBefore(0, "Abraham was");
+					w.Browser(0).TypeText("Old ");
+					// the question is closed unanswered (Cancel): the window stays, the change too
+					var captions = w.CloseMessageBoxesWhile(() => w.Form.Close());
+					Assert.Equal(new[] { "Save Edits" }, captions);
+					Assert.True(w.Form.Visible);
+					Assert.True(w.Editor.Modified);
+				});
+			}
+		}
+	}
+}
