@@ -438,7 +438,10 @@ namespace Gecko
 				OnDomFocus(new GeckoDomEventArgs("focus", m_focusedElement));
 		}
 
-		/// <summary>With no layout a click can't be placed in the text: it puts the caret at the end of the page.</summary>
+		/// <summary>
+		/// With no layout a click can't be placed in the text: it puts the caret at the end of the page's
+		/// text (where a click below the text lands), or of the page when it has no text.
+		/// </summary>
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
@@ -449,7 +452,11 @@ namespace Gecko
 				return;
 			GeckoMouseButton button = e.Button == MouseButtons.Right ? GeckoMouseButton.Right
 				: e.Button == MouseButtons.Middle ? GeckoMouseButton.Middle : GeckoMouseButton.Left;
-			RaiseClick(body, body.ChildNodes.Count, button, e.X, e.Y, e.Clicks);
+			INode lastText = body.AngleSharpNode.GetDescendants().LastOrDefault(n => n is IText);
+			if (lastText != null)
+				RaiseClick(GeckoNode.Create(lastText), ((IText)lastText).Length, button, e.X, e.Y, e.Clicks);
+			else
+				RaiseClick(body, body.ChildNodes.Count, button, e.X, e.Y, e.Clicks);
 			if (e.Clicks == 2)
 				OnDomDoubleClick(MouseArgs("dblclick", body, GeckoMouseButton.Left, e.X, e.Y, 2));
 		}

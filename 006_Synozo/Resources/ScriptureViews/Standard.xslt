@@ -57,6 +57,7 @@
 
 	<xsl:template match="para" mode="formatted">
 		<div class="usfm_{@style} usfmopen {@status}">
+			<xsl:call-template name="textStart"/>
 			<xsl:apply-templates mode="formatted"/>
 		</div>
 	</xsl:template>
@@ -240,9 +241,10 @@
 	</xsl:template>
 
 	<!--
-		A byte order mark (which the editor drops from the USFM it reads) starts the text after a
-		verse number, caller or figure, so that a selection from the text's first letter starts in
-		that text and not at the end of the excluded text before it.
+		A byte order mark (which the editor drops from the USFM it reads) starts each paragraph and the
+		text after a verse number, caller or figure: an empty paragraph (as Enter makes) has a place
+		for the caret, and a selection from a text's first letter starts in that text, not at the end
+		of the excluded text before it.
 	-->
 	<xsl:template name="textStart">
 		<xsl:text>&#xFEFF;</xsl:text>

@@ -117,6 +117,69 @@ namespace Synozo.Tests.Synozo.Editor
 			Assert.Equal("\\p\r\n\\v 1 One\r\n\\q1 two three \\nd God\\nd*\\f + \\f*", Converter("Standard").XhtmlToUsfm(page));
 		}
 
+		/// <summary>An annotation source with one annotation per verse it is given.</summary>
+		private sealed class Marks : AnnotationSource
+		{
+			public readonly System.Collections.Generic.Dictionary<string, Annotation> Verses =
+				new System.Collections.Generic.Dictionary<string, Annotation>();
+
+			public System.Collections.Generic.IEnumerable<Annotation> GetAnnotations(string textName, VerseRef verseRef, string usfm)
+			{
+				Annotation mark;
+				return Verses.TryGetValue(verseRef.ToString(), out mark) ? new[] { mark } : new Annotation[0];
+			}
+
+			// asks for the verse's USFM
+			public System.Collections.Generic.IEnumerable<Annotation> GetAnnotations(string textName, VerseRef verseRef) { return null; }
+			public string GetCss(double zoom) { return ".annot_mark { color: red; }"; }
+			public bool MaintainSelectionsOnWordBoundaries() { return true; }
+			public event EventHandler<AnnotationsChangedEventArgs> AnnotationsChanged;
+			public void AssignVerses(string textName, System.Collections.Generic.List<VerseRef> verses) { }
+		}
+
+		private sealed class Mark : Annotation
+		{
+			public ScriptureSelection ScriptureSelection { get; set; }
+			public ScriptureSelection RecalculatedScriptureSelection { get; set; }
+			public string Style { get { return "mark"; } }
+			public global::Utilities.Enum<global::Synozo.ProjectComments.NoteType> Type { get { return global::Synozo.ProjectComments.NoteType.Unspecified; } }
+			public string Icon { get { return "file:///mark.png"; } }
+			public global::Synozo.ProjectComments.TagIcons.TagReadStatus ReadStatus { get { return global::Synozo.ProjectComments.TagIcons.TagReadStatus.Unread; } }
+			public string HoverText { get { return "a mark"; } }
+			public bool Click(int button, bool onIcon, System.Windows.Forms.Control control, System.Drawing.Point point) { return false; }
+		}
+
+		[Fact]
+		public void AnnotationsMarkTheirWordsOrTheirVerse()
+		{
+			string usfm = UsfmToken.NormalizeUsfm(folder.ScrText, 40, UsfmFolder.Matthew);
+			var marks = new Marks();
+			VerseRef verse3 = new VerseRef("MAT 1:3", folder.ScrText.Versification);
+			// "line" in "\v 3 Poetry line \add added\add* here." (the selection kept from before the
+			// text changed says "lime"; the one recalculated since is taken)
+			marks.Verses["MAT 1:3"] = new Mark
+			{
+				ScriptureSelection = new ScriptureSelection(verse3, "lime", 12, "Poetry ", " "),
+				RecalculatedScriptureSelection = new ScriptureSelection(verse3, "line", 12, "Poetry ", " ")
+			};
+			marks.Verses["MAT 1:2"] = new Mark { ScriptureSelection = new ScriptureSelection(new VerseRef("MAT 1:2", folder.ScrText.Versification)) };
+			var converter = new ViewUsfmXhtmlConverter(views.GetViewByName("Standard"), folder.ScrText, 40, new AnnotationSource[] { marks });
+			System.Collections.Generic.Dictionary<string, Annotation> mapped = null;
+			converter.AnnotationsMapped += (s, e) => mapped = e.AnnotationMap;
+
+			string xhtml = converter.UsfmToXhtml(usfm);
+			XmlDocument page = new XmlDocument();
+			page.LoadXml(Body(xhtml));
+			XmlNode word = page.SelectSingleNode("//span[@class='annot_mark unread' and contains(., 'line')]");
+			Assert.Equal("line", word.InnerText);
+			Assert.Same(marks.Verses["MAT 1:3"], mapped[word.LastChild.Value]);
+			XmlNode verse = page.SelectSingleNode("//span[@class='annot_mark unread' and not(text())]");
+			Assert.Equal("file:///mark.png", verse.SelectSingleNode("img/@src").Value);
+			Assert.Same(marks.Verses["MAT 1:2"], mapped[verse.LastChild.Value]);
+			Assert.Contains(".annot_mark { color: red; }", converter.GetCss(1));
+			Assert.Equal(usfm, converter.XhtmlToUsfm(Body(xhtml)));
+		}
+
 		[Fact]
 		public void PreviewViewCannotBeEdited()
 		{

@@ -17,7 +17,7 @@ namespace Synozo.Tests.Synozo.Editor
 	public class TypingHelperTests
 	{
 		[Fact]
-		public void EnterStartsANewParagraphInTheText()
+		public void EnterStartsANewParagraphWhereTypingGoesOn()
 		{
 			using (var w = new EditorWindow(UsfmFolder.Matthew))
 			{
@@ -25,8 +25,17 @@ namespace Synozo.Tests.Synozo.Editor
 				{
 					w.ClickBefore(0, "was the father");
 					w.Browser(0).PressKey(Keys.Enter);
+					w.Browser(0).TypeText("then ");
 					Assert.Equal("\\v 2 Abraham", w.Line("\\v 2"));
-					Assert.Equal("\\p was the father.\\x - \\xo 1:2 \\xt Gen 21:3\\x*", w.Line("\\p was"));
+					Assert.Equal("\\p then was the father.\\x - \\xo 1:2 \\xt Gen 21:3\\x*", w.Line("\\p then"));
+
+					// at the end of the text, into the empty paragraph Enter makes
+					w.ClickBefore(0, "Text after.");
+					int offset;
+					w.Browser(0).ClickNode(w.TextNode(0, "Text after.", out offset), offset + 11);
+					w.Browser(0).PressKey(Keys.Enter);
+					w.Browser(0).TypeText("Last.");
+					Assert.EndsWith("\\fig*Text after.\r\n\\p Last.", w.Pane(0).Usfm);
 				});
 			}
 		}
