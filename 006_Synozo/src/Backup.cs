@@ -238,13 +238,13 @@ namespace Synozo
 			ProjectUserData projectUserData = ProjectUsers.Get(scrText.Name).Data;
 			if (projectUserData != null)
 			{
-				// Files are added for each project user, but they come from the shared SafeMode
-				// settings folder, not from the project folder.
+				// Files are added for each project user, but they come from the shared simplified
+				// menus folder, not from the project folder.
 				foreach (ProjectUser user in projectUserData.Users)
 				{
 					AddIfFileExists(textFolderFiles, Path.Combine(Path.Combine(
-						ScrTextCollection.SettingsDirectory, "SafeMode"),
-						"SimplifiedMenus_" + user.UserName + ".xml"));
+						ScrTextCollection.SettingsDirectory, SafeMode.SafeModeManager.safeModeDirName),
+						SafeMode.SafeModeManager.GetFileNameForUser(user.UserName)));
 				}
 			}
 			AddIfFileExists(textFolderFiles, textFolder + "mapin.cct");

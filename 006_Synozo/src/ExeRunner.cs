@@ -35,10 +35,14 @@ namespace Synozo
 	public class ExeRunner : ShellFinder, IDisposable
 	{
 		/// <summary>
-		/// Raised on the stdout and stderr reader threads, once per line, so handlers must not
-		/// touch UI controls directly.
+		/// Raised once per line of stdout or stderr, on the thread that called Run (the reader
+		/// threads queue the lines, and Run raises them while it waits), so a form that calls Run
+		/// may update its controls.
 		/// </summary>
 		public event EventHandler<IndefiniteProgressEventArgs> ProgressChanged;
+
+		/// <summary>Lines read and not yet raised as ProgressChanged.</summary>
+		private readonly Queue<IndefiniteProgressEventArgs> pendingProgress = new Queue<IndefiniteProgressEventArgs>();
 		public string WorkingDirectory;
 		/// <summary>
 		/// The allowed silence in milliseconds before the process is killed; zero or negative means
@@ -119,6 +123,7 @@ namespace Synozo
 				// Joining makes StandardError complete before WasError reads it; the readers
 				// finish when the child closes its streams.
 				StopIOThreads();
+				RaisePendingProgress();
 
 				if (WasError)
 				{
@@ -249,6 +254,7 @@ namespace Synozo
 			while (true)
 			{
 				process.WaitForExit(pausetime);
+				RaisePendingProgress();
 
 				// Cancellation is polled every pause; the exception leaves Run, whose finally
 				// kills the process.
@@ -407,7 +413,8 @@ namespace Synozo
 				// Volatile because both reader threads set it while WaitWhileRunning reads and
 				// clears it.
 				gotOutput = true;
-				OnProgressChanged(new IndefiniteProgressEventArgs(1, line));
+				lock (pendingProgress)
+					pendingProgress.Enqueue(new IndefiniteProgressEventArgs(1, line));
 			}
 		}
 
@@ -422,7 +429,26 @@ namespace Synozo
 			{
 				buildStderr.AppendLine(line);
 				gotOutput = true;
-				OnProgressChanged(new IndefiniteProgressEventArgs(1, line));
+				lock (pendingProgress)
+					pendingProgress.Enqueue(new IndefiniteProgressEventArgs(1, line));
+			}
+		}
+
+		/// <summary>
+		/// Raises ProgressChanged, on this thread, for each line the reader threads have queued.
+		/// </summary>
+		private void RaisePendingProgress()
+		{
+			while (true)
+			{
+				IndefiniteProgressEventArgs e;
+				lock (pendingProgress)
+				{
+					if (pendingProgress.Count == 0)
+						return;
+					e = pendingProgress.Dequeue();
+				}
+				OnProgressChanged(e);
 			}
 		}
 

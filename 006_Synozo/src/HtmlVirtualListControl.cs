@@ -208,6 +208,38 @@ td {
 			}
 		}
 
+		/// <summary>
+		/// Loads the page with the base CSS and Css (once the control has loaded). When the page
+		/// is ready the control becomes its edit designer, the selection set meanwhile is applied
+		/// and the items are drawn.
+		/// </summary>
+		private void Reload()
+		{
+			if (!loaded)
+				return;
+			documentReady = false;
+			uiHtmlEditor.ReadyStateChanged -= uiHtmlEditor_ReadyStateChanged;
+			uiHtmlEditor.ReadyStateChanged += uiHtmlEditor_ReadyStateChanged;
+			uiHtmlEditor.LoadDocument("<html><head><style type=\"text/css\">" + baseCss + css +
+				"</style></head><body></body></html>");
+		}
+
+		private void uiHtmlEditor_ReadyStateChanged(object sender, ReadyStateChangedEventArgs e)
+		{
+			if (e.ReadyState != "complete")
+				return;
+			uiHtmlEditor.ReadyStateChanged -= uiHtmlEditor_ReadyStateChanged;
+			uiHtmlEditor.SetEditDesigner(this);
+			documentReady = true;
+			if (selectWhenDocumentReady != dontSelectWhenDocumentReady)
+			{
+				// ItemCount keeps selectedIndex within the items, so the stored index is selected.
+				selectWhenDocumentReady = dontSelectWhenDocumentReady;
+				SetSelectedIndex(selectedIndex, false, false);
+			}
+			RedrawItems();
+		}
+
 		private void HtmlListControl_Load(object sender, EventArgs e)
 		{
 			loaded = true;

@@ -70,7 +70,7 @@ namespace Synozo
 				return true;
 
 			// localhost
-			return address.StartsWith(@"127.0.0.1");
+			return address.StartsWith(@"127.0.0.1") || address.Equals(@"localhost", StringComparison.OrdinalIgnoreCase);
 		}
 
 		/// <summary>

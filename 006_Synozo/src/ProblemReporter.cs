@@ -39,6 +39,9 @@ namespace Synozo
 			{
 				api = new FogBugzApi();
 				FogBugzApi.Url = "http://support.example/api.asp";
+				// The ProblemReportUrl setting (see README) points the reports at a server of this
+				// machine.
+				FogBugzApi.Url = ConfigurationManager.AppSettings["ProblemReportUrl"] ?? FogBugzApi.Url;
 				api.Login("YOUR_API_TOKEN");
 			}
 		}
@@ -70,7 +73,7 @@ namespace Synozo
 			XmlDocument doc = null;
 			try
 			{
-				ProgressUtils.Execute(Localizer.Str("Sending problem report"), Progress.CancelModes.MarqueeNoUpdate,
+				ProgressUtils.Execute(Localizer.Str("Sending problem report"), CancelModes.MarqueeNoUpdate,
 				() =>
 				{
 					doc = api.XCmd("new", args, files);
@@ -263,7 +266,8 @@ namespace Synozo
 			sb.AppendFormat("      Product Name: {0}\r\n", Application.ProductName);
 			sb.AppendFormat("      Product Version: {0}\r\n", Application.ProductVersion);
 			sb.AppendFormat("      RegUser: {0}\r\n", RegistrationInfo.GetRegistrationName());
-			sb.AppendFormat("      Email: {0}\r\n", RegistrationInfo.RegistrationData.Email);
+			// Without a registration the email is empty, as ErrorReporter sends it.
+			sb.AppendFormat("      Email: {0}\r\n", RegistrationInfo.RegistrationData == null ? "" : RegistrationInfo.RegistrationData.Email);
 			sb.AppendFormat("      User: {0}\r\n", Environment.UserName);
 			sb.AppendFormat("      Computer Name: {0}\r\n", Environment.GetEnvironmentVariable("COMPUTERNAME"));
 			sb.AppendFormat("      OSVersion: {0} ({1})\r\n", Environment.OSVersion.VersionString, GetArchitectureString());
@@ -335,7 +339,7 @@ namespace Synozo
 			try
 			{
 				ProgressUtils.Execute(isTraceFail ? Localizer.Str("Sending trace report") : Localizer.Str("Sending problem report"),
-					Progress.CancelModes.MarqueeNoUpdate, () => doc = api.XCmd("new", args, files));
+					CancelModes.MarqueeNoUpdate, () => doc = api.XCmd("new", args, files));
 			}
 			catch (ProgressCancelledException)
 			{

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
 
 namespace Synozo
 {
@@ -15,6 +17,23 @@ namespace Synozo
 			if (path.EndsWith(Path.DirectorySeparatorChar.ToString()) || path.EndsWith(Path.AltDirectorySeparatorChar.ToString()))
 				return path;
 			return path + Path.DirectorySeparatorChar;
+		}
+
+		/// <summary>
+		/// Puts the text on the clipboard; false when the clipboard can't be had (held by another
+		/// program).
+		/// </summary>
+		public static bool CopyToClipboard(string text)
+		{
+			try
+			{
+				Clipboard.SetText(text);
+				return true;
+			}
+			catch (ExternalException)
+			{
+				return false;
+			}
 		}
 	}
 }

@@ -82,7 +82,8 @@ namespace Synozo.SafeMode
 		/// Initializes a new instance of the <see cref="SafeModeManager"/> class.
 		/// </summary>
 		/// ------------------------------------------------------------------------------------
-		private SafeModeManager(string relativePath, string userName) : base(relativePath)
+		private SafeModeManager(string relativePath, string userName)
+			: base(Path.Combine(ScrTextCollection.SettingsDirectory ?? "", relativePath), WriteScope.SettingsFile(relativePath))
 		{
 			// Without a settings directory or user name, nothing is loaded and localization is not
 			// hooked, so this instance stays empty.
@@ -107,7 +108,9 @@ namespace Synozo.SafeMode
 
 		static SafeModeManager()
 		{
-			Default = Get(null);
+			// Not cached: the empty default would otherwise be what Get("") returns (the same
+			// file name) for a user with no registered name.
+			Default = new SafeModeManager(Path.Combine(safeModeDirName, GetFileNameForUser(null)), null);
 			// If the embedded list cannot be read, the error is only traced and every item stays
 			// blockable.
 			try
@@ -151,9 +154,11 @@ namespace Synozo.SafeMode
 				if (value && !HasUnsafeItems)
 					return;
 
+				bool wasOn = safeMode;
 				safeMode = value;
-				// Open forms are walked only when turning safe mode on.
-				if (safeMode)
+				// Open forms are walked when safe mode turns on, and when it turns off, which shows
+				// the hidden items again.
+				if (safeMode || wasOn)
 				{
 					foreach (Form form in Application.OpenForms)
 						this.UpdateComponentVisibility(form, true);
