@@ -10,7 +10,7 @@ namespace Synozo
 	/// </summary>
 	public class MainForm : Form
 	{
-		private readonly MenuStrip menu = new MenuStrip();
+		private readonly MenuStrip menu = new MenuStrip { Name = "menuStrip" };
 		private readonly ToolStripMenuItem projectMenu = new ToolStripMenuItem("&Project") { Name = "projectMenu" };
 		private readonly TextBox projectView = new TextBox
 		{
@@ -38,7 +38,13 @@ namespace Synozo
 			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools") { Name = "toolsMenu" };
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Debug Console", null, (s, e) => new Utilities.DebugConsole().Show(this)) { Name = "debugConsoleMenuItem" });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&HTML Test Tool", null, (s, e) => new quavitra.Tools.HtmlTestTool().Show(this)) { Name = "htmlTestToolMenuItem" });
+			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("Disable &Internet Access", null, (s, e) => ServiceJobs.ToggleInternetAccess((ToolStripMenuItem)s)) { Name = "disableInternetMenuItem", Checked = InternetDisabler.Active });
+			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Simplified Menus", null, (s, e) => ServiceJobs.ToggleSimplifiedMenus((ToolStripMenuItem)s)) { Name = "simplifiedMenusMenuItem", Checked = SafeMode.SafeModeManager.Default.SafeMode });
+			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Edit Simplified Menus", null, (s, e) => ServiceJobs.ToggleEditSimplifiedMenus((ToolStripMenuItem)s, menu)) { Name = "editSimplifiedMenusMenuItem" });
 			menu.Items.Add(toolsMenu);
+			ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help") { Name = "helpMenu" };
+			helpMenu.DropDownItems.Add(new ToolStripMenuItem("Check for &Updates...", null, (s, e) => ServiceJobs.CheckForUpdates(this)) { Name = "checkForUpdatesMenuItem" });
+			menu.Items.Add(helpMenu);
 			MainMenuStrip = menu;
 			Controls.Add(projectView);
 			Controls.Add(menu);

@@ -1,12 +1,20 @@
 using System;
+using System.Configuration;
+using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
+using NetLoc;
+using Synozo.SafeMode;
 
 namespace Synozo
 {
 	/// <summary>
 	/// The program's start: sets up the UI thread and opens the main window on the projects
-	/// folder given as the first argument (default: "SynozoProjects" in the user's home folder).
+	/// folder given as the first argument (default: "SynozoProjects" in the user's home folder),
+	/// with the splash screen shown until it opens, errors reported, the Internet switch, updates
+	/// (addresses from the settings ProblemReportUrl and UpdateUrl, see README) and the user's
+	/// simplified menus.
 	/// </summary>
 	public static class Program
 	{
@@ -20,7 +28,35 @@ namespace Synozo
 			ScrTextCollection.Initialize(projectsFolder);
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
-			Application.Run(new MainForm());
+			ShowSplashScreen();
+			ErrorReporter.SetupExceptionHandlers();
+			InternetDisabler.Setup(Path.Combine(projectsFolder, "DisableInternet.txt"));
+			UpdateInfo.Setup(Application.ProductName, ConfigurationManager.AppSettings["UpdateUrl"],
+				new UpdateInfo.Product(Application.ProductName, Application.ProductVersion));
+			BITSUpdater.Setup(Application.ProductName + " updates", Path.Combine(
+				Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Synozo73", "Updates"));
+			if (BITSUpdater.HasDownloadedUpdates())
+				BITSUpdater.ApplyDownloadedUpdates(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PtwUpdate.exe"));
+			SafeModeManager.Default = SafeModeManager.Get(SynozoUser.UserName);
+			SafeModeEditAdapter.Initialize(Localizer.Default);
+			MainForm mainForm = new MainForm();
+			mainForm.Shown += (s, e) => SplashScreen.CloseSplashScreen();
+			Application.Run(mainForm);
+		}
+
+		/// <summary>
+		/// The splash screen (a blank placeholder picture with the version and the registered
+		/// user's name painted on it), until the main window shows.
+		/// </summary>
+		private static void ShowSplashScreen()
+		{
+			using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Synozo.Splash.png"))
+			using (Bitmap image = new Bitmap(stream))
+			{
+				SplashScreen.AddVersionAndUsername(image, Localizer.Str("Version") + " " + Application.ProductVersion,
+					SynozoUser.UserName, SystemInformation.HighContrast);
+				SplashScreen.ShowSplashScreen(image, false, SystemInformation.HighContrast);
+			}
 		}
 
 		/// <summary>
