@@ -1,5 +1,5 @@
 // Stand-in for the web servers the program talks to, which can't be had here. It listens on
-// 127.0.0.1 only and serves one folder:
+// 127.0.0.1 only (plain HTTP/1.1, one request a connection) and serves one folder:
 // - the update server: GET answers with the folder's files (the update list, the update files);
 // - the problem-report server: a POST to its API page (multipart form, as FogBugzApi.XCmd sends it)
 //   with the command "new" stores the case, its fields in case.xml and its attached files beside,
@@ -22,7 +22,7 @@ namespace WebServer
 	public sealed class LoopbackWebServer : IDisposable
 	{
 		private readonly string folder;
-		private readonly HttpListener listener = new HttpListener();
+		private readonly TcpListener listener;
 		private readonly object caseLock = new object();
 
 		/// <summary>Serves the folder on the port; port 0 takes a free one.</summary>
@@ -30,16 +30,9 @@ namespace WebServer
 		{
 			this.folder = Path.GetFullPath(folder);
 			Directory.CreateDirectory(this.folder);
-			if (port == 0)
-			{
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-			}
-			Address = "http://127.0.0.1:" + port + "/";
-			listener.Prefixes.Add(Address);
+			listener = new TcpListener(IPAddress.Loopback, port);
 			listener.Start();
+			Address = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
 			new Thread(Serve) { IsBackground = true }.Start();
 		}
 
@@ -54,7 +47,7 @@ namespace WebServer
 
 		public void Dispose()
 		{
-			listener.Close();
+			listener.Stop();
 		}
 
 		public static void Main(string[] args)
@@ -69,65 +62,93 @@ namespace WebServer
 			Thread.Sleep(Timeout.Infinite);
 		}
 
+		/// <summary>Answers one request a connection (HTTP/1.1 with "Connection: close").</summary>
 		private void Serve()
 		{
-			while (listener.IsListening)
+			while (true)
 			{
-				HttpListenerContext context;
+				TcpClient client;
 				try
 				{
-					context = listener.GetContext();
+					client = listener.AcceptTcpClient();
 				}
 				catch (Exception)
 				{
-					return; // closed
+					return; // stopped
 				}
-				try
+				using (client)
 				{
-					if (context.Request.HttpMethod == "POST")
-						Answer(context.Response, "text/xml", Encoding.UTF8.GetBytes(Command(context.Request)));
-					else
-						SendFile(context);
+					try
+					{
+						Handle(client.GetStream());
+					}
+					catch (Exception e)
+					{
+						Console.Error.WriteLine(e);
+					}
 				}
-				catch (Exception e)
-				{
-					Console.Error.WriteLine(e);
-					context.Response.StatusCode = 500;
-				}
-				context.Response.Close();
 			}
 		}
 
-		private void SendFile(HttpListenerContext context)
+		private void Handle(NetworkStream stream)
 		{
-			string path = Path.GetFullPath(Path.Combine(folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
-			if (!path.StartsWith(folder + Path.DirectorySeparatorChar) || !File.Exists(path))
+			// The request line and headers, up to the empty line.
+			List<byte> head = new List<byte>();
+			while (head.Count < 4 || head[head.Count - 4] != '\r' || head[head.Count - 3] != '\n' || head[head.Count - 2] != '\r' || head[head.Count - 1] != '\n')
 			{
-				context.Response.StatusCode = 404;
+				int b = stream.ReadByte();
+				if (b < 0)
+					return;
+				head.Add((byte)b);
+			}
+			string[] lines = Encoding.ASCII.GetString(head.ToArray()).Split(new[] { "\r\n" }, StringSplitOptions.None);
+			string[] request = lines[0].Split(' ');
+			Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+			foreach (string line in lines.Skip(1).Where(l => l.Contains(":")))
+				headers[line.Substring(0, line.IndexOf(':'))] = line.Substring(line.IndexOf(':') + 1).Trim();
+			string value;
+			if (headers.TryGetValue("Expect", out value) && value.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
+				Write(stream, Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"));
+			byte[] body = new byte[headers.TryGetValue("Content-Length", out value) ? int.Parse(value) : 0];
+			for (int read = 0; read < body.Length; )
+			{
+				int n = stream.Read(body, read, body.Length - read);
+				if (n <= 0)
+					return;
+				read += n;
+			}
+
+			if (request[0] == "POST")
+			{
+				headers.TryGetValue("Content-Type", out value);
+				Answer(stream, "200 OK", "text/xml", Encoding.UTF8.GetBytes(Command(value, body)));
 				return;
 			}
-			Answer(context.Response, path.EndsWith(".xml") ? "text/xml" : "application/octet-stream", File.ReadAllBytes(path));
+			string path = Path.GetFullPath(Path.Combine(folder, Uri.UnescapeDataString(request[1].Split('?')[0]).TrimStart('/')));
+			if (!path.StartsWith(folder + Path.DirectorySeparatorChar) || !File.Exists(path))
+				Answer(stream, "404 Not Found", "text/plain", Encoding.ASCII.GetBytes("Not found"));
+			else
+				Answer(stream, "200 OK", path.EndsWith(".xml") ? "text/xml" : "application/octet-stream", File.ReadAllBytes(path));
 		}
 
-		private static void Answer(HttpListenerResponse response, string contentType, byte[] content)
+		private static void Answer(NetworkStream stream, string status, string contentType, byte[] content)
 		{
-			response.ContentType = contentType;
-			response.ContentLength64 = content.Length;
-			response.OutputStream.Write(content, 0, content.Length);
+			Write(stream, Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: " + contentType +
+				"\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n"));
+			Write(stream, content);
+		}
+
+		private static void Write(NetworkStream stream, byte[] bytes)
+		{
+			stream.Write(bytes, 0, bytes.Length);
 		}
 
 		/// <summary>Carries out a command of the problem-report API and returns the XML answer.</summary>
-		private string Command(HttpListenerRequest request)
+		private string Command(string contentType, byte[] body)
 		{
 			Dictionary<string, string> fields = new Dictionary<string, string>();
 			Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
-			byte[] body;
-			using (MemoryStream buffer = new MemoryStream())
-			{
-				request.InputStream.CopyTo(buffer);
-				body = buffer.ToArray();
-			}
-			Match boundary = Regex.Match(request.ContentType ?? "", "boundary=\"?([^\";]+)");
+			Match boundary = Regex.Match(contentType ?? "", "boundary=\"?([^\";]+)");
 			if (!boundary.Success)
 				return "<response><error code=\"1\">Not a multipart form</error></response>";
 			ReadParts(body, boundary.Groups[1].Value, fields, files);
