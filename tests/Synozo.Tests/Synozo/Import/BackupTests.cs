@@ -37,6 +37,10 @@ namespace Synozo.Tests.Synozo.Import
 			Directory.CreateDirectory(Path.Combine(dir, "figures"));
 			File.WriteAllBytes(Path.Combine(dir, "figures", "big.jpg"), new byte[70000]);
 			File.WriteAllText(Path.Combine(dir, "mapin.cct"), "c no rules\n");
+			// A project user's simplified menus, kept in the settings folder.
+			File.WriteAllText(Path.Combine(dir, "ProjectUsers.xml"), "<ProjectUsers><User UserName=\"Anna\" /></ProjectUsers>");
+			Directory.CreateDirectory(Path.Combine(folder.Path, "SimplifiedMenus"));
+			File.WriteAllText(Path.Combine(folder.Path, "SimplifiedMenus", "SimplifiedMenus_Anna.xml"), "<UnsafeItems />");
 			folder.Initialize();
 			ScrText scrText = ScrTextCollection.Get("ABC");
 			string zipPath = Path.Combine(folder.Path, "backup.zip");
@@ -49,6 +53,7 @@ namespace Synozo.Tests.Synozo.Import
 			Assert.Contains("ABC.ssf", names);
 			Assert.Contains("English.lds", names);
 			Assert.Contains("mapin.cct", names);
+			Assert.Contains("SimplifiedMenus/SimplifiedMenus_Anna.xml", names);
 			Assert.Contains(Path.GetFileName(folder.BookFile("ABC", "MAT")), names);
 			Assert.DoesNotContain(Path.GetFileName(folder.BookFile("ABC", "MRK")), names);
 			Assert.Contains("figures/big.jpg", names);

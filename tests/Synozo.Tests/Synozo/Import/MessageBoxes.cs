@@ -12,6 +12,12 @@ namespace Synozo.Tests.Synozo.Import
 	{
 		public static List<string> CloseWhile(Action action)
 		{
+			return CloseWhile(action, form => true);
+		}
+
+		/// <summary>The same, closing only the boxes the filter picks (others are left to end by themselves).</summary>
+		public static List<string> CloseWhile(Action action, Func<Form, bool> close)
+		{
 			List<string> captions = new List<string>();
 			using (Timer timer = new Timer { Interval = 50 })
 			{
@@ -19,7 +25,7 @@ namespace Synozo.Tests.Synozo.Import
 				{
 					foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
 					{
-						if (form.Modal)
+						if (form.Modal && close(form))
 						{
 							captions.Add(form.Text);
 							form.Close();
