@@ -9,9 +9,7 @@ using NetLoc;
 using System.Drawing;
 using System.Diagnostics;
 using Synozo;
-#if SAFEMODE // waits for: SafeMode (SafeModeManager, SafeModeEditAdapter: not in the build yet)
 using Synozo.SafeMode;
-#endif
 using Synozo.FormattedEditor;
 using Synozo.ScriptureEditor.EditHandlers;
 
@@ -1057,11 +1055,9 @@ namespace Synozo.ScriptureEditor
 				AddFootnoteContextMenuItems(e.ContextMenuStrip);
 			}
 
-#if SAFEMODE // waits for: SafeMode (SafeModeManager, SafeModeEditAdapter: not in the build yet)
 			// Pass the context menu through the SafeMode filters
 			SafeModeEditAdapter.StoreRelevantComponents(e.ContextMenuStrip);
 			SafeModeManager.Default.SetupControl(e.ContextMenuStrip);
-#endif
 		}
 
 		void AddFootnoteContextMenuItems(ContextMenuStrip menu)
