@@ -49,6 +49,7 @@ namespace Synozo
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Cross Reference", null, (s, e) => editor.InsertNote("x")) { Name = "insertCrossReferenceMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Verse Number", null, (s, e) => editor.InsertVerseNumber()) { Name = "insertVerseNumberMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("F&igure...", null, (s, e) => editor.InsertFigure()) { Name = "insertFigureMenuItem" });
+			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Table...", null, (s, e) => InsertTable()) { Name = "insertTableMenuItem" });
 			menu.Items.Add(insertMenu);
 			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools") { Name = "toolsMenu" };
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Debug Console", null, (s, e) => new Utilities.DebugConsole().Show(this)) { Name = "debugConsoleMenuItem" });
@@ -80,6 +81,18 @@ namespace Synozo
 
 		/// <summary>The editor of the open project.</summary>
 		public ScriptureEditorControl Editor { get { return editor; } }
+
+		/// <summary>
+		/// Insert > Table: the table InsertTableForm builds goes in at the editor's selection.
+		/// </summary>
+		private void InsertTable()
+		{
+			using (InsertTableForm form = new InsertTableForm())
+			{
+				if (form.ShowDialog(this) == DialogResult.OK)
+					UsfmSnippetInserter.InsertUsfm(editor, form.Usfm);
+			}
+		}
 
 		/// <summary>
 		/// One item per project of the projects folder (ScrTextCollection), in name order.

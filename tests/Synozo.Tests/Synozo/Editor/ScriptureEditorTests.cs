@@ -86,6 +86,32 @@ namespace Synozo.Tests.Synozo.Editor
 		}
 
 		[Fact]
+		public void TableFromTheInsertMenuGoesInAtTheSelection()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					w.ClickBefore(0, "Text after");
+					using (Timer ok = new Timer { Interval = 50 })
+					{
+						// the table dialog, answered with its two columns and two rows as they start
+						ok.Tick += (s, e) =>
+						{
+							Form table = Application.OpenForms.OfType<ScriptureEditor.InsertTableForm>().FirstOrDefault();
+							if (table != null)
+								((Button)table.Controls.Find("uiOK", true)[0]).PerformClick();
+						};
+						ok.Start();
+						MenuItem(w, "insertMenu", "insertTableMenuItem").PerformClick();
+					}
+					EditorHost.Pump();
+					Assert.Contains("\\tr \\tc1 \\tc2", w.Pane(0).Usfm);
+				});
+			}
+		}
+
+		[Fact]
 		public void StyleBoxGivesTheParagraphAStyle()
 		{
 			using (var w = new EditorWindow(UsfmFolder.Matthew))
