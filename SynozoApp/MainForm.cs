@@ -12,7 +12,7 @@ namespace Synozo
 	/// </summary>
 	public class MainForm : Form
 	{
-		private readonly MenuStrip menu = new MenuStrip();
+		private readonly MenuStrip menu = new MenuStrip { Name = "menuStrip" };
 		private readonly ToolStripMenuItem projectMenu = new ToolStripMenuItem("&Project") { Name = "projectMenu" };
 		private readonly ScriptureEditorControl editor = new ScriptureEditorControl { Name = "editor", Dock = DockStyle.Fill, Visible = false };
 		private readonly ScriptureViewSource viewSource = new ScriptureViewSource(true);
@@ -49,17 +49,27 @@ namespace Synozo
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Cross Reference", null, (s, e) => editor.InsertNote("x")) { Name = "insertCrossReferenceMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Verse Number", null, (s, e) => editor.InsertVerseNumber()) { Name = "insertVerseNumberMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("F&igure...", null, (s, e) => editor.InsertFigure()) { Name = "insertFigureMenuItem" });
+			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Table...", null, (s, e) => InsertTable()) { Name = "insertTableMenuItem" });
 			menu.Items.Add(insertMenu);
 			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools") { Name = "toolsMenu" };
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Debug Console", null, (s, e) => new Utilities.DebugConsole().Show(this)) { Name = "debugConsoleMenuItem" });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&HTML Test Tool", null, (s, e) => new quavitra.Tools.HtmlTestTool().Show(this)) { Name = "htmlTestToolMenuItem" });
+			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("Disable &Internet Access", null, (s, e) => ServiceJobs.ToggleInternetAccess((ToolStripMenuItem)s)) { Name = "disableInternetMenuItem", Checked = InternetDisabler.Active });
+			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Simplified Menus", null, (s, e) => ServiceJobs.ToggleSimplifiedMenus((ToolStripMenuItem)s)) { Name = "simplifiedMenusMenuItem", Checked = SafeMode.SafeModeManager.Default.SafeMode });
+			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Edit Simplified Menus", null, (s, e) => ServiceJobs.ToggleEditSimplifiedMenus((ToolStripMenuItem)s, menu)) { Name = "editSimplifiedMenusMenuItem" });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Compare Texts...", null, (s, e) => CompareTextsForm.Open(this, project, editor)) { Name = "compareTextsMenuItem" });
 			menu.Items.Add(toolsMenu);
+			ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help") { Name = "helpMenu" };
+			helpMenu.DropDownItems.Add(new ToolStripMenuItem("Help &Topics", null, (s, e) => HelpSystem.HelpBrowserForm.ShowHelp(this, "", "")) { Name = "helpTopicsMenuItem" });
+			helpMenu.DropDownItems.Add(new ToolStripMenuItem("Check for &Updates...", null, (s, e) => ServiceJobs.CheckForUpdates(this)) { Name = "checkForUpdatesMenuItem" });
+			menu.Items.Add(helpMenu);
+			menu.Items.Add(new ToolStripControlHost(new HelpSystem.HelpLauncherControl { Name = "helpLauncher" }) { Name = "helpLauncherHost", Alignment = ToolStripItemAlignment.Right });
 			MainMenuStrip = menu;
 			toolStrip.Items.AddRange(new ToolStripItem[] { verseControl, styleBox });
 			StyleComboBoxController.Setup(styleBox, editor);
 			verseControl.VerseControl.VerseRefChanged += (s, e) => editor.Reference = verseControl.VerseControl.VerseRef;
 			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
+			editor.LinkClicked += (s, e) => FollowLink(e.ScrText, e.VerseRef);
 			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave();
 			Controls.Add(editor);
 			Controls.Add(toolStrip);
@@ -72,6 +82,18 @@ namespace Synozo
 
 		/// <summary>The editor of the open project.</summary>
 		public ScriptureEditorControl Editor { get { return editor; } }
+
+		/// <summary>
+		/// Insert > Table: the table InsertTableForm builds goes in at the editor's selection.
+		/// </summary>
+		private void InsertTable()
+		{
+			using (InsertTableForm form = new InsertTableForm())
+			{
+				if (form.ShowDialog(this) == DialogResult.OK)
+					UsfmSnippetInserter.InsertUsfm(editor, form.Usfm);
+			}
+		}
 
 		/// <summary>
 		/// One item per project of the projects folder (ScrTextCollection), in name order.
@@ -106,6 +128,18 @@ namespace Synozo
 			verseControl.VerseControl.VerseRef = start;
 			editor.LoadText(scrText, scrText, scrText, viewSource.GetViewByName("Standard"), start, true);
 			editor.Visible = true;
+		}
+
+		/// <summary>
+		/// A "link:prj:" link clicked in the editor: opens the project it names (if another) and
+		/// goes to its reference (if any).
+		/// </summary>
+		private void FollowLink(ScrText scrText, VerseRef verseRef)
+		{
+			if (scrText != null && scrText != project)
+				OpenProject(scrText);
+			if (verseRef != null && project != null && (scrText == null || scrText == project))
+				editor.Reference = verseRef;
 		}
 
 		/// <summary>

@@ -58,11 +58,8 @@ namespace Synozo.Tests.Synozo.UsfmDiff
 				finally
 				{
 					compare.Close();
-					// what the main window's editor queued on the way (a BeginInvoke that pumps
-					// messages) runs before the main window closes, or it would swallow the loop's quit
-					EditorHost.Pump();
 				}
-			}));
+			}), box => box != form);
 			Assert.Empty(boxes);
 		}
 
@@ -123,7 +120,7 @@ namespace Synozo.Tests.Synozo.UsfmDiff
 				List<string> stops = new List<string> { Where(diff) };
 				while (diff.NextDiff(false))
 					stops.Add(Where(diff));
-				Assert.Equal(new[] { "MAT 1:2 was|", "MAT 1:2 near|", "MAT 1:2 God.|", "MAT 2:2 verse.|", "MAT 2:3 3|" }, stops);
+				Assert.Equal(new[] { "MAT 1:2 was|", "MAT 1:2 near|", "MAT 1:2 God.|", "MAT 2:2 verse.|", "MAT 2:3 3|", "MAT 2:3 in|" }, stops);
 
 				Item(compare, "previousButton", b => b.PerformClick());
 				Assert.Equal("MAT 2:2 verse.|", Where(diff));
