@@ -327,13 +327,19 @@ namespace Gecko
 			OnDomCompositionEnd(new GeckoDomEventArgs("compositionend", KeyTarget()));
 		}
 
-		/// <summary>Moves the page's focus to element: blur on the element that had it, then focus.</summary>
+		/// <summary>
+		/// Moves the page's focus to element: blur on the element that had it, then focus. As in Gecko, a
+		/// browser without the keyboard focus (an inactive window) only keeps the element; its focus
+		/// event comes when the browser gets the focus.
+		/// </summary>
 		public void FocusElement(GeckoHtmlElement element)
 		{
 			if (Equals(element, m_focusedElement))
 				return;
 			GeckoHtmlElement old = m_focusedElement;
 			m_focusedElement = element;
+			if (!Focused)
+				return;
 			if (old != null)
 				OnDomBlur(new GeckoDomEventArgs("blur", old));
 			if (element != null)

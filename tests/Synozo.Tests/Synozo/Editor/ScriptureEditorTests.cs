@@ -70,6 +70,33 @@ namespace Synozo.Tests.Synozo.Editor
 		}
 
 		[Fact]
+		public void ReferenceTypedInTheBoxPutsTheCaretAtTheVerseText()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					// as a person does it: the project opened from the menu while the box has the
+					// keyboard focus, a verse typed there with Enter, then typing in the text
+					VerseControl box = ((ToolStripVerseControl)((ToolStrip)w.Form.Controls["toolStrip"]).Items["verseControl"]).VerseControl;
+					TextBox chapterVerse = (TextBox)box.Controls["uiChapterVerse"];
+					chapterVerse.Focus();
+					((ToolStripMenuItem)w.Form.MainMenuStrip.Items["projectMenu"]).DropDownItems["project_ABC"].PerformClick();
+					EditorWindow.WaitFor(() => w.Editor.IsFullyLoaded && w.Pane(0).SetupComplete);
+					chapterVerse.Text = "1:3";
+					typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+						.Invoke(chapterVerse, new object[] { new KeyEventArgs(Keys.Enter) });
+					EditorHost.Pump();
+					Assert.Equal("MAT 1:3", w.Editor.Reference.ToString());
+
+					w.Browser(0).Focus();
+					w.Browser(0).TypeText("New ");
+					Assert.Equal("\\v 3 New Poetry line \\add added\\add* here.", w.Line("\\v 3"));
+				});
+			}
+		}
+
+		[Fact]
 		public void FootnoteInsertedAtTheSelectionQuotesIt()
 		{
 			using (var w = new EditorWindow(UsfmFolder.Matthew))
