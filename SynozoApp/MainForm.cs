@@ -54,6 +54,11 @@ namespace Synozo
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Debug Console", null, (s, e) => new Utilities.DebugConsole().Show(this)) { Name = "debugConsoleMenuItem" });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&HTML Test Tool", null, (s, e) => new quavitra.Tools.HtmlTestTool().Show(this)) { Name = "htmlTestToolMenuItem" });
 			menu.Items.Add(toolsMenu);
+			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Bible Library Resources...", null, (s, e) => LogosResources.LogosAccess.SingleInstance.SelectResources()) { Name = "bibleLibraryResourcesMenuItem" });
+			menu.Items.Add(StudyBibleJobs.Menu(this, editor));
+			ToolStripMenuItem windowMenu = new ToolStripMenuItem("&Window") { Name = "windowMenu" };
+			windowMenu.DropDownItems.Add(new ToolStripMenuItem("&Text Collection", null, (s, e) => new TextCollectionWindow(editor, viewSource).Show(this)) { Name = "textCollectionMenuItem" });
+			menu.Items.Add(windowMenu);
 			ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help") { Name = "helpMenu" };
 			helpMenu.DropDownItems.Add(new ToolStripMenuItem("Help &Topics", null, (s, e) => HelpSystem.HelpBrowserForm.ShowHelp(this, "", "")) { Name = "helpTopicsMenuItem" });
 			menu.Items.Add(helpMenu);
@@ -64,6 +69,9 @@ namespace Synozo
 			verseControl.VerseControl.VerseRefChanged += (s, e) => editor.Reference = verseControl.VerseControl.VerseRef;
 			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
 			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave();
+			editor.ReferenceChanged += (s, e) => { if (editor.Reference != null) FocusSharer.Instance.Reference = editor.Reference; };
+			FocusSharer.Instance.ReferenceReceived += MoveToSharedReference;
+			Disposed += (s, e) => FocusSharer.Instance.ReferenceReceived -= MoveToSharedReference;
 			Controls.Add(editor);
 			Controls.Add(toolStrip);
 			Controls.Add(menu);
@@ -90,6 +98,9 @@ namespace Synozo
 			}
 			if (projectMenu.DropDownItems.Count == 0)
 				projectMenu.DropDownItems.Add(new ToolStripMenuItem(Localizer.Str("(no projects)")) { Enabled = false });
+			if (project != null)
+				projectMenu.DropDownItems.AddRange(new ToolStripItem[] { new ToolStripSeparator(),
+					new ToolStripMenuItem(Localizer.Str("&Lexicon Project..."), null, (s, e) => project.GetLexicalApplication()) { Name = "lexiconProjectMenuItem" } });
 		}
 
 		/// <summary>
@@ -109,6 +120,12 @@ namespace Synozo
 			verseControl.VerseControl.VerseRef = start;
 			editor.LoadText(scrText, scrText, scrText, viewSource.GetViewByName("Standard"), start, true);
 			editor.Visible = true;
+		}
+
+		/// <summary>The editor moves to the reference another window or program shared.</summary>
+		private void MoveToSharedReference(object sender, EventArgs e)
+		{
+			editor.Reference = FocusSharer.Instance.Reference;
 		}
 
 		/// <summary>

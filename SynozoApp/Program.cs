@@ -44,9 +44,10 @@ namespace Synozo
 
 		/// <summary>
 		/// The data files the parts ship beside the program and read from the projects folder
-		/// (the English and Original versifications, the stylesheet and the English language settings).
+		/// (the English and Original versifications, the stylesheet, the English language settings and
+		/// the study Bible stylesheet).
 		/// </summary>
-		private static readonly string[] projectsFolderDataFiles = { "eng.vrs", "org.vrs", "usfm.sty", "English.lds" };
+		private static readonly string[] projectsFolderDataFiles = { "eng.vrs", "org.vrs", "usfm.sty", "English.lds", "usfm_sb.sty" };
 
 		/// <summary>
 		/// Copies each shipped data file into the projects folder when it is missing there, as an

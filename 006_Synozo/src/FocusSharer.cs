@@ -45,13 +45,24 @@ namespace Synozo
 		private string reference = "";
 		private bool sendToLogos;
 		/// <summary>
+		/// Reads the shared reference again on Linux, where no window message announces it.
+		/// </summary>
+		private Timer registryTimer;
+		/// <summary>
 		/// RegisterWindowMessage returns the same number for the same string in every process,
-		/// which is how senders and receivers agree. On Linux nothing is registered.
+		/// which is how senders and receivers agree. On Linux nothing is registered: the reference
+		/// in the registry is read as it stands now (it raises no event) and then every second.
 		/// </summary>
 		private FocusSharer()
 		{
 			if( Utilities.Platform.IsLinux )
+			{
+				ReceiveContext( FocusTypes.ScriptureReferenceFocus );
+				registryTimer = new Timer { Interval = 1000 };
+				registryTimer.Tick += ( s, e ) => ReceiveContext( FocusTypes.ScriptureReferenceFocus );
+				registryTimer.Start();
 				return;
+			}
 
 			Application.AddMessageFilter( this );
 			focusMessage = RegisterWindowMessage( SFFOCUSMESSAGE );
@@ -128,9 +139,6 @@ namespace Synozo
 		/// <param name="value">The context value to be sent</param>
 		private void SendContext( FocusTypes focusType, string value )
 		{
-			if( Utilities.Platform.IsLinux )
-				return;
-
 			if ( focusType != FocusTypes.ScriptureReferenceFocus )
 				return;
 			// The value is written before the broadcast because receivers read it from the
@@ -144,7 +152,8 @@ namespace Synozo
 			{
 				santafeReg.SetValue( "", value );
 				santafeReg.Close();
-				PostMessage( HWND_BROADCAST, focusMessage, ( int )focusType, 0 );
+				if ( !Utilities.Platform.IsLinux )
+					PostMessage( HWND_BROADCAST, focusMessage, ( int )focusType, 0 );
 			}
 			// A GetLogosVersion of 4 or more uses LogosAccess; anything lower falls back to
 			// SendLibronixVerseRef.
@@ -171,13 +180,13 @@ namespace Synozo
 		/// <param name="value">Verse ref.</param>
 		private void SendLibronixVerseRef( string value )
 		{
-			string libformat = FormatLibronixReference( value );
-			if ( libformat == "" )
-				return;
-			// Failures here, including no running instance for GetActiveObject, are swallowed so
-			// the setters never throw from this path.
+			// Failures here, including a reference that doesn't parse and no running instance for
+			// GetActiveObject, are swallowed so the setters never throw from this path.
 			try
 			{
+				string libformat = FormatLibronixReference( value );
+				if ( libformat == "" )
+					return;
 				object libapp = Marshal.GetActiveObject( "LibronixDLS.LbxApplication" );
 				object app = GetMember( libapp, "Application" );
 				object wins = GetMember( libapp, "windows" );

@@ -2796,10 +2796,11 @@ namespace Synozo
 						return null;
 					}
 
-					// If there is no association, ask for one.
-					using (LexicalApp newApp = LexicalApp.MakeApp(LexicalAppType.FieldWorks))
+					// If there is no association, ask for one: the dialog lets the user choose the
+					// application, which then chooses the project.
+					using (ChooseLexicalProviderForm chooser = new ChooseLexicalProviderForm(this))
 					{
-						AssociatedLexicalProject assoc = newApp.ChooseProjectAssociation(this);
+						AssociatedLexicalProject assoc = chooser.ShowDialog() == DialogResult.OK ? chooser.ChosenProject : null;
 						if (assoc != null)
 						{
 							AssociatedLexicalProject = assoc;

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using NetLoc;
-using Synozo.LexicalContexts;
 using Synozo.SharedSettings;
 
 namespace Synozo

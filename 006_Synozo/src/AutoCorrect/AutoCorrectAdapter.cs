@@ -29,6 +29,12 @@ namespace Synozo.AutoCorrect
 			autoCorrectEntries = AutoCorrectEntry.Load(scrText);
 		}
 
+		/// <summary>Whether the list holds no corrections.</summary>
+		public bool IsEmpty
+		{
+			get { return autoCorrectEntries.Count == 0; }
+		}
+
 		public bool AutoCorrect(string originalText, int selectionStart, out string correctedText, out int newSelectionStart)
 		{
 			correctedText = originalText;

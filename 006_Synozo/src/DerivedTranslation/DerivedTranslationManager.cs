@@ -212,14 +212,14 @@ namespace Synozo.DerivedTranslation
                 derived, baseText, exactReferenceInBase, foundAllReferencesInBase);
 
             // Temporary check for old hashing algorithm, if new hash not found
-            if (result == TranslationStatus.NotPresent)
+            if (result != TranslationStatus.Finished && result != TranslationStatus.Outdated)
             {
                 // Retries with the untrimmed text so verses hashed before trimming was added still
                 // report their stored status.
                 TranslationStatus test = derivedStatusFile.GetStatus(reference,
                     derivedTokens == null ? null : derivedTokens.Usfm, baseText,
                     exactReferenceInBase, foundAllReferencesInBase);
-                if (test != TranslationStatus.NotPresent)
+                if (test == TranslationStatus.Finished || test == TranslationStatus.Outdated)
                     return test;
             }
 

@@ -217,7 +217,18 @@ namespace Synozo.LexicalClient
 		{
 			// Each access may reconnect or even launch the application. Callers should hold on to
 			// the result for a sequence of calls instead of reading this property repeatedly.
-			get { return StartProvider(lexicalProviderType) ? lexicalProvider : null; }
+			get { return StartProvider(lexicalProviderType) ? WrapProvider(lexicalProvider) : null; }
+		}
+
+		/// ------------------------------------------------------------------------------------
+		/// <summary>
+		/// The provider as callers get it. The channel itself stays in lexicalProvider, where
+		/// Dispose closes it and a fault drops it.
+		/// </summary>
+		/// ------------------------------------------------------------------------------------
+		protected virtual ILexicalProvider WrapProvider(ILexicalProvider provider)
+		{
+			return provider;
 		}
 
 		/// ------------------------------------------------------------------------------------
@@ -560,9 +571,8 @@ namespace Synozo.LexicalClient
 		/// ------------------------------------------------------------------------------------
 		private void Provider_Faulted(object sender, EventArgs e)
 		{
-			// The sender is compared by reference to tell which field to clear. After
-			// FlexLexicalApp wraps the lexical provider, the raw channel that raised the event is
-			// not the stored wrapper, so that branch does not match it.
+			// The sender is compared by reference to tell which field to clear; the fields hold
+			// the channels themselves (a wrapper is made only when the provider is handed out).
 			if (sender == serviceProvider)
 			{
 				Utilities.ErrorUtils.IgnoreErrors(() =>
@@ -938,23 +948,12 @@ namespace Synozo.LexicalClient
 
 		/// ------------------------------------------------------------------------------------
 		/// <summary>
-		/// Start the application to provide the specified type of service.
+		/// Hands out the provider wrapped, so that lexical forms reach FLEx in FormD.
 		/// </summary>
-		/// <param name="providerType">Type of service to start.</param>
-		/// <returns><c>true</c> lexical provider successfully started; <c>false</c> if not
-		/// successfully started.</returns>
 		/// ------------------------------------------------------------------------------------
-		protected override bool StartProvider(string providerType)
+		protected override ILexicalProvider WrapProvider(ILexicalProvider provider)
 		{
-			var result = base.StartProvider(providerType);
-
-			// This wraps every provider that base.StartProvider returns, including one it reused
-			// from the field. So a provider that is already wrapped gets wrapped again each time
-			// this runs.
-			if (result && lexicalProvider != null)
-				lexicalProvider = new FlexLexicalProviderWrapper(lexicalProvider);
-
-			return result;
+			return new FlexLexicalProviderWrapper(provider);
 		}
 
 		/// ------------------------------------------------------------------------------------

@@ -271,7 +271,7 @@ namespace LogosResources
                     case "SYR":
                         tStrings = LogosModule.gResourcesSYR;
                         break;
-                    case "OTHER":
+                    case "OTH":
                         tStrings = LogosModule.gResourcesOTH;
                         break;
                 }
@@ -306,7 +306,7 @@ namespace LogosResources
                     case "SYR":
                         LogosModule.gResourcesSYR = tList;
                         break;
-                    case "OTHER":
+                    case "OTH":
                         LogosModule.gResourcesOTH = tList;
                         break;
                 }

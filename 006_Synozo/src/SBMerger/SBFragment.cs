@@ -159,8 +159,8 @@ namespace Synozo.SBMerger
 			}
 			// Markers are removed in this order: closing markers like \fq* first, then opening
 			// markers with one trailing space, then doubled spaces are collapsed.
-			quotedText = Regex.Replace(quotedText, @"\\S+\*", "");
-			quotedText = Regex.Replace(quotedText, @"\\S+\s?", "");
+			quotedText = Regex.Replace(quotedText, @"\\[^\s\\*]+\*", "");
+			quotedText = Regex.Replace(quotedText, @"\\[^\s\\]+\s?", "");
 			quotedText = Regex.Replace(quotedText, @"\s\s+", " ");
 			foreach (var re in sbMerger.IgnoreInQuotedText)
 				quotedText = Regex.Replace(quotedText, re, "");

@@ -27,7 +27,7 @@ namespace Synozo.SBMerger
 		public const string extendedFootnoteRE = @"\\ef.*\r\n(\\(?!v |c |esb |ef |z?m?s|r |ex ).*\r\n)*";
 		public const string sidebarRE = @"\\esb.*\r\n(\\(?!v |c |ef |esb ).*\r\n)*";
 		public const string extendedFootnoteInMergedTextRE = @"(?s)\\ef.*?\\ef\*";
-		public const string sidebarInMergedTextRE = @"(?s)\\esb.*?\\esb\*";
+		public const string sidebarInMergedTextRE = @"(?s)\\esb.*?\\esbe";
 		/// <summary>
 		/// Defaults only; SetMergeOptions replaces them with every paragraph style in the book's
 		/// stylesheet.
@@ -67,7 +67,6 @@ namespace Synozo.SBMerger
 			WordsAreSeparated = true;
 			IncludeFootnotes = true;
 			IncludeCrossReferences = true;
-			sbParms = new SBParameters();
 			verseRef = vref.Clone();
 			verseRef.ChapterNum = 0;
 			verseRef.VerseNum = 0;
@@ -152,7 +151,7 @@ namespace Synozo.SBMerger
 			var fNoteNumber = 0;
 			// The (?s) flags apply from where they occur onward, so the \f and \x branches after
 			// the first one also match across lines.
-			var pattern = @"(?s)\\esb.*?\\esb\*|\\f .*?\\f\*|(?s)\\ef.*?\\ef\*|\\x .*?\\x\*";
+			var pattern = @"(?s)\\esb.*?\\esbe|\\f .*?\\f\*|(?s)\\ef.*?\\ef\*|\\x .*?\\x\*";
 			var re = new Regex(pattern);
 			var lastIndex = 0;
 			foreach (Match m in re.Matches(text))
@@ -172,8 +171,8 @@ namespace Synozo.SBMerger
 				note = note.Replace("\r\n", @"\r\n");
 				if (note.EndsWith(@"\ef*"))
 					note = note.Substring(0, note.Length - @"\ef*".Length);
-				if (note.EndsWith(@"\esb*"))
-					note = note.Substring(0, note.Length - @"\esb*".Length);
+				if (note.EndsWith(@"\esbe"))
+					note = note.Substring(0, note.Length - @"\esbe".Length);
 				note = Regex.Replace(note, @"\\fq [^\\]*\\fs", @"\fs");
 				// The note's own marker, such as "f" or "esb", prefixes the running number, e.g.
 				// the third note, a \esb, becomes \f esb3\f* in the text.
@@ -462,6 +461,16 @@ namespace Synozo.SBMerger
 			return result.ToString();
 		}
 
+		/// <summary>
+		/// The merged text with each note back at its reference (\f esb3\f* takes note 3 of
+		/// MergedNotes), closed and given a caller where it lacks them (ParseNotes).
+		/// </summary>
+		public string MergedTextAndNotes()
+		{
+			var notes = ParseNotes(MergedNotes);
+			return Regex.Replace(MergedText, @"\\f \D+\d+\\f\*", m => notes[ExtractNoteNumber(m.Value) - 1]);
+		}
+
 		private int ExtractNoteNumber(string noteRef)
 		{
 			// int.Parse throws when the ref has no digits after the note type.
@@ -488,7 +497,8 @@ namespace Synozo.SBMerger
 				var ss2 = s.Split(new[] { ' ' }, 2);
 				if (ss2.Length > 1)
 				{
-					if (ss2[1].StartsWith(@"\"))
+					// A sidebar has no caller.
+					if (ss2[1].StartsWith(@"\") && ss2[0] != @"\esb")
 					{
 						// When the caller field is missing, \ef and \erq get "-" and all other
 						// notes get "+".
@@ -497,9 +507,9 @@ namespace Synozo.SBMerger
 					}
 					s = ss2[0] + " " + ss2[1];
 				}
-				// The closing marker comes from the first word, e.g. \ef gives \ef*, and is added
-				// only when it is missing.
-				var end = ss2[0] + "*";
+				// The closing marker comes from the first word, e.g. \ef gives \ef* (a sidebar's is
+				// \esbe), and is added only when it is missing.
+				var end = ss2[0] == @"\esb" ? @"\esbe" : ss2[0] + "*";
 				s = s.Trim();
 				if (s.EndsWith(end) == false)
 				{
