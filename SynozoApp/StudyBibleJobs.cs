@@ -129,11 +129,14 @@ namespace Synozo
 		{
 			using (Form form = new Form { Name = "listForm", Text = title, Width = 600, Height = 350, StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false })
 			{
+				Button close = new Button { Name = "closeButton", Text = Localizer.Str("Close"), DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom };
+				form.CancelButton = close;
 				form.Controls.Add(new TextBox
 				{
 					Name = "listText", Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false, Dock = DockStyle.Fill,
 					Text = lines.Count == 0 ? whenEmpty : string.Join(Environment.NewLine, lines.ToArray())
 				});
+				form.Controls.Add(close);
 				form.ShowDialog(owner);
 			}
 		}

@@ -24,11 +24,10 @@ namespace Synozo
 			Width = 500;
 			Height = 450;
 			Controls.Add(collection);
-			collection.Setup(viewSource);
-			FollowEditor(this, EventArgs.Empty);
+			// The projects are chosen before the window first shows, so that it paints with them.
+			Load += (s, e) => { collection.Setup(viewSource); FollowEditor(this, EventArgs.Empty); collection.SelectTexts(); };
 			editor.ReferenceChanged += FollowEditor;
 			FormClosed += (s, e) => editor.ReferenceChanged -= FollowEditor;
-			Shown += (s, e) => collection.SelectTexts();
 			Localizer.Ctrl(this);
 		}
 

@@ -1208,7 +1208,8 @@ namespace Synozo
 				string scrStyleSheet = GetParameterValue(ParamName.StyleSheet);
 				return Path.GetFileName(scrStyleSheet);
 			}
-			set { SetParameterValue(ParamName.StyleSheet, value); }
+			// The stylesheet read under the old name is dropped, so the new one is read when next needed.
+			set { SetParameterValue(ParamName.StyleSheet, value); ReloadStylesheet(); }
 		}
 
 		/// <summary>

@@ -36,8 +36,8 @@ namespace Synozo
 			uiSaved = new SettingSaverControl { Name = "uiSaved", Location = new Point(10, 8), Width = 250, AutoSize = false };
 			uiSaved.ItemSelected += (s, e) => ShowSavedList(uiSaved.CurrentItem as SavedScrTextList);
 			uiSaved.ItemSave += (s, e) => SaveList(uiSaved.CurrentItemName);
-			uiAvailable = new ListBox { Name = "uiAvailable", Location = new Point(10, 44), Size = new Size(180, 250), IntegralHeight = false };
-			uiSelected = new ListBox { Name = "uiSelected", Location = new Point(280, 44), Size = new Size(180, 250), IntegralHeight = false };
+			uiAvailable = new ListBox { Name = "uiAvailable", Location = new Point(10, 44), Size = new Size(180, 250), IntegralHeight = false, SelectionMode = SelectionMode.MultiExtended };
+			uiSelected = new ListBox { Name = "uiSelected", Location = new Point(280, 44), Size = new Size(180, 250), IntegralHeight = false, SelectionMode = SelectionMode.MultiExtended };
 			uiAvailable.DoubleClick += (s, e) => AddChosen();
 			uiSelected.DoubleClick += (s, e) => RemoveChosen();
 			Button uiAdd = new Button { Name = "uiAdd", Text = "Add >", Location = new Point(197, 60), Width = 76 };

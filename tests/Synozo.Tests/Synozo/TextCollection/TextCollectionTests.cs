@@ -8,8 +8,7 @@ using Xunit;
 namespace Synozo.Tests.Synozo.TextCollection
 {
 	/// <summary>
-	/// Window > Text Collection of the main window, on a shown main window (its editor loads its page
-	/// in the message loop).
+	/// Window > Text Collection of the main window on its open project.
 	/// </summary>
 	[Collection("UI")]
 	public class TextCollectionTests : IDisposable
@@ -31,48 +30,37 @@ namespace Synozo.Tests.Synozo.TextCollection
 			string html = null, reference = null;
 			using (MainForm form = new MainForm())
 			{
-				((ToolStripMenuItem)form.MainMenuStrip.Items["projectMenu"]).DropDownItems[0].PerformClick();
-				int step = 0;
-				DateTime end = DateTime.Now.AddSeconds(20);
-				using (Timer timer = new Timer { Interval = 30 })
+				form.OpenProject(ScrTextCollection.Get("ABC"));
+				MainWindowSteps.Run(form, () =>
 				{
-					timer.Tick += (s, e) =>
-					{
-						ScrTextListSelectionForm dialog = Application.OpenForms.OfType<ScrTextListSelectionForm>().FirstOrDefault();
-						TextCollectionWindow window = Application.OpenForms.OfType<TextCollectionWindow>().FirstOrDefault();
-						if (step < 3 && DateTime.Now > end)
-						{
-							step = 3;
-							form.BeginInvoke((Action)form.Close);
-						}
-						else if (step == 0 && form.Editor.Reference != null && form.Editor.Reference.BookNum == 40)
-						{
-							step = 1;
-							// Clicked outside this tick: the projects are chosen in a dialog whose loop this timer must tick in.
-							form.BeginInvoke((Action)(() => ((ToolStripMenuItem)form.MainMenuStrip.Items["windowMenu"]).DropDownItems["textCollectionMenuItem"].PerformClick()));
-						}
-						else if (step == 1 && dialog != null)
-						{
-							step = 2;
-							ListBox available = (ListBox)dialog.Controls["uiAvailable"];
-							available.SelectedItem = "XYZ";
-							((Button)dialog.Controls["uiAdd"]).PerformClick();
-							available.SelectedItem = "ABC";
-							((Button)dialog.Controls["uiAdd"]).PerformClick();
-							((Button)dialog.Controls["uiOk"]).PerformClick();
-						}
-						else if (step == 2 && window != null && window.Collection.SetupComplete)
-						{
-							step = 3;
-							html = window.Collection.Controls.Find("uiMultiResource", true).OfType<XmlEditorControl>().Single()
-								.HtmlEditor.HtmlDocument2.GetBody().innerHTML;
-							reference = form.Editor.Reference.ToString();
-							form.BeginInvoke((Action)form.Close);
-						}
-					};
-					form.Shown += (s, e) => timer.Start();
-					Application.Run(form);
-				}
+					if (!MainWindowSteps.EditorShows(form, 40))
+						return false;
+					ToolStripMenuItem windowMenu = (ToolStripMenuItem)form.MainMenuStrip.Items["windowMenu"];
+					form.BeginInvoke((Action)(() => windowMenu.DropDownItems["textCollectionMenuItem"].PerformClick()));
+					return true;
+				}, () =>
+				{
+					// The projects are chosen as the window opens.
+					ScrTextListSelectionForm dialog = Application.OpenForms.OfType<ScrTextListSelectionForm>().FirstOrDefault();
+					if (dialog == null)
+						return false;
+					ListBox available = (ListBox)dialog.Controls["uiAvailable"];
+					available.SelectedItem = "XYZ";
+					((Button)dialog.Controls["uiAdd"]).PerformClick();
+					available.SelectedItem = "ABC";
+					((Button)dialog.Controls["uiAdd"]).PerformClick();
+					((Button)dialog.Controls["uiOk"]).PerformClick();
+					return true;
+				}, () =>
+				{
+					TextCollectionWindow window = Application.OpenForms.OfType<TextCollectionWindow>().FirstOrDefault();
+					if (window == null || !window.Collection.SetupComplete)
+						return false;
+					html = window.Collection.Controls.Find("uiMultiResource", true).OfType<XmlEditorControl>().Single()
+						.HtmlEditor.HtmlDocument2.GetBody().innerHTML;
+					reference = form.Editor.Reference.ToString();
+					return true;
+				});
 			}
 			// The editor opens the book at its first verse (or the next); each text shows that verse.
 			string[] verses = reference == "MAT 1:1" ? new[] { "Uno.", "One a." } : new[] { "Dos.", "One b." };
