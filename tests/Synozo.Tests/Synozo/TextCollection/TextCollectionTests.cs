@@ -59,6 +59,7 @@ namespace Synozo.Tests.Synozo.TextCollection
 					html = window.Collection.Controls.Find("uiMultiResource", true).OfType<XmlEditorControl>().Single()
 						.HtmlEditor.HtmlDocument2.GetBody().innerHTML;
 					reference = form.Editor.Reference.ToString();
+					window.Close();
 					return true;
 				});
 			}
