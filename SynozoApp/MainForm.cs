@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using NetLoc;
+using Synozo.ProjectComments;
 using Synozo.ScriptureEditor;
+using Synozo.SynozoWindows;
 
 namespace Synozo
 {
@@ -10,7 +13,7 @@ namespace Synozo
 	/// The main window: a menu from which each screen and job of the program is opened, and the
 	/// Scripture editor showing the open project.
 	/// </summary>
-	public class MainForm : Form
+	public class MainForm : Form, SynozoMainWindow
 	{
 		private readonly MenuStrip menu = new MenuStrip { Name = "menuStrip" };
 		private readonly ToolStripMenuItem projectMenu = new ToolStripMenuItem("&Project") { Name = "projectMenu" };
@@ -49,6 +52,7 @@ namespace Synozo
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Cross Reference", null, (s, e) => editor.InsertNote("x")) { Name = "insertCrossReferenceMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Verse Number", null, (s, e) => editor.InsertVerseNumber()) { Name = "insertVerseNumberMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("F&igure...", null, (s, e) => editor.InsertFigure()) { Name = "insertFigureMenuItem" });
+			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Note...", null, (s, e) => { if (project != null) CommentUtils.InsertComment(project, editor.Selection, NoteStatus.Todo); }) { Name = "insertNoteMenuItem" });
 			menu.Items.Add(insertMenu);
 			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools") { Name = "toolsMenu" };
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Debug Console", null, (s, e) => new Utilities.DebugConsole().Show(this)) { Name = "debugConsoleMenuItem" });
@@ -68,6 +72,7 @@ namespace Synozo
 			verseControl.VerseControl.VerseRefChanged += (s, e) => editor.Reference = verseControl.VerseControl.VerseRef;
 			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
 			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave();
+			editor.AddAnnotationSource(CommentAnnotationSource.Instance);
 			Controls.Add(editor);
 			Controls.Add(toolStrip);
 			Controls.Add(menu);
@@ -86,6 +91,9 @@ namespace Synozo
 		private void ListProjects()
 		{
 			projectMenu.DropDownItems.Clear();
+			if (project != null)
+				projectMenu.DropDownItems.AddRange(new ToolStripItem[] { new ToolStripMenuItem(Localizer.Str("Project &Notes"), null,
+					(s, e) => GetOrOpenNotesWindowFor(project.Name, editor.Reference)) { Name = "projectNotesMenuItem" }, new ToolStripSeparator() });
 			foreach (ScrText scrText in ScrTextCollection.ScrTexts(true, true))
 			{
 				ScrText item = scrText;
@@ -114,6 +122,73 @@ namespace Synozo
 			editor.LoadText(scrText, scrText, scrText, viewSource.GetViewByName("Standard"), start, true);
 			editor.Visible = true;
 		}
+
+		#region SynozoMainWindow
+
+		/// <summary>The editor's reference (null with no project open).</summary>
+		public VerseRef Reference { get { return editor.Reference; } }
+
+		/// <summary>The project open in the editor, when it can be edited.</summary>
+		public IEnumerable<ScrText> OpenEditableProjects
+		{
+			get { return project != null && project.Editable ? new[] { project } : new ScrText[0]; }
+		}
+
+		/// <summary>Shows the reference in the editor, opening its project first when another is open.</summary>
+		public void DisplayReference(ScrText scrText, VerseRef verseRef)
+		{
+			if (scrText != project)
+				OpenProject(scrText);
+			if (scrText == project)
+				editor.Reference = verseRef;
+		}
+
+		/// <summary>
+		/// The open notes list of the project (brought to the front), or a new one at the reference.
+		/// </summary>
+		public CommentListForm GetOrOpenNotesWindowFor(string projectName, VerseRef desiredStartingRef)
+		{
+			CommentListForm form = OwnedForms.OfType<CommentListForm>().FirstOrDefault(f => !f.IsDisposed &&
+				f.CommentManagers.Select(m => m.ScrText.Name).SequenceEqual(new[] { projectName }));
+			if (form == null)
+			{
+				form = new CommentListForm();
+				form.Setup(new List<CommentManager> { CommentManager.GetCommentManager(projectName) }, NoteType.Unspecified);
+				form.SetupWindow(this);
+				if (desiredStartingRef != null)
+					form.Reference = desiredStartingRef;
+				form.Show(this);
+			}
+			form.Activate();
+			return form;
+		}
+
+		// The tree holds no verse list and no Biblical terms windows: a list sent here shows its first
+		// verse in the editor, the verse list is always empty, the terms of a verse range show its first
+		// verse, and adding to the project's terms is refused.
+		public void SendVerseList(string header, ListWindowLoadType loadType, List<ScriptureSelection> selections, SynozoWindow textForm)
+		{
+			if (selections.Count > 0 && project != null)
+				editor.Selection = selections[0];
+		}
+
+		public bool IsVerseListEmpty()
+		{
+			return true;
+		}
+
+		public void LoadBiblicalTermsForm(string lemma, VerseRef firstVerseRef, VerseRef lastVerseRef)
+		{
+			if (project != null)
+				editor.Reference = firstVerseRef;
+		}
+
+		public void AddToProjectBiblicalTerms(string scrTextName, string lemma, string transliteration, string gloss, List<string> categoryIds, List<VerseRef> references)
+		{
+			throw new NotSupportedException("This program has no Biblical terms lists.");
+		}
+
+		#endregion
 
 		/// <summary>
 		/// One item per view of the view source; the one shown is checked, and choosing another

@@ -57,11 +57,14 @@ namespace NetLoc
 			}
 		}
 
+		/// <summary>
+		/// Keeps the updater to re-apply when the language changes (a form registers one before the
+		/// data its action reads is set up).
+		/// </summary>
 		public void RegisterLocUpdater(LocUpdater updater)
 		{
 			lock (updaters)
 				updaters.Add(updater);
-			updater.Update(this);
 		}
 
 		public static string Str(string text)
@@ -114,7 +117,9 @@ namespace NetLoc
 		{
 			if (string.IsNullOrEmpty(prop.GetValue(component, null) as string))
 				return;
-			RegisterLocUpdater(new PropertyLocUpdater(path + "." + prop.Name, component, prop));
+			var updater = new PropertyLocUpdater(path + "." + prop.Name, component, prop);
+			RegisterLocUpdater(updater);
+			updater.Update(this);
 		}
 
 		private static string NameOf(object component)

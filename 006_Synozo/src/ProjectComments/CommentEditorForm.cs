@@ -15,7 +15,7 @@ using Synozo.Keyboarding;
 using Synozo.Properties;
 using Synozo.ProjectComments.TagIcons;
 using Synozo.ScriptureEditor;
-using Synozo.ScriptureEditor.BiblicalTerms;
+using Synozo.BiblicalTerms;
 using Synozo.ScriptureEditor.EditHandlers;
 using Synozo.SharedSettings;
 using Synozo.UsfmDiff;
@@ -1230,7 +1230,7 @@ namespace Synozo.ProjectComments
 			uiUndo.Enabled = uiXmlEditorControl.CanUndo;
 			uiRedo.Enabled = uiXmlEditorControl.CanRedo;
 
-			Text = string.Format((projectType == ProjectType.ConsultantNotes ? Localizer.Str("Consultant Note ({0})") : Localizer.Str("Note ({0})")), thread.ScrTextName);
+			UpdateCaption();
 		}
 		
 		private void SetGlobalRepositoryStatusIndex(int newIndex)
@@ -1275,6 +1275,7 @@ namespace Synozo.ProjectComments
 			{
 				uiAssignToCbx.SelectedIndex = uiAssignToCbx.FindStringExact(thread.AssignedUser);
 			}
+			SetAssignedToTooltip(thread, thread.AssignedUser == SynozoUser.UserName, thread.ReplyToUser == SynozoUser.UserName);
 		}
 
 		private void SetAssignedToTooltip(CommentThread thread, bool assignedToYou, bool replyToIsYou)

@@ -60,9 +60,9 @@ namespace Synozo.ProjectComments
 			if (scrTextName == null)
 				return;
 			ScrText scrText = ScrTextCollection.Get(scrTextName);
-			// Only consultant notes projects raise this event; changes in other project types are
-			// ignored here.
-			if (scrText.TranslationInfo.Type != ProjectType.ConsultantNotes)
+			// Only notes projects (consultant and global consultant notes, the ones AssignVerses
+			// shows) raise this event; changes in other project types are ignored here.
+			if (!scrText.TranslationInfo.Type.IsNoteType())
 				return; // The text provoking the change doesn't support consultant notes
 			if (_AnnotationsChanged != null)
 				_AnnotationsChanged(this, new AnnotationsChangedEventArgs(scrTextName));

@@ -110,5 +110,23 @@ namespace Synozo.ScriptureEditor
 				.Select(f => f.Split('='))
 				.Select(p => "\"" + p[0] + "\"" + (p.Length > 1 ? " " + p[1] : "")).ToArray());
 		}
+
+		/// <summary>
+		/// One class per language of the projects folder, "language_&lt;safe name&gt;" (as the note
+		/// editor marks text written in that language), with the language's font, size and direction.
+		/// </summary>
+		public static string CreateLanguagesCss()
+		{
+			StringBuilder css = new StringBuilder();
+			foreach (string name in ScrLanguage.GetLanguageNames())
+			{
+				ScrLanguage language = new ScrLanguage(name);
+				css.Append(".language_" + SynozoUser.SafeNameFromName(name) + " { ");
+				css.Append("font-family: \"" + language.FontName + "\"; ");
+				css.Append("font-size: " + Pt(language.FontSize) + "; ");
+				css.AppendLine("direction: " + (language.RightToLeft ? "rtl" : "ltr") + "; }");
+			}
+			return css.ToString();
+		}
 	}
 }

@@ -91,6 +91,7 @@ namespace quavitra
 		string innerText { get; set; }
 		string outerHTML { get; set; }
 		string outerText { get; set; }
+		void scrollIntoView(object varargStart);
 	}
 
 	public interface IHTMLElement2

@@ -50,9 +50,10 @@ namespace Synozo.Tests.NetLoc
 			Label label = new Label { Name = "label", Text = "Hello" };
 			int calls = 0;
 			Localizer.Default.RegisterLocUpdater(new ActionLocUpdater(label, (obj, loc) => calls++));
+			Assert.Equal(0, calls);
+			Localizer.Default.LanguageId = "fr";
 			Assert.Equal(1, calls);
 			label.Dispose();
-			Localizer.Default.LanguageId = "fr";
 			Localizer.Default.LanguageId = "en";
 			Assert.Equal(1, calls);
 			Assert.False(new PropertyLocUpdater("label.Text", label, Localizer.ControlTextProp).Update(Localizer.Default));
