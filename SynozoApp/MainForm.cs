@@ -93,7 +93,9 @@ namespace Synozo
 			projectMenu.DropDownItems.Clear();
 			if (project != null)
 				projectMenu.DropDownItems.AddRange(new ToolStripItem[] { new ToolStripMenuItem(Localizer.Str("Project &Notes"), null,
-					(s, e) => GetOrOpenNotesWindowFor(project.Name, editor.Reference)) { Name = "projectNotesMenuItem" }, new ToolStripSeparator() });
+					(s, e) => GetOrOpenNotesWindowFor(project.Name, editor.Reference)) { Name = "projectNotesMenuItem" },
+					new ToolStripMenuItem(Localizer.Str("&Print Project Notes..."), null,
+					(s, e) => GetOrOpenNotesWindowFor(project.Name, editor.Reference).Print()) { Name = "printProjectNotesMenuItem" }, new ToolStripSeparator() });
 			foreach (ScrText scrText in ScrTextCollection.ScrTexts(true, true))
 			{
 				ScrText item = scrText;

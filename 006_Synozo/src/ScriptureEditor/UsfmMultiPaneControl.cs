@@ -158,10 +158,7 @@ namespace Synozo.ScriptureEditor
             // Ignores changes that belong to another project unless that project's annotations are
             // shown for this one. A null ScrTextName always refreshes.
             if (e.ScrTextName != null && e.ScrTextName != scrText.Name
-#if PROJECTNOTES // waits for: ConsultantNotesAnnotationSource (project notes, not in the build yet)
-                && !ConsultantNotesAnnotationSource.AreAnnotationsDisplayedFor(scrText.Name, e.ScrTextName)
-#endif
-                )
+                && !ConsultantNotesAnnotationSource.AreAnnotationsDisplayedFor(scrText.Name, e.ScrTextName))
                 return;
 
             RefreshAnnotations();

@@ -1016,17 +1016,46 @@ namespace Adaptor
                 throw new ArgumentException("eAdj");
             }
 
-            var element = ((HTMLElementAdaptor)pElement);
+            // A comment (HTMLCommentAdaptor) stands as an element too, as in the IE model (walks meet it
+            // as NoScope): the pointer goes beside it, and only an element caches its position.
+            var element = pElement as HTMLElementAdaptor;
+            GeckoNode wrappedNode = ((HTMLDOMNodeAdaptor)pElement).m_wrappedNode;
+            int? characterPosition = element == null ? null : element.CachedCharacterPostion;
 
-            int characterPosition;
-
-            if (element.CachedCharacterPostion == null)
+            if (characterPosition == null)
             {
-                characterPosition = m_FirefoxHtmlEditor.Measure(m_FirefoxHtmlEditor.Document.Body, 0, element.m_wrappedElement, 0);
-                element.CachedCharacterPostion = characterPosition; 
+                characterPosition = m_FirefoxHtmlEditor.Measure(m_FirefoxHtmlEditor.Document.Body, 0, wrappedNode, 0);
+                if (element != null)
+                    element.CachedCharacterPostion = characterPosition;
             }
 
-            var nodeLength = element.m_wrappedNode.GetNodeLength();
+            if (element == null)
+            {
+                // A comment has no inside: its begin and its end are one place, before it or after it.
+                var comment = new MarkupPointerLocation.GeckoNodeAndScope
+                               {
+                                   CachedNode = wrappedNode,
+                                   Scope = MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_NoScope
+                               };
+                if (eAdj == 1 || eAdj == 3)
+                {
+                    m_location = new MarkupPointerLocation { CharacterOffset = characterPosition.Value, LeftNode = comment, LeftNodeLocalOffset = 0 }
+                        .AutoCalculateRightNode();
+                    return 0;
+                }
+                var before = MarkupPointerLocation.CalculateNextLeftNode(comment);
+                m_location = new MarkupPointerLocation
+                                {
+                                    CharacterOffset = characterPosition.Value,
+                                    Heading = Heading.Left,
+                                    LeftNode = before,
+                                    RightNode = comment,
+                                    LeftNodeLocalOffset = before.Scope == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_Text ? before.CachedNode.Node.GetNodeLength() : 0
+                                };
+                return 0;
+            }
+
+            var nodeLength = wrappedNode.GetNodeLength();
 
             
 
@@ -1037,13 +1066,13 @@ namespace Adaptor
 
                 var node = new MarkupPointerLocation.GeckoNodeAndScope
                                {
-                                   CachedNode = element.m_wrappedElement,
+                                   CachedNode = wrappedNode,
                                    Scope = MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_ExitScope
                                };
                 var leftNode = MarkupPointerLocation.CalculateNextLeftNode(node);
                 m_location = new MarkupPointerLocation
                                 {
-                                    CharacterOffset = element.CachedCharacterPostion.Value, //where element starts
+                                    CharacterOffset = characterPosition.Value, //where element starts
                                     Heading = Heading.Left,
                                     LeftNode = leftNode,
                                     RightNode = node,
@@ -1057,13 +1086,13 @@ namespace Adaptor
                 //Adjacent to element by moving to the beginning tag, after it.
                 var leftNode = new MarkupPointerLocation.GeckoNodeAndScope
                                {
-                                   CachedNode = element.m_wrappedElement, //where element starts
+                                   CachedNode = wrappedNode, //where element starts
                                    Scope = MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_EnterScope
                                };
 
                 m_location = new MarkupPointerLocation
                                  {
-                                     CharacterOffset = element.CachedCharacterPostion.Value,
+                                     CharacterOffset = characterPosition.Value,
                                      LeftNode = leftNode,
                                      LeftNodeLocalOffset = 0,
                                      Heading = Heading.Right
@@ -1073,14 +1102,14 @@ namespace Adaptor
             {
                 var rightNode = new MarkupPointerLocation.GeckoNodeAndScope
                                {
-                                   CachedNode = element.m_wrappedElement,
+                                   CachedNode = wrappedNode,
                                    Scope = MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_ExitScope
                                };
 
                 var leftNode = MarkupPointerLocation.CalculateNextLeftNode(rightNode);
                 // Heading is left at its default, Right, while the left side was worked out moving
                 // left. No RightNode is computed automatically here.
-                m_location = new MarkupPointerLocation{CharacterOffset = element.CachedCharacterPostion.Value + nodeLength,
+                m_location = new MarkupPointerLocation{CharacterOffset = characterPosition.Value + nodeLength,
                     LeftNode = leftNode,
                     RightNode = rightNode,
                     LeftNodeLocalOffset = 0
@@ -1091,12 +1120,12 @@ namespace Adaptor
             {
                 var leftNode = new MarkupPointerLocation.GeckoNodeAndScope
                                {
-                                   CachedNode = element.m_wrappedElement,
+                                   CachedNode = wrappedNode,
                                    Scope = MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_ExitScope
                                };
                 m_location = new MarkupPointerLocation
                                  {
-                                     CharacterOffset = element.CachedCharacterPostion.Value + nodeLength,
+                                     CharacterOffset = characterPosition.Value + nodeLength,
                                      LeftNodeLocalOffset = 0,
                                      LeftNode = leftNode
                                  }.AutoCalculateRightNode();

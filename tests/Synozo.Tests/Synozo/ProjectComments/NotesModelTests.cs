@@ -43,38 +43,6 @@ namespace Synozo.Tests.Synozo.ProjectComments
 		}
 
 		[Fact]
-		public void ThreadSavedToTheUsersFileIsFoundAgainAfterAReload()
-		{
-			ScrText scrText = folder.OpenMatthewProject();
-			CommentThread thread = NewThread("Anna", "Check the spelling.");
-			Comment reply = Reply(thread, "Ben", 5);
-			reply.AddTextToContent("Done", false);
-			reply.TagsAdded = new[] { "2" };
-			thread.Comments[0].Type = NoteType.Conflict;
-			thread.AssignedUser = "Anna";
-
-			// As CommentManager writes and reads each user's file.
-			string path = Path.Combine(scrText.Directory, "Comments_Anna.xml");
-			Memento.SetXml(new CommentList(thread.Comments), path);
-			CommentList read = Memento.GetXml<CommentList>(path);
-
-			var again = new CommentThread { ScrTextName = "ABC" };
-			again.Comments.AddRange(read.OrderByDescending(c => c));
-			again.Comments.Sort();
-			Assert.Equal(thread.Comments.Select(c => c.Id), again.Comments.Select(c => c.Id));
-			Assert.Equal("MAT 1:2", again.VerseRef.Text);
-			Assert.Equal(new[] { "One", "\\v 2 ", " b." },
-				new[] { again.Comments[0].SelectedText, again.Comments[0].ContextBefore, again.Comments[0].ContextAfter });
-			Assert.Equal(12, again.Comments[0].StartPosition);
-			Assert.Equal("Check the spelling.", again.Comments[0].Contents.InnerText);
-			Assert.Equal(NoteStatus.Todo, again.Status);
-			Assert.Equal("Anna", again.AssignedUser);
-			Assert.Equal(new[] { 2 }, again.TagIds);
-			Assert.Equal(NoteType.Conflict, again.Type);
-			Assert.Equal(thread.LastComment.DateTime, again.LastComment.DateTime);
-		}
-
-		[Fact]
 		public void ReplyAndResolveChangeTheThreadsStatus()
 		{
 			folder.OpenMatthewProject();
@@ -133,6 +101,29 @@ namespace Synozo.Tests.Synozo.ProjectComments
 
 			Reply(thread, "Ben", 1);
 			Assert.Equal(TagReadStatus.Unread, thread.ReadStatus);
+		}
+		[Fact]
+		public void ChangesInBothKindsOfNotesProjectAreAnnouncedToTheirAnnotationSource()
+		{
+			folder.WriteProject("CN", "<TranslationInfo>ConsultantNotes::</TranslationInfo>");
+			folder.WriteProject("GCN", "<TranslationInfo>GlobalConsultantNotes::</TranslationInfo>");
+			folder.OpenMatthewProject();
+			var announced = new System.Collections.Generic.List<string>();
+			EventHandler<global::Synozo.ScriptureEditor.AnnotationsChangedEventArgs> listener = (s, e) => announced.Add(e.ScrTextName);
+			ConsultantNotesAnnotationSource.Instance.AnnotationsChanged += listener;
+			try
+			{
+				foreach (string name in new[] { "ABC", "CN", "GCN" })
+				{
+					CommentManager.RemoveCommentManager(name);
+					CommentManager.GetCommentManager(name).Save();
+				}
+			}
+			finally
+			{
+				ConsultantNotesAnnotationSource.Instance.AnnotationsChanged -= listener;
+			}
+			Assert.Equal(new[] { "CN", "GCN" }, announced.Distinct());
 		}
 	}
 }

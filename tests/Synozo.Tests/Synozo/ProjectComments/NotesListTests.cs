@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using Gecko;
+using Synozo.ProjectComments;
+using Synozo.Tests.Synozo.Projects;
+using Xunit;
+
+namespace Synozo.Tests.Synozo.ProjectComments
+{
+	/// <summary>
+	/// Project > Project Notes: the project's notes list, its filters, quick search and order, and its
+	/// links to the text and to the note editor.
+	/// </summary>
+	[Collection("Projects")]
+	public class NotesListTests : IDisposable
+	{
+		private readonly NotesWindow window = new NotesWindow(ProjectsFolder.Matthew);
+		private readonly DateTimeOffset start = new DateTimeOffset(2024, 3, 1, 10, 0, 0, TimeSpan.Zero);
+
+		public void Dispose()
+		{
+			window.Dispose();
+		}
+
+		/// <summary>A thread of the user's note on the words at the verse, some hours after the start.</summary>
+		private Comment Note(string user, string verse, string words, int hours, string text)
+		{
+			var note = new Comment { User = user, VerseRefStr = verse, SelectedText = words, StartPosition = 5,
+				DateTime = start.AddHours(hours), Status = NoteStatus.Todo };
+			note.AddTextToContent(text, true);
+			return note;
+		}
+
+		private static Comment Reply(Comment note, string user, int minutes)
+		{
+			return new Comment { Thread = note.Thread, User = user, VerseRefStr = note.VerseRefStr, DateTime = note.DateTime.AddMinutes(minutes) };
+		}
+
+		private static ToolStripComboBox Box(Form form, string name)
+		{
+			return NotesWindow.Descendants(form).OfType<ToolStrip>().SelectMany(s => s.Items.OfType<ToolStripComboBox>()).Single(b => b.Name == name);
+		}
+
+		/// <summary>The threads the list shows, in its order.</summary>
+		private static string[] Shown(GeckoWebBrowser list)
+		{
+			return Regex.Matches(list.Document.Body.InnerHtml, "class=\"thread\" id=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+		}
+
+		private static void ClickLink(GeckoWebBrowser page, string href)
+		{
+			GeckoNode link = page.Document.GetElementsByTagName("a").Cast<GeckoHtmlElement>().First(a => a.GetAttribute("href") == href);
+			page.ClickNode(link, 0);
+		}
+
+		[Fact]
+		public void ListShowsTheProjectsNotesFilteredSearchedAndInOrder()
+		{
+			Comment assigned = Note("Anna", "MAT 1:2", "One b", 0, "Spelling?");
+			Comment reply = Reply(assigned, "Ben", 5);
+			reply.SetField("assigned", "Carl");
+			Comment first = Note("Ben", "MAT 1:1", "One a", 1, "Add a footnote.");
+			Comment resolved = Note("Anna", "MAT 1:2", "b", 2, "Done already.");
+			Comment resolve = Reply(resolved, "Anna", 5);
+			resolve.Status = NoteStatus.Deleted;
+			Comment later = Note("Ben", "MAT 2:1", "Two a", 3, "Check the name.");
+			CommentManager manager = CommentManager.GetCommentManager("ABC");
+			foreach (Comment comment in new[] { assigned, reply, first, resolved, resolve, later })
+				manager.AddComment(comment);
+			manager.SaveUser("Anna");
+			manager.SaveUser("Ben");
+			manager.Load();
+			window.Run(Script());
+
+			IEnumerable<Func<bool>> Script()
+			{
+				window.ClickMenu("projectMenu", "projectNotesMenuItem");
+				CommentListForm form = null;
+				GeckoWebBrowser list = null;
+				yield return () => (form = Application.OpenForms.OfType<CommentListForm>().FirstOrDefault()) != null &&
+					(list = NotesWindow.EditorBrowser(form, "Spelling?")) != null;
+				Assert.Equal("Notes - ABC", form.Text);
+				// the unresolved notes of the editor's chapter, in verse order
+				Assert.Equal(new[] { first.Thread, assigned.Thread }, Shown(list));
+				Assert.Contains("Assigned to Carl", list.PageText());
+
+				Box(form, "uiStatuses").SelectedIndex = 2; // Resolved
+				yield return () => Shown(list).Length == 1;
+				Assert.Equal(resolved.Thread, Shown(list).Single());
+
+				Box(form, "uiScope").SelectedIndex = 0; // All books
+				Box(form, "uiStatuses").SelectedIndex = 0; // Unresolved
+				yield return () => Shown(list).Length == 3;
+				Assert.Equal(new[] { first.Thread, assigned.Thread, later.Thread }, Shown(list));
+
+				Box(form, "uiOrder").SelectedIndex = 1; // by date, the newest first
+				yield return () => Shown(list)[0] == later.Thread;
+				Assert.Equal(new[] { later.Thread, first.Thread, assigned.Thread }, Shown(list));
+
+				Box(form, "uiQuickSearch").Text = ">Carl";
+				yield return () => Shown(list).Length == 1;
+				Assert.Equal(assigned.Thread, Shown(list).Single());
+
+				// the verse link shows the note's verse in the editor; the menu item brings back this list
+				Box(form, "uiQuickSearch").Text = "";
+				yield return () => Shown(list).Length == 3;
+				ClickLink(list, "goto:" + later.Thread);
+				yield return () => window.Form.Editor.Reference.Text == "MAT 2:1";
+				window.ClickMenu("projectMenu", "projectNotesMenuItem");
+				Assert.Single(Application.OpenForms.OfType<CommentListForm>());
+
+				// Reply opens the note in the note editor
+				ClickLink(list, "open:" + first.Thread);
+				yield return () => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null;
+				Assert.Contains("Add a footnote.", NotesWindow.EditorBrowser(NotesWindow.OpenForm<CommentEditorForm>("editregion")).PageText());
+			}
+		}
+		[Fact]
+		public void PrintShowsTheUnresolvedNotesOfTheChosenBooksAsAReport()
+		{
+			Comment first = Note("Ben", "MAT 1:1", "One a", 1, "Add a footnote.");
+			Comment resolved = Note("Anna", "MAT 1:2", "b", 2, "Done already.");
+			Comment resolve = Reply(resolved, "Anna", 5);
+			resolve.Status = NoteStatus.Deleted;
+			CommentManager manager = CommentManager.GetCommentManager("ABC");
+			foreach (Comment comment in new[] { first, resolved, resolve })
+				manager.AddComment(comment);
+			manager.SaveUser("Anna");
+			manager.SaveUser("Ben");
+			manager.Load();
+			window.Run(Script());
+
+			IEnumerable<Func<bool>> Script()
+			{
+				// the dialog asks for the projects and books (the editor's book checked)
+				CheckedListBox books = null;
+				var dialogTimer = new Timer { Interval = 50 };
+				dialogTimer.Tick += (s, e) =>
+				{
+					Form dialog = Application.OpenForms.OfType<CreateCommentReportForm>().FirstOrDefault();
+					if (dialog == null)
+						return;
+					dialogTimer.Stop();
+					books = NotesWindow.Descendants(dialog).OfType<CheckedListBox>().Single(b => b.Name == "uiBooks");
+					NotesWindow.Descendants(dialog).OfType<Button>().Single(b => b.Name == "uiOK").PerformClick();
+				};
+				dialogTimer.Start();
+				window.ClickMenu("projectMenu", "printProjectNotesMenuItem");
+				GeckoWebBrowser report = null;
+				yield return () => (report = Application.OpenForms.OfType<global::Synozo.FormattedEditor.XmlReportForm>()
+					.Select(f => NotesWindow.EditorBrowser(f, "footnote")).FirstOrDefault(b => b != null)) != null;
+				dialogTimer.Dispose();
+
+				Assert.Equal(new[] { "MAT - Matthew" }, books.CheckedItems.Cast<object>().Select(b => b.ToString()));
+				Assert.Contains("ABC - MAT", report.PageText());
+				Assert.Contains("MAT 1:1", report.PageText());
+				Assert.DoesNotContain("Done already.", report.PageText());
+				Assert.Contains("class=\"tag Color_ABC_1 unread\"", report.Document.Body.InnerHtml);
+			}
+		}
+	}
+}
