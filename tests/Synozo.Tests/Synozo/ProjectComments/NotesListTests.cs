@@ -39,6 +39,17 @@ namespace Synozo.Tests.Synozo.ProjectComments
 			return new Comment { Thread = note.Thread, User = user, VerseRefStr = note.VerseRefStr, DateTime = note.DateTime.AddMinutes(minutes) };
 		}
 
+		/// <summary>Saves the comments to their authors' files (Anna's and Ben's), as the note editor does.</summary>
+		private static void Save(params Comment[] comments)
+		{
+			CommentManager manager = CommentManager.GetCommentManager("ABC");
+			foreach (Comment comment in comments)
+				manager.AddComment(comment);
+			manager.SaveUser("Anna");
+			manager.SaveUser("Ben");
+			manager.Load();
+		}
+
 		private static ToolStripComboBox Box(Form form, string name)
 		{
 			return NotesWindow.Descendants(form).OfType<ToolStrip>().SelectMany(s => s.Items.OfType<ToolStripComboBox>()).Single(b => b.Name == name);
@@ -67,12 +78,7 @@ namespace Synozo.Tests.Synozo.ProjectComments
 			Comment resolve = Reply(resolved, "Anna", 5);
 			resolve.Status = NoteStatus.Deleted;
 			Comment later = Note("Ben", "MAT 2:1", "Two a", 3, "Check the name.");
-			CommentManager manager = CommentManager.GetCommentManager("ABC");
-			foreach (Comment comment in new[] { assigned, reply, first, resolved, resolve, later })
-				manager.AddComment(comment);
-			manager.SaveUser("Anna");
-			manager.SaveUser("Ben");
-			manager.Load();
+			Save(assigned, reply, first, resolved, resolve, later);
 			window.Run(Script());
 
 			IEnumerable<Func<bool>> Script()
@@ -125,12 +131,7 @@ namespace Synozo.Tests.Synozo.ProjectComments
 			Comment resolved = Note("Anna", "MAT 1:2", "b", 2, "Done already.");
 			Comment resolve = Reply(resolved, "Anna", 5);
 			resolve.Status = NoteStatus.Deleted;
-			CommentManager manager = CommentManager.GetCommentManager("ABC");
-			foreach (Comment comment in new[] { first, resolved, resolve })
-				manager.AddComment(comment);
-			manager.SaveUser("Anna");
-			manager.SaveUser("Ben");
-			manager.Load();
+			Save(first, resolved, resolve);
 			window.Run(Script());
 
 			IEnumerable<Func<bool>> Script()
