@@ -92,7 +92,9 @@
 		</div>
 	</xsl:template>
 
-	<!-- a comment's text -->
+	<!-- a comment's text (the indenting of the serialized thread is none of it) -->
+	<xsl:template match="text()[normalize-space() = '' and contains(., '&#10;') and ../*]"/>
+
 	<xsl:template match="p">
 		<p><xsl:apply-templates/></p>
 	</xsl:template>

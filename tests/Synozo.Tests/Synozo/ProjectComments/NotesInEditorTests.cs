@@ -96,12 +96,15 @@ namespace Synozo.Tests.Synozo.ProjectComments
 				NotesWindow.EditorBrowser(editor).TypeText("Yes.");
 				ComboBox assign = Control<ComboBox>(editor, "uiAssignToCbx");
 				assign.SelectedIndex = 1; // (Team)
+				// shown again with the assignment, and read back from the page
+				var page = NotesWindow.Descendants(editor).OfType<global::Synozo.FormattedEditor.XmlEditorControl>().Single();
+				yield return () => page.SetupComplete;
 				Control<Button>(editor, "uiOK").PerformClick();
 				yield return () => !editor.Visible && !text.Document.Body.InnerHtml.Contains("unread");
 
 				CommentThread replied = manager.FindThread(thread.Id);
 				Assert.Equal(new[] { "Anna", "" }, replied.Comments.Select(c => c.User));
-				Assert.Equal("Yes.", replied.LastComment.Contents.InnerText);
+				Assert.Equal("<p>Yes.</p>", replied.LastComment.Contents.InnerXml);
 				Assert.Equal("Team", replied.AssignedUser);
 				Assert.Equal(NoteStatus.Todo, replied.Status);
 
