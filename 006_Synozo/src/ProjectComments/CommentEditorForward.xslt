@@ -45,15 +45,19 @@
 				<xsl:text> </xsl:text>
 				<span class="date"><xsl:value-of select="extensions:FormatDate(@Date, 'g')"/></span>
 				<xsl:if test="@Status = 'deleted'">
+					<xsl:text> </xsl:text>
 					<span class="status"><xsl:value-of select="extensions:Localize('Resolved')"/></span>
 				</xsl:if>
 				<xsl:if test="@Status = 'todo' and $index &gt; 0">
+					<xsl:text> </xsl:text>
 					<span class="status"><xsl:value-of select="extensions:Localize('Unresolved')"/></span>
 				</xsl:if>
 				<xsl:if test="@Status = 'done'">
+					<xsl:text> </xsl:text>
 					<span class="status"><xsl:value-of select="extensions:Localize('Done')"/></span>
 				</xsl:if>
 				<xsl:for-each select="Field[@Name = 'assigned']">
+					<xsl:text> </xsl:text>
 					<span class="assigned">
 						<xsl:value-of select="extensions:Localize('Assigned to')"/>
 						<xsl:text> </xsl:text>
@@ -65,9 +69,11 @@
 					</span>
 				</xsl:for-each>
 				<xsl:if test="$secondLast and $editLinkSecondLast">
+					<xsl:text> </xsl:text>
 					<a class="link" href="edit:"><xsl:value-of select="extensions:Localize('Edit')"/></a>
 				</xsl:if>
 				<xsl:if test="$secondLast and $deleteLinkSecondLast">
+					<xsl:text> </xsl:text>
 					<a class="link" href="delete:{$index}"><xsl:value-of select="extensions:Localize('Delete')"/></a>
 				</xsl:if>
 			</div>

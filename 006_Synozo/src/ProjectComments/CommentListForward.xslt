@@ -15,7 +15,7 @@
 
 	<xsl:param name="SortOrder" select="'verse'"/>
 
-	<xsl:template match="/ThreadList[@class = 'emptyText']">
+	<xsl:template match="/ThreadList[@class = 'emptyText']" priority="1">
 		<div class="emptyText"><xsl:value-of select="."/></div>
 	</xsl:template>
 
@@ -92,7 +92,9 @@
 		</xsl:choose>
 	</xsl:template>
 
-	<!-- a comment's text -->
+	<!-- a comment's text (the indenting of the serialized threads is none of it) -->
+	<xsl:template match="text()[normalize-space() = '' and contains(., '&#10;') and ../*]"/>
+
 	<xsl:template match="p">
 		<p class="contents"><xsl:apply-templates/></p>
 	</xsl:template>

@@ -110,6 +110,10 @@ namespace Synozo.Tests.Synozo.ProjectComments
 				yield return () => Shown(list).Length == 1;
 				Assert.Equal(assigned.Thread, Shown(list).Single());
 
+				Box(form, "uiQuickSearch").Text = "nowhere";
+				yield return () => Shown(list).Length == 0;
+				Assert.Contains("No notes match your filter settings", list.PageText());
+
 				// the verse link shows the note's verse in the editor; the menu item brings back this list
 				Box(form, "uiQuickSearch").Text = "";
 				yield return () => Shown(list).Length == 3;
