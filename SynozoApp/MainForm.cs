@@ -52,6 +52,7 @@ namespace Synozo
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Cross Reference", null, (s, e) => editor.InsertNote("x")) { Name = "insertCrossReferenceMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Verse Number", null, (s, e) => editor.InsertVerseNumber()) { Name = "insertVerseNumberMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("F&igure...", null, (s, e) => editor.InsertFigure()) { Name = "insertFigureMenuItem" });
+			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Table...", null, (s, e) => InsertTable()) { Name = "insertTableMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Note...", null, (s, e) => { if (project != null) CommentUtils.InsertComment(project, editor.Selection, NoteStatus.Todo); }) { Name = "insertNoteMenuItem" });
 			menu.Items.Add(insertMenu);
 			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools") { Name = "toolsMenu" };
@@ -71,6 +72,7 @@ namespace Synozo
 			StyleComboBoxController.Setup(styleBox, editor);
 			verseControl.VerseControl.VerseRefChanged += (s, e) => editor.Reference = verseControl.VerseControl.VerseRef;
 			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
+			editor.LinkClicked += (s, e) => FollowLink(e.ScrText, e.VerseRef);
 			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave();
 			editor.AddAnnotationSource(CommentAnnotationSource.Instance);
 			Controls.Add(editor);
@@ -84,6 +86,18 @@ namespace Synozo
 
 		/// <summary>The editor of the open project.</summary>
 		public ScriptureEditorControl Editor { get { return editor; } }
+
+		/// <summary>
+		/// Insert > Table: the table InsertTableForm builds goes in at the editor's selection.
+		/// </summary>
+		private void InsertTable()
+		{
+			using (InsertTableForm form = new InsertTableForm())
+			{
+				if (form.ShowDialog(this) == DialogResult.OK)
+					UsfmSnippetInserter.InsertUsfm(editor, form.Usfm);
+			}
+		}
 
 		/// <summary>
 		/// One item per project of the projects folder (ScrTextCollection), in name order.
@@ -139,10 +153,7 @@ namespace Synozo
 		/// <summary>Shows the reference in the editor, opening its project first when another is open.</summary>
 		public void DisplayReference(ScrText scrText, VerseRef verseRef)
 		{
-			if (scrText != project)
-				OpenProject(scrText);
-			if (scrText == project)
-				editor.Reference = verseRef;
+			FollowLink(scrText, verseRef);
 		}
 
 		/// <summary>
@@ -191,6 +202,18 @@ namespace Synozo
 		}
 
 		#endregion
+
+		/// <summary>
+		/// A "link:prj:" link clicked in the editor: opens the project it names (if another) and
+		/// goes to its reference (if any).
+		/// </summary>
+		private void FollowLink(ScrText scrText, VerseRef verseRef)
+		{
+			if (scrText != null && scrText != project)
+				OpenProject(scrText);
+			if (verseRef != null && project != null && (scrText == null || scrText == project))
+				editor.Reference = verseRef;
+		}
 
 		/// <summary>
 		/// One item per view of the view source; the one shown is checked, and choosing another

@@ -293,7 +293,7 @@ namespace Gecko
 			RaiseClick(node, offset, button, 0, 0, 1);
 		}
 
-		/// <summary>Two left clicks at node and offset, then dblclick.</summary>
+		/// <summary>Two left clicks at node and offset (the second selects the word there), then dblclick.</summary>
 		public void DoubleClickNode(GeckoNode node, int offset)
 		{
 			RaiseClick(node, offset, GeckoMouseButton.Left, 0, 0, 1);
@@ -430,7 +430,18 @@ namespace Gecko
 			e.Handled = true;
 		}
 
-		/// <summary>With no layout a click can't be placed in the text: it puts the caret at the end of the page.</summary>
+		/// <summary>When the browser gets the focus, so does the element of its page that had it (as in Gecko).</summary>
+		protected override void OnGotFocus(EventArgs e)
+		{
+			base.OnGotFocus(e);
+			if (m_focusedElement != null)
+				OnDomFocus(new GeckoDomEventArgs("focus", m_focusedElement));
+		}
+
+		/// <summary>
+		/// With no layout a click can't be placed in the text: it puts the caret at the end of the page's
+		/// text (where a click below the text lands), or of the page when it has no text.
+		/// </summary>
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
@@ -441,7 +452,11 @@ namespace Gecko
 				return;
 			GeckoMouseButton button = e.Button == MouseButtons.Right ? GeckoMouseButton.Right
 				: e.Button == MouseButtons.Middle ? GeckoMouseButton.Middle : GeckoMouseButton.Left;
-			RaiseClick(body, body.ChildNodes.Count, button, e.X, e.Y, e.Clicks);
+			INode lastText = body.AngleSharpNode.GetDescendants().LastOrDefault(n => n is IText);
+			if (lastText != null)
+				RaiseClick(GeckoNode.Create(lastText), ((IText)lastText).Length, button, e.X, e.Y, e.Clicks);
+			else
+				RaiseClick(body, body.ChildNodes.Count, button, e.X, e.Y, e.Clicks);
 			if (e.Clicks == 2)
 				OnDomDoubleClick(MouseArgs("dblclick", body, GeckoMouseButton.Left, e.X, e.Y, 2));
 		}
@@ -567,8 +582,18 @@ namespace Gecko
 			OnDomMouseDown(down);
 			if (!down.DefaultPrevented && button == GeckoMouseButton.Left)
 			{
-				m_window.Selection.Collapse(node, offset, GeckoSelection.MouseDownReason);
+				// as in Gecko, the browser and the element have the focus before the caret moves
+				if (CanFocus && !Focused)
+					Focus();
 				FocusElement(EditingHost(node) ?? m_document.Body);
+				m_window.Selection.Collapse(node, offset, GeckoSelection.MouseDownReason);
+				if (clicks == 2)
+				{
+					// The second press of a double click selects the word there, with the spaces
+					// after it (as Gecko does on Windows), and the control reports its double click.
+					SelectWord(node, offset);
+					OnDoubleClick(EventArgs.Empty);
+				}
 			}
 			// The context menu event comes with the button press on Linux (GTK), after the release elsewhere.
 			if (button == GeckoMouseButton.Right && Xpcom.IsLinux)
@@ -602,6 +627,26 @@ namespace Gecko
 				}
 				return;
 			}
+		}
+
+		void SelectWord(GeckoNode node, int offset)
+		{
+			var text = node.AngleSharpNode as IText;
+			if (text == null)
+				return;
+			string data = text.Data;
+			int start = Math.Min(offset, data.Length);
+			int end = start;
+			while (start > 0 && char.IsLetterOrDigit(data[start - 1]))
+				start--;
+			while (end < data.Length && char.IsLetterOrDigit(data[end]))
+				end++;
+			while (end < data.Length && data[end] == ' ')
+				end++;
+			GeckoRange word = m_document.CreateRange();
+			word.SetStart(node, start);
+			word.SetEnd(node, end);
+			m_window.Selection.Replace(word, GeckoSelection.MouseDownReason);
 		}
 
 		bool RaiseKey(uint keyCode, char keyChar, bool ctrl, bool alt, bool shift)
@@ -707,7 +752,7 @@ namespace Gecko
 			var textNode = container as IText;
 			if (textNode != null)
 			{
-				textNode.Insert(offset, text);
+				GeckoRange.InsertText(m_document.Document, textNode, offset, text);
 				m_window.Selection.Collapse(GeckoNode.Create(textNode), offset + text.Length, reason);
 			}
 			else
