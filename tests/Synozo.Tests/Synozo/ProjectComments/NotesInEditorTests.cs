@@ -1,11 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Gecko;
 using Synozo.ProjectComments;
 using Synozo.Tests.Adaptor;
+using Synozo.Tests.Synozo.Editor;
 using Xunit;
 
 namespace Synozo.Tests.Synozo.ProjectComments
@@ -20,10 +20,16 @@ namespace Synozo.Tests.Synozo.ProjectComments
 		private const string Matthew = "\\id MAT Test\r\n\\c 1\r\n\\p\r\n\\v 1 One a.\r\n" +
 			"\\v 2 The book of the genealogy of Jesus the Messiah, the son of David, the son of Abraham.\r\n";
 
-		private readonly NotesWindow window = new NotesWindow(Matthew);
+		private readonly EditorWindow window = new EditorWindow(Matthew);
+
+		public NotesInEditorTests()
+		{
+			NotesWindow.Reset();
+		}
 
 		public void Dispose()
 		{
+			NotesWindow.CloseOthers();
 			window.Dispose();
 		}
 
@@ -35,7 +41,24 @@ namespace Synozo.Tests.Synozo.ProjectComments
 		[Fact]
 		public void NoteAddedOnASelectionIsSavedAndShownAtItsText()
 		{
-			window.Run(Script());
+			window.Run(() =>
+			{
+				GeckoWebBrowser text = NotesWindow.Select(window.Form.Editor, "Messiah");
+				NotesWindow.ClickMenu(window.Form, "insertMenu", "insertNoteMenuItem");
+				EditorWindow.WaitFor(() => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null);
+
+				CommentEditorForm editor = NotesWindow.OpenForm<CommentEditorForm>("editregion");
+				GeckoWebBrowser page = NotesWindow.EditorBrowser(editor);
+				Assert.Contains("MAT 1:2", page.PageText());
+				Assert.Contains("Messiah", page.PageText());
+				page.TypeText("Check this word.");
+				Control<Button>(editor, "uiOK").PerformClick();
+				EditorWindow.WaitFor(() => text.Document.Body.InnerHtml.Contains("annot_comment_todo"));
+
+				// the note's icon and its text in the editor
+				Assert.Matches("<span class=\"annot_comment_todo[^>]*><img src=\"file:[^\"]*/ProjectComments/TagIcons/01flag1.png\">Messiah<!--",
+					text.Document.Body.InnerHtml);
+			});
 
 			CommentManager manager = CommentManager.GetCommentManager("ABC");
 			manager.Load();
@@ -48,32 +71,13 @@ namespace Synozo.Tests.Synozo.ProjectComments
 			Assert.Equal(", the son of David, the", note.ContextAfter);
 			Assert.Equal("Check this word.", note.Contents.InnerText);
 			Assert.Equal(NoteStatus.Todo, thread.Status);
-			Assert.True(File.Exists(Path.Combine(window.Project.Directory, "Comments_.xml")));
-
-			IEnumerable<Func<bool>> Script()
-			{
-				GeckoWebBrowser text = NotesWindow.Select(window.Form.Editor, "Messiah");
-				window.ClickMenu("insertMenu", "insertNoteMenuItem");
-				yield return () => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null;
-
-				CommentEditorForm editor = NotesWindow.OpenForm<CommentEditorForm>("editregion");
-				GeckoWebBrowser page = NotesWindow.EditorBrowser(editor);
-				Assert.Contains("MAT 1:2", page.PageText());
-				Assert.Contains("Messiah", page.PageText());
-				page.TypeText("Check this word.");
-				Control<Button>(editor, "uiOK").PerformClick();
-				yield return () => text.Document.Body.InnerHtml.Contains("annot_comment_todo");
-
-				// the note's icon and its text in the editor
-				Assert.Matches("<span class=\"annot_comment_todo[^>]*><img src=\"file:[^\"]*/ProjectComments/TagIcons/01flag1.png\">Messiah<!--",
-					text.Document.Body.InnerHtml);
-			}
+			Assert.True(File.Exists(Path.Combine(ScrTextCollection.Get("ABC").Directory, "Comments_.xml")));
 		}
 
 		[Fact]
 		public void ClickOnTheIconOpensTheNoteToReplyAssignAndResolve()
 		{
-			CommentThread thread = CommentManager.CreateThread(window.Project, window.Project,
+			CommentThread thread = CommentManager.CreateThread(ScrTextCollection.Get("ABC"), ScrTextCollection.Get("ABC"),
 				new ScriptureSelection(new VerseRef("MAT 1:2"), "Messiah", 42, "of Jesus the ", ", the son"), NoteStatus.Todo, "of Jesus the ", ", the son");
 			thread.Comments[0].User = "Anna";
 			thread.Comments[0].AddTextToContent("Spelled right?", true);
@@ -81,16 +85,14 @@ namespace Synozo.Tests.Synozo.ProjectComments
 			manager.AddComment(thread.Comments[0]);
 			manager.SaveUser("Anna");
 			manager.Load();
-			window.Run(Script());
-
-			IEnumerable<Func<bool>> Script()
+			window.Run(() =>
 			{
 				GeckoWebBrowser text = NotesWindow.EditorBrowser(window.Form.Editor, "Messiah");
 				Assert.Contains("annot_comment_todo unread", text.Document.Body.InnerHtml);
 
 				// a reply, with an assignment
 				text.ClickNode(text.Document.GetElementsByTagName("img")[0], 0);
-				yield return () => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null;
+				EditorWindow.WaitFor(() => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null);
 				CommentEditorForm editor = NotesWindow.OpenForm<CommentEditorForm>("editregion");
 				Assert.Contains("Spelled right?", NotesWindow.EditorBrowser(editor).PageText());
 				NotesWindow.EditorBrowser(editor).TypeText("Yes.");
@@ -98,9 +100,9 @@ namespace Synozo.Tests.Synozo.ProjectComments
 				assign.SelectedIndex = 1; // (Team)
 				// shown again with the assignment, and read back from the page
 				var page = NotesWindow.Descendants(editor).OfType<global::Synozo.FormattedEditor.XmlEditorControl>().Single();
-				yield return () => page.SetupComplete;
+				EditorWindow.WaitFor(() => page.SetupComplete);
 				Control<Button>(editor, "uiOK").PerformClick();
-				yield return () => !editor.Visible && !text.Document.Body.InnerHtml.Contains("unread");
+				EditorWindow.WaitFor(() => !editor.Visible && !text.Document.Body.InnerHtml.Contains("unread"));
 
 				CommentThread replied = manager.FindThread(thread.Id);
 				Assert.Equal(new[] { "Anna", "" }, replied.Comments.Select(c => c.User));
@@ -110,16 +112,16 @@ namespace Synozo.Tests.Synozo.ProjectComments
 
 				// resolved
 				text.ClickNode(text.Document.GetElementsByTagName("img")[0], 0);
-				yield return () => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null;
+				EditorWindow.WaitFor(() => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null);
 				editor = NotesWindow.OpenForm<CommentEditorForm>("editregion");
 				Button resolve = Control<Button>(editor, "uiHide");
 				Assert.Equal("&Resolve Note", resolve.Text);
 				resolve.PerformClick();
-				yield return () => !text.Document.Body.InnerHtml.Contains("annot_");
+				EditorWindow.WaitFor(() => !text.Document.Body.InnerHtml.Contains("annot_"));
 
 				Assert.Equal(NoteStatus.Deleted, manager.FindThread(thread.Id).Status);
 				Assert.Equal(3, manager.FindThread(thread.Id).Comments.Count);
-			}
+			});
 		}
 	}
 }

@@ -1,10 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Gecko;
 using Synozo.ProjectComments;
+using Synozo.Tests.Synozo.Editor;
 using Synozo.Tests.Synozo.Projects;
 using Xunit;
 
@@ -17,11 +17,17 @@ namespace Synozo.Tests.Synozo.ProjectComments
 	[Collection("Projects")]
 	public class NotesListTests : IDisposable
 	{
-		private readonly NotesWindow window = new NotesWindow(ProjectsFolder.Matthew);
+		private readonly EditorWindow window = new EditorWindow(ProjectsFolder.Matthew);
 		private readonly DateTimeOffset start = new DateTimeOffset(2024, 3, 1, 10, 0, 0, TimeSpan.Zero);
+
+		public NotesListTests()
+		{
+			NotesWindow.Reset();
+		}
 
 		public void Dispose()
 		{
+			NotesWindow.CloseOthers();
 			window.Dispose();
 		}
 
@@ -79,55 +85,54 @@ namespace Synozo.Tests.Synozo.ProjectComments
 			resolve.Status = NoteStatus.Deleted;
 			Comment later = Note("Ben", "MAT 2:1", "Two a", 3, "Check the name.");
 			Save(assigned, reply, first, resolved, resolve, later);
-			window.Run(Script());
-
-			IEnumerable<Func<bool>> Script()
+			window.Run(() =>
 			{
-				window.ClickMenu("projectMenu", "projectNotesMenuItem");
+				NotesWindow.ClickMenu(window.Form, "projectMenu", "projectNotesMenuItem");
 				CommentListForm form = null;
 				GeckoWebBrowser list = null;
-				yield return () => (form = Application.OpenForms.OfType<CommentListForm>().FirstOrDefault()) != null &&
-					(list = NotesWindow.EditorBrowser(form, "Spelling?")) != null;
+				EditorWindow.WaitFor(() => (form = Application.OpenForms.OfType<CommentListForm>().FirstOrDefault()) != null &&
+					(list = NotesWindow.EditorBrowser(form, "Spelling?")) != null);
 				Assert.Equal("Notes - ABC", form.Text);
 				// the unresolved notes of the editor's chapter, in verse order
 				Assert.Equal(new[] { first.Thread, assigned.Thread }, Shown(list));
 				Assert.Contains("Assigned to Carl", list.PageText());
 
 				Box(form, "uiStatuses").SelectedIndex = 2; // Resolved
-				yield return () => Shown(list).Length == 1;
+				EditorWindow.WaitFor(() => Shown(list).Length == 1);
 				Assert.Equal(resolved.Thread, Shown(list).Single());
 
 				Box(form, "uiScope").SelectedIndex = 0; // All books
 				Box(form, "uiStatuses").SelectedIndex = 0; // Unresolved
-				yield return () => Shown(list).Length == 3;
+				EditorWindow.WaitFor(() => Shown(list).Length == 3);
 				Assert.Equal(new[] { first.Thread, assigned.Thread, later.Thread }, Shown(list));
 
 				Box(form, "uiOrder").SelectedIndex = 1; // by date, the newest first
-				yield return () => Shown(list)[0] == later.Thread;
+				EditorWindow.WaitFor(() => Shown(list).FirstOrDefault() == later.Thread);
 				Assert.Equal(new[] { later.Thread, first.Thread, assigned.Thread }, Shown(list));
 
 				Box(form, "uiQuickSearch").Text = ">Carl";
-				yield return () => Shown(list).Length == 1;
+				EditorWindow.WaitFor(() => Shown(list).Length == 1);
 				Assert.Equal(assigned.Thread, Shown(list).Single());
 
 				Box(form, "uiQuickSearch").Text = "nowhere";
-				yield return () => Shown(list).Length == 0;
-				Assert.Contains("No notes match your filter settings", list.PageText());
+				EditorWindow.WaitFor(() => list.PageText().Contains("No notes match your filter settings"));
+				Assert.Empty(Shown(list));
 
 				// the verse link shows the note's verse in the editor; the menu item brings back this list
 				Box(form, "uiQuickSearch").Text = "";
-				yield return () => Shown(list).Length == 3;
+				EditorWindow.WaitFor(() => Shown(list).Length == 3);
 				ClickLink(list, "goto:" + later.Thread);
-				yield return () => window.Form.Editor.Reference.Text == "MAT 2:1";
-				window.ClickMenu("projectMenu", "projectNotesMenuItem");
+				EditorWindow.WaitFor(() => window.Form.Editor.Reference.Text == "MAT 2:1");
+				NotesWindow.ClickMenu(window.Form, "projectMenu", "projectNotesMenuItem");
 				Assert.Single(Application.OpenForms.OfType<CommentListForm>());
 
 				// Reply opens the note in the note editor
 				ClickLink(list, "open:" + first.Thread);
-				yield return () => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null;
+				EditorWindow.WaitFor(() => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null);
 				Assert.Contains("Add a footnote.", NotesWindow.EditorBrowser(NotesWindow.OpenForm<CommentEditorForm>("editregion")).PageText());
-			}
+			});
 		}
+
 		[Fact]
 		public void PrintShowsTheUnresolvedNotesOfTheChosenBooksAsAReport()
 		{
@@ -136,9 +141,7 @@ namespace Synozo.Tests.Synozo.ProjectComments
 			Comment resolve = Reply(resolved, "Anna", 5);
 			resolve.Status = NoteStatus.Deleted;
 			Save(first, resolved, resolve);
-			window.Run(Script());
-
-			IEnumerable<Func<bool>> Script()
+			window.Run(() =>
 			{
 				// the dialog asks for the projects and books (the editor's book checked)
 				CheckedListBox books = null;
@@ -153,10 +156,10 @@ namespace Synozo.Tests.Synozo.ProjectComments
 					NotesWindow.Descendants(dialog).OfType<Button>().Single(b => b.Name == "uiOK").PerformClick();
 				};
 				dialogTimer.Start();
-				window.ClickMenu("projectMenu", "printProjectNotesMenuItem");
+				NotesWindow.ClickMenu(window.Form, "projectMenu", "printProjectNotesMenuItem");
 				GeckoWebBrowser report = null;
-				yield return () => (report = Application.OpenForms.OfType<global::Synozo.FormattedEditor.XmlReportForm>()
-					.Select(f => NotesWindow.EditorBrowser(f, "footnote")).FirstOrDefault(b => b != null)) != null;
+				EditorWindow.WaitFor(() => (report = Application.OpenForms.OfType<global::Synozo.FormattedEditor.XmlReportForm>()
+					.Select(f => NotesWindow.EditorBrowser(f, "footnote")).FirstOrDefault(b => b != null)) != null);
 				dialogTimer.Dispose();
 
 				Assert.Equal(new[] { "MAT - Matthew" }, books.CheckedItems.Cast<object>().Select(b => b.ToString()));
@@ -164,7 +167,7 @@ namespace Synozo.Tests.Synozo.ProjectComments
 				Assert.Contains("MAT 1:1", report.PageText());
 				Assert.DoesNotContain("Done already.", report.PageText());
 				Assert.Contains("class=\"tag Color_ABC_1 unread\"", report.Document.Body.InnerHtml);
-			}
+			});
 		}
 	}
 }
