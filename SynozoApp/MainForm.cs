@@ -70,11 +70,11 @@ namespace Synozo
 			MainMenuStrip = menu;
 			toolStrip.Items.AddRange(new ToolStripItem[] { verseControl, styleBox });
 			StyleComboBoxController.Setup(styleBox, editor);
+			editor.AddAnnotationSource(CommentAnnotationSource.Instance);
 			verseControl.VerseControl.VerseRefChanged += (s, e) => editor.Reference = verseControl.VerseControl.VerseRef;
 			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
 			editor.LinkClicked += (s, e) => FollowLink(e.ScrText, e.VerseRef);
 			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave();
-			editor.AddAnnotationSource(CommentAnnotationSource.Instance);
 			Controls.Add(editor);
 			Controls.Add(toolStrip);
 			Controls.Add(menu);
@@ -137,6 +137,35 @@ namespace Synozo
 			verseControl.VerseControl.VerseRef = start;
 			editor.LoadText(scrText, scrText, scrText, viewSource.GetViewByName("Standard"), start, true);
 			editor.Visible = true;
+		}
+
+		/// <summary>
+		/// A "link:prj:" link clicked in the editor: opens the project it names (if another) and
+		/// goes to its reference (if any).
+		/// </summary>
+		private void FollowLink(ScrText scrText, VerseRef verseRef)
+		{
+			if (scrText != null && scrText != project)
+				OpenProject(scrText);
+			if (verseRef != null && project != null && (scrText == null || scrText == project))
+				editor.Reference = verseRef;
+		}
+
+		/// <summary>
+		/// One item per view of the view source; the one shown is checked, and choosing another
+		/// shows the text in it.
+		/// </summary>
+		private void ListViews()
+		{
+			viewMenu.DropDownItems.Clear();
+			foreach (ScriptureView view in viewSource.GetAllViews())
+			{
+				ScriptureView item = view;
+				viewMenu.DropDownItems.Add(new ToolStripMenuItem(Localizer.Default[item.NameLocKey], null, (s, e) => editor.View = item)
+				{
+					Name = "view_" + item.Name, Enabled = project != null, Checked = editor.View != null && editor.View.Name == item.Name
+				});
+			}
 		}
 
 		#region SynozoMainWindow
@@ -202,34 +231,5 @@ namespace Synozo
 		}
 
 		#endregion
-
-		/// <summary>
-		/// A "link:prj:" link clicked in the editor: opens the project it names (if another) and
-		/// goes to its reference (if any).
-		/// </summary>
-		private void FollowLink(ScrText scrText, VerseRef verseRef)
-		{
-			if (scrText != null && scrText != project)
-				OpenProject(scrText);
-			if (verseRef != null && project != null && (scrText == null || scrText == project))
-				editor.Reference = verseRef;
-		}
-
-		/// <summary>
-		/// One item per view of the view source; the one shown is checked, and choosing another
-		/// shows the text in it.
-		/// </summary>
-		private void ListViews()
-		{
-			viewMenu.DropDownItems.Clear();
-			foreach (ScriptureView view in viewSource.GetAllViews())
-			{
-				ScriptureView item = view;
-				viewMenu.DropDownItems.Add(new ToolStripMenuItem(Localizer.Default[item.NameLocKey], null, (s, e) => editor.View = item)
-				{
-					Name = "view_" + item.Name, Enabled = project != null, Checked = editor.View != null && editor.View.Name == item.Name
-				});
-			}
-		}
 	}
 }
