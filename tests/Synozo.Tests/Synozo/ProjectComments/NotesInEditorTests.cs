@@ -48,7 +48,7 @@ namespace Synozo.Tests.Synozo.ProjectComments
 				EditorWindow.WaitFor(() => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null);
 
 				CommentEditorForm editor = NotesWindow.OpenForm<CommentEditorForm>("editregion");
-				GeckoWebBrowser page = NotesWindow.EditorBrowser(editor);
+				GeckoWebBrowser page = NotesWindow.PageWith(editor, "editregion");
 				Assert.Contains("MAT 1:2", page.PageText());
 				Assert.Contains("Messiah", page.PageText());
 				page.TypeText("Check this word.");
@@ -94,8 +94,8 @@ namespace Synozo.Tests.Synozo.ProjectComments
 				text.ClickNode(text.Document.GetElementsByTagName("img")[0], 0);
 				EditorWindow.WaitFor(() => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null);
 				CommentEditorForm editor = NotesWindow.OpenForm<CommentEditorForm>("editregion");
-				Assert.Contains("Spelled right?", NotesWindow.EditorBrowser(editor).PageText());
-				NotesWindow.EditorBrowser(editor).TypeText("Yes.");
+				Assert.Contains("Spelled right?", NotesWindow.PageWith(editor, "editregion").PageText());
+				NotesWindow.PageWith(editor, "editregion").TypeText("Yes.");
 				ComboBox assign = Control<ComboBox>(editor, "uiAssignToCbx");
 				assign.SelectedIndex = 1; // (Team)
 				// shown again with the assignment, and read back from the page

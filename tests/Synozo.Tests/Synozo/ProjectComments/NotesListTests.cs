@@ -129,7 +129,7 @@ namespace Synozo.Tests.Synozo.ProjectComments
 				// Reply opens the note in the note editor
 				ClickLink(list, "open:" + first.Thread);
 				EditorWindow.WaitFor(() => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null);
-				Assert.Contains("Add a footnote.", NotesWindow.EditorBrowser(NotesWindow.OpenForm<CommentEditorForm>("editregion")).PageText());
+				Assert.Contains("Add a footnote.", NotesWindow.PageWith(NotesWindow.OpenForm<CommentEditorForm>("editregion"), "editregion").PageText());
 			});
 		}
 

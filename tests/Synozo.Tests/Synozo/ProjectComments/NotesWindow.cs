@@ -60,11 +60,17 @@ namespace Synozo.Tests.Synozo.ProjectComments
 			return browser;
 		}
 
+		/// <summary>The browser of a control whose page shows an element with the given id, or null.</summary>
+		public static GeckoWebBrowser PageWith(Control control, string id)
+		{
+			return Descendants(control).OfType<GeckoWebBrowser>().FirstOrDefault(b => b.Document != null && b.Document.Body != null &&
+				b.Document.GetHtmlElementById(id) != null);
+		}
+
 		/// <summary>The open window of a type once its page shows an element with the given id, or null.</summary>
 		public static T OpenForm<T>(string id) where T : Form
 		{
-			return Application.OpenForms.OfType<T>().FirstOrDefault(f => EditorBrowser(f) != null &&
-				EditorBrowser(f).Document.GetHtmlElementById(id) != null);
+			return Application.OpenForms.OfType<T>().FirstOrDefault(f => PageWith(f, id) != null);
 		}
 
 		/// <summary>Closes the windows a test left open beside the main window.</summary>
