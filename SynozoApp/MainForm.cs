@@ -61,6 +61,7 @@ namespace Synozo
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("Disable &Internet Access", null, (s, e) => ServiceJobs.ToggleInternetAccess((ToolStripMenuItem)s)) { Name = "disableInternetMenuItem", Checked = InternetDisabler.Active });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Simplified Menus", null, (s, e) => ServiceJobs.ToggleSimplifiedMenus((ToolStripMenuItem)s)) { Name = "simplifiedMenusMenuItem", Checked = SafeMode.SafeModeManager.Default.SafeMode });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Edit Simplified Menus", null, (s, e) => ServiceJobs.ToggleEditSimplifiedMenus((ToolStripMenuItem)s, menu)) { Name = "editSimplifiedMenusMenuItem" });
+			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Compare Texts...", null, (s, e) => CompareTextsForm.Open(this, project, editor)) { Name = "compareTextsMenuItem" });
 			menu.Items.Add(toolsMenu);
 			ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help") { Name = "helpMenu" };
 			helpMenu.DropDownItems.Add(new ToolStripMenuItem("Help &Topics", null, (s, e) => HelpSystem.HelpBrowserForm.ShowHelp(this, "", "")) { Name = "helpTopicsMenuItem" });

@@ -123,5 +123,33 @@ namespace Synozo.Tests.Synozo.ProjectComments
 				Assert.Equal(3, manager.FindThread(thread.Id).Comments.Count);
 			});
 		}
+		[Fact]
+		public void DifferencesShowTheVerseAsItWasWhenTheNoteWasWritten()
+		{
+			CommentThread thread = CommentManager.CreateThread(ScrTextCollection.Get("ABC"), ScrTextCollection.Get("ABC"),
+				new ScriptureSelection(new VerseRef("MAT 1:2"), "Messiah", 42, "of Jesus the ", ", the son"), NoteStatus.Todo, "of Jesus the ", ", the son");
+			// written when the verse named the Christ
+			thread.Comments[0].Verse = thread.Comments[0].Verse.Replace("Messiah", "Christ");
+			thread.Comments[0].AddTextToContent("Messiah or Christ?", true);
+			CommentManager manager = CommentManager.GetCommentManager("ABC");
+			manager.AddComment(thread.Comments[0]);
+			manager.Save();
+			window.Run(() =>
+			{
+				GeckoWebBrowser text = NotesWindow.EditorBrowser(window.Form.Editor, "Messiah");
+				text.ClickNode(text.Document.GetElementsByTagName("img")[0], 0);
+				EditorWindow.WaitFor(() => NotesWindow.OpenForm<CommentEditorForm>("editregion") != null);
+				CommentEditorForm editor = NotesWindow.OpenForm<CommentEditorForm>("editregion");
+				ToolStripButton differences = NotesWindow.Descendants(editor).OfType<ToolStrip>().SelectMany(s => s.Items.OfType<ToolStripButton>())
+					.Single(b => b.Name == "uiDifferences");
+				differences.PerformClick();
+				GeckoWebBrowser diff = null;
+				EditorWindow.WaitFor(() => (diff = NotesWindow.Descendants(editor).OfType<GeckoWebBrowser>()
+					.FirstOrDefault(b => b.Document != null && b.Document.Body != null && b.Document.Body.InnerHtml.Contains("diffremove"))) != null);
+				Assert.True(differences.Checked);
+				Assert.Matches("class=\"diffremove[^\"]*\">Christ", diff.Document.Body.InnerHtml);
+				Assert.Matches("class=\"diffadd[^\"]*\">Messiah", diff.Document.Body.InnerHtml);
+			});
+		}
 	}
 }
