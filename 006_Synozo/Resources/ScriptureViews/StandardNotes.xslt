@@ -5,7 +5,10 @@
 	edited (class "editabletext", with one padding no-break space before it, and five more when it
 	is empty). All the rest of the text is carried in "usfm:" comments, so the pane gives back the
 	whole text; verse, chapter and book places keep their "cv" ids, and each note is "callee_<n>",
-	n being its caller's number in the Standard view. Read back by Standard-Reverse.xslt.
+	n being its caller's number in the Standard view. The place's own marker comment is followed by
+	a byte order mark, so that the converter does not join it to the text's comments and a seek to
+	just past the marker (moving the editor to a reference) stops there. Read back by
+	Standard-Reverse.xslt.
 -->
 <xsl:stylesheet version="1.0"
 	xmlns:xsl="http://www.w3.org/1999/XSL/Transform"
@@ -26,6 +29,7 @@
 		<xsl:call-template name="usfmComment">
 			<xsl:with-param name="usfm" select="concat('\', @style, ' ', @code, ' ')"/>
 		</xsl:call-template>
+		<xsl:call-template name="textStart"/>
 		<xsl:apply-templates/>
 	</xsl:template>
 
@@ -42,6 +46,7 @@
 				<xsl:text> </xsl:text>
 			</xsl:with-param>
 		</xsl:call-template>
+		<xsl:call-template name="textStart"/>
 		<xsl:apply-templates/>
 	</xsl:template>
 
@@ -61,6 +66,7 @@
 				<xsl:apply-templates select="." mode="usfm"/>
 			</xsl:with-param>
 		</xsl:call-template>
+		<xsl:call-template name="textStart"/>
 		<xsl:apply-templates/>
 	</xsl:template>
 

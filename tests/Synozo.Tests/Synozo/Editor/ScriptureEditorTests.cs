@@ -97,6 +97,30 @@ namespace Synozo.Tests.Synozo.Editor
 		}
 
 		[Fact]
+		public void ReferenceTypedInTheBoxAfterTypingInANoteIsTheEditorsReference()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					// the notes pane is the active pane; chapter 2 has no note for its caret to go to
+					w.ClickBefore(1, "A note.");
+					VerseControl box = ((ToolStripVerseControl)((ToolStrip)w.Form.Controls["toolStrip"]).Items["verseControl"]).VerseControl;
+					TextBox chapterVerse = (TextBox)box.Controls["uiChapterVerse"];
+					foreach (string reference in new[] { "2:1", "2:0" })
+					{
+						chapterVerse.Focus();
+						chapterVerse.Text = reference;
+						typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+							.Invoke(chapterVerse, new object[] { new KeyEventArgs(Keys.Enter) });
+						EditorHost.Pump();
+						Assert.Equal("MAT " + reference, w.Editor.Reference.ToString());
+					}
+				});
+			}
+		}
+
+		[Fact]
 		public void FootnoteInsertedAtTheSelectionQuotesIt()
 		{
 			using (var w = new EditorWindow(UsfmFolder.Matthew))
