@@ -58,8 +58,9 @@ namespace Synozo
 
 		/// <summary>
 		/// What the start does before the main window opens: the projects folder (made when missing,
-		/// with the shipped data files copied in) becomes the settings directory, and the interface
-		/// takes the language of the user's interface culture.
+		/// with the shipped data files copied in) becomes the settings directory, the interface
+		/// takes the language of the user's interface culture, and the Internet switch, the help and
+		/// the usage tracking are set up on files of the projects folder.
 		/// </summary>
 		public static void Start(string[] args)
 		{
