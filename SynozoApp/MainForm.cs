@@ -62,8 +62,8 @@ namespace Synozo
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Simplified Menus", null, (s, e) => ServiceJobs.ToggleSimplifiedMenus((ToolStripMenuItem)s)) { Name = "simplifiedMenusMenuItem", Checked = SafeMode.SafeModeManager.Default.SafeMode });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Edit Simplified Menus", null, (s, e) => ServiceJobs.ToggleEditSimplifiedMenus((ToolStripMenuItem)s, menu)) { Name = "editSimplifiedMenusMenuItem" });
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Compare Texts...", null, (s, e) => CompareTextsForm.Open(this, project, editor)) { Name = "compareTextsMenuItem" });
-			menu.Items.Add(toolsMenu);
 			toolsMenu.DropDownItems.Add(new ToolStripMenuItem("&Bible Library Resources...", null, (s, e) => LogosResources.LogosAccess.SingleInstance.SelectResources()) { Name = "bibleLibraryResourcesMenuItem" });
+			menu.Items.Add(toolsMenu);
 			menu.Items.Add(StudyBibleJobs.Menu(this, editor));
 			ToolStripMenuItem windowMenu = new ToolStripMenuItem("&Window") { Name = "windowMenu" };
 			windowMenu.DropDownItems.Add(new ToolStripMenuItem("&Text Collection", null, (s, e) => new TextCollectionWindow(editor, viewSource).Show(this)) { Name = "textCollectionMenuItem" });
