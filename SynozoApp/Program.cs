@@ -69,7 +69,9 @@ namespace Synozo
 			Directory.CreateDirectory(projectsFolder);
 			CopyMissingDataFiles(projectsFolder);
 			ScrTextCollection.Initialize(projectsFolder);
-			Localizer.Default.LanguageId = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+			// with no locale the culture is the invariant one, whose texts are English
+			CultureInfo culture = CultureInfo.CurrentUICulture;
+			Localizer.Default.LanguageId = culture.Equals(CultureInfo.InvariantCulture) ? Localizer.EnglishId : culture.TwoLetterISOLanguageName;
 			InternetDisabler.Setup(Path.Combine(projectsFolder, "DisableInternet.txt"));
 			HelpManager.Default = new HelpManager("Synozo", Path.Combine(projectsFolder, "SynozoHelp.xml"), InternetDisabler.Active)
 			{

@@ -69,11 +69,12 @@ namespace Synozo
 
 		/// <summary>
 		/// Shows the updates there are for this version (UpdaterForm) and downloads them in the
-		/// background (BITSUpdater), which asks for a restart when they are in.
+		/// background (BITSUpdater), which asks for a restart when they are in. While Internet access
+		/// is off the check fails, as the update list's cache would otherwise answer.
 		/// </summary>
 		public static void CheckForUpdates(IWin32Window owner)
 		{
-			if (UpdaterForm.CheckForUpdateSync(UpdateInfo.Priorities.Normal))
+			if (!InternetDisabler.Active && UpdaterForm.CheckForUpdateSync(UpdateInfo.Priorities.Normal))
 				BITSUpdater.CheckForUpdateAsync();
 			else
 				MessageBox.Show(owner, Localizer.Str("Synozo could not reach the update server."), Localizer.Str("Software Updates"));

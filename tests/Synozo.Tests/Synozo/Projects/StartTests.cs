@@ -39,5 +39,27 @@ namespace Synozo.Tests.Synozo.Projects
 				}
 			}
 		}
+
+		[Fact]
+		public void StartWithNoLocaleTakesEnglish()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
+			using (ProjectsFolder folder = new ProjectsFolder())
+			{
+				try
+				{
+					Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
+
+					Program.Start(new[] { folder.Path });
+
+					Assert.Equal("en", Localizer.Default.LanguageId);
+					Assert.Equal("en", global::HelpSystem.HelpManager.Default.Language);
+				}
+				finally
+				{
+					Thread.CurrentThread.CurrentUICulture = culture;
+				}
+			}
+		}
 	}
 }

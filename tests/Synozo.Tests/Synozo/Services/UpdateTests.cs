@@ -27,6 +27,7 @@ namespace Synozo.Tests.Synozo.Services
 
 		public void Dispose()
 		{
+			InternetDisabler.Setup(null);
 			server.Dispose();
 			Directory.Delete(folder, true);
 			projects.Dispose();
@@ -40,7 +41,7 @@ namespace Synozo.Tests.Synozo.Services
 		}
 
 		[Fact]
-		public void CheckForUpdatesShowsTheUpdatesThatApplyAndDownloadsThem()
+		public void CheckForUpdatesShowsTheUpdatesThatApplyAndDownloadsThemThenFailsWithInternetAccessOff()
 		{
 			File.WriteAllText(Path.Combine(folder, "updates.xml"), "<UpdateInfo>" +
 				Update("Synozo", "7.1", "Normal", "", "this version", "s71.msp") +
@@ -53,6 +54,7 @@ namespace Synozo.Tests.Synozo.Services
 			string downloads = Path.Combine(folder, "downloads");
 			BITSUpdater.Setup("test updates", downloads);
 			projects.Initialize();
+			InternetDisabler.Setup(Path.Combine(projects.Path, "DisableInternet.txt"));
 			string shown = null;
 			bool restartAsked = false;
 			using (MainForm form = new MainForm())
@@ -78,6 +80,17 @@ namespace Synozo.Tests.Synozo.Services
 				});
 
 				Assert.Equal(new[] { "Update Available", "Software Updates" }, captions);
+
+				// Turned off in the same run, the check fails rather than answer from the list it holds.
+				((ToolStripMenuItem)form.MainMenuStrip.Items["toolsMenu"]).DropDownItems["disableInternetMenuItem"].PerformClick();
+				string message = null;
+				captions = MessageBoxes.CloseWhile(() => help.DropDownItems["checkForUpdatesMenuItem"].PerformClick(), dialog =>
+				{
+					message = (string)dialog.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(dialog);
+					return true;
+				});
+				Assert.Equal(new[] { "Software Updates" }, captions);
+				Assert.Equal("Synozo could not reach the update server.", message);
 			}
 			Assert.Equal("Synozo 7.2\r\n\r\nOther 9\r\n\r\n", shown);
 			Assert.True(BITSUpdater.HasDownloadedUpdates());
