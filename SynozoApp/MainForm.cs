@@ -40,6 +40,9 @@ namespace Synozo
 			ToolStripMenuItem revertItem = new ToolStripMenuItem("&Revert", null, (s, e) => editor.Revert()) { Name = "revertMenuItem" };
 			fileMenu.DropDownItems.AddRange(new ToolStripItem[] { saveItem, revertItem });
 			fileMenu.DropDownOpening += (s, e) => saveItem.Enabled = revertItem.Enabled = editor.Modified;
+			ToolStripMenuItem printItem = new ToolStripMenuItem("&Print...", null, (s, e) => { if (project != null) editor.DoPrint(false); }, Keys.Control | Keys.P) { Name = "printMenuItem" };
+			fileMenu.DropDownItems.Add(printItem);
+			fileMenu.DropDownOpening += (s, e) => printItem.Enabled = project != null;
 			fileMenu.DropDownItems.Add(new ToolStripMenuItem("E&xit", null, (s, e) => Close()) { Name = "exitMenuItem" });
 			menu.Items.Add(fileMenu);
 			projectMenu.DropDownOpening += (s, e) => ListProjects();
@@ -53,6 +56,7 @@ namespace Synozo
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Verse Number", null, (s, e) => editor.InsertVerseNumber()) { Name = "insertVerseNumberMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("F&igure...", null, (s, e) => editor.InsertFigure()) { Name = "insertFigureMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Table...", null, (s, e) => InsertTable()) { Name = "insertTableMenuItem" });
+			insertMenu.DropDownItems.Add(new ToolStripMenuItem("Study Bible &Sidebar", null, (s, e) => editor.InsertStudyBibleSidebar()) { Name = "insertStudyBibleSidebarMenuItem" });
 			insertMenu.DropDownItems.Add(new ToolStripMenuItem("&Note...", null, (s, e) => { if (project != null) CommentUtils.InsertComment(project, editor.Selection, NoteStatus.Todo); }) { Name = "insertNoteMenuItem" });
 			menu.Items.Add(insertMenu);
 			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools") { Name = "toolsMenu" };

@@ -2,6 +2,7 @@
 // nsAString) and the nsI* interfaces that the code calls. The stand-in's own objects implement them.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace Gecko
 {
@@ -54,7 +55,7 @@ namespace Gecko
 			switch (contractId)
 			{
 				case "@mozilla.org/gfx/printsettings-service;1":
-					return new PrintSettingsService() as T;
+					return PrintSettingsService.Create() as T;
 				default:
 					return null;
 			}
@@ -120,12 +121,74 @@ namespace Gecko
 		}
 	}
 
-	/// <summary>The print settings service: gives the settings a print uses.</summary>
-	class PrintSettingsService : nsIPrintSettingsService
+	/// <summary>
+	/// The print settings service: gives the settings a print uses. The engine hands its services out
+	/// as COM objects, which callers release with Marshal.ReleaseComObject, so this one is an interface
+	/// pointer (a table of the methods below and a reference count) seen through the runtime's wrapper.
+	/// </summary>
+	static class PrintSettingsService
 	{
-		public nsIPrintSettings GetGlobalPrintSettingsAttribute()
+		[UnmanagedFunctionPointer(CallingConvention.StdCall)]
+		delegate int QueryInterfaceMethod(IntPtr self, ref Guid iid, out IntPtr result);
+		[UnmanagedFunctionPointer(CallingConvention.StdCall)]
+		delegate uint CountMethod(IntPtr self);
+		[UnmanagedFunctionPointer(CallingConvention.StdCall)]
+		delegate int GetSettingsMethod(IntPtr self, out IntPtr settings);
+
+		static readonly Guid IID_IUnknown = new Guid("00000000-0000-0000-C000-000000000046");
+		// the delegates live as long as the table that points at them
+		static readonly Delegate[] s_methods = { new QueryInterfaceMethod(QueryInterface), new CountMethod(AddRef),
+			new CountMethod(Release), new GetSettingsMethod(GetGlobalPrintSettingsAttribute) };
+		static readonly IntPtr s_vtable = MakeVtable();
+
+		static IntPtr MakeVtable()
 		{
-			return new PrintSettings();
+			IntPtr vtable = Marshal.AllocHGlobal(IntPtr.Size * s_methods.Length);
+			for (int i = 0; i < s_methods.Length; i++)
+				Marshal.WriteIntPtr(vtable, i * IntPtr.Size, Marshal.GetFunctionPointerForDelegate(s_methods[i]));
+			return vtable;
+		}
+
+		public static object Create()
+		{
+			IntPtr self = Marshal.AllocHGlobal(IntPtr.Size * 2);
+			Marshal.WriteIntPtr(self, s_vtable);
+			Marshal.WriteIntPtr(self, IntPtr.Size, new IntPtr(1));
+			object wrapper = Marshal.GetObjectForIUnknown(self);
+			Marshal.Release(self);
+			return wrapper;
+		}
+
+		static int QueryInterface(IntPtr self, ref Guid iid, out IntPtr result)
+		{
+			result = IntPtr.Zero;
+			if (iid != IID_IUnknown && iid != typeof(nsIPrintSettingsService).GUID)
+				return unchecked((int)0x80004002); // E_NOINTERFACE
+			AddRef(self);
+			result = self;
+			return 0;
+		}
+
+		static uint AddRef(IntPtr self)
+		{
+			long count = Marshal.ReadIntPtr(self, IntPtr.Size).ToInt64() + 1;
+			Marshal.WriteIntPtr(self, IntPtr.Size, new IntPtr(count));
+			return (uint)count;
+		}
+
+		static uint Release(IntPtr self)
+		{
+			long count = Marshal.ReadIntPtr(self, IntPtr.Size).ToInt64() - 1;
+			Marshal.WriteIntPtr(self, IntPtr.Size, new IntPtr(count));
+			if (count == 0)
+				Marshal.FreeHGlobal(self);
+			return (uint)count;
+		}
+
+		static int GetGlobalPrintSettingsAttribute(IntPtr self, out IntPtr settings)
+		{
+			settings = Marshal.GetComInterfaceForObject(new PrintSettings(), typeof(nsIPrintSettings));
+			return 0;
 		}
 
 		class PrintSettings : nsIPrintSettings
@@ -239,10 +302,12 @@ namespace Gecko
 	{
 	}
 
+	[ComImport, Guid("6b4b9421-7dcf-4262-ad3f-11c51cd966d7"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface nsIPrintSettings
 	{
 	}
 
+	[ComImport, Guid("12699391-7ba2-40d1-868a-a2b157cf63c8"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface nsIPrintSettingsService
 	{
 		nsIPrintSettings GetGlobalPrintSettingsAttribute();

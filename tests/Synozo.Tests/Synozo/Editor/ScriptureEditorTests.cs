@@ -163,6 +163,41 @@ namespace Synozo.Tests.Synozo.Editor
 		}
 
 		[Fact]
+		public void StudyBibleSidebarFromTheInsertMenuIsSavedToTheBookFile()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew, "<TranslationInfo>StudyBible:BASE:base-guid</TranslationInfo><StyleSheet>usfm_sb.sty</StyleSheet>"))
+			{
+				w.Run(() =>
+				{
+					w.ClickBefore(0, "Text after");
+					MenuItem(w, "insertMenu", "insertStudyBibleSidebarMenuItem").PerformClick();
+					MenuItem(w, "fileMenu", "saveMenuItem").PerformClick();
+
+					// the sidebar opens before the caret's paragraph
+					Assert.Contains("\r\n\\esb\r\n\\ms\r\n\\esbe\r\n\\p\r\n\\v 4", File.ReadAllText(w.Folder.BookFile("ABC", "MAT")));
+				});
+			}
+		}
+
+		[Fact]
+		public void PrintFromTheFileMenuRunsToItsEnd()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					MenuItem(w, "fileMenu", "printMenuItem").PerformClick();
+					// the print window loads the page, and prints it, on idle
+					for (int i = 0; i < 10; i++)
+					{
+						Application.RaiseIdle(EventArgs.Empty);
+						EditorHost.Pump();
+					}
+				});
+			}
+		}
+
+		[Fact]
 		public void StyleBoxGivesTheParagraphAStyle()
 		{
 			using (var w = new EditorWindow(UsfmFolder.Matthew))
