@@ -185,6 +185,29 @@ namespace Synozo.Tests.Synozo.Editor
 		}
 
 		[Fact]
+		public void StyleBoxGivesTheSelectedWordACharacterStyle()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew.Replace("Text after.", "Text epsilon after.")))
+			{
+				w.Run(() =>
+				{
+					w.Browser(0).Focus();
+					EditorHost.Pump();
+					EditorTestUtil.RangeOf(w.Pane(0).HtmlEditor, "epsilon").select();
+					EditorHost.Pump();
+					ToolStripComboBox styleBox = (ToolStripComboBox)((ToolStrip)w.Form.Controls["toolStrip"]).Items["styleBox"];
+					typeof(ToolStripComboBox).GetMethod("OnDropDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+						.Invoke(styleBox, new object[] { EventArgs.Empty });
+					styleBox.SelectedItem = styleBox.Items.Cast<ScrTag>().First(t => t.Marker == "nd");
+					EditorHost.Pump();
+					MenuItem(w, "fileMenu", "saveMenuItem").PerformClick();
+
+					Assert.Contains("Text \\nd epsilon\\nd* after.", File.ReadAllText(w.Folder.BookFile("ABC", "MAT")));
+				});
+			}
+		}
+
+		[Fact]
 		public void PreviewViewRefusesTyping()
 		{
 			using (var w = new EditorWindow(UsfmFolder.Matthew))

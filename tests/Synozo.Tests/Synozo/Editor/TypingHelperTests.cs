@@ -69,6 +69,29 @@ namespace Synozo.Tests.Synozo.Editor
 		}
 
 		[Fact]
+		public void BackslashInAParagraphListsItsCharacterStyles()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				w.Run(() =>
+				{
+					w.ClickBefore(0, "Text after");
+					w.Browser(0).TypeText("\\");
+					DataGridView list = Application.OpenForms.OfType<PopupForm>().Single().Controls.Find("uiMarkerGrid", true).OfType<DataGridView>().Single();
+					var markers = list.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value).ToList();
+					typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new KeyEventArgs(Keys.Escape) });
+
+					foreach (string marker in new[] { "add", "bk", "nd", "w", "v", "f", "x" })
+						Assert.Contains(marker, markers);
+					// a footnote's, a table cell's and an introduction's styles do not fit there
+					Assert.DoesNotContain("fr", markers);
+					Assert.DoesNotContain("tc1", markers);
+					Assert.DoesNotContain("ior", markers);
+				});
+			}
+		}
+
+		[Fact]
 		public void NumberTypedBeforeASpaceBecomesAVerse()
 		{
 			using (var w = new EditorWindow(UsfmFolder.Matthew))
