@@ -80,7 +80,7 @@ namespace Synozo
 			verseControl.VerseControl.VerseRefChanged += (s, e) => editor.Reference = verseControl.VerseControl.VerseRef;
 			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
 			editor.LinkClicked += (s, e) => FollowLink(e.ScrText, e.VerseRef);
-			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave();
+			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave(true);
 			editor.ReferenceChanged += (s, e) => { if (editor.Reference != null) FocusSharer.Instance.Reference = editor.Reference; };
 			FocusSharer.Instance.ReferenceReceived += MoveToSharedReference;
 			Disposed += (s, e) => FocusSharer.Instance.ReferenceReceived -= MoveToSharedReference;

@@ -83,7 +83,7 @@ namespace Synozo.ScriptureEditor
 			return true;
 		}
 
-		public bool Save(bool allowCancel)
+		public bool Save(bool allowCancel, bool closing = false)
 		{
 			// Nothing has been loaded yet, so there is nothing to save.
 			if (usfm == null)
@@ -97,7 +97,7 @@ namespace Synozo.ScriptureEditor
 				return true;
 
 			// The prompt appears only when the caller can honour a Cancel. No discards the edits
-			// by reloading the stored text.
+			// by reloading the stored text, except in a closing window, which is not reloaded.
 			if (allowCancel && saveRequested != null)
 			{
 				var result = saveRequested();
@@ -105,7 +105,8 @@ namespace Synozo.ScriptureEditor
 					return false;
 				if (result == SaveRequestedResult.No)
 				{
-					Revert();
+					if (!closing)
+						Revert();
 					return true;
 				}
 			}

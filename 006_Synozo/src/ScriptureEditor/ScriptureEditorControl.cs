@@ -734,14 +734,16 @@ namespace Synozo.ScriptureEditor
 		/// <summary>
 		/// If the control contains unsaved data, prompts the user to save the data.
 		/// </summary>
+		/// <param name="closing">True when the window is closing: changes not saved are then
+		/// not reloaded.</param>
 		/// <returns>True if the data is saved successfully or the user did not elect
 		/// to save changes, false if the operation was cancelled.</returns>
-		public bool PromptAndSave()
+		public bool PromptAndSave(bool closing = false)
 		{
             // With nothing loaded there is nothing to lose, so this counts as success.
             if (this.textLoader != null)
             {
-                return this.textLoader.Save(true);
+                return this.textLoader.Save(true, closing);
             }
             return true;
 		}

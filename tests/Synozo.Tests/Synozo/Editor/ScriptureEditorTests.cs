@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using quavitra;
 using Synozo.Tests.Adaptor;
 using Synozo.Tests.FormattedEditor;
+using Synozo.Tests.Synozo.Projects;
 using Synozo.Tests.Synozo.Usfm;
 using Xunit;
 
@@ -259,6 +260,36 @@ namespace Synozo.Tests.Synozo.Editor
 					Assert.True(w.Form.Visible);
 					Assert.True(w.Editor.Modified);
 				});
+			}
+		}
+
+		[Fact]
+		public void NoLeavesTheFileUnchangedAndTheWindowsLoopEnds()
+		{
+			using (var w = new EditorWindow(UsfmFolder.Matthew))
+			{
+				string book = File.ReadAllText(w.Folder.BookFile("ABC", "MAT"));
+				w.Form = new MainForm();
+				((ToolStripMenuItem)w.Form.MainMenuStrip.Items["projectMenu"]).DropDownItems["project_ABC"].PerformClick();
+				// the program's own loop (Application.Run), which ends with its window
+				MainWindowSteps.Run(w.Form, () =>
+				{
+					if (!w.Editor.IsFullyLoaded || !w.Pane(0).SetupComplete)
+						return false;
+					w.ClickBefore(0, "Abraham was");
+					w.Browser(0).TypeText("Old ");
+					w.Form.BeginInvoke((Action)w.Form.Close);
+					return true;
+				}, () =>
+				{
+					Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Save Edits");
+					if (box == null)
+						return false;
+					box.Controls.OfType<Button>().Single(b => b.Text == "No").PerformClick();
+					return true;
+				});
+				Assert.True(w.Form.IsDisposed);
+				Assert.Equal(book, File.ReadAllText(w.Folder.BookFile("ABC", "MAT")));
 			}
 		}
 	}
