@@ -81,6 +81,9 @@ namespace Synozo
 			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
 			editor.LinkClicked += (s, e) => FollowLink(e.ScrText, e.VerseRef);
 			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave(true);
+			// Mono does not dispose the windows this one owns; their editors' menus are not left to
+			// the finalizer, which runs after the display closed.
+			FormClosed += (s, e) => { foreach (Form owned in OwnedForms) owned.Dispose(); };
 			editor.ReferenceChanged += (s, e) => { if (editor.Reference != null) FocusSharer.Instance.Reference = editor.Reference; };
 			FocusSharer.Instance.ReferenceReceived += MoveToSharedReference;
 			Disposed += (s, e) => FocusSharer.Instance.ReferenceReceived -= MoveToSharedReference;

@@ -9,7 +9,7 @@ namespace Synozo.FormattedEditor
 
 	#endregion
 
-	public class ContextMenuEditHandler : BasicEditHandler
+	public class ContextMenuEditHandler : BasicEditHandler, IDisposable
 	{
 		public ContextMenuEditHandler(FormattedEditorControl editorControl, bool enabled)
 			: base(editorControl)
@@ -17,7 +17,8 @@ namespace Synozo.FormattedEditor
 			this.enabled = enabled;
 		}
 
-		~ContextMenuEditHandler()
+		/// <summary>Disposes the menu of the last right click; the editor calls it as it is disposed.</summary>
+		public void Dispose()
 		{
 			if (menu != null)
 				menu.Dispose();

@@ -1047,7 +1047,10 @@ namespace Synozo.FormattedEditor
          // Cleared first so timer callbacks or deferred actions arriving during disposal do
          // nothing.
          if (disposing)
+         {
             setupComplete = false;
+            contextMenuEditHandler.Dispose();
+         }
          if (disposing && (components != null))
          {
             components.Dispose();
