@@ -72,7 +72,8 @@ namespace Synozo
 			helpMenu.DropDownItems.Add(new ToolStripMenuItem("Help &Topics", null, (s, e) => HelpSystem.HelpBrowserForm.ShowHelp(this, "", "")) { Name = "helpTopicsMenuItem" });
 			helpMenu.DropDownItems.Add(new ToolStripMenuItem("Check for &Updates...", null, (s, e) => ServiceJobs.CheckForUpdates(this)) { Name = "checkForUpdatesMenuItem" });
 			menu.Items.Add(helpMenu);
-			menu.Items.Add(new ToolStripControlHost(new HelpSystem.HelpLauncherControl { Name = "helpLauncher" }) { Name = "helpLauncherHost", Alignment = ToolStripItemAlignment.Right });
+			HelpSystem.HelpLauncherControl helpLauncher = new HelpSystem.HelpLauncherControl { Name = "helpLauncher" };
+			menu.Items.Add(new ToolStripControlHost(helpLauncher) { Name = "helpLauncherHost", Alignment = ToolStripItemAlignment.Right });
 			MainMenuStrip = menu;
 			toolStrip.Items.AddRange(new ToolStripItem[] { verseControl, styleBox });
 			StyleComboBoxController.Setup(styleBox, editor);
@@ -81,9 +82,9 @@ namespace Synozo
 			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
 			editor.LinkClicked += (s, e) => FollowLink(e.ScrText, e.VerseRef);
 			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave(true);
-			// Mono does not dispose the windows this one owns; their editors' menus are not left to
-			// the finalizer, which runs after the display closed.
-			FormClosed += (s, e) => { foreach (Form owned in OwnedForms) owned.Dispose(); };
+			// Mono disposes neither the windows this one owns nor the control its menu hosts; their
+			// menus and drop-downs are not left to the finalizer, which runs after the display closed.
+			FormClosed += (s, e) => { foreach (Form owned in OwnedForms) owned.Dispose(); helpLauncher.Dispose(); };
 			editor.ReferenceChanged += (s, e) => { if (editor.Reference != null) FocusSharer.Instance.Reference = editor.Reference; };
 			FocusSharer.Instance.ReferenceReceived += MoveToSharedReference;
 			Disposed += (s, e) => FocusSharer.Instance.ReferenceReceived -= MoveToSharedReference;
