@@ -76,7 +76,8 @@ namespace Synozo
 			helpMenu.DropDownItems.Add(new ToolStripMenuItem("Help &Topics", null, (s, e) => HelpSystem.HelpBrowserForm.ShowHelp(this, "", "")) { Name = "helpTopicsMenuItem" });
 			helpMenu.DropDownItems.Add(new ToolStripMenuItem("Check for &Updates...", null, (s, e) => ServiceJobs.CheckForUpdates(this)) { Name = "checkForUpdatesMenuItem" });
 			menu.Items.Add(helpMenu);
-			menu.Items.Add(new ToolStripControlHost(new HelpSystem.HelpLauncherControl { Name = "helpLauncher" }) { Name = "helpLauncherHost", Alignment = ToolStripItemAlignment.Right });
+			HelpSystem.HelpLauncherControl helpLauncher = new HelpSystem.HelpLauncherControl { Name = "helpLauncher" };
+			menu.Items.Add(new ToolStripControlHost(helpLauncher) { Name = "helpLauncherHost", Alignment = ToolStripItemAlignment.Right });
 			MainMenuStrip = menu;
 			toolStrip.Items.AddRange(new ToolStripItem[] { verseControl, styleBox });
 			StyleComboBoxController.Setup(styleBox, editor);
@@ -84,7 +85,10 @@ namespace Synozo
 			verseControl.VerseControl.VerseRefChanged += (s, e) => editor.Reference = verseControl.VerseControl.VerseRef;
 			editor.ReferenceChanged += (s, e) => verseControl.VerseControl.VerseRef = editor.Reference;
 			editor.LinkClicked += (s, e) => FollowLink(e.ScrText, e.VerseRef);
-			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave();
+			FormClosing += (s, e) => e.Cancel = !editor.PromptAndSave(true);
+			// Mono disposes neither the windows this one owns nor the control its menu hosts; their
+			// menus and drop-downs are not left to the finalizer, which runs after the display closed.
+			FormClosed += (s, e) => { foreach (Form owned in OwnedForms) owned.Dispose(); helpLauncher.Dispose(); };
 			editor.ReferenceChanged += (s, e) => { if (editor.Reference != null) FocusSharer.Instance.Reference = editor.Reference; };
 			FocusSharer.Instance.ReferenceReceived += MoveToSharedReference;
 			Disposed += (s, e) => FocusSharer.Instance.ReferenceReceived -= MoveToSharedReference;
