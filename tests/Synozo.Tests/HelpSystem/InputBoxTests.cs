@@ -35,8 +35,7 @@ namespace Synozo.Tests.HelpSystem
 			Form message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
 			if (message == null)
 				return false;
-			// Mono's message box paints its text, kept in a field of its own.
-			messages.Add((string)message.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(message));
+			messages.Add(global::Synozo.Tests.Synozo.Import.MessageBoxes.Text(message));
 			message.Close();
 			return true;
 		}

@@ -39,6 +39,12 @@ namespace Synozo.Tests.Synozo.Import
 			return captions;
 		}
 
+		/// <summary>The text of a message box: Mono's box paints it, kept in a field of its own.</summary>
+		public static string Text(Form box)
+		{
+			return (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box);
+		}
+
 		private static IEnumerable<T> Cast<T>(this System.Collections.IEnumerable items)
 		{
 			foreach (object item in items)

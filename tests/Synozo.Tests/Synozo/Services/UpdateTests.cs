@@ -86,7 +86,7 @@ namespace Synozo.Tests.Synozo.Services
 				string message = null;
 				captions = MessageBoxes.CloseWhile(() => help.DropDownItems["checkForUpdatesMenuItem"].PerformClick(), dialog =>
 				{
-					message = (string)dialog.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(dialog);
+					message = MessageBoxes.Text(dialog);
 					return true;
 				});
 				Assert.Equal(new[] { "Software Updates" }, captions);
