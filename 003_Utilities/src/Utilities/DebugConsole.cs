@@ -100,7 +100,9 @@ namespace Utilities
 			{
 				try
 				{
-				    parameters.ReferencedAssemblies.Add(assembly.Location);
+				    string location = assembly.Location;
+				    if (!string.IsNullOrEmpty(location))
+				        parameters.ReferencedAssemblies.Add(location);
 				}
 				catch
 				{
