@@ -103,7 +103,7 @@ namespace Utilities
                 return false;
             }
 
-            return list1.Count == list2.Count && list2.TrueForAll(list1.Contains);
+            return list1.Count == list2.Count && list2.TrueForAll(list1.Contains) && list1.TrueForAll(list2.Contains);
         }    
     }
 }
