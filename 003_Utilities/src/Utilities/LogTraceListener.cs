@@ -29,7 +29,7 @@ namespace Utilities
             this.logFilePath = logFilePath;
             this.maxLen = maxLen;
             
-            if (!Directory.Exists(Path.GetDirectoryName(logFilePath)))
+            if (!string.IsNullOrEmpty(Path.GetDirectoryName(logFilePath)) && !Directory.Exists(Path.GetDirectoryName(logFilePath)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(logFilePath));
             }
