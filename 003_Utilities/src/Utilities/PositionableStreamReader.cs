@@ -29,13 +29,34 @@ namespace Utilities
 
         public string ReadLine()
         {
-            string retVal = streamReader.ReadLine();
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            int terminatorBytes = 0;
+            int c;
+            while ((c = streamReader.Read()) != -1)
+            {
+                if (c == '\n')
+                {
+                    terminatorBytes = 1;
+                    break;
+                }
+                if (c == '\r')
+                {
+                    terminatorBytes = 1;
+                    if (streamReader.Peek() == '\n')
+                    {
+                        streamReader.Read();
+                        terminatorBytes = 2;
+                    }
+                    break;
+                }
+                sb.Append((char)c);
+            }
+            string retVal = (c == -1 && sb.Length == 0) ? null : sb.ToString();
 
             if (retVal != null)
             {
-                // Assumes every line ended with Environment.NewLine, so "abc" advances 3 + 2 = 5
-                // bytes.
-                myStreamPosition += ue.GetByteCount(retVal + System.Environment.NewLine);
+                // Advances by the line's bytes plus the terminator actually read (0, 1 or 2 bytes).
+                myStreamPosition += ue.GetByteCount(retVal) + terminatorBytes;
             }
             return retVal;
         }
