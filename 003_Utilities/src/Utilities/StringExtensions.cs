@@ -142,11 +142,18 @@ namespace Utilities
 			{
 				if (!String.IsNullOrEmpty(seg))
 				{
-					// Only runs starting with a RandALCat char are reversed by char: with XYZ as
+					// Only runs containing a RandALCat char are reversed by text element: with XYZ as
 					// RTL, "ab"+"XYZ" gives "abZYX".
-					if (CharExtensions.IsRandALCat(seg[0]))  // RTL char
+					if (seg.Any(c => CharExtensions.IsRandALCat(c)))  // RTL run
 					{
-						sb.Append(seg.Reverse().ToArray());
+						List<string> elements = new List<string>();
+						TextElementEnumerator segEnum = StringInfo.GetTextElementEnumerator(seg);
+						while (segEnum.MoveNext())
+						{
+							elements.Add(segEnum.GetTextElement());
+						}
+						elements.Reverse();
+						sb.Append(String.Concat(elements));
 					}
 					else
 					{

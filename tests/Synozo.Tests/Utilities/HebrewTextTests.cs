@@ -19,5 +19,12 @@ namespace Synozo.Tests.Utilities
 			Assert.Equal("#.F", StringUtils.ConvertHebrew2Beta("\u05E9\u05BC\u05B8"));
 			Assert.Equal("$F", StringUtils.ConvertHebrew2Beta("\u05E9\u05C1\u05B8"));
 		}
+
+		[Fact]
+		public void RightToLeftRunsAreReversedKeepingPointsWithTheirLetters()
+		{
+			// alef-qamets-bet after Latin text: the qamets stays after its alef
+			Assert.Equal("ab \u05D1\u05D0\u05B8", "ab \u05D0\u05B8\u05D1".ReverseRTLSegmentsInString());
+		}
 	}
 }
