@@ -39,6 +39,8 @@ namespace Utilities
                     // --------------------
                     case "Α":
                     case "α":
+                    case "\u0386":
+                    case "\u03AC":
                     case "\u1F00":
                     case "\u1F01":
                     case "\u1F02":
@@ -112,6 +114,8 @@ namespace Utilities
                     // --------------------
                     case "Ε":
                     case "ε":
+                    case "\u0388":
+                    case "\u03AD":
                     case "\u1F10":
                     case "\u1F11":
                     case "\u1F12":
@@ -138,6 +142,8 @@ namespace Utilities
                     // --------------------
                     case "Η":
                     case "η":
+                    case "\u0389":
+                    case "\u03AE":
                     case "\u1F20":
                     case "\u1F21":
                     case "\u1F22":
@@ -196,6 +202,9 @@ namespace Utilities
                     // the code appended for subscripts above.
                     case "ι":
                     case "ϊ":
+                    case "\u038A":
+                    case "\u03AF":
+                    case "\u0390":
                     case "\u1F30":
                     case "\u1F31":
                     case "\u1F32":
@@ -254,6 +263,8 @@ namespace Utilities
                     // --------------------
                     case "Ο":
                     case "ο":
+                    case "\u038C":
+                    case "\u03CC":
                     case "\u1F40":
                     case "\u1F41":
                     case "\u1F42":
@@ -302,6 +313,9 @@ namespace Utilities
                     case "Υ":
                     case "υ":
                     case "ϋ":
+                    case "\u038E":
+                    case "\u03CD":
+                    case "\u03B0":
                     case "\u1F50":
                     case "\u1F51":
                     case "\u1F52":
@@ -345,6 +359,8 @@ namespace Utilities
                     // --------------------
                     case "Ω":
                     case "ω":
+                    case "\u038F":
+                    case "\u03CE":
                     case "\u1F60":
                     case "\u1F61":
                     case "\u1F62":
