@@ -26,9 +26,9 @@ namespace Utilities
                 if (xpath != null || Node == null)
                     return xpath;
 
-                // The navigator is moved up the tree, so after this call Node no longer points at
+                // A copy of the navigator is moved up the tree, so Node still points at
                 // the failing node.
-                XPathNavigator xpn = Node;
+                XPathNavigator xpn = Node.Clone();
                 var xp = new StringBuilder();
                 // Walks up to the root, prefixing elements and attributes; other node types add
                 // nothing, and sibling positions are not recorded.
