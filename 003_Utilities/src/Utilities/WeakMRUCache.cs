@@ -94,7 +94,10 @@ namespace Utilities
 		{
 			get
 			{
-				foreach (var kvp in weak)
+				List<KeyValuePair<TKey, WeakReference>> snapshot;
+				lock (syncHandle)
+					snapshot = new List<KeyValuePair<TKey, WeakReference>>(weak);
+				foreach (var kvp in snapshot)
 				{
 					var result = kvp.Value.Target;
 					if (result != null)
