@@ -7,9 +7,9 @@ namespace Utilities.Winforms
 	{
 		static void form_KeyDown(object sender, KeyEventArgs e)
 		{
-			// Requires Alt without Ctrl. Key values up to 32, which include space and control
-			// keys, are ignored.
-			if (e.Alt && !e.Control && e.KeyValue > 32)
+			// Requires Alt without Ctrl. Only letter and digit keys are handled; space, control,
+			// function and numpad keys are ignored.
+			if (e.Alt && !e.Control && ((e.KeyCode >= Keys.A && e.KeyCode <= Keys.Z) || (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9)))
 			{
 				Form form = sender as Form;
 				if (form != null && ControlKeyDown(form, ("&" + (char)e.KeyValue).ToLowerInvariant()))
