@@ -153,7 +153,7 @@ public static partial class FxtM3MorphologySketch {
 				}
 			}
 		}
-		if (fromInflClasses.Count != 0 || toInflClasses.Count != 0 || fromExceptionFeatures.Count != 0 || toExceptionFeatures.Count != 0 || stemNames.Count != 0) {
+		if (fromInflClasses.Count != 0 || toInflClasses.Count != 0 || fromInflFeats.Count != 0 || toInflFeats.Count != 0 || fromExceptionFeatures.Count != 0 || toExceptionFeatures.Count != 0 || stemNames.Count != 0) {
 			output.WriteStartAttributeLocalName("border");
 			output.WriteStringUnchecked("1");
 			output.WriteEndAttribute();
