@@ -609,7 +609,9 @@ public static partial class FxtM3ParserToToXAmpleGrammar {
         }
         // This parenthesis is written after the recursive call, so closers come out after all
         // deeper constraints, in reverse order of nesting.
-        output.WriteString(")");
+        if (sFirst.Length > 0) {
+            output.WriteString(")");
+        }
     }
     
     private static void WriteStemNameConstraints(XmlQueryRuntime runtime, XPathNavigator root, IList<XPathItem> sList, IList<XPathNavigator> origPosID) {
