@@ -197,7 +197,7 @@ public static partial class FxtM3ParserToXAmpleLex
     }
     
     /// <summary>
-    /// Lazily builds and caches global slot 2. On the first call it collects matching children of
+    /// Lazily builds and caches global slot 2. On the first call it collects matching descendants of
     /// the document root; later calls return the cached sequence unchanged, even if the data source
     /// changes.
     /// </summary>
@@ -208,9 +208,8 @@ public static partial class FxtM3ParserToXAmpleLex
         if (!runtime.IsGlobalComputed(2))
         {
             result = XmlQueryNodeSequence.CreateOrReuse(result);
-            // Only direct children of the root are matched, so nested elements with the same name
-            // are never found.
-            root = SyncToNavigator(root, runtime.ExternalContext.DefaultDataSource); root.MoveToRoot(); iterator.Create(root, runtime.GetAtomizedName(4), runtime.GetAtomizedName(1)); while (iterator.MoveNext()) { result.AddClone(iterator.Current); }
+            // All descendants of the root with the matching name are collected, in document order.
+            root = SyncToNavigator(root, runtime.ExternalContext.DefaultDataSource); root.MoveToRoot(); XPathNodeIterator descendants = root.SelectDescendants(runtime.GetAtomizedName(4), runtime.GetAtomizedName(1), false); while (descendants.MoveNext()) { result.AddClone(descendants.Current); }
             runtime.SetGlobalValue(2, result);
         }
         return (IList<XPathNavigator>) runtime.GetGlobalValue(2);
