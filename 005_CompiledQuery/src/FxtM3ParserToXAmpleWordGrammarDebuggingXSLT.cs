@@ -289,10 +289,9 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
             ctxt.WriteStartAttributeUnchecked("name");
             ctxt.WriteStringUnchecked("iPrefixSlotMorphs");
             ctxt.WriteEndAttributeUnchecked();
-            // This test runs against current, not template as the matching prefix check above
-            // does. The result is that whether the count expression is emitted depends on current
-            // having prefix-slot children.
-            currentPrefixSlotCheck.Create(current, runtime.GetAtomizedName(31), runtime.GetAtomizedName(1));
+            // Guarded on the template's prefix slots, the same way PrefixSlotMorphs is guarded
+            // above.
+            currentPrefixSlotCheck.Create(template, runtime.GetAtomizedName(31), runtime.GetAtomizedName(1));
             if (currentPrefixSlotCheck.MoveNext()) {
                 ctxt.StartElementContentUnchecked();
                 // BEGIN Running xsl:choose
