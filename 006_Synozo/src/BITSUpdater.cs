@@ -254,6 +254,7 @@ namespace Synozo
 				if (job.State == JobState.Error)
 				{
 					System.Diagnostics.Trace.TraceError("Update job cancelled: {0}", job.Error.Description);
+					job.Cancel();
 					manager.Jobs.Remove(job);
 					job = null;
 					return Status.Error;
@@ -502,6 +503,12 @@ namespace Synozo
 			startInfo.Arguments = args;
 			proc.Start();
 			proc.WaitForExit();
+			if (proc.ExitCode != 0)
+			{
+				Trace.TraceError("Error code {0}", proc.ExitCode);
+				throw new ApplicationException(string.Format("Failed update {0}: exit code {1}",
+					localFile, proc.ExitCode));
+			}
 		}
 
 		/// <summary>
