@@ -61,7 +61,7 @@ namespace Synozo.BibleInfo
 			if (wordDictionary == null)
 			{
 				wordDictionary = new Dictionary<string, Word>();
-				foreach (var w in Words)
+				foreach (var w in Words ?? new List<Word>())
 				{
 					wordDictionary[w.WordText] = w;
 				}

@@ -120,6 +120,15 @@ namespace Synozo.Tests.Synozo.Projects
 		}
 
 		[Fact]
+		public void MissingWordAnalysesFileGivesNoAnalysis()
+		{
+			folder.Initialize();
+			BibleInfoWordAnalyses analyses = BibleInfoWordAnalyses.Get(ScrTextCollection.Get("ABC"));
+
+			Assert.Null(analyses.GetAnalysis("logos", new WordRef("JHN.1.1.4")));
+		}
+
+		[Fact]
 		public void MappingRulesOfTheProjectRewriteText()
 		{
 			File.WriteAllLines(Path.Combine(projectDir, "PrintDraftChanges.txt"), new[]
