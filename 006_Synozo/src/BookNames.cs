@@ -306,8 +306,8 @@ namespace Synozo
 			BookNameInfo bni;
 			if (!bookNamesData.BookInfo.TryGetValue(bookNum, out bni))
 			{
-				// The new entry has "" for every name. Its short name "" differs from the standard
-				// name, so ShortNameSet is true for it.
+				// The new entry has "" for every name. Its short name "" is empty, so ShortNameSet
+				// is false for it.
 				bookNamesData.BookInfo[bookNum] = bni = new BookNameInfo(Canon.BookNumberToId(bookNum), "", "", "");
 			}
 			return bni;
@@ -450,7 +450,7 @@ namespace Synozo
 		/// Has this book had any short name set
 		/// </summary>
 		[XmlIgnore]
-		public bool ShortNameSet { get { return ShortName != null && Canon.BookIdToName(BookCode) != ShortName.Trim(); } }
+		public bool ShortNameSet { get { return ShortName != null && ShortName.Trim().Length > 0 && Canon.BookIdToName(BookCode) != ShortName.Trim(); } }
 
 		/// <summary>
 		/// Has this book had any long name set
