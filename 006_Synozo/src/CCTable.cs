@@ -140,6 +140,9 @@ namespace Synozo
 					CCSetErrorCallBack(h, null);
 				break;
 			}
+			GC.KeepAlive(errCbk);
+			if (ccMsgIndex == (int)CC_MINERROR.MIN_BUFFER_TOO_SMALL)
+				throw new InvalidOperationException("CC table output exceeded the largest buffer size.");
 
 			// Convert LF to CRLF
 			List<byte> pszOutputWithCRLF = new List<byte>(npOutBufLen + 10000/*guess*/);

@@ -93,5 +93,17 @@ namespace Synozo.Tests.Synozo.Import
 
 			Assert.Equal("\\id MAT\r\n\\c 1\r\n\\v 1 <<new>>\r\n", File.ReadAllText(folder.BookFile("ABC", "MAT")));
 		}
+
+		[Fact]
+		public void AMapoutTableThatOutgrowsEveryBufferFailsRatherThanWriteCutText()
+		{
+			ScrText unused = Project("65001", Encoding.ASCII.GetBytes("\\id MAT\r\n\\c 1\r\n\\v 1 old\r\n"));
+			File.WriteAllText(Path.Combine(folder.Path, "ABC", "mapout.cct"), "'x' > '" + new string('y', 20) + "'\n");
+			ScrText scrText = new ScrText("ABC");
+
+			Assert.Throws<InvalidOperationException>(() =>
+				scrText.PutText("MAT", null, true, "\\id MAT\r\n\\c 1\r\n\\v 1 " + new string('x', 100) + "\r\n", null));
+			Assert.Equal("\\id MAT\r\n\\c 1\r\n\\v 1 old\r\n", File.ReadAllText(folder.BookFile("ABC", "MAT")));
+		}
 	}
 }
