@@ -411,9 +411,9 @@ namespace Synozo.DerivedTranslation
 				return;
 
 			derivedTokens = GetVerseTokensForNonEmptyVerse(derivedTokens);
-			// Returns when the derived tokens are null or empty, so no status entry is ever
+			// Returns when the derived tokens are null, so no status entry is ever
 			// written for them.
-			if (derivedTokens == null || derivedTokens.Tokens.Count == 0)
+			if (derivedTokens == null)
 				return;
             bool exactReferenceInBase;
             bool foundAllReferencesInBase;

@@ -76,6 +76,18 @@ namespace Synozo.Tests.Synozo.StudyBible
 		}
 
 		[Fact]
+		public void AVerseWithNoTextCanBeMarkedFinished()
+		{
+			ITextLock textLock = derived.ObtainLock("MAT", null);
+			derived.PutText("MAT", null, false, Text.Replace("One b.", ""), textLock);
+			textLock.Release();
+			DerivedTranslationManager manager = new DerivedTranslationManager(derived, null);
+
+			manager.MarkAsFinished(Mat("1:2"));
+			Assert.Equal(TranslationStatus.Finished, manager.GetStatus(Mat("1:2"), null));
+		}
+
+		[Fact]
 		public void AVerseStoredUnderTheOldUntrimmedHashStillReadsFinished()
 		{
 			DerivedTranslationManager manager = new DerivedTranslationManager(derived, null);
