@@ -93,6 +93,11 @@ namespace Synozo
 		/// </summary>
 		public void ProgressChangedHandler(object sender, IndefiniteProgressEventArgs e)
 		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new EventHandler<IndefiniteProgressEventArgs>(ProgressChangedHandler), sender, e);
+				return;
+			}
 			// Ticks from the runner is used as the step size.
 			PerformStep(e.Ticks);
 			uiProgress.Refresh();
