@@ -665,8 +665,8 @@ namespace Synozo
 		private static string AfterLastSeparator(string fileSpec)
 		{
 			int separatorPos = fileSpec.LastIndexOf(Path.DirectorySeparatorChar);
-			if (separatorPos <= 0)
-				return "";
+			if (separatorPos < 0)
+				return fileSpec;
 			return fileSpec.Substring(separatorPos + 1);
 		}
 
@@ -896,11 +896,14 @@ namespace Synozo
 			baseDirectory = Path.GetFullPath(baseDirectory).TrimEnd(Path.DirectorySeparatorChar);
 			fullPath = Path.GetFullPath(fullPath);
 
-			// The prefix test is case-sensitive and does not check for a separator boundary, so
-			// "C:\Docs2\x" passes for base "C:\Docs" and comes back as "\x" with its leading
-			// character cut off.
-			if (!fullPath.StartsWith(baseDirectory))
+			// The prefix test is case-sensitive and requires a separator after the base folder;
+			// the base folder itself gives an empty relative path.
+			if (!fullPath.StartsWith(baseDirectory) || (fullPath.Length > baseDirectory.Length &&
+				fullPath[baseDirectory.Length] != Path.DirectorySeparatorChar))
 				throw new ArgumentException("FullPath must be under BaseDirectory here.");
+
+			if (fullPath.Length == baseDirectory.Length)
+				return "";
 
 			return fullPath.Substring(baseDirectory.Length + 1);
 		}
