@@ -294,6 +294,7 @@ namespace Synozo
 			finally
 			{
 				ProgressUtils.InvokeOnUIThread(scrText.ResumeNotifications);
+				ProgressUtils.InvokeOnUIThread(writeLock.Release);
 			}
 		}
 
@@ -328,6 +329,7 @@ namespace Synozo
 							MessageBoxButtons.OK,
 							MessageBoxIcon.Hand);
 					});
+				ProgressUtils.InvokeOnUIThread(textLock.Release);
 				return;
 			}
 
@@ -353,6 +355,7 @@ namespace Synozo
 
 				ProgressUtils.InvokeOnUIThread(updater);
 			}
+			ProgressUtils.InvokeOnUIThread(textLock.Release);
 		}
 
 		/// <summary>
