@@ -86,10 +86,12 @@ namespace Synozo.LexicalClient
 			using (LexicalApp lexicalApp = LexicalApp.MakeApp(chosenApp))
 			{
 				var proj = lexicalApp.ChooseProjectAssociation(scrText);
-				// If no project is chosen in the provider, ChosenProject keeps its previous value
-				// while the dialog still returns OK.
+				// If no project is chosen in the provider, the dialog stays open so the user can
+				// choose again or cancel.
 				if (proj != null)
 					ChosenProject = proj;
+				else
+					DialogResult = DialogResult.None;
 			}
 		}
 
