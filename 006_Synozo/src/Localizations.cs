@@ -129,13 +129,13 @@ namespace Synozo
             var pieces = textInfo == null ? new string[0] :
                                textInfo.Split(splitChar, 3);
 
-			// Anything other than exactly three pieces, such as "Standard:Name", is treated as no
-			// translation info at all.
-			if (pieces.Length == 3)
+			// Two pieces, such as "Standard:Name" from the older format, carry no guid; anything
+			// other than two or three pieces is treated as no translation info at all.
+			if (pieces.Length == 3 || pieces.Length == 2)
 			{
 				Type = new Utilities.Enum<ProjectType>(pieces[0]);
 				BaseProjectName = pieces[1];
-				BaseProjectGuid = pieces[2];
+				BaseProjectGuid = pieces.Length == 3 ? pieces[2] : string.Empty;
 			}
 			else
 			{
