@@ -479,11 +479,10 @@ namespace LogosResources
                     while (!sr.EndOfStream)
                     {
 						var tLine = sr.ReadLine().Trim();
-                        if (!string.IsNullOrEmpty(tLine))
+                        if (!string.IsNullOrEmpty(tLine) && tLine.Length > 5)
                         {
                             // Lines look like "\heb id": Substring(5) drops the four-character tag
-                            // and one separator. A line that is exactly "\heb" makes Substring(5)
-                            // throw.
+                            // and one separator. Lines too short to hold an id are skipped.
                             if (tLine.IndexOf(@"\heb", StringComparison.Ordinal) == 0)
                             {
                                 LogosModule.gResourcesHEB.Add(tLine.Substring(5));
