@@ -289,6 +289,7 @@ namespace LogosResources {
                 fLanguage = STANDARD;
             }
             // Set the font and the keyboard language according to the selected language
+            AutoCorrectModule.gInputLanguage = 0;
             switch (fLanguage)
             {
                 case STANDARD:
