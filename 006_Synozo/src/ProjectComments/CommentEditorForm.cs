@@ -253,10 +253,11 @@ namespace Synozo.ProjectComments
 
 		public static void SaveDiffSettings(DiffChangeStyle changeStyle, bool isTwoPane)
 		{
-			// Reuses the stored memento so its other fields survive; only the change style is
-			// updated.
+			// Reuses the stored memento so its other fields survive; only the change style and
+			// pane choice are updated.
 			var data = Settings.Default.CommentEditorFormMemento ?? new CommentEditorFormMemento();
 			data.DiffChangeStyle = changeStyle;
+			data.IsTwoPane = isTwoPane;
 
 			Settings.Default.CommentEditorFormMemento = data;
 			Settings.Default.SafeSave();
