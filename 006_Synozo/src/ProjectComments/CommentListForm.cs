@@ -595,9 +595,11 @@ namespace Synozo.ProjectComments
             // Keep looking for first thread that is greater than or equal to current verse ref.
             foreach (CommentThread t in threads.Threads)
             {
-                if (t.VerseRef.CompareTo(verseRef) >= 0)
+                if (t.VerseRef.CompareTo(verseRef) > 0)
                     break;
                 candidateThread = t;
+                if (t.VerseRef.CompareTo(verseRef) == 0)
+                    break;
             }
 
             if (candidateThread != null && uiXmlEditorControl.HtmlEditor.DocumentHTML != null)
