@@ -85,9 +85,9 @@ namespace Synozo.ProjectComments
                 // Get all the Coment-like files
                 foreach (var path in Directory.GetFiles(aScrText.Directory, "Comments_*.xml"))
                 {
-                    // Any file whose full path contains "copy" in any case is skipped, including
-                    // when that word appears only in a folder name.
-                    if (path.ToLowerInvariant().Contains("copy"))
+                    // Any file whose name contains "copy" in any case is skipped; folder names
+                    // are not checked.
+                    if (Path.GetFileName(path).ToLowerInvariant().Contains("copy"))
                         continue;
                     list.Add(path);
                 }

@@ -88,6 +88,18 @@ namespace Synozo.Tests.Synozo.ProjectComments
 		}
 
 		[Fact]
+		public void CopiesOfCommentFilesAreSkippedButAFolderNamedCopyIsNot()
+		{
+			string dir = folder.WriteProject("COPY", "");
+			folder.Initialize();
+			File.WriteAllText(Path.Combine(dir, "Comments_Anna.xml"), "<CommentList />");
+			File.WriteAllText(Path.Combine(dir, "Comments_Anna - Copy.xml"), "<CommentList />");
+
+			Assert.Equal(new[] { "Comments_Anna.xml" },
+				CommentManager.CommentFiles(ScrTextCollection.Get("COPY")).Select(Path.GetFileName));
+		}
+
+		[Fact]
 		public void ReadMarkIsKeptAcrossAReloadUntilAReplyComes()
 		{
 			folder.OpenMatthewProject();
