@@ -512,8 +512,7 @@ namespace Synozo.ProjectComments
 			{
 				if (comment.Contents != null)
 				{
-					// Lower-cased before matching, so the search string must also be lower case to
-					// compare equal.
+					// Lower-cased before matching; the search string is compared ignoring case.
 					var tagSection = comment.Contents.InnerText.ToLowerInvariant();
 					var tagMatch = tagInCommentRegex.Match(tagSection);
 					if (tagMatch.Success)
@@ -521,7 +520,7 @@ namespace Synozo.ProjectComments
 						var tag = tagMatch.ToString().Trim();
 						// Only the first regex match in the newest comment with contents is
 						// compared; older comments are never looked at once a match is found.
-						return search == tag;
+						return string.Equals(search.Substring(1).Trim(), tag.Substring(1).Trim(), StringComparison.OrdinalIgnoreCase);
 					}
 				}
 			}

@@ -78,6 +78,7 @@ namespace Synozo.Tests.Synozo.ProjectComments
 			thread.AssignedUser = "Carl";
 
 			Assert.True(thread.MeetsSearchCriteria("=spelling", "(Unassigned)", "(Team)"));
+			Assert.True(thread.MeetsSearchCriteria("=Spelling", "(Unassigned)", "(Team)"));
 			Assert.False(thread.MeetsSearchCriteria("=grammar", "(Unassigned)", "(Team)"));
 			Assert.True(thread.MeetsSearchCriteria("orthog", "(Unassigned)", "(Team)"));
 			Assert.False(other.MeetsSearchCriteria("orthog", "(Unassigned)", "(Team)"));
