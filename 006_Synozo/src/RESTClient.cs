@@ -25,6 +25,7 @@ namespace Synozo
 		public int Timeout = 100000;
 		private readonly RemoteCertificateValidationCallback validation;
 		private static volatile int sequenceCounter;
+		private static readonly object callbackLock = new object();
 		private string username;
 		private string password;
 
@@ -73,9 +74,10 @@ namespace Synozo
 		public string Get(string cgiCall)
 		{
 			// character encoding happens before we call this
-			ServicePointManager.ServerCertificateValidationCallback =
-				(RemoteCertificateValidationCallback)Delegate.Combine(
-					ServicePointManager.ServerCertificateValidationCallback, validation);
+			lock (callbackLock)
+				ServicePointManager.ServerCertificateValidationCallback =
+					(RemoteCertificateValidationCallback)Delegate.Combine(
+						ServicePointManager.ServerCertificateValidationCallback, validation);
 
 			Uri requestUri = new Uri(baseUri + cgiCall);
 			HttpWebRequest req = WebRequest.Create(requestUri) as HttpWebRequest;
@@ -139,10 +141,11 @@ namespace Synozo
 			}
 			finally
 			{
-				ServicePointManager.ServerCertificateValidationCallback =
-					(RemoteCertificateValidationCallback)
-						Delegate.Remove(ServicePointManager.ServerCertificateValidationCallback,
-							validation);
+				lock (callbackLock)
+					ServicePointManager.ServerCertificateValidationCallback =
+						(RemoteCertificateValidationCallback)
+							Delegate.Remove(ServicePointManager.ServerCertificateValidationCallback,
+								validation);
 				Trace.TraceInformation("REST Get return [{0}] ({1} ms): length = {2}, value = {3}",
 					seq, elapsed.ElapsedMilliseconds, result.Length,
 					result.Length > 205
@@ -160,9 +163,10 @@ namespace Synozo
 		public string PostFormData(string cgiCall, string postData)
 		{
 			// character encoding happens before we call this
-			ServicePointManager.ServerCertificateValidationCallback =
-				(RemoteCertificateValidationCallback)Delegate.Combine(
-					ServicePointManager.ServerCertificateValidationCallback, validation);
+			lock (callbackLock)
+				ServicePointManager.ServerCertificateValidationCallback =
+					(RemoteCertificateValidationCallback)Delegate.Combine(
+						ServicePointManager.ServerCertificateValidationCallback, validation);
 			Uri requestUri = new Uri(baseUri + cgiCall);
 			HttpWebRequest req = WebRequest.Create(requestUri) as HttpWebRequest;
 			req.UserAgent = "Synozo/" + Application.ProductVersion;
@@ -237,10 +241,11 @@ namespace Synozo
 			}
 			finally
 			{
-				ServicePointManager.ServerCertificateValidationCallback =
-					(RemoteCertificateValidationCallback)
-						Delegate.Remove(ServicePointManager.ServerCertificateValidationCallback,
-							validation);
+				lock (callbackLock)
+					ServicePointManager.ServerCertificateValidationCallback =
+						(RemoteCertificateValidationCallback)
+							Delegate.Remove(ServicePointManager.ServerCertificateValidationCallback,
+								validation);
 				Trace.TraceInformation("REST Post return [{0}] ({1} ms): length = {2}, value = {3}",
 					seq, elapsed.ElapsedMilliseconds, result.Length,
 					result.Length > 205
@@ -345,11 +350,12 @@ namespace Synozo
 
 				try
 				{
-					ServicePointManager.ServerCertificateValidationCallback =
-						(RemoteCertificateValidationCallback)
-							Delegate.Combine(
-								ServicePointManager.ServerCertificateValidationCallback,
-								validation);
+					lock (callbackLock)
+						ServicePointManager.ServerCertificateValidationCallback =
+							(RemoteCertificateValidationCallback)
+								Delegate.Combine(
+									ServicePointManager.ServerCertificateValidationCallback,
+									validation);
 					using (Stream reqStream = req.GetRequestStream())
 					{
 						while (dataOffset < newOffset)
@@ -416,10 +422,11 @@ namespace Synozo
 				}
 				finally
 				{
-					ServicePointManager.ServerCertificateValidationCallback =
-						(RemoteCertificateValidationCallback)
-							Delegate.Remove(ServicePointManager.ServerCertificateValidationCallback,
-								validation);
+					lock (callbackLock)
+						ServicePointManager.ServerCertificateValidationCallback =
+							(RemoteCertificateValidationCallback)
+								Delegate.Remove(ServicePointManager.ServerCertificateValidationCallback,
+									validation);
 				}
 			} // while
 		}
@@ -478,11 +485,12 @@ namespace Synozo
 
 				try
 				{
-					ServicePointManager.ServerCertificateValidationCallback =
-						(RemoteCertificateValidationCallback)
-							Delegate.Combine(
-								ServicePointManager.ServerCertificateValidationCallback,
-								validation);
+					lock (callbackLock)
+						ServicePointManager.ServerCertificateValidationCallback =
+							(RemoteCertificateValidationCallback)
+								Delegate.Combine(
+									ServicePointManager.ServerCertificateValidationCallback,
+									validation);
 					using (Stream reqStream = req.GetRequestStream())
 					{
 						while (dataOffset < newOffset)
@@ -555,10 +563,11 @@ namespace Synozo
 				}
 				finally
 				{
-					ServicePointManager.ServerCertificateValidationCallback =
-						(RemoteCertificateValidationCallback)
-							Delegate.Remove(ServicePointManager.ServerCertificateValidationCallback,
-								validation);
+					lock (callbackLock)
+						ServicePointManager.ServerCertificateValidationCallback =
+							(RemoteCertificateValidationCallback)
+								Delegate.Remove(ServicePointManager.ServerCertificateValidationCallback,
+									validation);
 				}
 			} // while
 		}
