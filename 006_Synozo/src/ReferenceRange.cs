@@ -49,7 +49,8 @@ namespace Synozo
             {
                 // A single bridged reference is only possible within one chapter. Across chapters
                 // or books, only the start is returned and the end is dropped.
-                if (startRef.BookNum == endRef.BookNum && startRef.ChapterNum == endRef.ChapterNum)
+                if (startRef.BookNum == endRef.BookNum && startRef.ChapterNum == endRef.ChapterNum &&
+                    startRef.VerseNum != endRef.VerseNum)
                     return new VerseRef(startRef.Book, startRef.Chapter,
                         startRef.VerseNum + "-" + endRef.VerseNum, startRef.Versification);
                 return startRef;
