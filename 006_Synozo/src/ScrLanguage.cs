@@ -117,6 +117,8 @@ namespace Synozo
         {
             if (!String.IsNullOrEmpty(language))
                 LoadLDS(language);
+            characterCategorizer = null;
+            letterCaseInitialized = false;
         }
 
         /// <summary>
@@ -1060,6 +1062,9 @@ namespace Synozo
 
         private void CategorizeLetters()
         {
+            lowerCaseLetters = "";
+            upperCaseLetters = "";
+            noCaseLetters = "";
             foreach (string line in CharacterLines())
             {
                 foreach (string[] either in LowerUpperPairs(line))

@@ -51,6 +51,10 @@ namespace Synozo.Tests.Synozo.Projects
 			Assert.Equal("AIİSÇ", language.UpperCaseLetters);
 			for (int i = 0; i < language.LowerCaseLetters.Length; i++)
 				Assert.Equal(language.UpperCaseLetters[i], categorizer.ToUpper(language.LowerCaseLetters[i]));
+
+			language.Characters = "a/A s/S ç/Ç";
+			Assert.Equal("asç", language.LowerCaseLetters);
+			Assert.Equal("ASÇ", language.UpperCaseLetters);
 		}
 
 		[Fact]
