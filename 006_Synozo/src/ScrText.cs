@@ -2685,6 +2685,7 @@ namespace Synozo
 				i++;
 			} while (System.IO.Directory.Exists(newDir));
 			FileUtilities.CopyFolder(scrText.Directory, newDir);
+			BookSet booksToConvert = scrText.BooksPresentSet;
 			scrText.FileNameChapterNumberForm = "";
 			scrText.Save();
 			// PutText refuses projects filed by chapter, so the project must be reloaded with the
@@ -2692,6 +2693,7 @@ namespace Synozo
 			scrText = new ScrText(scrTextName); // reload
 			if (scrText.FileNameChapterNumberForm != "")
 				throw new InvalidOperationException("Failed to switch to by book");
+			scrText.BooksPresentSet = booksToConvert;
 
 			foreach (int bookNum in scrText.BooksPresentSet.SelectedBookNumbers)
 			{
@@ -2699,6 +2701,7 @@ namespace Synozo
 				// Mapping is off, because the text was read without mapin.
 				scrText.PutText(vref.Book, null, false, data[bookNum], null);
 			}
+			scrText.Save();
 
 			scrText = new ScrText(scrTextName); // reload
 			foreach (int bookNum in scrText.BooksPresentSet.SelectedBookNumbers)
