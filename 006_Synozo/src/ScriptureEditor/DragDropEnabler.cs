@@ -49,6 +49,8 @@ namespace Synozo.ScriptureEditor
             // Called when the drop type is asked for, which is taken as the point where the drag
             // over this editor is no longer in progress.
             dragInProgress = false;
+            bool fromMe = dragFromMe;
+            dragFromMe = false;
             if (!EnableDragAndDrop)
                 return DragDropEffects.None;
 
@@ -60,7 +62,7 @@ namespace Synozo.ScriptureEditor
             DragDropEffects retVal = DragDropEffects.Copy;
             // Move is offered only when the drag began in this editor, so text dragged in from
             // outside is always copied.
-            if (dragFromMe)
+            if (fromMe)
                 retVal |= DragDropEffects.Move;
             return retVal;
         }
@@ -76,7 +78,7 @@ namespace Synozo.ScriptureEditor
         private bool htmlEditor_DragDropStarted()
         {
             // This is the only place that marks a drag as coming from this editor. It stays set
-            // until the drag leaves.
+            // until the drag leaves or is dropped.
             dragFromMe = true;
             return true; // this is ignored by the C# wrapper
         }
