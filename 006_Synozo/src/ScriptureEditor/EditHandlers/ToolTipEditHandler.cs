@@ -170,12 +170,15 @@ namespace Synozo.ScriptureEditor.EditHandlers
 			// Hide the Tip on a mouse down.
 			if (e.EventType.Equals("mousedown") && curElem != null)
 			{
-				// toolTip.Active is checked even on the HTML path, where _hideToolTip is called
-				// without a null check.
+				// toolTip.Active is checked even on the HTML path, where _hideToolTip may already
+				// have been cleared.
 				if (toolTip.Active)
 				{
 					if (_useHtmlToolTips)
-						_hideToolTip(this, null);
+					{
+						if (_hideToolTip != null)
+							_hideToolTip(this, null);
+					}
 					else
 						toolTip.Hide(htmlEditor.Control);
 					curElem = null;
