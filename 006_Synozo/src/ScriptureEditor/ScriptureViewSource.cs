@@ -111,7 +111,11 @@ namespace Synozo.ScriptureEditor
         {
             List<ScriptureView> views = new List<ScriptureView>();
             foreach (string name in GetAllViewNames())
-                views.Add(GetViewByName(name));
+            {
+                ScriptureView view = GetViewByName(name);
+                if (view != null)
+                    views.Add(view);
+            }
 
             return views;
         }

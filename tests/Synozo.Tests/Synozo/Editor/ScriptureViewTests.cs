@@ -201,5 +201,17 @@ namespace Synozo.Tests.Synozo.Editor
 			// \q1's left margin is the starting side's, the right one in a right-to-left text
 			Assert.Contains("margin-right: 1.25in; text-indent: -1.25in;", css.Substring(css.IndexOf(".usfm_q1 {", StringComparison.Ordinal)));
 		}
+
+		[Fact]
+		public void ViewWithOnlyACssFileAndNoDefaultViewIsNotListed()
+		{
+			string dir = System.IO.Path.Combine(folder.Path, "Views");
+			System.IO.Directory.CreateDirectory(dir);
+			System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Plain.css"), "p { }");
+			var source = new ScriptureViewSource(false, new System.Collections.Generic.List<string>(), new System.Collections.Generic.List<string> { dir });
+
+			Assert.Empty(source.GetAllViews());
+			Assert.Empty(source.GetLocKeys());
+		}
 	}
 }
