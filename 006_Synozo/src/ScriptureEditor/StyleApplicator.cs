@@ -104,8 +104,8 @@ namespace Synozo.ScriptureEditor
 
 			/// <summary>
 			/// Finds the nearest opening note marker before the selection and the first closing
-			/// marker after it. The indices are not checked to belong to the same note, only that
-			/// both exist.
+			/// marker after it. Both must exist, and the opening marker must not already be closed
+			/// before the selection.
 			/// </summary>
 			private bool FindNote(UsfmSelection usfmSelection)
 			{
@@ -115,7 +115,8 @@ namespace Synozo.ScriptureEditor
 
 				startIndex = beforeTokens.FindLastIndex(t => t.Marker == "x" || t.Marker == "f");
 				endIndex = afterTokens.FindIndex(t => t.Marker == "x*" || t.Marker == "f*");
-				return startIndex != -1 && endIndex != -1;
+				var closedIndex = beforeTokens.FindLastIndex(t => t.Marker == "x*" || t.Marker == "f*");
+				return startIndex != -1 && endIndex != -1 && closedIndex < startIndex;
 			}
 
 			private void SwitchMarkers(int startToken, int endToken, List<UsfmToken> selectionTokens, string[] fromMarkers,
@@ -267,10 +268,14 @@ namespace Synozo.ScriptureEditor
 					}
 					else
 					{
-						// Without nesting, the open tags are dropped from the parser state only;
-						// no end markers are added to the text.
+						// Without nesting, all open tags are closed with end markers in the text.
 						while (parser.State.CharTag != null)
-							parser.State.Stack.RemoveAt(parser.State.Stack.Count - 1);
+						{
+							var ctag = parser.State.CharTag;
+							afterTokens.Insert(parser.Index + 1, new UsfmToken(UsfmTokenType.End,
+								(parser.State.CharTags.Count() > 1 ? "+" : "") + ctag.Marker + "*"));
+							parser.ProcessToken();
+						}
 					}
 				}
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using quavitra;
+using Synozo.ScriptureEditor;
 using Synozo.Tests.Adaptor;
 using Synozo.Tests.FormattedEditor;
 using Synozo.Tests.Synozo.Projects;
@@ -241,6 +242,23 @@ namespace Synozo.Tests.Synozo.Editor
 					Assert.Contains("Text \\nd epsilon\\nd* after.", File.ReadAllText(w.Folder.BookFile("ABC", "MAT")));
 				});
 			}
+		}
+
+		private static readonly ScrStylesheet Stylesheet = new ScrStylesheet(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "usfm.sty"));
+
+		[Fact]
+		public void StyleThatDoesNotNestIsClosedAfterTheSelection()
+		{
+			var applied = new StyleApplicator(Stylesheet).ApplyStyle(new UsfmSelection("\\io1 See ", "Matthew 1", " and more."), Stylesheet.GetTag("ior"));
+			Assert.Equal("\\io1 See \\ior Matthew 1\\ior* and more.", applied.Before + applied.Selection + applied.After);
+		}
+
+		[Fact]
+		public void DeletingANoteOutsideAnyNoteKeepsTheTextBetweenTwoNotes()
+		{
+			var selection = new UsfmSelection("\\p \\v 1 A\\f + \\ft note\\f* plain ", "text", " here\\x - \\xt Gen 1:1\\x* end.");
+			var deleted = new StyleApplicator(Stylesheet).DeleteNote(selection);
+			Assert.Equal("\\p \\v 1 A\\f + \\ft note\\f* plain text here\\x - \\xt Gen 1:1\\x* end.", deleted.Before + deleted.Selection + deleted.After);
 		}
 
 		[Fact]
