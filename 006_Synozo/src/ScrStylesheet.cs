@@ -61,8 +61,8 @@ namespace Synozo
 				ScrTag tag = GetTag(marker);
 				if (tag == null)
 				{
-					// scOther stands for "no \TextType given" in ParseSTYMarkerEntry
-					tag = new ScrTag { Marker = marker, TextType = ScrTextType.scOther };
+					// no TextType yet stands for "no \TextType given" in ParseSTYMarkerEntry
+					tag = new ScrTag { Marker = marker };
 					Add(tag);
 				}
 				ScrTag endTag;

@@ -486,12 +486,20 @@ namespace Synozo
 			}
 
 			// If no text type specified, assume verse text only if didn't find something else that matches
+			// (a tag new to the stylesheets has no TextType until one is read)
+			bool noTextType = qTag.TextType == 0;
+			if (noTextType)
+				qTag.TextType = ScrTextType.scOther;
 			if (qTag.TextType == ScrTextType.scOther && !qTag.HasTextProperty(TextProperties.scNonpublishable) &&
 			    !qTag.HasTextProperty(TextProperties.scChapter) && !qTag.HasTextProperty(TextProperties.scVerse))
 			{
 				if (qTag.StyleType == ScrStyleType.scCharacterStyle ||
 				    qTag.StyleType == ScrStyleType.scParagraphStyle)
+				{
+					if (noTextType)
+						qTag.TextType = ScrTextType.scVerseText;
 					qTag.AddTextProperty(TextProperties.scPublishable);
+				}
 			}
 
 			return endTag;

@@ -58,6 +58,19 @@ namespace Synozo.Tests.Synozo.Usfm
 		}
 
 		[Fact]
+		public void CustomMarkerWithoutTextTypeIsVerseTextAndARepeatedMarkerKeepsItsTextType()
+		{
+			File.WriteAllText(Path.Combine(folder.Path, "TST", "custom.sty"),
+				"\\Marker h\r\n\\FontSize 14\r\n\r\n\\Marker zq\r\n\\StyleType Paragraph\r\n");
+			folder.ScrText.ReloadStylesheet();
+
+			ScrStylesheet sty = folder.ScrText.ScrStylesheet(40);
+
+			Assert.Equal(ScrTextType.scVerseText, sty.GetTag("zq").TextType);
+			Assert.Equal(ScrTextType.scOther, sty.GetTag("h").TextType);
+		}
+
+		[Fact]
 		public void AnUnknownKeyIsReportedWithTheFileName()
 		{
 			string path = Path.Combine(folder.Path, "bad.sty");
