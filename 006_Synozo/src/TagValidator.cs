@@ -34,6 +34,10 @@ namespace Synozo
 			// no checks needed if OccursUnderList is empty
 			if (occursUnder.Count == 0)
 			{
+				if (addTag)
+				{
+					stack.Add(tag);
+				}
 				return true;
 			}
 
