@@ -223,7 +223,7 @@ namespace Synozo.TextCollection
 				w.WriteAttributeString("name", item.ScrText.Name);
 				w.WriteAttributeString("fontname", defaultFont);
 				// Font size is scaled by the item's zoom, e.g. 10 * 1.1 = 11.
-				w.WriteAttributeString("fontsize", (defaultFontSize * item.Zoom).ToString());
+				w.WriteAttributeString("fontsize", (defaultFontSize * item.Zoom).ToString(System.Globalization.CultureInfo.InvariantCulture));
 				w.WriteString(text);
 				w.WriteEndElement();
 				w.WriteEndElement();
