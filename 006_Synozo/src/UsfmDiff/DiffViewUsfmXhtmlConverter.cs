@@ -73,7 +73,9 @@ namespace Synozo.UsfmDiff
 
         protected override XmlDocument ConvertUsfmToUsx(string usfm)
         {
-            // The caller's delegate replaces the base conversion entirely.
+            // When supplied, the caller's delegate replaces the base conversion entirely.
+            if (usfmToUsxDocument == null)
+                return base.ConvertUsfmToUsx(usfm);
             return usfmToUsxDocument(usfm);
         }
 
