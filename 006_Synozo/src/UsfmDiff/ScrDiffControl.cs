@@ -223,9 +223,15 @@ namespace Synozo.UsfmDiff
             // After Swap, pane 2 sits in Panel1. The panel that gets collapsed is the one holding
             // pane 2, so single-pane mode still shows pane 1.
             if (swapped)
+            {
+                uiSplitContainer.Panel2Collapsed = false;
                 uiSplitContainer.Panel1Collapsed = !twoPane;
+            }
             else
+            {
+                uiSplitContainer.Panel1Collapsed = false;
                 uiSplitContainer.Panel2Collapsed = !twoPane;
+            }
         }
 
         /// <summary>
