@@ -220,11 +220,11 @@ namespace Synozo
             foreach (ChangeListener listener in listenersByPriority)
             {
                 // An Overlaps listener fires on any shared area. A Contains listener fires only
-                // when the lock's whole scope covers the listener's scope.
+                // when the listener's scope covers the lock's whole scope.
                 if ((listener.ListenerScopeType == ListenerScopeTypes.Overlaps &&
                     listener.Scope.Overlaps(lck.Scope)) ||
                     (listener.ListenerScopeType == ListenerScopeTypes.Contains &&
-                    lck.Scope.Contains(listener.Scope)))
+                    listener.Scope.Contains(lck.Scope)))
                 {
                     ChangeListenerDelegate del = listener.Listener;
                     if (del != null)
