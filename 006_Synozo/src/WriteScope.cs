@@ -81,7 +81,7 @@ namespace Synozo
             // the project scope, which contains all write scopes to every book in the project.
             if (booksIndex == -1)
             {
-                return false;
+                return ContainsEntireProjectData();
             }
 
             // If our scope is all book data or only data for a given book, we have to extract the book id or number to check for overlap
