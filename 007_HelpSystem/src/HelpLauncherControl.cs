@@ -161,6 +161,8 @@ namespace HelpSystem
             if (!popup.Visible)
             {
                 // The popup opens just below the control, at its left edge.
+                popup.LostFocus -= popup_LostFocus;
+                popup.LostFocus += popup_LostFocus;
                 popup.Show(this, new Point(0, Height));
             }
         }
