@@ -64,7 +64,7 @@ namespace Synozo.FormattedEditor
 				// is [A, sep, B].
 				if (menu.Items [0] is ToolStripSeparator)
 					menu.Items.RemoveAt(0);
-				if (menu.Items [menu.Items.Count - 1] is ToolStripSeparator)
+				if (menu.Items.Count > 0 && menu.Items [menu.Items.Count - 1] is ToolStripSeparator)
 					menu.Items.RemoveAt(menu.Items.Count - 1);
 				for (int i = 0; i < menu.Items.Count - 1; i++)
 				{
