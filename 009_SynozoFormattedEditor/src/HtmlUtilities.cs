@@ -538,8 +538,9 @@ namespace Synozo.FormattedEditor
 
 		public static void NewMakeRangeInsideSameParentElement(IHTMLTxtRange range, int charsToMove)
 		{
-			// Moves the range start by at most |charsToMove| characters of text, stopping when a
-			// tag boundary is reached; the range end stays where it was.
+			// Moves the range start backward, or the range end forward, by at most |charsToMove|
+			// characters of text, stopping when a tag boundary is reached; the other end stays
+			// where it was.
 			if (charsToMove == 0)
 				throw new ArgumentException("charsToMove must not be zero");
 
@@ -550,6 +551,7 @@ namespace Synozo.FormattedEditor
 			IMarkupPointer end;
 			services.CreateMarkupPointer(out end);
 			services.MovePointersToRange(range, start, end);
+			var mover = backward ? start : end;
 			int delta = 0;
 			MARKUP_CONTEXT_TYPE mctype;
 			do
@@ -560,9 +562,9 @@ namespace Synozo.FormattedEditor
 				int cch = Math.Abs(charsToMove) - delta;
 				IHTMLElement elem;
 				if (backward)
-					IMarkupPointer_Left(start, true, out mctype, out elem, ref cch, out text);
+					IMarkupPointer_Left(mover, true, out mctype, out elem, ref cch, out text);
 				else
-					IMarkupPointer_Right(start, true, out mctype, out elem, ref cch, out text);
+					IMarkupPointer_Right(mover, true, out mctype, out elem, ref cch, out text);
 				if (mctype == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_Text)
 					delta += cch;
 				if (mctype == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_EnterScope ||
@@ -573,9 +575,9 @@ namespace Synozo.FormattedEditor
 					// The step back leaves the pointer on the text side of the boundary, inside
 					// the same parent as before.
 					if (backward)
-						IMarkupPointer_Right(start, true, out mctype, out elem, ref cch, out text);
+						IMarkupPointer_Right(mover, true, out mctype, out elem, ref cch, out text);
 					else
-						IMarkupPointer_Left(start, true, out mctype, out elem, ref cch, out text);
+						IMarkupPointer_Left(mover, true, out mctype, out elem, ref cch, out text);
 					break;
 				}
 			}
