@@ -120,7 +120,7 @@ namespace Synozo.FormattedEditor
 				// Before setup completes, the value is only stored. The ready-state handler
 				// transforms it once loading finishes.
 				xml = value;
-				if (setupComplete)
+				if (setupComplete && xml != null)
 					LoadXml();
 			}
 		}
