@@ -607,6 +607,9 @@ namespace Adaptor
 					ReadyStateChanged(this, new ReadyStateChangedEventArgs("interactive"));
 				}
 			};
+			Load -= LoadHandler;
+			Navigating -= NavigatingHandler;
+			Navigated -= NavigatedHandler;
 			Load += LoadHandler;
 			Navigating += NavigatingHandler;
 			Navigated += NavigatedHandler;
@@ -1253,7 +1256,7 @@ namespace Adaptor
 				// The selected text is replaced by the same text wrapped in the tag. The tags add
 				// elements but no characters, so the offsets saved above still cover the same text
 				// afterwards.
-				range.pasteHTML(string.Format("<{1}>{0}</{1}>", range.text, formatTag));
+				range.pasteHTML(string.Format("<{1}>{0}</{1}>", System.Net.WebUtility.HtmlEncode(range.text), formatTag));
 				// Need to restore highlighting
 				range.moveStart("character", int.MinValue);
 				range.move("character", startOffset);
@@ -1281,7 +1284,7 @@ namespace Adaptor
 			string highlight = text.Substring(relStart, relEnd - relStart);
 			string after = text.Substring(relEnd);
 
-			string replacementText = $"{WrapWithFormatTag(formatTag, before)}{highlight}{WrapWithFormatTag(formatTag, after)}";
+			string replacementText = $"{WrapWithFormatTag(formatTag, before)}{System.Net.WebUtility.HtmlEncode(highlight)}{WrapWithFormatTag(formatTag, after)}";
 
 			// The replacement is inserted before the element is removed, because afterend needs
 			// the element to still be in the tree.
@@ -1304,7 +1307,7 @@ namespace Adaptor
 				return string.Empty;
 			}
 
-			return $"<{formatTag}>{text}</{formatTag}>";
+			return $"<{formatTag}>{System.Net.WebUtility.HtmlEncode(text)}</{formatTag}>";
 		}
 
 		/// <summary>
@@ -1737,7 +1740,7 @@ namespace Adaptor
 
 				// If we're hosted by another form, we need to check windows that contain our form as well ...
 				Form tForm = FindForm().ParentForm;
-				if (tForm != null)
+				if (tForm != null && tForm.MainMenuStrip != null)
 				{
 					MenuStrip mainMenu = FindForm().ParentForm.MainMenuStrip;
 					// menu_selected is a non-public field read by reflection, which ties this to
