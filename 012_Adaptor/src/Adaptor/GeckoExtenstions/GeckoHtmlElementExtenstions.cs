@@ -91,7 +91,7 @@ namespace Adaptor.GeckoExtenstions
 				do
 				{
 					current = current.Parent;
-					next = current.NextSiblingElement();
+					next = current == null ? null : current.NextSiblingElement();
 				}
 				while (current != null && next == null);
 
@@ -173,6 +173,9 @@ namespace Adaptor.GeckoExtenstions
 					TrimInnerHtmlEnd(child as GeckoHtmlElement, characters);
 					break;
 				}
+
+				if (child is GeckoComment)
+					continue;
 
 				if(child.TextContent.Length <= characters)
 				{
