@@ -540,7 +540,7 @@ namespace Adaptor
 		#region IHTMLTxtRange Members
 
 		/// <summary>
-		/// Returns null for an empty range. For a span within one element it returns plain text.
+		/// Returns null for an empty range. For a span within one element it returns its escaped text.
 		/// Otherwise it concatenates nodes from the start element up to the end element, trimming
 		/// the first by localStart and the last by the remaining localLength.
 		/// </summary>
@@ -558,11 +558,11 @@ namespace Adaptor
 
 				if (startNode.Element.Equals(end.Node))
 				{
-					return startNode.Element.TextContent.Substring(localStartOffset, localEndOffset - localStartOffset);
+					return GeckoNodeExtenstions.EscapeText(startNode.Element.TextContent.Substring(localStartOffset, localEndOffset - localStartOffset));
 				}
 				if (startNode.Element.TagName.ToLowerInvariant() == "body" && start.Node.Equals(end.Node))
 				{
-					return start.Node.TextContent.Substring(Offset - start.StartOffset, Length);
+					return GeckoNodeExtenstions.EscapeText(start.Node.TextContent.Substring(Offset - start.StartOffset, Length));
 				}
 				var htmlTextBuilder = new StringBuilder();
 				var localLength = Length;
@@ -608,7 +608,7 @@ namespace Adaptor
 							}
 							else
 							{
-								htmlTextBuilder.Append(element.TextContent);
+								htmlTextBuilder.Append(GeckoNodeExtenstions.EscapeText(element.TextContent));
 							}
 						}
 					}
@@ -630,7 +630,7 @@ namespace Adaptor
 							markUp = markUp.Substring(0, localLength);
 						}
 						localLength -= markUp.Length;
-						htmlTextBuilder.Append(markUp);
+						htmlTextBuilder.Append(GeckoNodeExtenstions.EscapeText(markUp));
 					}
 					if (localLength <= 0 || endNode.Element.Equals(node))
 					{
