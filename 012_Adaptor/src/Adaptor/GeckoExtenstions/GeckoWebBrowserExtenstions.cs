@@ -505,7 +505,7 @@ namespace Adaptor.GeckoExtenstions
 			//If the selection is being moved closer to the point and there's a selection
 			//the selection is shrunk.
 			if ((endPointOffset - delta) >= anchorOffset)
-				browser.MoveSelectionEndPoint(delta - (endPointOffset - anchorOffset));
+				browser.MoveSelectionEndPoint((endPointOffset - anchorOffset) - delta);
 		}
 
 		public static void MoveSelectionEndPoint(this GeckoWebBrowser browser, int delta)
@@ -660,7 +660,7 @@ namespace Adaptor.GeckoExtenstions
 		public static void InsertText(this GeckoWebBrowser browser, String text, GeckoNode node, int nodeOffset)
 		{
 			// Text cannot go inside a br, so an insert at a br goes at the end of its previous
-			// sibling, or into its parent when there is none.
+			// sibling, or into a new text node before it when there is none.
 			if (nodeOffset == 0 && node is GeckoHtmlElement)
 			{
 				var element = node as GeckoHtmlElement;
@@ -673,7 +673,10 @@ namespace Adaptor.GeckoExtenstions
 					}
 					// Is this break different from a new line, because then we would not have one.
 					else
-						node = element.Parent;
+					{
+						element.Parent.InsertBefore(browser.Document.CreateTextNode(text), element);
+						return;
+					}
 				}
 			}
 			// Setting TextContent on an element replaces all of its children with one text node.
