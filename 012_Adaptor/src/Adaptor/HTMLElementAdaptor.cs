@@ -24,9 +24,9 @@ namespace Adaptor
 				if (element.TagName.ToLowerInvariant() == "body")
 					return new HTMLBodyAdaptor(editor);
 
-				// The type comparison is exact and case-sensitive, so an input with no type
-				// attribute or with "TEXT" becomes an HTMLInputAdaptor.
-				if (element.TagName.ToLowerInvariant() == "input" && element.GetAttribute("type") == "text")
+				// The type comparison ignores case, and an input with no type attribute is treated
+				// as a text input.
+				if (element.TagName.ToLowerInvariant() == "input" && (String.IsNullOrEmpty(element.GetAttribute("type")) || String.Equals(element.GetAttribute("type"), "text", StringComparison.OrdinalIgnoreCase)))
 					return new HTMLInputTextAdaptor(editor, element);
 
 				if (element.TagName.ToLowerInvariant() == "input")
@@ -167,7 +167,7 @@ namespace Adaptor
 		}
 		/// <summary>
 		/// Caches the class name on first read. An empty or missing class is stored as an empty
-		/// string but still reported as null, and the empty string is returned on later reads.
+		/// string but still reported as null, on the first read and on later reads.
 		/// Changes made to the element outside this setter are not seen once a value is cached.
 		/// </summary>
 		public string className
@@ -175,7 +175,7 @@ namespace Adaptor
 			get
 			{
 				if (m_cachedClassName != null)
-					return m_cachedClassName;
+					return m_cachedClassName == string.Empty ? null : m_cachedClassName;
 
 				var name = m_wrappedElement.ClassName;
 
@@ -227,8 +227,8 @@ namespace Adaptor
 		}
 
 		/// <summary>
-		/// The parent wrapper is cached on first access, so moving the element afterwards still
-		/// reports the old parent.
+		/// The parent wrapper is cached and reused while it still wraps the element's current
+		/// parent.
 		/// </summary>
 		private IHTMLElement cachedParent;
 
@@ -236,7 +236,7 @@ namespace Adaptor
 		{
 			get
 			{
-				if (cachedParent != null)
+				if (cachedParent is HTMLElementAdaptor && Equals(((HTMLElementAdaptor)cachedParent).m_wrappedElement, m_wrappedElement.Parent))
 					return cachedParent;
 
 				if (m_wrappedElement.Parent == null)
@@ -585,6 +585,8 @@ namespace Adaptor
 				if (value.Contains("\n") || value.Contains("\r"))
 					value = value.Replace(' ', '\xA0');
 
+				value = value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+
 				// Stick br back in for the newlines
 				value = value.Replace("\r\n", "<br>");
 				// The two-character sequences are replaced first, so CRLF and LFCR each give one
@@ -593,8 +595,8 @@ namespace Adaptor
 				value = value.Replace("\n", "<br>");
 				value = value.Replace("\r", "<br>");
 
-				// The value is assigned as markup, so characters such as < in the text are parsed
-				// as HTML.
+				// The value is assigned as markup; characters such as < in the text are escaped
+				// above so they stay text.
 				m_wrappedElement.InnerHtml = value;
 
 			}

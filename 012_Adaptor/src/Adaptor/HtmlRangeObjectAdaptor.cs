@@ -452,8 +452,8 @@ namespace Adaptor
 		}
 
 		/// <summary>
-		/// Returns false and leaves str unchanged when it has no LF, CR or tab. Otherwise it turns
-		/// line breaks into &lt;br&gt; and tabs into &amp;nbsp;. CRLF is replaced first so it gives
+		/// Returns false and leaves str unchanged when it has no LF, CR or tab. Otherwise it escapes
+		/// markup characters, then turns line breaks into &lt;br&gt; and tabs into &amp;nbsp;. CRLF is replaced first so it gives
 		/// one &lt;br&gt;, not two. A space after a break becomes &amp;nbsp; so it is not
 		/// collapsed.
 		/// </summary>
@@ -466,6 +466,7 @@ namespace Adaptor
 
 			var value = new StringBuilder(str);
 
+			value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 			value.Replace("\x0D\x0A", "<br>");
 			value.Replace("\x0A\x20", "<br>&nbsp;");
 			value.Replace("\x0D\x20", "<br>&nbsp;");

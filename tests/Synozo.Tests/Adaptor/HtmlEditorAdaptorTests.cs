@@ -132,6 +132,32 @@ namespace Synozo.Tests.Adaptor
 		}
 
 		[Fact]
+		public void TextWithMarkupCharactersStaysTextWhenSetOrMadeBold()
+		{
+			WithLoadedEditor((editor, gecko) =>
+			{
+				IHTMLElement first = editor.DocumentHTML.GetElementByID("first");
+				first.innerText = "if a<b & c";
+				Assert.Equal("if a<b & cabcdef", editor.HtmlDocument2.GetBody().innerText);
+
+				IHTMLTxtRange range = BodyRange(editor);
+				range.move("character", 3);
+				range.moveEnd("character", 3);
+				range.select();
+				Assert.True(editor.SetSelectionBold());
+				Assert.Contains("<strong>a&lt;b</strong>", first.innerHTML);
+				Assert.True(editor.SetSelectionBold());
+				Assert.DoesNotContain("strong", first.innerHTML);
+				Assert.Equal("if a<b & cabcdef", editor.HtmlDocument2.GetBody().innerText);
+
+				IHTMLTxtRange end = BodyRange(editor);
+				end.move("character", 10);
+				end.text = "<i>\r\n";
+				Assert.Equal("if a<b & c<i>\r\nabcdef", editor.HtmlDocument2.GetBody().innerText);
+			});
+		}
+
+		[Fact]
 		public void MarkupPointersOnEitherSideOfAnEndTagAreInOrder()
 		{
 			WithLoadedEditor((editor, gecko) =>
