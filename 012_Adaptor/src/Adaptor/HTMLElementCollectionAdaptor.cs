@@ -16,19 +16,11 @@ namespace Adaptor
 	{
 		private readonly FirefoxHtmlEditor m_geckoWebBrowser;
 		private readonly IEnumerable<GeckoHtmlElement> m_wrappedElements;
-		/// <summary>
-		/// Built once in the constructor and returned by every GetEnumerator call, so all callers
-		/// share one cursor. A second foreach continues from where the last one stopped unless
-		/// Reset is called.
-		/// </summary>
-		private readonly IEnumerator m_htmlElementEnumerator;
 
 		public HTMLElementCollectionAdaptor(FirefoxHtmlEditor adaptor, IEnumerable<GeckoHtmlElement> elements)
 		{
 			m_geckoWebBrowser = adaptor;
 			m_wrappedElements = elements;
-			m_htmlElementEnumerator =
-				new HTMLElementCollectionEnumerator(m_geckoWebBrowser, m_wrappedElements.GetEnumerator());
 		}
 
 		#region IHTMLElementCollection Implementation
@@ -39,9 +31,12 @@ namespace Adaptor
 		#endregion
 
 		#region IEnumerable Implementation
+		/// <summary>
+		/// Each call returns a new enumerator, so callers do not share a cursor.
+		/// </summary>
 		public IEnumerator GetEnumerator()
 		{
-			return m_htmlElementEnumerator;
+			return new HTMLElementCollectionEnumerator(m_geckoWebBrowser, m_wrappedElements.GetEnumerator());
 		}
 		public object Item(object name, object index)
 		{
