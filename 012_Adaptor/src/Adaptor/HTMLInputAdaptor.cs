@@ -106,9 +106,12 @@ namespace Adaptor
 			get
 			{
 
-				// Throws a FormatException when the maxlength attribute is missing or not a
-				// number.
-				return int.Parse(m_wrappedElement.GetAttribute("maxlength"));
+				// Returns int.MaxValue, the unlimited length, when the maxlength attribute is
+				// missing or not a number.
+				int length;
+				if (int.TryParse(m_wrappedElement.GetAttribute("maxlength"), out length))
+					return length;
+				return int.MaxValue;
 			}
 			set
 			{
