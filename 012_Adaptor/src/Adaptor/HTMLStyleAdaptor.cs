@@ -927,9 +927,9 @@ namespace Adaptor
 		}
 
 		/// <summary>
-		/// Splits "name:value;" pairs into a map keyed by lower-cased trimmed names. A pair holding
-		/// a second colon, such as a URL, is dropped, and a repeated name makes Dictionary.Add
-		/// throw.
+		/// Splits "name:value;" pairs into a map keyed by lower-cased trimmed names. The value is
+		/// everything after the first colon, so a URL is kept, and a repeated name keeps its last
+		/// value.
 		/// </summary>
 		internal Dictionary<string, string> ParseStyleAttributes(string style)
 		{
@@ -940,9 +940,9 @@ namespace Adaptor
 			{
 				if (!String.IsNullOrEmpty(att) && att.Contains(":"))
 				{
-					string[] keys = att.Split(new[] {':'});
+					string[] keys = att.Split(new[] {':'}, 2);
 					if(keys.Length == 2)
-						attributes.Add(keys[0].ToLowerInvariant().Trim(), keys[1].Trim());
+						attributes[keys[0].ToLowerInvariant().Trim()] = keys[1].Trim();
 				}
 			}
 			return attributes;
@@ -966,9 +966,9 @@ namespace Adaptor
 			string styleAttributeValue = m_wrappedElement.GetAttribute("style");
 
 			Dictionary<string, string> styleAttributes = ParseStyleAttributes(styleAttributeValue);
-			// The name is stored as given, not lower-cased, so it can sit beside an existing
-			// lower-cased key and both are written out.
-			styleAttributes[strAttributeName] = (string) AttributeValue;
+			// The name is lower-cased to match the parsed keys, so an existing property is
+			// replaced rather than written out twice.
+			styleAttributes[strAttributeName.ToLowerInvariant()] = (string) AttributeValue;
 
 			// here is some trick because firefox doesn't support the CSS zoom style attribute as the rest of the world
 			if (strAttributeName.ToLowerInvariant() == "zoom")

@@ -158,6 +158,18 @@ namespace Synozo.Tests.Adaptor
 		}
 
 		[Fact]
+		public void StyleSetOverARepeatedPropertyKeepsOneValueAndTheRest()
+		{
+			WithLoadedEditor((editor, gecko) =>
+			{
+				GeckoHtmlElement first = gecko.Document.GetHtmlElementById("first");
+				first.SetAttribute("style", "color:red;color:blue;background:url(http://example.org/a.png)");
+				editor.DocumentHTML.GetElementByID("first").style.SetAttribute("Color", "green", 0);
+				Assert.Equal("color:green;background:url(http://example.org/a.png);", first.GetAttribute("style"));
+			});
+		}
+
+		[Fact]
 		public void MarkupPointersOnEitherSideOfAnEndTagAreInOrder()
 		{
 			WithLoadedEditor((editor, gecko) =>
