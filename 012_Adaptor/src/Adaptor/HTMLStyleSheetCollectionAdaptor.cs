@@ -36,9 +36,9 @@ namespace Adaptor
 			if (!(pvarIndex is int))
 				throw new ArgumentException("pvarIndex");
 
-			// The index value is not used: the first style sheet is always returned, wrapped in a
+			// The style sheet at the given index is returned, wrapped in a
 			// new adaptor on each call.
-			return new HTMLStyleSheetAdaptor(m_geckoWebBrowser.Document.StyleSheets[0]);
+			return new HTMLStyleSheetAdaptor(m_geckoWebBrowser.Document.StyleSheets[(int)pvarIndex]);
 		}
 	}
 }
