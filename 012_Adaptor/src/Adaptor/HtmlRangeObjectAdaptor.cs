@@ -355,7 +355,7 @@ namespace Adaptor
 					{
 						yield return child;
 					}
-					if (element.Equals(startElement))
+					if (child.Equals(startElement))
 					{
 						found = true;
 					}
