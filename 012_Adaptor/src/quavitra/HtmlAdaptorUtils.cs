@@ -156,6 +156,9 @@ namespace quavitra
 			[DllImport("kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
 			private static extern int GlobalSize(HandleRef handle);
 
+			[DllImport("ole32.dll")]
+			private static extern void ReleaseStgMedium(ref STGMEDIUM pmedium);
+
 			/// <summary>
 			/// Returns null when the format is not available, the call throws, or no memory handle
 			/// is given.
@@ -221,6 +224,7 @@ namespace quavitra
 				{
 					// Unlock runs even if the copy fails, keeping lock and unlock paired.
 					GlobalUnlock(href);
+					ReleaseStgMedium(ref stgmedium);
 				}
 
 				return bytes;
