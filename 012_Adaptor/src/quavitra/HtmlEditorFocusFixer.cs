@@ -91,7 +91,7 @@ namespace quavitra {
 					}
 					// ActivateDocument's result is stored, so a failed activation is retried on
 					// the next enter.
-					needActivateDocument = htmlEditor.ActivateDocument();
+					needActivateDocument = !htmlEditor.ActivateDocument();
 					lastActivated = this;
 				}
 				else {
