@@ -56,12 +56,12 @@ namespace quavitra
             }
             else
 			{
-                // Replaces the range with a coloured span wrapping its text. range.text is
-                // inserted unescaped, so markup characters in it become HTML.
+                // Replaces the range with a coloured span wrapping its text. The text is
+                // HTML-encoded, so markup characters in it stay text.
                 var range = CreateRange(pos, length);
 
                 range.pasteHTML(string.Format("<span style=\"background-color: {0};\">{1}</span>",
-                    color, range.text));
+                    color, System.Net.WebUtility.HtmlEncode(range.text)));
 
 
             }
@@ -231,6 +231,11 @@ namespace quavitra
             if (_cachedHightlight != null)
             {
                 HighlightText(_cachedHightlight.Pos, _cachedHightlight.Length, _cachedHightlight.Color);
+            }
+
+            if (_cachedFont != null)
+            {
+                Font = _cachedFont;
             }
 
 			// Detaching prevents a later "complete" state from replaying the cached values again.

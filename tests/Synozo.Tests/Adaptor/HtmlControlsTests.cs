@@ -144,5 +144,17 @@ namespace Synozo.Tests.Adaptor
 				Assert.Contains("background-color: yellow;\">beta</span>", EditorOf(area).HtmlDocument2.GetBody().innerHTML);
 			});
 		}
+
+		[Fact]
+		public void ReadonlyTextAreaKeepsMarkupCharactersItHighlightsAndAFontSetBeforeLoading()
+		{
+			var area = new HtmlHighlightableReadonlyTextArea { Multiline = true, Text = "x &lt;b&gt; y", Font = new Font("Arial", 15f) };
+			EditorHost.Run(area, () => IsComplete(area), () =>
+			{
+				Assert.Contains("font-size: 15;", EditorOf(area).HtmlDocument2.GetBody().outerHTML);
+				area.HighlightText(2, 3, "yellow");
+				Assert.Equal("x <b> y", area.Text);
+			});
+		}
 	}
 }
