@@ -11,7 +11,7 @@ public static partial class FxtM3MorphologySketch {
     /// that order. A section is written only when at least one of its prohibitions has no ancestor
     /// matching name filter 9; otherwise nothing at all is emitted for it, not even the heading.
     /// </summary>
-    private static void fv(XmlQueryRuntime runtime, XPathNavigator sLangName, XPathNavigator sGroupedAdHocs, XPathNavigator sMorphemeAdHocs, XPathNavigator sAllomorphAdHocs) {
+    private static void WriteAdHocCoOccurrenceTables(XmlQueryRuntime runtime, XPathNavigator sLangName, XPathNavigator sGroupedAdHocs, XPathNavigator sMorphemeAdHocs, XPathNavigator sAllomorphAdHocs) {
         AncestorDocOrderIterator morphemeAncestorIter = new AncestorDocOrderIterator();
         XmlQueryNodeSequence morphemeProhibs = null;
         XmlSortKeyAccumulator morphemeSortKeys = new XmlSortKeyAccumulator();
@@ -125,18 +125,19 @@ public static partial class FxtM3MorphologySketch {
                 XPathNavigator row = morphemeProhibs[rowIndex];
                 output.WriteStartElementUnchecked("tr");
                 output.WriteStartElementLocalName("td");
-                // The middle column uses ch in both tables. Only the left and right cells use
-                // table-specific writers: co/cz for morphemes, cn/cy for allomorphs.
+                // The middle column uses WriteAdjacencyPhrase in both tables. Only the left and
+                // right cells use table-specific writers: co/WriteMorphemeAdHocOthersCell for
+                // morphemes, cn/WriteAllomorphAdHocOthersCell for allomorphs.
                 FxtM3MorphologySketch.co(runtime, row);
                 output.WriteEndElement();
                 output.WriteStartElementLocalName("td");
                 output.WriteStartAttributeUnchecked("valign");
                 output.WriteStringUnchecked("middle");
                 output.WriteEndAttributeUnchecked();
-                FxtM3MorphologySketch.ch(runtime, row);
+                FxtM3MorphologySketch.WriteAdjacencyPhrase(runtime, row);
                 output.WriteEndElement();
                 output.WriteStartElementLocalName("td");
-                FxtM3MorphologySketch.cz(runtime, row);
+                FxtM3MorphologySketch.WriteMorphemeAdHocOthersCell(runtime, row);
                 output.WriteEndElement();
                 output.WriteEndElementUnchecked("tr");
             }
@@ -231,10 +232,10 @@ public static partial class FxtM3MorphologySketch {
                 output.WriteStartAttributeUnchecked("valign");
                 output.WriteStringUnchecked("middle");
                 output.WriteEndAttributeUnchecked();
-                FxtM3MorphologySketch.ch(runtime, row);
+                FxtM3MorphologySketch.WriteAdjacencyPhrase(runtime, row);
                 output.WriteEndElement();
                 output.WriteStartElementLocalName("td");
-                FxtM3MorphologySketch.cy(runtime, row);
+                FxtM3MorphologySketch.WriteAllomorphAdHocOthersCell(runtime, row);
                 output.WriteEndElement();
                 output.WriteEndElementUnchecked("tr");
             }
@@ -245,10 +246,10 @@ public static partial class FxtM3MorphologySketch {
 
     /// <summary>
     /// Writes one section2 per phonological rule, numbered from 1 in list order. Each section holds
-    /// the rule's title, its notation (at or cx), a paragraph with the description and direction,
-    /// and then fy output.
+    /// the rule's title, its notation (at or WriteRuleNotationRow), a paragraph with the
+    /// description and direction, and then fy output.
     /// </summary>
-    private static void fx(XmlQueryRuntime runtime, XPathNavigator sLangName) {
+    private static void WritePhonologicalRuleSections(XmlQueryRuntime runtime, XPathNavigator sLangName) {
         ElementContentIterator nameIter = new ElementContentIterator(), nameCheckIter = new ElementContentIterator(), nameValueIter = new ElementContentIterator();
         ElementContentIterator descIter = new ElementContentIterator(), descCheckIter = new ElementContentIterator(), descValueIter = new ElementContentIterator();
         XPathNavigator directionNav = null;
@@ -302,11 +303,11 @@ public static partial class FxtM3MorphologySketch {
             string prefix = rule.Prefix;
             string localName = rule.LocalName;
             // The qualified name is rebuilt as prefix:local. So only an unprefixed element named
-            // PhMetathesisRule is sent to at; every other rule goes to cx.
+            // PhMetathesisRule is sent to at; every other rule goes to WriteRuleNotationRow.
             if (string.Equals(prefix.Length != 0 ? string.Concat(prefix, ":", localName) : localName, "PhMetathesisRule")) {
                 FxtM3MorphologySketch.at(runtime, rule);
             } else {
-                FxtM3MorphologySketch.cx(runtime, rule);
+                FxtM3MorphologySketch.WriteRuleNotationRow(runtime, rule);
             }
             output.WriteStartElementLocalName("p");
             output.StartElementContentUnchecked();
@@ -400,7 +401,7 @@ public static partial class FxtM3MorphologySketch {
     /// Writes the natural-class paragraph and table. iCount == 0 gives only the "none defined"
     /// paragraph. The counts are doubles because they come from XPath count().
     /// </summary>
-    private static void fz(XmlQueryRuntime runtime, double iCount, double iCountFeatures, double iCountSegments, IList<XPathNavigator> NCFeatures, IList<XPathNavigator> NCSegments, XPathNavigator sLangName) {
+    private static void WriteNaturalClassTable(XmlQueryRuntime runtime, double iCount, double iCountFeatures, double iCountSegments, IList<XPathNavigator> NCFeatures, IList<XPathNavigator> NCSegments, XPathNavigator sLangName) {
         XmlQueryNodeSequence classSeq = null;
         XmlSortKeyAccumulator classSortKeys = new XmlSortKeyAccumulator();
         UnionIterator classUnion = new UnionIterator();
@@ -591,7 +592,7 @@ public static partial class FxtM3MorphologySketch {
     /// environments, inflection classes, stem names, and affixAlloFeats are all empty; any one of
     /// them being present is enough to call gb.
     /// </summary>
-    private static void ga(XmlQueryRuntime runtime, IList<XPathNavigator> affixAlloFeats, XPathNavigator sLangName) {
+    private static void WriteAllomorphConditioning(XmlQueryRuntime runtime, IList<XPathNavigator> affixAlloFeats, XPathNavigator sLangName) {
         XmlQueryOutput output = runtime.Output;
         if (((FxtM3MorphologySketch.PhEnvironments(runtime).Count == 0) && (FxtM3MorphologySketch.MoInflClasses(runtime).Count == 0) && (FxtM3MorphologySketch.MoStemNames(runtime).Count == 0) && affixAlloFeats.Count == 0)) {
             output.WriteStartElementLocalName("p");

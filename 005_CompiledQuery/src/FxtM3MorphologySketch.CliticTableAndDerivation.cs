@@ -4,7 +4,7 @@ public static partial class FxtM3MorphologySketch {
     /// when iCount is zero or negative. The sProcliticMorphTypeId, sEncliticMorphTypeId,
     /// sCliticMorphTypeId and sLangName parameters are not read here.
     /// </summary>
-    private static void gp(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, double iCount, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> Clitics, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> sProcliticMorphTypeId, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> sEncliticMorphTypeId, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> sCliticMorphTypeId, System.Xml.XPath.XPathNavigator sLangName) {
+    private static void WriteCliticTable(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, double iCount, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> Clitics, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> sProcliticMorphTypeId, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> sEncliticMorphTypeId, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> sCliticMorphTypeId, System.Xml.XPath.XPathNavigator sLangName) {
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence sortedClitics = default(System.Xml.Xsl.Runtime.XmlQueryNodeSequence);
         System.Xml.Xsl.Runtime.XmlSortKeyAccumulator sortKeys = default(System.Xml.Xsl.Runtime.XmlSortKeyAccumulator);
         System.Xml.Xsl.Runtime.ElementContentIterator firstKeyIterator = default(System.Xml.Xsl.Runtime.ElementContentIterator);
@@ -142,7 +142,7 @@ public static partial class FxtM3MorphologySketch {
                     // Only children that have the attribute add a sequence. A clitic with none of
                     // them still gets a row, with an empty merged sequence.
                     if (attachNavigator.MoveToAttribute(runtime.GetAtomizedName(10), runtime.GetAtomizedName(1))) {
-                        targetsMerge.AddSequence(x(runtime, sortedClitic, attachNavigator.Value));
+                        targetsMerge.AddSequence(LookupMsa(runtime, sortedClitic, attachNavigator.Value));
                     }
                 }
                 cm(runtime, sortedClitic, targetsMerge.MergeSequences());
@@ -153,9 +153,10 @@ public static partial class FxtM3MorphologySketch {
     /// <summary>
     /// Writes the derivation chart: rows are source categories and columns are target categories,
     /// both sorted by name. Each cell counts the affix mappings from the row category to the column
-    /// category. When there are affixes it then writes the per-pair sections through gr.
+    /// category. When there are affixes it then writes the per-pair sections through
+    /// WriteDerivationalAffixList.
     /// </summary>
-    private static void gq(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator iCountDerivAffixes, System.Xml.XPath.XPathNavigator sLangName) {
+    private static void WriteDerivationChart(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator iCountDerivAffixes, System.Xml.XPath.XPathNavigator sLangName) {
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence headerPOSes = default(System.Xml.Xsl.Runtime.XmlQueryNodeSequence);
         System.Xml.Xsl.Runtime.XmlSortKeyAccumulator headerSortKeys = default(System.Xml.Xsl.Runtime.XmlSortKeyAccumulator);
         System.Xml.Xsl.Runtime.ElementContentIterator headerNameIterator = default(System.Xml.Xsl.Runtime.ElementContentIterator);
@@ -452,8 +453,8 @@ public static partial class FxtM3MorphologySketch {
                     output.WriteStringUnchecked("center");
                     output.WriteEndAttributeUnchecked();
                     // Only a non-zero count becomes a link. The link target comes from bp with the
-                    // same two abbreviations that gt uses to build each section id, so every link
-                    // matches a section.
+                    // same two abbreviations that WriteDerivationSectionsFromCategory uses to build
+                    // each section id, so every link matches a section.
                     if ((System.Xml.Xsl.Runtime.XsltConvert.ToDouble(countText.Value) > 0)) {
                         output.StartElementContentUnchecked();
                         output.WriteStartElementUnchecked("genericRef");
@@ -475,18 +476,19 @@ public static partial class FxtM3MorphologySketch {
                 output.WriteEndElementUnchecked("tr");
             }
             output.WriteEndElement();
-            gr(runtime, sLangName, iCountDerivAffixes);
+            WriteDerivationalAffixList(runtime, sLangName, iCountDerivAffixes);
             return;
         }
     }
-    private static void gr(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator sLangName, System.Xml.XPath.XPathNavigator iCountDerivAffixes) {
-        gs(runtime, iCountDerivAffixes, sLangName);
+    private static void WriteDerivationalAffixList(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator sLangName, System.Xml.XPath.XPathNavigator iCountDerivAffixes) {
+        WriteDerivationalAffixesByCategory(runtime, iCountDerivAffixes, sLangName);
     }
     /// <summary>
     /// Writes the intro paragraph and then, for each category sorted by name, passes its name and
-    /// abbreviation to gt. gt then writes one section for each target category.
+    /// abbreviation to WriteDerivationSectionsFromCategory. WriteDerivationSectionsFromCategory
+    /// then writes one section for each target category.
     /// </summary>
-    private static void gs(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator iCountDerivAffixes, System.Xml.XPath.XPathNavigator sLangName) {
+    private static void WriteDerivationalAffixesByCategory(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator iCountDerivAffixes, System.Xml.XPath.XPathNavigator sLangName) {
         System.Xml.Xsl.Runtime.XmlQueryOutput output = runtime.Output;
         output.WriteStartElementLocalName("p");
         output.StartElementContentUnchecked();
@@ -530,9 +532,9 @@ public static partial class FxtM3MorphologySketch {
             sortedPOS = sortedPOSes[sortedLoc];
             abbrevIterator.Create(sortedPOS, runtime.GetAtomizedName(85), runtime.GetAtomizedName(1));
             System.Xml.XPath.XPathNavigator fromAbbr;
-            // Here the name element's text is passed on in fromAbbr, and the abbreviation
-            // attribute in fromCat. gt matches the affixes on fromCat and shows fromAbbr in the
-            // title.
+            // Here the name element's text is passed on in fromAbbr, and the abbreviation attribute
+            // in fromCat. WriteDerivationSectionsFromCategory matches the affixes on fromCat and
+            // shows fromAbbr in the title.
             fromAbbr = runtime.TextRtfConstruction((abbrevIterator.MoveNext() ? abbrevIterator.Current.Value : ""), "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3MorphologySketch.xsl");
             catAttr = SyncToNavigator(catAttr, sortedPOS);
             System.Xml.XPath.XPathNavigator fromCat;
@@ -542,14 +544,14 @@ public static partial class FxtM3MorphologySketch {
             else {
                 fromCat = runtime.TextRtfConstruction("", "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3MorphologySketch.xsl");
             }
-            gt(runtime, fromAbbr, fromCat, sLangName, iCountDerivAffixes);
+            WriteDerivationSectionsFromCategory(runtime, fromAbbr, fromCat, sLangName, iCountDerivAffixes);
         }
     }
     /// <summary>
     /// Writes one section2 for each target category that some derivational affix maps to from
     /// fromCat, with the targets sorted by name. A source category with no affixes writes nothing.
     /// </summary>
-    private static void gt(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator fromAbbr, System.Xml.XPath.XPathNavigator fromCat, System.Xml.XPath.XPathNavigator sLangName, System.Xml.XPath.XPathNavigator iCountDerivAffixes) {
+    private static void WriteDerivationSectionsFromCategory(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator fromAbbr, System.Xml.XPath.XPathNavigator fromCat, System.Xml.XPath.XPathNavigator sLangName, System.Xml.XPath.XPathNavigator iCountDerivAffixes) {
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence sortedPOSes = default(System.Xml.Xsl.Runtime.XmlQueryNodeSequence);
         System.Xml.Xsl.Runtime.XmlSortKeyAccumulator sortKeys = default(System.Xml.Xsl.Runtime.XmlSortKeyAccumulator);
         System.Xml.Xsl.Runtime.ElementContentIterator sortNameIterator = default(System.Xml.Xsl.Runtime.ElementContentIterator);
@@ -631,8 +633,8 @@ public static partial class FxtM3MorphologySketch {
             output.WriteStringUnchecked("tH2");
             output.WriteEndAttributeUnchecked();
             output.WriteStartAttributeUnchecked("id");
-            // The section id uses the same pair of abbreviations as the chart links in gq, so the
-            // two must be built the same way.
+            // The section id uses the same pair of abbreviations as the chart links in
+            // WriteDerivationChart, so the two must be built the same way.
             bp(runtime, fromCat, toAbbr);
             output.WriteEndAttributeUnchecked();
             output.StartElementContentUnchecked();
@@ -659,7 +661,7 @@ public static partial class FxtM3MorphologySketch {
             output.WriteStringUnchecked(toName.Value);
             output.WriteEndElementUnchecked("genericRef");
             output.WriteEndElementUnchecked("secTitle");
-            gu(runtime, toName, toAbbr, iCountDerivAffixes, sLangName, fromCat, fromAbbr);
+            WriteDerivationalAffixTable(runtime, toName, toAbbr, iCountDerivAffixes, sLangName, fromCat, fromAbbr);
             output.WriteEndElement();
         }
     }

@@ -11,7 +11,7 @@ using System.Xml.Xsl.Runtime;
 
 [GeneratedCode("System.Xml.Xsl.XslCompiledTransform", "4.0.0.0")]
 public static partial class FxtM3MorphologySketch {
-	private static void gu(XmlQueryRuntime runtime, XPathNavigator toAbbr, XPathNavigator toCat, XPathNavigator iCountDerivAffixes, XPathNavigator sLangName, XPathNavigator fromCat, XPathNavigator fromAbbr) {
+	private static void WriteDerivationalAffixTable(XmlQueryRuntime runtime, XPathNavigator toAbbr, XPathNavigator toCat, XPathNavigator iCountDerivAffixes, XPathNavigator sLangName, XPathNavigator fromCat, XPathNavigator fromAbbr) {
 		XmlQueryOutput output = runtime.Output;
 		output.WriteStartElementLocalName("table");
 		output.WriteStartAttributeUnchecked("type");

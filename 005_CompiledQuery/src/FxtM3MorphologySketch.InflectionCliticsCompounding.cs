@@ -9,7 +9,7 @@ using System.Xml.XPath;
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml.Xsl.XslCompiledTransform", "4.0.0.0")]
 public static partial class FxtM3MorphologySketch {
 
-  private static void ff(XmlQueryRuntime runtime, XPathNavigator d, XPathNavigator sLangName) {
+  private static void WriteInflectionAndDerivationSections(XmlQueryRuntime runtime, XPathNavigator d, XPathNavigator sLangName) {
     ElementContentIterator _iter_0 = default(ElementContentIterator), _iter_1 = default(ElementContentIterator);
     ElementContentIterator _iter1 = default(ElementContentIterator), _iter2 = default(ElementContentIterator);
     XPathNavigator _navAux = default(XPathNavigator), _navAux0 = default(XPathNavigator);
@@ -146,7 +146,7 @@ public static partial class FxtM3MorphologySketch {
       while (_iter5.MoveNext()) {
         _navAux1 = SyncToNavigator(_navAux1, _iter5.Current);
         if (_navAux1.MoveToAttribute(runtime.GetAtomizedName(10), runtime.GetAtomizedName(1)))
-          _dod_1.AddSequence(x(runtime, d4, _navAux1.Value));
+          _dod_1.AddSequence(LookupMsa(runtime, d4, _navAux1.Value));
       }
       int _iterCurr_2 = 0;
       IList<XPathNavigator> _collSorted_1 = _dod_1.MergeSequences();
@@ -161,12 +161,12 @@ public static partial class FxtM3MorphologySketch {
       }
       _iterCurr0++;
     }
-    gq(runtime, runtime.TextRtfConstruction(XsltConvert.ToString(XsltConvert.ToDouble(countLeR)), "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3MorphologySketch.xsl"), sLangName);
+    WriteDerivationChart(runtime, runtime.TextRtfConstruction(XsltConvert.ToString(XsltConvert.ToDouble(countLeR)), "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3MorphologySketch.xsl"), sLangName);
     _output.WriteEndElement();
-    fg(runtime, d, sLangName);
+    WriteCliticsSection(runtime, d, sLangName);
   }
 
-  private static void fg(XmlQueryRuntime runtime, XPathNavigator d, XPathNavigator sLangName) {
+  private static void WriteCliticsSection(XmlQueryRuntime runtime, XPathNavigator d, XPathNavigator sLangName) {
     XmlQueryNodeSequence _seq = default(XmlQueryNodeSequence);
     XPathNavigator _navAux = default(XPathNavigator), _navAux0 = default(XPathNavigator);
     XmlQueryNodeSequence _seq0 = default(XmlQueryNodeSequence);
@@ -253,7 +253,7 @@ public static partial class FxtM3MorphologySketch {
       while (_iter.MoveNext()) {
         _navAux5 = SyncToNavigator(_navAux5, _iter.Current);
         if (_navAux5.MoveToAttribute(runtime.GetAtomizedName(10), runtime.GetAtomizedName(1)))
-          _dod.AddSequence(v(runtime, d5, _navAux5.Value));
+          _dod.AddSequence(LookupMoForm(runtime, d5, _navAux5.Value));
       }
       int _iterCurr_3 = 0;
       IList<XPathNavigator> _collSorted_3 = _dod.MergeSequences();
@@ -304,7 +304,7 @@ public static partial class FxtM3MorphologySketch {
         while (_iter0.MoveNext()) {
           _navAux12 = SyncToNavigator(_navAux12, _iter0.Current);
           if (_navAux12.MoveToAttribute(runtime.GetAtomizedName(10), runtime.GetAtomizedName(1)))
-            _dod0.AddSequence(v(runtime, d5, _navAux12.Value));
+            _dod0.AddSequence(LookupMoForm(runtime, d5, _navAux12.Value));
         }
         int _iterCurr_7 = 0;
         IList<XPathNavigator> _collSorted_7 = _dod0.MergeSequences();
@@ -372,12 +372,12 @@ public static partial class FxtM3MorphologySketch {
       _output.WriteStringUnchecked(" clitics.");
     }
     _output.WriteEndElementUnchecked(/*p*/"p");
-    gp(runtime, _resTest, countLeIR, _seq1, _seq0, _seq, sLangName);
+    WriteCliticTable(runtime, _resTest, countLeIR, _seq1, _seq0, _seq, sLangName);
     _output.WriteEndElement();
-    fh(runtime, d, sLangName);
+    WriteCompoundingSection(runtime, d, sLangName);
   }
 
-  private static void fh(XmlQueryRuntime runtime, XPathNavigator d, XPathNavigator sLangName) {
+  private static void WriteCompoundingSection(XmlQueryRuntime runtime, XPathNavigator d, XPathNavigator sLangName) {
     XmlQueryNodeSequence _seq = default(XmlQueryNodeSequence);
     UnionIterator _iter = default(UnionIterator);
     XPathNavigator _navAux = default(XPathNavigator);
@@ -471,7 +471,7 @@ public static partial class FxtM3MorphologySketch {
     gm(runtime, _seq, sLangName);
     _output.WriteEndElement();
     if (FeatureSystem(runtime).Count != 0)
-      ax(runtime, "morpho-syntactic", "MS", FeatureSystem(runtime), sLangName, "Y");
-    fi(runtime, d, sLangName);
+      WriteFeatureSystemSection(runtime, "morpho-syntactic", "MS", FeatureSystem(runtime), sLangName, "Y");
+    WriteExceptionFeaturesAllomorphyAndNaturalClasses(runtime, d, sLangName);
   }
 }

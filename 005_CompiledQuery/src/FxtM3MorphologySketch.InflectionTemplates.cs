@@ -166,7 +166,7 @@ public static partial class FxtM3MorphologySketch {
                 continue;
             }
 
-            IList<XPathNavigator> subcategories = z(runtime, children.Current, refNav.Value);
+            IList<XPathNavigator> subcategories = LookupPartOfSpeech(runtime, children.Current, refNav.Value);
             foreach (XPathNavigator subcategory in subcategories) {
                 // The level is read per subcategory, but it comes from the parameter, so every
                 // subcategory at this call gets the same section depth.

@@ -162,7 +162,7 @@ public static partial class FxtM3MorphologySketch {
             node = SyncToNavigator(node, iter.Current);
             if (!node.MoveToAttribute(runtime.GetAtomizedName(10), runtime.GetAtomizedName(1)))
                 continue;
-            System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> targets = x(runtime, entry, node.Value);
+            System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> targets = LookupMsa(runtime, entry, node.Value);
             for (int i = 0; i < targets.Count; i++)
                 morphs.AddClone(targets[i]);
         }

@@ -10,10 +10,11 @@ public static partial class FxtM3MorphologySketch
 {
 	/// <summary>
 	/// Writes the exception-feature section, the allomorphy section and the natural-classes
-	/// section, in that order, and then hands on to fj. The calls chain from one method to the
-	/// next, so the order of the calls sets the order of the sections in the document.
+	/// section, in that order, and then hands on to WritePhonologicalRulesAndFeatures. The calls
+	/// chain from one method to the next, so the order of the calls sets the order of the sections
+	/// in the document.
 	/// </summary>
-	private static void fi(XmlQueryRuntime runtime, XPathNavigator input, XPathNavigator prmLangName)
+	private static void WriteExceptionFeaturesAllomorphyAndNaturalClasses(XmlQueryRuntime runtime, XPathNavigator input, XPathNavigator prmLangName)
 	{
 		XmlQueryOutput output = runtime.Output;
 		// The exception-features section is written only when ProdRestrict has items. If it is
@@ -38,17 +39,17 @@ public static partial class FxtM3MorphologySketch
 			output.WriteStringUnchecked("This analysis of ");
 			output.WriteStringUnchecked(prmLangName.Value);
 			output.WriteStringUnchecked(" has the following ");
-			// cw supplies the term that goes before the literal "s.", so the two together produce
-			// the plural form of the term inside the sentence.
-			cw(runtime, "s.");
+			// WriteExceptionFeatureTerm supplies the term that goes before the literal "s.", so the
+			// two together produce the plural form of the term inside the sentence.
+			WriteExceptionFeatureTerm(runtime, "s.");
 			output.WriteStringUnchecked("   These are used to restrict the productivity of certain affixes so that they only co-occur with stems that are tagged with the same set of ");
-			cw(runtime, "s.");
+			WriteExceptionFeatureTerm(runtime, "s.");
 			output.WriteEndElement();
 			gj(runtime, prmLangName);
 			output.WriteEndElement();
 		}
 		// The allomorphy section is always written, even when no affix allomorph qualifies. In
-		// that case ga receives an empty sequence.
+		// that case WriteAllomorphConditioning receives an empty sequence.
 		output.WriteStartElementLocalName("section1");
 		output.WriteStartAttributeUnchecked("id");
 		output.WriteStringUnchecked("sAllomorphy");
@@ -104,7 +105,7 @@ public static partial class FxtM3MorphologySketch
 			}
 			allomorphIndex++;
 		}
-		ga(runtime, affixAllomorphs, prmLangName);
+		WriteAllomorphConditioning(runtime, affixAllomorphs, prmLangName);
 		output.WriteEndElement();
 		output.WriteStartElementLocalName("section1");
 		output.WriteStartAttributeUnchecked("id");
@@ -182,12 +183,12 @@ public static partial class FxtM3MorphologySketch
 				}
 			}
 		}
-		// The counts are passed as doubles because fz works with XPath numbers. For example, 3
-		// atom-76 nodes and 2 kept atom-77 nodes produce a total of 5, a filtered count of 2 and a
-		// class count of 3.
+		// The counts are passed as doubles because WriteNaturalClassTable works with XPath numbers.
+		// For example, 3 atom-76 nodes and 2 kept atom-77 nodes produce a total of 5, a filtered
+		// count of 2 and a class count of 3.
 		double classCount = XsltConvert.ToDouble(classNodes.Count);
 		double filteredClassCount = XsltConvert.ToDouble(filteredClassNodes.Count);
-		fz(
+		WriteNaturalClassTable(
 			runtime,
 			(classCount + filteredClassCount),
 			filteredClassCount,
@@ -198,14 +199,14 @@ public static partial class FxtM3MorphologySketch
 		);
 		output.WriteEndElement();
 		// Phonology and everything after it come next, so they follow the natural-classes section.
-		fj(runtime, input, prmLangName);
+		WritePhonologicalRulesAndFeatures(runtime, input, prmLangName);
 	}
 
 	/// <summary>
 	/// Writes the phonological rules section and the phonological feature section, each only when
 	/// its source is non-empty, and then continues with fk.
 	/// </summary>
-	private static void fj(XmlQueryRuntime runtime, XPathNavigator input, XPathNavigator prmLangName)
+	private static void WritePhonologicalRulesAndFeatures(XmlQueryRuntime runtime, XPathNavigator input, XPathNavigator prmLangName)
 	{
 		XmlQueryOutput output = runtime.Output;
 		if (PhonologicalRules(runtime).Count != 0)
@@ -240,14 +241,14 @@ public static partial class FxtM3MorphologySketch
 				output.WriteStringUnchecked("  They are applied in the order given.");
 			}
 			output.WriteEndElementUnchecked("p");
-			fx(runtime, prmLangName);
+			WritePhonologicalRuleSections(runtime, prmLangName);
 			output.WriteEndElement();
 		}
 		if (PhonologicalFeatureSystem(runtime).Count != 0)
 		{
 			// The feature section is skipped entirely when the feature system is empty. The shown
 			// code does not explain what the "Ph" and "N" arguments select.
-			ax(runtime, "phonological", "Ph", PhonologicalFeatureSystem(runtime), prmLangName, "N");
+			WriteFeatureSystemSection(runtime, "phonological", "Ph", PhonologicalFeatureSystem(runtime), prmLangName, "N");
 		}
 		fk(runtime, input, prmLangName);
 	}
@@ -256,12 +257,12 @@ public static partial class FxtM3MorphologySketch
 	/// Closes the document with the backMatter and the list of languages it uses: vernacular, gloss
 	/// and IPA, written in that fixed order.
 	/// </summary>
-	private static void fl(XmlQueryRuntime runtime, XPathNavigator input, XPathNavigator prmLangName)
+	private static void WriteBackMatter(XmlQueryRuntime runtime, XPathNavigator input, XPathNavigator prmLangName)
 	{
 		XmlQueryOutput output = runtime.Output;
 		output.WriteStartElementLocalName("backMatter");
-		cg(runtime, runtime.TextRtfConstruction(prmLangName.Value, "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3MorphologySketch.xsl"));
-		cf(runtime, runtime.TextRtfConstruction(prmLangName.Value, "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3MorphologySketch.xsl"));
+		WriteMorphsByTypeAppendix(runtime, runtime.TextRtfConstruction(prmLangName.Value, "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3MorphologySketch.xsl"));
+		WriteMorphsByCategoryAppendix(runtime, runtime.TextRtfConstruction(prmLangName.Value, "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3MorphologySketch.xsl"));
 		output.WriteEndElement();
 		output.WriteStartElementLocalName("languages");
 		output.StartElementContentUnchecked();
@@ -436,7 +437,7 @@ public static partial class FxtM3MorphologySketch
 	/// Writes the unclassified-affixes subsection only when UnmarkedAffixes has items, and then
 	/// continues with fo.
 	/// </summary>
-	private static void fn(XmlQueryRuntime runtime, XPathNavigator input, XPathNavigator prmLangName)
+	private static void WriteUnclassifiedAffixesSection(XmlQueryRuntime runtime, XPathNavigator input, XPathNavigator prmLangName)
 	{
 		XmlQueryOutput output = runtime.Output;
 		if (UnmarkedAffixes(runtime).Count != 0)
@@ -514,7 +515,7 @@ public static partial class FxtM3MorphologySketch
 	/// Writes the ad hoc constraints subsection when any of the three prohibition lists is
 	/// non-empty, and then continues with fq.
 	/// </summary>
-	private static void fp(XmlQueryRuntime runtime, XPathNavigator input, XPathNavigator prmLangName)
+	private static void WriteAdHocConstraintsSection(XmlQueryRuntime runtime, XPathNavigator input, XPathNavigator prmLangName)
 	{
 		XmlQueryOutput output = runtime.Output;
 		if (MoMorphAdhocProhibs(runtime).Count != 0 || MoAlloAdhocProhibs(runtime).Count != 0 || MoAdhocProhibGrs(runtime).Count != 0)

@@ -4,7 +4,7 @@ public static partial class FxtM3MorphologySketch
     /// Writes one table row for a morpheme. It writes nothing at all, not even the tr element, when
     /// the appendix limit is set and position fails the check against it.
     /// </summary>
-    private static void cu(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator context, double position, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> msa)
+    private static void WriteMorphemeRow(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator context, double position, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> msa)
     {
       System.Xml.Xsl.Runtime.XmlQueryItemSequence noLimitSequence = default(System.Xml.Xsl.Runtime.XmlQueryItemSequence), positionSequence = default(System.Xml.Xsl.Runtime.XmlQueryItemSequence);
       System.Xml.Xsl.Runtime.XmlQueryNodeSequence contextSequence = default(System.Xml.Xsl.Runtime.XmlQueryNodeSequence);
@@ -97,7 +97,7 @@ public static partial class FxtM3MorphologySketch
     /// straight after the comma, so sConjunction must carry its own spaces. For count 3 and " and
     /// ": 1 gives ", ", 2 gives ", and ", 3 gives sFinalPunctuation.
     /// </summary>
-    private static void cv(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, double position, double count, string sConjunction, string sFinalPunctuation)
+    private static void WriteListSeparator(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, double position, double count, string sConjunction, string sFinalPunctuation)
     {
       System.Xml.Xsl.Runtime.XmlQueryOutput output = runtime.Output;
       // A two-item list gets the conjunction with no comma. For count 2, position 1 gives " and ".
@@ -126,7 +126,7 @@ public static partial class FxtM3MorphologySketch
     /// <summary>
     /// sFinal follows "feature" directly, with no space between them.
     /// </summary>
-    private static void cw(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, string sFinal)
+    private static void WriteExceptionFeatureTerm(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, string sFinal)
     {
       System.Xml.Xsl.Runtime.XmlQueryOutput output = runtime.Output;
       // The quote marks are written raw as named entity references so they are not escaped. This
@@ -140,7 +140,7 @@ public static partial class FxtM3MorphologySketch
     /// Lays out a rule as one table row: input, arrow, output, slash, left context, underscore,
     /// right context.
     /// </summary>
-    private static void cx(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator rule)
+    private static void WriteRuleNotationRow(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator rule)
     {
       System.Xml.Xsl.Runtime.XmlQueryOutput output = runtime.Output;
       output.WriteStartElementLocalName("table");
@@ -323,7 +323,7 @@ public static partial class FxtM3MorphologySketch
     /// For each matching child of context, ci gets the child, the distinct parents of the nodes s
     /// finds for its id, and its id attribute.
     /// </summary>
-    private static void cy(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator context)
+    private static void WriteAllomorphAdHocOthersCell(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator context)
     {
       System.Xml.Xsl.Runtime.ElementContentIterator items = default(System.Xml.Xsl.Runtime.ElementContentIterator);
       items.Create(context, runtime.GetAtomizedName(132), runtime.GetAtomizedName(1));
@@ -367,10 +367,10 @@ public static partial class FxtM3MorphologySketch
     }
     
     /// <summary>
-    /// For each matching child of context, ck gets the child, the lexical entries that point at its
-    /// id, and whatever x finds for that id.
+    /// For each matching child of context, WriteEntryCategoryMsaTable gets the child, the lexical
+    /// entries that point at its id, and whatever LookupMsa finds for that id.
     /// </summary>
-    private static void cz(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator context)
+    private static void WriteMorphemeAdHocOthersCell(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator context)
     {
       System.Xml.Xsl.Runtime.ElementContentIterator items = default(System.Xml.Xsl.Runtime.ElementContentIterator);
       System.Xml.Xsl.Runtime.XmlQueryNodeSequence ids = default(System.Xml.Xsl.Runtime.XmlQueryNodeSequence);
@@ -424,18 +424,19 @@ public static partial class FxtM3MorphologySketch
             }
           }
         }
-        // Results from x are appended as found, without removing duplicates or sorting.
+        // Results from LookupMsa are appended as found, without removing duplicates or sorting.
         targets = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(targets);
         for (int i = 0; i < ids.Count; i++)
         {
-          System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> found = x(runtime, items.Current, ids[i].Value);
+          System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> found = LookupMsa(runtime, items.Current, ids[i].Value);
           for (int j = 0; j < found.Count; j++)
           {
             targets.AddClone(found[j]);
           }
         }
-        // ck is still called when the child has no id, with both sequences empty.
-        ck(runtime, item, entries, targets);
+        // WriteEntryCategoryMsaTable is still called when the child has no id, with both sequences
+        // empty.
+        WriteEntryCategoryMsaTable(runtime, item, entries, targets);
       }
     }
 }

@@ -6,7 +6,7 @@ public static partial class FxtM3MorphologySketch {
     /// gives a bulleted list item. Each form writes the same id, title, description paragraph and
     /// filler content, so a change to one branch usually needs the same change in the other three.
     /// </summary>
-    private static void ep(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator context, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> slots, System.Xml.XPath.XPathNavigator sPOSName, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> sPOSId, System.Xml.XPath.XPathNavigator iSubcatLevel, System.Xml.XPath.XPathNavigator pos) {
+    private static void WriteInflSlotFillersSection(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator context, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> slots, System.Xml.XPath.XPathNavigator sPOSName, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> sPOSId, System.Xml.XPath.XPathNavigator iSubcatLevel, System.Xml.XPath.XPathNavigator pos) {
         System.Xml.XPath.XPathNavigator idNavigator0 = default(System.Xml.XPath.XPathNavigator);
         System.Xml.Xsl.Runtime.ElementContentIterator titleIterator0 = default(System.Xml.Xsl.Runtime.ElementContentIterator), descriptionTest0 = default(System.Xml.Xsl.Runtime.ElementContentIterator), descriptionScan0 = default(System.Xml.Xsl.Runtime.ElementContentIterator), descriptionValue0 = default(System.Xml.Xsl.Runtime.ElementContentIterator), slotNameIterator0 = default(System.Xml.Xsl.Runtime.ElementContentIterator);
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence idSequence0 = default(System.Xml.Xsl.Runtime.XmlQueryNodeSequence);
@@ -299,7 +299,7 @@ public static partial class FxtM3MorphologySketch {
     /// second holds cells around an empty stem cell. Columns are mirrored when the vernacular
     /// script runs right to left.
     /// </summary>
-    private static void er(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator context, System.Xml.XPath.XPathNavigator iSubcatLevel) {
+    private static void WriteTemplateStemTable(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator context, System.Xml.XPath.XPathNavigator iSubcatLevel) {
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence cellNodes1 = default(System.Xml.Xsl.Runtime.XmlQueryNodeSequence);
         System.Xml.Xsl.Runtime.ElementContentIterator cellIterator1 = default(System.Xml.Xsl.Runtime.ElementContentIterator);
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence cellNodes2 = default(System.Xml.Xsl.Runtime.XmlQueryNodeSequence);

@@ -433,7 +433,7 @@ public static partial class FxtM3MorphologySketch {
         return index.Lookup(key);
     }
     
-    private static IList<XPathNavigator> v(XmlQueryRuntime runtime, XPathNavigator context, string key) {
+    private static IList<XPathNavigator> LookupMoForm(XmlQueryRuntime runtime, XPathNavigator context, string key) {
         UnionIterator union = default(UnionIterator);
         DescendantIterator left = default(DescendantIterator);
         XPathNavigator leftContext = default(XPathNavigator);
@@ -511,7 +511,7 @@ public static partial class FxtM3MorphologySketch {
         return index.Lookup(key);
     }
     
-    private static IList<XPathNavigator> x(XmlQueryRuntime runtime, XPathNavigator context, string key) {
+    private static IList<XPathNavigator> LookupMsa(XmlQueryRuntime runtime, XPathNavigator context, string key) {
         UnionIterator union3 = default(UnionIterator);
         UnionIterator union2 = default(UnionIterator);
         UnionIterator union1 = default(UnionIterator);
@@ -676,7 +676,7 @@ public static partial class FxtM3MorphologySketch {
         return index.Lookup(key);
     }
     
-    private static IList<XPathNavigator> z(XmlQueryRuntime runtime, XPathNavigator context, string key) {
+    private static IList<XPathNavigator> LookupPartOfSpeech(XmlQueryRuntime runtime, XPathNavigator context, string key) {
         XmlILIndex index;
         DescendantIterator descendants = default(DescendantIterator);
         XPathNavigator descendantsContext = default(XPathNavigator);

@@ -4,7 +4,7 @@ using System.Xml.Xsl.Runtime;
 
 public static partial class FxtM3ParserToToXAmpleGrammar {
 
-    private static void jt(XmlQueryRuntime runtime, XPathNavigator current)
+    private static void WritePartialInflectionRules(XmlQueryRuntime runtime, XPathNavigator current)
     {
       ElementContentIterator templateGroups = new ElementContentIterator();
       ElementContentIterator templates = new ElementContentIterator();
@@ -158,10 +158,10 @@ public static partial class FxtM3ParserToToXAmpleGrammar {
       }
       // Runs once, after every part of speech has been handled, so the fallback rules and template
       // definitions come after all template rules.
-      ju(runtime, current);
+      WriteFallbackRules(runtime, current);
     }
 
-    private static void ju(XmlQueryRuntime runtime, XPathNavigator current)
+    private static void WriteFallbackRules(XmlQueryRuntime runtime, XPathNavigator current)
     {
       UnionIterator compoundUnion = new UnionIterator();
       ElementContentIterator leftMembers = new ElementContentIterator();
@@ -310,10 +310,10 @@ public static partial class FxtM3ParserToToXAmpleGrammar {
             exceptionFeatures.AddClone(entryItems.Current);
         }
       }
-      jv(runtime, exceptionFeatures);
+      WriteExceptionFeatureMacros(runtime, exceptionFeatures);
     }
 
-    private static void jv(XmlQueryRuntime runtime, IList<XPathNavigator> ExceptionFeatures)
+    private static void WriteExceptionFeatureMacros(XmlQueryRuntime runtime, IList<XPathNavigator> ExceptionFeatures)
     {
       XmlQueryOutput output = runtime.Output;
       XPathNavigator featureName = null;
@@ -396,10 +396,10 @@ public static partial class FxtM3ParserToToXAmpleGrammar {
       // The "Let " written here is completed by the helper, which writes "RootPOS0 be ..." right
       // after it.
       output.WriteString("\nLet ");
-      jw(runtime, ExceptionFeatures);
+      WriteUnknownPosMacros(runtime, ExceptionFeatures);
     }
 
-    private static void jw(XmlQueryRuntime runtime, IList<XPathNavigator> ExceptionFeatures)
+    private static void WriteUnknownPosMacros(XmlQueryRuntime runtime, IList<XPathNavigator> ExceptionFeatures)
     {
       XmlQueryOutput output = runtime.Output;
       output.WriteString("RootPOS");

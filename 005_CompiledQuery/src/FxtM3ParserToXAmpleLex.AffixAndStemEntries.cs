@@ -1,5 +1,5 @@
 public static partial class FxtM3ParserToXAmpleLex {
-    private static void nh(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input) {
+    private static void WriteCompoundRulesForSlot(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input) {
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence seq0 = null;
         System.Xml.XPath.XPathNavigator nav0 = null;
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence seq1 = null;
@@ -112,21 +112,21 @@ public static partial class FxtM3ParserToXAmpleLex {
             _rt.StartRtfConstruction(@"file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xsl", out _output);
             _tmpMerge4.Create(_rt);
             _tmpMerge5.Create(_rt);
-            // References from the first child list of the rule are resolved through mj, and the
-            // resulting nodes' attribute values are then resolved through md; both merges keep
-            // document order and drop duplicates.
+            // References from the first child list of the rule are resolved through LookupMsa, and
+            // the resulting nodes' attribute values are then resolved through LookupPartOfSpeech;
+            // both merges keep document order and drop duplicates.
             iter7.Create(compoundRuleNoLoc, _rt.GetAtomizedName(83), _rt.GetAtomizedName(1));
             while (iter7.MoveNext()) {
                 navigator19 = SyncToNavigator(navigator19, iter7.Current);
                 if (navigator19.MoveToAttribute(_rt.GetAtomizedName(39), _rt.GetAtomizedName(1))) {
-                    _tmpMerge5.AddSequence(mj(_rt, compoundRuleNoLoc, navigator19.Value));
+                    _tmpMerge5.AddSequence(LookupMsa(_rt, compoundRuleNoLoc, navigator19.Value));
                 }
             }
             System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _mergesrc6 = _tmpMerge5.MergeSequences();
             for (int _mergepos6 = 0; _mergepos6 < _mergesrc6.Count; _mergepos6++) {
                 navigator20 = SyncToNavigator(navigator20, _mergesrc6[_mergepos6]);
                 if (navigator20.MoveToAttribute(_rt.GetAtomizedName(7), _rt.GetAtomizedName(1))) {
-                    _tmpMerge4.AddSequence(md(_rt, compoundRuleNoLoc, navigator20.Value));
+                    _tmpMerge4.AddSequence(LookupPartOfSpeech(_rt, compoundRuleNoLoc, navigator20.Value));
                 }
             }
             // oa receives the rule, the categories found for the first side, and the template
@@ -145,14 +145,14 @@ public static partial class FxtM3ParserToXAmpleLex {
                 while (iter8.MoveNext()) {
                     navigator21 = SyncToNavigator(navigator21, iter8.Current);
                     if (navigator21.MoveToAttribute(_rt.GetAtomizedName(39), _rt.GetAtomizedName(1))) {
-                        _tmpMerge7.AddSequence(mj(_rt, compoundRuleNoLoc, navigator21.Value));
+                        _tmpMerge7.AddSequence(LookupMsa(_rt, compoundRuleNoLoc, navigator21.Value));
                     }
                 }
                 System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _mergesrc7 = _tmpMerge7.MergeSequences();
                 for (int _mergepos7 = 0; _mergepos7 < _mergesrc7.Count; _mergepos7++) {
                     navigator22 = SyncToNavigator(navigator22, _mergesrc7[_mergepos7]);
                     if (navigator22.MoveToAttribute(_rt.GetAtomizedName(7), _rt.GetAtomizedName(1))) {
-                        _tmpMerge6.AddSequence(md(_rt, compoundRuleNoLoc, navigator22.Value));
+                        _tmpMerge6.AddSequence(LookupPartOfSpeech(_rt, compoundRuleNoLoc, navigator22.Value));
                     }
                 }
                 oa(_rt, compoundRuleNoLoc, _tmpMerge6.MergeSequences(), _tmpRet0);
@@ -164,13 +164,13 @@ public static partial class FxtM3ParserToXAmpleLex {
     /// Writes one derivational affix entry: gloss, category pair, an order value, a word class
     /// chosen by affix and circumfix type, then the remaining fields.
     /// </summary>
-    private static void nj(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input, System.Xml.XPath.XPathNavigator derivMsa, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> gloss, System.Xml.XPath.XPathNavigator sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> bCircumfix, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> lexEntry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> allos) {
+    private static void WriteDerivAffixEntry(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input, System.Xml.XPath.XPathNavigator derivMsa, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> gloss, System.Xml.XPath.XPathNavigator sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> bCircumfix, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> lexEntry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> allos) {
         System.Xml.Xsl.Runtime.XmlQueryItemSequence seq8 = null;
         System.Xml.XPath.XPathNavigator navigator0 = null;
         System.Xml.XPath.XPathNavigator navigator1 = null;
         System.Xml.Xsl.Runtime.XmlQueryOutput _output = _rt.Output;
-        oc(_rt, _input, gloss);
-        nk(_rt, _input, derivMsa);
+        WriteGlossField(_rt, _input, gloss);
+        WriteDerivAffixCategories(_rt, _input, derivMsa);
         _output.WriteString("\n\\o ");
         // Prefixes and infixes get order "-1"; every other type gets "1".
         if ((System.Xml.Xsl.Runtime.XsltFunctions.Contains(sTypes.Value, "prefix") || System.Xml.Xsl.Runtime.XsltFunctions.Contains(sTypes.Value, "infix"))) {
@@ -246,7 +246,7 @@ public static partial class FxtM3ParserToXAmpleLex {
     /// Writes the "\\c" line as from/to categories. "W" stands in for a side whose attribute is
     /// missing, and "W/W" is written whenever the suffixing-only setting is "N".
     /// </summary>
-    private static void nk(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input, System.Xml.XPath.XPathNavigator derivMsa) {
+    private static void WriteDerivAffixCategories(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input, System.Xml.XPath.XPathNavigator derivMsa) {
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence seq15 = null;
         System.Xml.XPath.XPathNavigator navigator4 = null;
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence seq16 = null;
@@ -281,7 +281,7 @@ public static partial class FxtM3ParserToXAmpleLex {
                 seq17 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seq17);
                 for (int _iterposition7 = 0; _iterposition7 < seq15.Count; _iterposition7++) {
                     System.Xml.XPath.XPathNavigator catFromId = seq15[_iterposition7];
-                    System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _rets2 = md(_rt, _input, catFromId.Value);
+                    System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _rets2 = LookupPartOfSpeech(_rt, _input, catFromId.Value);
                     for (int _iterposition8 = 0; _iterposition8 < _rets2.Count; _iterposition8++) {
                         seq17.AddClone(_rets2[_iterposition8]);
                     }
@@ -301,7 +301,7 @@ public static partial class FxtM3ParserToXAmpleLex {
                 seq18 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seq18);
                 for (int _iterposition9 = 0; _iterposition9 < seq16.Count; _iterposition9++) {
                     System.Xml.XPath.XPathNavigator catToId = seq16[_iterposition9];
-                    System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _rets3 = md(_rt, _input, catToId.Value);
+                    System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _rets3 = LookupPartOfSpeech(_rt, _input, catToId.Value);
                     for (int _iterposition10 = 0; _iterposition10 < _rets3.Count; _iterposition10++) {
                         seq18.AddClone(_rets3[_iterposition10]);
                     }
@@ -314,27 +314,27 @@ public static partial class FxtM3ParserToXAmpleLex {
     }
     /// <summary>
     /// Writes one inflectional affix entry: gloss, a "\\c" line from the category attribute, then
-    /// an order marker whose value om fills in.
+    /// an order marker whose value WriteInflAffixOrder fills in.
     /// </summary>
-    private static void nl(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input, System.Xml.XPath.XPathNavigator inflMsa, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> gloss, System.Xml.XPath.XPathNavigator sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> Slot, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> lexEntry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> allos) {
+    private static void WriteInflAffixEntry(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input, System.Xml.XPath.XPathNavigator inflMsa, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> gloss, System.Xml.XPath.XPathNavigator sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> Slot, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> lexEntry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> allos) {
         System.Xml.Xsl.Runtime.XmlQueryNodeSequence seq25 = null;
         System.Xml.XPath.XPathNavigator navigator6 = null;
         System.Xml.Xsl.Runtime.XmlQueryOutput _output = _rt.Output;
-        oc(_rt, _input, gloss);
+        WriteGlossField(_rt, _input, gloss);
         seq25 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seq25);
         navigator6 = SyncToNavigator(navigator6, inflMsa);
         if (navigator6.MoveToAttribute(_rt.GetAtomizedName(7), _rt.GetAtomizedName(1))) {
             seq25.AddClone(navigator6);
         }
-        nm(_rt, _input, seq25);
+        WriteInflAffixCategories(_rt, _input, seq25);
         _output.WriteString("\n\\o ");
-        om(_rt, _input, allos, lexEntry, Slot, sTypes, gloss, inflMsa);
+        WriteInflAffixOrder(_rt, _input, allos, lexEntry, Slot, sTypes, gloss, inflMsa);
     }
     /// <summary>
     /// Inflectional categories are the same on both sides, so the built name is written twice, for
     /// example "posX/posX". An empty posid gives "W/W".
     /// </summary>
-    private static void nm(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> posid) {
+    private static void WriteInflAffixCategories(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> posid) {
         System.Xml.Xsl.Runtime.DodSequenceMerge _tmpMerge8 = default(System.Xml.Xsl.Runtime.DodSequenceMerge);
         System.Xml.Xsl.Runtime.XmlQueryOutput _output = _rt.Output;
         _output.WriteString("\n\\c ");
@@ -351,7 +351,7 @@ public static partial class FxtM3ParserToXAmpleLex {
                 _tmpMerge8.Create(_rt);
                 for (int _mergepos10 = 0; _mergepos10 < posid.Count; _mergepos10++) {
                     System.Xml.XPath.XPathNavigator posNoLoc = posid[_mergepos10];
-                    _tmpMerge8.AddSequence(md(_rt, _input, posNoLoc.Value));
+                    _tmpMerge8.AddSequence(LookupPartOfSpeech(_rt, _input, posNoLoc.Value));
                 }
                 mp(_rt, _input, _tmpMerge8.MergeSequences());
                 System.Xml.XPath.XPathNavigator _tmpRet5 = _rt.EndRtfConstruction(out _output);
@@ -365,7 +365,7 @@ public static partial class FxtM3ParserToXAmpleLex {
     /// For each allomorph reference, writes an entry for every resolved node whose attribute 81 is
     /// "0" and whose looked-up type name is one of the stem, root, particle or phrase types.
     /// </summary>
-    private static void np(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> allos) {
+    private static void WriteStemAllomorphEntries(System.Xml.Xsl.Runtime.XmlQueryRuntime _rt, System.Xml.XPath.XPathNavigator _input, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> allos) {
         System.Xml.XPath.XPathNavigator navigator7 = null;
         System.Xml.XPath.XPathNavigator navigator8 = null;
         System.Xml.XPath.XPathNavigator navigator9 = null;
@@ -394,7 +394,7 @@ public static partial class FxtM3ParserToXAmpleLex {
             if (!navigator7.MoveToAttribute(_rt.GetAtomizedName(39), _rt.GetAtomizedName(1))) {
                 continue;
             }
-            System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _rets5 = mi(_rt, allos_NoLoc, navigator7.Value);
+            System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _rets5 = LookupAllomorph(_rt, allos_NoLoc, navigator7.Value);
             for (int _iterposition13 = 0; _iterposition13 < _rets5.Count; _iterposition13++) {
                 System.Xml.XPath.XPathNavigator alloNode = _rets5[_iterposition13];
                 navigator8 = SyncToNavigator(navigator8, alloNode);
@@ -411,7 +411,7 @@ public static partial class FxtM3ParserToXAmpleLex {
                 navigator9 = SyncToNavigator(navigator9, alloNode);
                 if (navigator9.MoveToAttribute(_rt.GetAtomizedName(53), _rt.GetAtomizedName(1))) {
                     // Only the first looked-up node that carries the name attribute is used.
-                    System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _rets6 = mc(_rt, alloNode, navigator9.Value);
+                    System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _rets6 = LookupMorphType(_rt, alloNode, navigator9.Value);
                     for (int _iterposition14 = 0; _iterposition14 < _rets6.Count; _iterposition14++) {
                         navigator10 = SyncToNavigator(navigator10, _rets6[_iterposition14]);
                         if (navigator10.MoveToAttribute(_rt.GetAtomizedName(54), _rt.GetAtomizedName(1))) {
@@ -431,7 +431,7 @@ public static partial class FxtM3ParserToXAmpleLex {
                 }
                 seq27 = System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(seq27, System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue("", 2, _rt));
                 // Two temporary trees are nested on purpose: the inner one collects the stem-name
-                // list and the outer one collects what ol writes from it.
+                // list and the outer one collects what WriteDistinctListItems writes from it.
                 _rt.StartRtfConstruction(@"file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xsl", out _output);
                 _rt.StartRtfConstruction(@"file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xsl", out _output);
                 seq30 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seq30);
@@ -443,7 +443,7 @@ public static partial class FxtM3ParserToXAmpleLex {
                 for (int _mergepos11 = 0; _mergepos11 < _mergesrc8.Count; _mergepos11++) {
                     navigator13 = SyncToNavigator(navigator13, _mergesrc8[_mergepos11]);
                     if (navigator13.MoveToAttribute(_rt.GetAtomizedName(39), _rt.GetAtomizedName(1))) {
-                        _tmpMerge9.AddSequence(mi(_rt, _input, navigator13.Value));
+                        _tmpMerge9.AddSequence(LookupAllomorph(_rt, _input, navigator13.Value));
                     }
                 }
                 System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> _mergesrc9 = _tmpMerge9.MergeSequences();
@@ -486,7 +486,7 @@ public static partial class FxtM3ParserToXAmpleLex {
                     _output.WriteStringUnchecked(";");
                 }
                 seq29 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seq29, _rt.EndRtfConstruction(out _output));
-                ol(_rt, seq29);
+                WriteDistinctListItems(_rt, seq29);
                 seq28 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seq28, _rt.EndRtfConstruction(out _output));
                 seq31 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seq31, thisAlloName);
                 seq32 = System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(seq32, System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue("", 2, _rt));

@@ -8,10 +8,10 @@ public static partial class FxtM3ParserToXAmpleLex
 {
     /// <summary>
     /// Writes one lexicon record per affix type named in sTypes. Each record is \lx plus the form,
-    /// then the body from nl for the chosen slot, then the trailer from ne for the node's id.
-    /// Several parameters are passed in and not read here.
+    /// then the body from WriteInflAffixEntry for the chosen slot, then the trailer from ne for the
+    /// node's id. Several parameters are passed in and not read here.
     /// </summary>
-    private static void pa(XmlQueryRuntime runtime, XPathNavigator contextNode, IList<XPathNavigator> SuffixSlots, IList<XPathNavigator> CircumfixSuffixSlots, IList<XPathNavigator> PrefixSlots, IList<XPathNavigator> CircumfixPrefixSlots, IList<XPathNavigator> Slots, XPathNavigator sTypes, IList<XPathNavigator> Slot, XPathNavigator ThisInflAffixSlot, XPathNavigator inflMsa, IList<XPathItem> allos, IList<XPathItem> gloss, IList<XPathItem> lexEntry)
+    private static void WriteAffixLexiconRecords(XmlQueryRuntime runtime, XPathNavigator contextNode, IList<XPathNavigator> SuffixSlots, IList<XPathNavigator> CircumfixSuffixSlots, IList<XPathNavigator> PrefixSlots, IList<XPathNavigator> CircumfixPrefixSlots, IList<XPathNavigator> Slots, XPathNavigator sTypes, IList<XPathNavigator> Slot, XPathNavigator ThisInflAffixSlot, XPathNavigator inflMsa, IList<XPathItem> allos, IList<XPathItem> gloss, IList<XPathItem> lexEntry)
     {
         XmlQueryOutput output = runtime.Output;
         XPathNavigator infixFormNode = null;
@@ -42,11 +42,12 @@ public static partial class FxtM3ParserToXAmpleLex
                 infixSlot = PrefixSlots[infixIndex];
                 infixPosition++;
                 // Keeps only the second prefix slot; the loop stops after the second item, so with
-                // fewer than two prefix slots infixSlots stays empty and nl still runs.
+                // fewer than two prefix slots infixSlots stays empty and WriteInflAffixEntry still
+                // runs.
                 if (infixPosition > 2) break;
                 if (infixPosition == 2) infixSlots.AddClone(infixSlot);
             }
-            nl(runtime, contextNode, inflMsa, gloss, infixType, infixSlots, lexEntry, allos);
+            WriteInflAffixEntry(runtime, contextNode, inflMsa, gloss, infixType, infixSlots, lexEntry, allos);
             infixIds = XmlQueryNodeSequence.CreateOrReuse(infixIds);
             // A separate navigator again, since infixFormNode was left on the attribute; ne
             // receives one id, or an empty sequence when the attribute is absent.
@@ -85,7 +86,7 @@ public static partial class FxtM3ParserToXAmpleLex
                 if (suffixPosition > 1) break;
                 if (suffixPosition == 1) suffixSlots.AddClone(suffixSlot);
             }
-            nl(runtime, contextNode, inflMsa, gloss, suffixType, suffixSlots, lexEntry, allos);
+            WriteInflAffixEntry(runtime, contextNode, inflMsa, gloss, suffixType, suffixSlots, lexEntry, allos);
             suffixIds = XmlQueryNodeSequence.CreateOrReuse(suffixIds);
             suffixIdNode = SyncToNavigator(suffixIdNode, contextNode);
             if (suffixIdNode.MoveToAttribute(runtime.GetAtomizedName(30), runtime.GetAtomizedName(1)))
@@ -99,7 +100,7 @@ public static partial class FxtM3ParserToXAmpleLex
         }
     }
     
-    private static void pc(XmlQueryRuntime runtime, XPathNavigator contextNode)
+    private static void ApplyTemplates(XmlQueryRuntime runtime, XPathNavigator contextNode)
     {
         XmlQueryOutput output = runtime.Output;
         // Dispatches on the element's qualified name to the matching template; a name that matches
@@ -136,12 +137,12 @@ public static partial class FxtM3ParserToXAmpleLex
                 break;
             default:
                 // Bit masks over XPathNodeType: types outside 508 (Root and Element) get their
-                // children processed through pc; of the rest, types outside 395 (Text,
+                // children processed through ApplyTemplates; of the rest, types outside 395 (Text,
                 // SignificantWhitespace and Whitespace) have their value written; attributes,
                 // namespaces, comments and processing instructions write nothing.
                 if ((1 << (int)contextNode.NodeType & 508) == 0)
                 {
-                    ContentIterator children = new ContentIterator(); children.Create(contextNode); while (children.MoveNext()) { pc(runtime, children.Current); }
+                    ContentIterator children = new ContentIterator(); children.Create(contextNode); while (children.MoveNext()) { ApplyTemplates(runtime, children.Current); }
                 }
                 else if ((1 << (int)contextNode.NodeType & 395) == 0)
                     output.WriteString(contextNode.Value);
@@ -150,11 +151,12 @@ public static partial class FxtM3ParserToXAmpleLex
     }
     
     /// <summary>
-    /// The same dispatch as pc, except that the matched templates receive the caller's node and the
-    /// two lists in place of the empty defaults. The second list goes before the first in each
-    /// call. Children reached through the default rule go back through pc and so lose these values.
+    /// The same dispatch as ApplyTemplates, except that the matched templates receive the caller's
+    /// node and the two lists in place of the empty defaults. The second list goes before the first
+    /// in each call. Children reached through the default rule go back through ApplyTemplates and
+    /// so lose these values.
     /// </summary>
-    private static void pd(XmlQueryRuntime runtime, XPathNavigator contextNode, XPathNavigator node, IList<XPathNavigator> list, IList<XPathNavigator> otherList)
+    private static void ApplyTemplatesWithParams(XmlQueryRuntime runtime, XPathNavigator contextNode, XPathNavigator node, IList<XPathNavigator> list, IList<XPathNavigator> otherList)
     {
         XmlQueryOutput output = runtime.Output;
         switch (contextNode.NodeType == XPathNodeType.Element ? (!runtime.IsQNameEqual(contextNode, 23, 1) ? (!runtime.IsQNameEqual(contextNode, 17, 1) ? (!runtime.IsQNameEqual(contextNode, 37, 1) ? (!runtime.IsQNameEqual(contextNode, 35, 1) ? (!runtime.IsQNameEqual(contextNode, 38, 1) ? (!runtime.IsQNameEqual(contextNode, 15, 1) ? -1 : 0) : 1) : 2) : 3) : 4) : 5) : (contextNode.NodeType == XPathNodeType.Root ? 6 : -1))
@@ -188,7 +190,7 @@ public static partial class FxtM3ParserToXAmpleLex
         default:
             if ((1 << (int)contextNode.NodeType & 508) == 0)
             {
-                ContentIterator children = new ContentIterator(); children.Create(contextNode); while (children.MoveNext()) { pc(runtime, children.Current); }
+                ContentIterator children = new ContentIterator(); children.Create(contextNode); while (children.MoveNext()) { ApplyTemplates(runtime, children.Current); }
             }
             else if ((1 << (int)contextNode.NodeType & 395) == 0)
                 output.WriteString(contextNode.Value);
@@ -269,7 +271,7 @@ public static partial class FxtM3ParserToXAmpleLex
     }
     /// <summary>
     /// The walk goes four levels down and is cached in global slot 6. The final step uses the same
-    /// name that pc and pd dispatch to mv.
+    /// name that ApplyTemplates and ApplyTemplatesWithParams dispatch to mv.
     /// </summary>
     private static IList<XPathNavigator> LexEntries(XmlQueryRuntime runtime)
     {
@@ -286,7 +288,7 @@ public static partial class FxtM3ParserToXAmpleLex
     }
     /// <summary>
     /// This walk shares its first two steps with LexEntries and branches after that. It is cached
-    /// in global slot 7; the last step uses the name that pc routes to mw.
+    /// in global slot 7; the last step uses the name that ApplyTemplates routes to mw.
     /// </summary>
     private static IList<XPathNavigator> MoStemMsas(XmlQueryRuntime runtime)
     {

@@ -17,7 +17,7 @@ public static partial class FxtM3ParserToXAmpleLex {
     }
     
     private static void InflAffixPosition(XmlQueryRuntime runtime, XPathNavigator sMaxOrderClass, XPathNavigator sMinOrderClass, Double iMaxToUse, Double iMinToUse, String sMax, String sMin, XPathNavigator bCompoundRuleCouldCauseOrderClassProblem, XPathNavigator sSign, IList<XPathItem> allos, IList<XPathItem> lexEntry, IList<XPathNavigator> Slot, XPathNavigator sTypes, IList<XPathItem> gloss, XPathNavigator inflMsa) {
-        oj(runtime, runtime.TextRtfConstruction(sMaxOrderClass.Value, "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xsl"));
+        WriteValueAndSpace(runtime, runtime.TextRtfConstruction(sMaxOrderClass.Value, "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xsl"));
     }
     
     private static void DerivAffixLexicon(XmlQueryRuntime runtime, IList<XPathItem> allos, IList<XPathItem> lexEntry, IList<XPathItem> bCircumfix, XPathNavigator sTypes, IList<XPathItem> gloss, XPathNavigator derivMsa) {
@@ -235,8 +235,8 @@ public static partial class FxtM3ParserToXAmpleLex {
         // Only the exact string "Y" selects the affix branch. Any other value, including empty, is
         // handled as a stem.
         if (String.Equals(bAffix, "Y")) {
-            og(runtime, contextNode, sAllosNotConditionedByFeatures);
-            oh(runtime, contextNode);
+            WriteMsEnvFs(runtime, contextNode, sAllosNotConditionedByFeatures);
+            WriteMsEnvPos(runtime, contextNode);
             od(runtime, contextNode, sTypes);
         } else {
             boundRootSequence = XmlQueryNodeSequence.CreateOrReuse(boundRootSequence, sBoundRoot(runtime));
@@ -311,7 +311,7 @@ public static partial class FxtM3ParserToXAmpleLex {
                     // it appears in both child sets.
                     idNav = SyncToNavigator(idNav, union.Current);
                     if (idNav.MoveToAttribute(runtime.GetAtomizedName(39), runtime.GetAtomizedName(1))) {
-                        IList<XPathNavigator> stemNamesForAffix = me(runtime, union.Current, idNav.Value);
+                        IList<XPathNavigator> stemNamesForAffix = LookupStemName(runtime, union.Current, idNav.Value);
                         for (int stemsUsedPos = 0; stemsUsedPos < stemNamesForAffix.Count; stemsUsedPos++) {
                             XPathNavigator stemName = stemNamesForAffix[stemsUsedPos];
                             nz(runtime, stemName, runtime.TextRtfConstruction("N", "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xsl"));

@@ -18,7 +18,7 @@ public static partial class FxtM3ParserToXAmpleLex {
     private static void Root(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime) {
         System.Xml.Xsl.Runtime.XmlQueryOutput output = runtime.Output;
         output.WriteStartRoot();
-        FxtM3ParserToXAmpleLex.pc(runtime, runtime.ExternalContext.DefaultDataSource);
+        FxtM3ParserToXAmpleLex.ApplyTemplates(runtime, runtime.ExternalContext.DefaultDataSource);
         output.WriteEndRoot();
     }
 
@@ -247,7 +247,7 @@ public static partial class FxtM3ParserToXAmpleLex {
         return index.Lookup(key);
     }
 
-    private static System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> mc(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator input, string key) {
+    private static System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> LookupMorphType(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator input, string key) {
         System.Xml.Xsl.Runtime.XmlILIndex index;
         if (!runtime.FindIndex(input, 11, out index)) {
             System.Xml.XPath.XPathNavigator node = default(System.Xml.XPath.XPathNavigator), nodeUri = default(System.Xml.XPath.XPathNavigator);
@@ -266,7 +266,7 @@ public static partial class FxtM3ParserToXAmpleLex {
         return index.Lookup(key);
     }
 
-    private static System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> md(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator input, string key) {
+    private static System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> LookupPartOfSpeech(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator input, string key) {
         System.Xml.Xsl.Runtime.XmlILIndex index;
         if (!runtime.FindIndex(input, 12, out index)) {
             System.Xml.XPath.XPathNavigator node = default(System.Xml.XPath.XPathNavigator), nodeUri = default(System.Xml.XPath.XPathNavigator);
@@ -285,7 +285,7 @@ public static partial class FxtM3ParserToXAmpleLex {
         return index.Lookup(key);
     }
 
-    private static System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> me(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator input, string key) {
+    private static System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> LookupStemName(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator input, string key) {
         System.Xml.Xsl.Runtime.XmlILIndex index;
         if (!runtime.FindIndex(input, 13, out index)) {
             System.Xml.XPath.XPathNavigator node = default(System.Xml.XPath.XPathNavigator), nodeUri = default(System.Xml.XPath.XPathNavigator);
@@ -402,7 +402,7 @@ public static partial class FxtM3ParserToXAmpleLex {
         return index.Lookup(key);
     }
 
-    private static System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> mi(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator input, string key) {
+    private static System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> LookupAllomorph(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator input, string key) {
         System.Xml.Xsl.Runtime.XmlILIndex index;
         if (!runtime.FindIndex(input, 17, out index)) {
             System.Xml.XPath.XPathNavigator node = default(System.Xml.XPath.XPathNavigator), nodeUri = default(System.Xml.XPath.XPathNavigator);
@@ -421,7 +421,7 @@ public static partial class FxtM3ParserToXAmpleLex {
         return index.Lookup(key);
     }
 
-    private static System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> mj(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator input, string key) {
+    private static System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> LookupMsa(System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, System.Xml.XPath.XPathNavigator input, string key) {
         System.Xml.Xsl.Runtime.XmlILIndex index;
         if (!runtime.FindIndex(input, 18, out index)) {
             System.Xml.XPath.XPathNavigator node = default(System.Xml.XPath.XPathNavigator), nodeUri = default(System.Xml.XPath.XPathNavigator);

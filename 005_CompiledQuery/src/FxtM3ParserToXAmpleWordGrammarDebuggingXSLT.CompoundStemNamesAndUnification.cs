@@ -10,7 +10,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
     /// checks have succeeded. The choose is closed at the end of this method, so whatever sl writes
     /// becomes further branches after this xsl:when.
     /// </summary>
-    private static void si(XmlQueryRuntime runtime, XPathNavigator navigator, IList<XPathNavigator> LeftMsa, IList<XPathNavigator> RightMsa, IList<XPathNavigator> LeftPartOfSpeech, IList<XPathNavigator> RightPartOfSpeech) {
+    private static void WriteApplyCompoundRuleChoice(XmlQueryRuntime runtime, XPathNavigator navigator, IList<XPathNavigator> LeftMsa, IList<XPathNavigator> RightMsa, IList<XPathNavigator> LeftPartOfSpeech, IList<XPathNavigator> RightPartOfSpeech) {
         XmlQueryOutput output;
         output = runtime.Output;
         output.WriteStartElement("xsl", "choose", "http://www.w3.org/1999/XSL/Transform");
@@ -81,7 +81,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
     /// whether the word's inflection features are subsumed by at least one of that stem name's
     /// feature sets. If none are, it writes a failure element with a readable explanation.
     /// </summary>
-    private static void so(XmlQueryRuntime runtime, XPathNavigator navigator, IList<XPathNavigator> stemnames, XPathNavigator pos) {
+    private static void WriteStemNameChecks(XmlQueryRuntime runtime, XPathNavigator navigator, IList<XPathNavigator> stemnames, XPathNavigator pos) {
         XPathNavigator __parent = default(XPathNavigator);
         XmlQueryNodeSequence list1 = default(XmlQueryNodeSequence);
         ElementContentIterator __input2_iter = default(ElementContentIterator), __firstMorph_iter = default(ElementContentIterator);
@@ -91,11 +91,11 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
         XmlQueryNodeSequence sequence0 = default(XmlQueryNodeSequence);
         XmlQueryOutput output;
         output = runtime.Output;
-        // With no stem names there is nothing to test, so ra is written directly with no
-        // xsl:choose around it. That keeps an empty xsl:choose, which is not valid XSLT, out of
-        // the output.
+        // With no stem names there is nothing to test, so WriteCheckStemNamesCalls is written
+        // directly with no xsl:choose around it. That keeps an empty xsl:choose, which is not valid
+        // XSLT, out of the output.
         if (stemnames.Count == 0) {
-            ra(runtime, navigator, "", "");
+            WriteCheckStemNamesCalls(runtime, navigator, "", "");
         } else {
             output.WriteStartElement("xsl", "choose", "http://www.w3.org/1999/XSL/Transform");
             for (int i = 0; (i < stemnames.Count); i = (i + 1)) {
@@ -284,10 +284,11 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
             // after those branches and before xsl:otherwise.
             sequence0 = XmlQueryNodeSequence.CreateOrReuse(sequence0, sUniqueStemNamesUsedInLexicalEntries(runtime));
             rd(runtime, navigator, sequence0, pos);
-            // The otherwise branch writes the same ra call as the empty-stemnames path. Stems
-            // whose stem name matches no branch get the plain behaviour.
+            // The otherwise branch writes the same WriteCheckStemNamesCalls call as the
+            // empty-stemnames path. Stems whose stem name matches no branch get the plain
+            // behaviour.
             output.WriteStartElement("xsl", "otherwise", "http://www.w3.org/1999/XSL/Transform");
-            ra(runtime, navigator, "", "");
+            WriteCheckStemNamesCalls(runtime, navigator, "", "");
             output.WriteEndElement();
             output.WriteEndElement();
         }
@@ -298,7 +299,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
     /// at the top level, carries an id describing the operation. It then merges the features of
     /// $FirstFS and $SecondFS by name.
     /// </summary>
-    private static void sp(XmlQueryRuntime runtime) {
+    private static void WriteUnificationBody(XmlQueryRuntime runtime) {
         XmlQueryOutput output;
         output = runtime.Output;
         output.WriteStartElementLocalName("fs");

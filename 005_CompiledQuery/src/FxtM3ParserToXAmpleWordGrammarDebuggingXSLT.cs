@@ -15,7 +15,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
     /// success it marks the affix as succeeded and tries the next slot. On failure it delegates to
     /// rm with the slot type.
     /// </summary>
-    private static void qs(XmlQueryRuntime runtime, XPathNavigator current, XPathNavigator sType, XPathNavigator iTemplateId, XPathNavigator sSlotType) {
+    private static void WriteInflClassCheck(XmlQueryRuntime runtime, XPathNavigator current, XPathNavigator sType, XPathNavigator iTemplateId, XPathNavigator sSlotType) {
         XmlQueryOutput ctxt = runtime.Output;
         // BEGIN Running xsl:comment
         {
@@ -136,7 +136,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
         // END Running xsl:choose
     }
     
-    private static void qt(XmlQueryRuntime runtime, XPathNavigator Member, XPathNavigator sAttr) {
+    private static void WriteMemberAttributeCopy(XmlQueryRuntime runtime, XPathNavigator Member, XPathNavigator sAttr) {
         XmlQueryOutput ctxt = runtime.Output;
         // BEGIN Running xsl:attribute
         {
@@ -168,7 +168,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
     /// Writes the banner comment for a slot's generated template, then emits its body through ry.
     /// Any sType other than "prefix" is treated as a suffix slot.
     /// </summary>
-    private static void qu(XmlQueryRuntime runtime, XPathNavigator current, XPathNavigator sType, XPathNavigator iTemplateId) {
+    private static void WriteSlotTemplate(XmlQueryRuntime runtime, XPathNavigator current, XPathNavigator sType, XPathNavigator iTemplateId) {
         XmlQueryOutput ctxt = runtime.Output;
         // BEGIN Running xsl:variable
         XPathNavigator slotName;
@@ -199,7 +199,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
     /// suffix slots, plus the variables that count them, and then delegates the rest to rx.
     /// bPartial and pos are passed straight through.
     /// </summary>
-    private static void qv(XmlQueryRuntime runtime, XPathNavigator current, XPathNavigator template, IList<XPathNavigator> pos, string bPartial) {
+    private static void WriteSlotMorphVariables(XmlQueryRuntime runtime, XPathNavigator current, XPathNavigator template, IList<XPathNavigator> pos, string bPartial) {
         ElementContentIterator prefixSlotCheck = new ElementContentIterator();
         ElementContentIterator prefixSlotIterator = new ElementContentIterator();
         ElementContentIterator currentPrefixSlotCheck = new ElementContentIterator();
@@ -371,7 +371,8 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
                         int position = 0;
                         suffixSlotIterator.Create(template, runtime.GetAtomizedName(32), runtime.GetAtomizedName(1));
                         // Stops after the first suffix slot. The suffix chain is entered from the
-                        // slot nearest the stem, and later slots are reached through rc.
+                        // slot nearest the stem, and later slots are reached through
+                        // WriteNextSlotCall.
                         while (suffixSlotIterator.MoveNext()) {
                             position = position + 1;
                             if (position > 1) {
@@ -481,7 +482,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
     /// Emits the stem element unless the template's flag attribute is exactly "true", in which case
     /// it emits a full element instead. A missing attribute, or any other value, counts as a stem.
     /// </summary>
-    private static void qy(XmlQueryRuntime runtime, XPathNavigator current, XPathNavigator template, IList<XPathNavigator> pos) {
+    private static void WriteStemOrFullElement(XmlQueryRuntime runtime, XPathNavigator current, XPathNavigator template, IList<XPathNavigator> pos) {
         XPathNavigator navAttr = null;
         XmlQueryOutput ctxt = runtime.Output;
         // BEGIN Running xsl:choose
@@ -539,7 +540,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
     /// reference attribute equals current's name attribute. The stemName and InflFeatures arguments
     /// are not used here; the generated call forwards the variables of the same names.
     /// </summary>
-    private static void ra(XmlQueryRuntime runtime, XPathNavigator current, string stemName, string InflFeatures) {
+    private static void WriteCheckStemNamesCalls(XmlQueryRuntime runtime, XPathNavigator current, string stemName, string InflFeatures) {
         XmlQueryNodeSequence stemNameRules = null;
         ElementContentIterator ruleIterator = new ElementContentIterator();
         XPathNavigator navAttr = null;
@@ -647,7 +648,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
     /// writes nothing. sMorph is written verbatim as the select expression, so it must already be a
     /// valid XPath.
     /// </summary>
-    private static void rc(XmlQueryRuntime runtime, XPathNavigator sMorph, XPathNavigator sType, XPathNavigator iTemplateId, IList<XPathNavigator> NextSlot) {
+    private static void WriteNextSlotCall(XmlQueryRuntime runtime, XPathNavigator sMorph, XPathNavigator sType, XPathNavigator iTemplateId, IList<XPathNavigator> NextSlot) {
         XmlQueryOutput ctxt = runtime.Output;
         XmlQueryNodeSequence templateIds = null;
         XmlQueryNodeSequence slotTypes = null;
@@ -690,7 +691,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
     /// Writes the text of each named stem-name node, joined by " or " with quotes between them, for
     /// use inside a generated test expression.
     /// </summary>
-    private static void rg(XmlQueryRuntime runtime, XPathNavigator current, string sStemNames) {
+    private static void WriteStemNameList(XmlQueryRuntime runtime, XPathNavigator current, string sStemNames) {
         XmlQueryOutput ctxt = runtime.Output;
         string s_head;
         string s_tail;
@@ -730,7 +731,7 @@ public static partial class FxtM3ParserToXAmpleWordGrammarDebuggingXSLT {
                     ctxt.WriteString("\' or \'");
                 }
                 // END Running xsl:text
-                rg(runtime, current, System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(sStemNames, s_head));
+                WriteStemNameList(runtime, current, System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(sStemNames, s_head));
             }
             // END Running xsl:if
         }

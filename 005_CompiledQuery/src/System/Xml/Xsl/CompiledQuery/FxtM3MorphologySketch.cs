@@ -9,7 +9,7 @@ namespace System.Xml.Xsl.CompiledQuery
         /// first, then one section per category that lists its entries with numbers. The language
         /// name node must not be null, since its value is read at once.
         /// </summary>
-        private static void cf(global::System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, global::System.Xml.XPath.XPathNavigator sLangName)
+        private static void WriteMorphsByCategoryAppendix(global::System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, global::System.Xml.XPath.XPathNavigator sLangName)
         {
             global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence indexPosSequence = default(global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence);
             global::System.Xml.Xsl.Runtime.XmlSortKeyAccumulator indexPosSortKeys = default(global::System.Xml.Xsl.Runtime.XmlSortKeyAccumulator);
@@ -176,7 +176,7 @@ namespace System.Xml.Xsl.CompiledQuery
                         {
                             // An MSA without the attribute adds nothing. An entry whose MSAs all
                             // lack it can therefore never match a category.
-                            countMerge.AddSequence(x(runtime, countEntry, countMsaNav.Value));
+                            countMerge.AddSequence(LookupMsa(runtime, countEntry, countMsaNav.Value));
                         }
                     }
                     countMerged = countMerge.MergeSequences();
@@ -243,7 +243,7 @@ namespace System.Xml.Xsl.CompiledQuery
                             entryMsaNav = SyncToNavigator(entryMsaNav, entryMsaIterator.Current);
                             if (entryMsaNav.MoveToAttribute(runtime.GetAtomizedName(10), runtime.GetAtomizedName(1)))
                             {
-                                entryMerge.AddSequence(x(runtime, entry, entryMsaNav.Value));
+                                entryMerge.AddSequence(LookupMsa(runtime, entry, entryMsaNav.Value));
                             }
                         }
                         entryMerged = entryMerge.MergeSequences();
@@ -311,7 +311,7 @@ namespace System.Xml.Xsl.CompiledQuery
                                 // the entry. Any change to the context in one place needs checking
                                 // against the others, because they are meant to select the same
                                 // categories.
-                                global::System.Collections.Generic.IList<global::System.Xml.XPath.XPathNavigator> msaPoses = x(runtime, msaIterator.Current, msaNav.Value);
+                                global::System.Collections.Generic.IList<global::System.Xml.XPath.XPathNavigator> msaPoses = LookupMsa(runtime, msaIterator.Current, msaNav.Value);
                                 msaPosIndex = -1;
                                 bool msaMatched = false;
                                 while (true)
@@ -340,7 +340,7 @@ namespace System.Xml.Xsl.CompiledQuery
                         }
                         // The number is passed as a double, because XPath numbers are doubles. The
                         // value 3 is passed as 3.0.
-                        cu(entryRuntime, entryNode, entryNumberValue, msaSequence);
+                        WriteMorphemeRow(entryRuntime, entryNode, entryNumberValue, msaSequence);
                     }
                     output.WriteEndElement();
                 }
@@ -355,7 +355,7 @@ namespace System.Xml.Xsl.CompiledQuery
         /// Writes the appendix of morphemes grouped by morph type. Only types whose count is not
         /// numerically zero appear in its index list.
         /// </summary>
-        private static void cg(global::System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, global::System.Xml.XPath.XPathNavigator sLangName)
+        private static void WriteMorphsByTypeAppendix(global::System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, global::System.Xml.XPath.XPathNavigator sLangName)
         {
             global::System.Xml.Xsl.Runtime.XmlQueryOutput output = runtime.Output;
             output.WriteStartElementLocalName("appendix");
@@ -451,7 +451,7 @@ namespace System.Xml.Xsl.CompiledQuery
         /// The caller must already have started an element whose attributes are finished, because
         /// content is started here at once.
         /// </summary>
-        private static void ch(global::System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, global::System.Xml.XPath.XPathNavigator current)
+        private static void WriteAdjacencyPhrase(global::System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, global::System.Xml.XPath.XPathNavigator current)
         {
             global::System.Xml.XPath.XPathNavigator anywhereNav = default(global::System.Xml.XPath.XPathNavigator);
             global::System.Xml.XPath.XPathNavigator somewhereAfterNav = default(global::System.Xml.XPath.XPathNavigator);
@@ -514,7 +514,7 @@ namespace System.Xml.Xsl.CompiledQuery
         /// Builds a three-row table for an item. The first row comes from the entry list, the
         /// second from categories gathered from the MSAs, and the third from the MSAs themselves.
         /// </summary>
-        private static void ck(global::System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, global::System.Xml.XPath.XPathNavigator current, global::System.Collections.Generic.IList<global::System.Xml.XPath.XPathNavigator> LexEntry, global::System.Collections.Generic.IList<global::System.Xml.XPath.XPathNavigator> msa)
+        private static void WriteEntryCategoryMsaTable(global::System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, global::System.Xml.XPath.XPathNavigator current, global::System.Collections.Generic.IList<global::System.Xml.XPath.XPathNavigator> LexEntry, global::System.Collections.Generic.IList<global::System.Xml.XPath.XPathNavigator> msa)
         {
             global::System.Xml.Xsl.Runtime.XmlQueryOutput output = runtime.Output;
             output.WriteStartElementLocalName("table");
@@ -565,7 +565,7 @@ namespace System.Xml.Xsl.CompiledQuery
         /// one table row is written for each. Otherwise a fixed phrase is written, chosen by morph
         /// type.
         /// </summary>
-        private static void cl(global::System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, global::System.Xml.XPath.XPathNavigator current, global::System.Xml.XPath.XPathNavigator lexEntry)
+        private static void WriteAttachesToCategories(global::System.Xml.Xsl.Runtime.XmlQueryRuntime runtime, global::System.Xml.XPath.XPathNavigator current, global::System.Xml.XPath.XPathNavigator lexEntry)
         {
             global::System.Xml.Xsl.Runtime.ElementContentIterator childIterator = default(global::System.Xml.Xsl.Runtime.ElementContentIterator);
             global::System.Xml.Xsl.Runtime.ElementContentIterator grandchildIterator = default(global::System.Xml.Xsl.Runtime.ElementContentIterator);

@@ -68,7 +68,7 @@ namespace System.Xml.Xsl.CompiledQuery {
             xmlqueryout.WriteString(" \n\t\t");
         }
         
-        private static void oc(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_glossList) {
+        private static void WriteGlossField(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_glossList) {
             System.Xml.Xsl.Runtime.ElementContentIterator senseIterator = default (System.Xml.Xsl.Runtime.ElementContentIterator);
             System.Xml.XPath.XPathNavigator glossNav = null;
             System.Xml.Xsl.Runtime.XmlQueryOutput xmlqueryout = xmlquery.Output;
@@ -96,7 +96,7 @@ namespace System.Xml.Xsl.CompiledQuery {
         /// Walks the inflection classes and their subclasses recursively, writing an InflClass and
         /// a ToInflClass constraint for each.
         /// </summary>
-        private static void oe(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> var_Class, System.Xml.XPath.XPathNavigator var_sInflectonClassesOfOtherFormsInEntry) {
+        private static void WriteInflClassConstraints(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> var_Class, System.Xml.XPath.XPathNavigator var_sInflectonClassesOfOtherFormsInEntry) {
             System.Xml.XPath.XPathNavigator nameNav = null;
             System.Xml.Xsl.Runtime.XmlQueryNodeSequence classSeq = null;
             System.Xml.XPath.XPathNavigator classAttrNav = null;
@@ -124,16 +124,16 @@ namespace System.Xml.Xsl.CompiledQuery {
                     if (classAttrNav.MoveToAttribute(xmlquery.GetAtomizedName(30), xmlquery.GetAtomizedName(1))) {
                         classSeq.AddClone(classAttrNav);
                     }
-                    // The same attribute-30 value is passed twice, once with each preface. When
-                    // the attribute is missing the sequence is empty and oi writes "{InflClass}"
-                    // with nothing inside.
-                    oi(xmlquery, var_sTypes, "InflClass", classSeq, "");
+                    // The same attribute-30 value is passed twice, once with each preface. When the
+                    // attribute is missing the sequence is empty and WriteCoOccurrenceConstraint
+                    // writes "{InflClass}" with nothing inside.
+                    WriteCoOccurrenceConstraint(xmlquery, var_sTypes, "InflClass", classSeq, "");
                     toClassSeq = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(toClassSeq);
                     toClassAttrNav = SyncToNavigator(toClassAttrNav, var_inflClass);
                     if (toClassAttrNav.MoveToAttribute(xmlquery.GetAtomizedName(30), xmlquery.GetAtomizedName(1))) {
                         toClassSeq.AddClone(toClassAttrNav);
                     }
-                    oi(xmlquery, var_sTypes, "ToInflClass", toClassSeq, "");
+                    WriteCoOccurrenceConstraint(xmlquery, var_sTypes, "ToInflClass", toClassSeq, "");
                     subclassSeq = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(subclassSeq);
                     subclassesIterator.Create(var_inflClass, xmlquery.GetAtomizedName(103), xmlquery.GetAtomizedName(1));
                     while (subclassesIterator.MoveNext()) {
@@ -144,7 +144,7 @@ namespace System.Xml.Xsl.CompiledQuery {
                     }
                     // Recursion ends when a class has no subclasses, because the loop then runs
                     // zero times. A cycle in the data would not end.
-                    oe(xmlquery, var_sTypes, subclassSeq, var_sInflectonClassesOfOtherFormsInEntry);
+                    WriteInflClassConstraints(xmlquery, var_sTypes, subclassSeq, var_sInflectonClassesOfOtherFormsInEntry);
                 }
             }
         }
@@ -153,7 +153,7 @@ namespace System.Xml.Xsl.CompiledQuery {
         /// The first pass only checks whether any environment feature has a descendant. If none
         /// does, the fallback list is written instead of " MSEnvFS".
         /// </summary>
-        private static void og(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_sAllosNotConditionedByFeatures) {
+        private static void WriteMsEnvFs(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_sAllosNotConditionedByFeatures) {
             System.Xml.Xsl.Runtime.ElementContentIterator envIterator = default (System.Xml.Xsl.Runtime.ElementContentIterator);
             System.Xml.Xsl.Runtime.ElementContentIterator featureIterator = default (System.Xml.Xsl.Runtime.ElementContentIterator);
             System.Xml.Xsl.Runtime.DescendantIterator descendantIterator = default (System.Xml.Xsl.Runtime.DescendantIterator);
@@ -198,7 +198,7 @@ namespace System.Xml.Xsl.CompiledQuery {
             xmlqueryout.WriteString(featureId);
         }
         
-        private static void oh(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry) {
+        private static void WriteMsEnvPos(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry) {
             System.Xml.XPath.XPathNavigator posNav = null;
             System.Xml.XPath.XPathNavigator posValueNav = null;
             System.Xml.Xsl.Runtime.XmlQueryOutput xmlqueryout = xmlquery.Output;
@@ -211,7 +211,7 @@ namespace System.Xml.Xsl.CompiledQuery {
             }
         }
         
-        private static void oi(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_sTypes, System.String var_sPreface, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> var_sValue, System.String var_sPostscript) {
+        private static void WriteCoOccurrenceConstraint(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_sTypes, System.String var_sPreface, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> var_sValue, System.String var_sPostscript) {
             System.Xml.Xsl.Runtime.XmlQueryOutput xmlqueryout = xmlquery.Output;
             xmlqueryout.WriteString(" +/ ");
             // Only the text "suffix" in the type list puts the constraint before "_". Every other
@@ -239,13 +239,13 @@ namespace System.Xml.Xsl.CompiledQuery {
         /// <summary>
         /// The trailing space separates this value from the next one written on the same line.
         /// </summary>
-        private static void oj(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_sValue) {
+        private static void WriteValueAndSpace(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_sValue) {
             System.Xml.Xsl.Runtime.XmlQueryOutput xmlqueryout = xmlquery.Output;
             xmlqueryout.WriteString(var_sValue.Value);
             xmlqueryout.WriteString(" ");
         }
         
-        private static void ok(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_sTypes) {
+        private static void WriteDefaultOrderRange(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_sTypes) {
             System.Xml.Xsl.Runtime.XmlQueryOutput xmlqueryout = xmlquery.Output;
             // Anything that is neither a prefix nor an infix gets "1 31999". Prefixes and infixes
             // get the mirrored negative range "-31999 -1".
@@ -259,7 +259,7 @@ namespace System.Xml.Xsl.CompiledQuery {
         /// also suppresses "a". Text after the last ";" is never written, and an empty list writes
         /// nothing.
         /// </summary>
-        private static void ol(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_sList) {
+        private static void WriteDistinctListItems(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_sList) {
             System.Xml.Xsl.Runtime.XmlQueryOutput xmlqueryout = xmlquery.Output;
             System.String normalizedList = System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(System.Xml.Xsl.Runtime.XsltConvert.ToString(var_sList));
             System.String head = System.Xml.Xsl.Runtime.XsltFunctions.SubstringBefore(normalizedList, ";");
@@ -272,19 +272,20 @@ namespace System.Xml.Xsl.CompiledQuery {
             // item count.
             if (tail.Length != 0) {
                 var_sTail = System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(var_sTail, System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue(tail, 2, xmlquery));
-                ol(xmlquery, var_sTail);
+                WriteDistinctListItems(xmlquery, var_sTail);
             }
         }
         
-        private static void om(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_allos, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_lexEntry, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> var_Slot, System.Xml.XPath.XPathNavigator var_sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_gloss, System.Xml.XPath.XPathNavigator var_inflMsa) {
+        private static void WriteInflAffixOrder(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_allos, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_lexEntry, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> var_Slot, System.Xml.XPath.XPathNavigator var_sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_gloss, System.Xml.XPath.XPathNavigator var_inflMsa) {
             System.Xml.Xsl.Runtime.ElementContentIterator minMsaIterator = default (System.Xml.Xsl.Runtime.ElementContentIterator);
             System.Xml.Xsl.Runtime.ElementContentIterator minIterator = default (System.Xml.Xsl.Runtime.ElementContentIterator);
             System.Xml.Xsl.Runtime.ElementContentIterator maxMsaIterator = default (System.Xml.Xsl.Runtime.ElementContentIterator);
             System.Xml.Xsl.Runtime.ElementContentIterator maxIterator = default (System.Xml.Xsl.Runtime.ElementContentIterator);
             System.Xml.Xsl.Runtime.XmlQueryOutput xmlqueryout = xmlquery.Output;
-            // Affixes that have no slots get the fixed range from ok instead of computed bounds.
+            // Affixes that have no slots get the fixed range from WriteDefaultOrderRange instead of
+            // computed bounds.
             if (var_Slot.Count == 0) {
-                ok(xmlquery, var_sTypes);
+                WriteDefaultOrderRange(xmlquery, var_sTypes);
             }
             else {
                 // Writing into a result tree fragment replaces xmlqueryout. EndRtfConstruction
@@ -301,7 +302,7 @@ namespace System.Xml.Xsl.CompiledQuery {
                     System.Xml.XPath.XPathNavigator var_slot = var_Slot[slotIndex];
                     xmlquery.StartRtfConstruction("file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xs" +
                             "l", out xmlqueryout);
-                    nh(xmlquery, var_slot);
+                    WriteCompoundRulesForSlot(xmlquery, var_slot);
                     System.Xml.XPath.XPathNavigator var_sOptional = xmlquery.EndRtfConstruction(out xmlqueryout);
                     string minFeaturesText = "";
                     minMsaIterator.Create(var_slot, xmlquery.GetAtomizedName(105), xmlquery.GetAtomizedName(1));
@@ -360,21 +361,21 @@ namespace System.Xml.Xsl.CompiledQuery {
                     }
                     System.Xml.XPath.XPathNavigator var_sMin = xmlquery.TextRtfConstruction(minValue, "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xs" +
                             "l");
-                    oj(xmlquery, xmlquery.TextRtfConstruction(var_sMin.Value, "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xs" +
+                    WriteValueAndSpace(xmlquery, xmlquery.TextRtfConstruction(var_sMin.Value, "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xs" +
                             "l"));
-                    // The min value has already been written by oj with its trailing space. oq
-                    // receives the max and all the slot state, so it can finish this slot's
-                    // output.
+                    // The min value has already been written by WriteValueAndSpace with its
+                    // trailing space. oq receives the max and all the slot state, so it can finish
+                    // this slot's output.
                     oq(xmlquery, xmlquery.TextRtfConstruction(maxValue, "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleLex.xs" +
                             "l"), var_sMin, var_max, var_min, var_maximumFeatures, var_minimumFeatures, var_sOptional, var_sMinMax, var_inflMsa, var_gloss, var_sTypes, var_Slot, var_lexEntry, var_allos);
                 }
             }
             // Runs once after all slots, or after the fixed range when there are no slots. It
             // continues with the \wc line and everything after it.
-            oo(xmlquery, var_entry, var_inflMsa, var_gloss, var_sTypes, var_Slot, var_lexEntry, var_allos);
+            WriteInflAffixWordClassAndFields(xmlquery, var_entry, var_inflMsa, var_gloss, var_sTypes, var_Slot, var_lexEntry, var_allos);
         }
         
-        private static void oo(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry, System.Xml.XPath.XPathNavigator var_inflMsa, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_gloss, System.Xml.XPath.XPathNavigator var_sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> var_Slot, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_lexEntry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_allos) {
+        private static void WriteInflAffixWordClassAndFields(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry, System.Xml.XPath.XPathNavigator var_inflMsa, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_gloss, System.Xml.XPath.XPathNavigator var_sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> var_Slot, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_lexEntry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_allos) {
             System.Xml.XPath.XPathNavigator fromPosNav = null;
             System.Xml.XPath.XPathNavigator fromPosValueNav = null;
             System.Xml.XPath.XPathNavigator slotNameNav = null;
@@ -486,10 +487,10 @@ namespace System.Xml.Xsl.CompiledQuery {
             }
             // The remaining lines follow in a fixed order: the per-list constraints, then the ni
             // and nb output, then nn with the collected features and FromPOS.
-            op(xmlquery, var_entry, var_allos, var_lexEntry, var_Slot, var_sTypes, var_gloss, var_inflMsa);
+            WriteInflAffixRemainingFields(xmlquery, var_entry, var_allos, var_lexEntry, var_Slot, var_sTypes, var_gloss, var_inflMsa);
         }
         
-        private static void op(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_allos, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_lexEntry, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> var_Slot, System.Xml.XPath.XPathNavigator var_sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_gloss, System.Xml.XPath.XPathNavigator var_inflMsa) {
+        private static void WriteInflAffixRemainingFields(System.Xml.Xsl.Runtime.XmlQueryRuntime xmlquery, System.Xml.XPath.XPathNavigator var_entry, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_allos, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_lexEntry, System.Collections.Generic.IList<System.Xml.XPath.XPathNavigator> var_Slot, System.Xml.XPath.XPathNavigator var_sTypes, System.Collections.Generic.IList<System.Xml.XPath.XPathItem> var_gloss, System.Xml.XPath.XPathNavigator var_inflMsa) {
             System.Xml.Xsl.Runtime.ElementContentIterator listIterator = default (System.Xml.Xsl.Runtime.ElementContentIterator);
             System.Xml.Xsl.Runtime.XmlQueryNodeSequence msaIdSeq = null;
             System.Xml.XPath.XPathNavigator msaIdNav = null;
@@ -523,7 +524,8 @@ namespace System.Xml.Xsl.CompiledQuery {
             }
             fromPosSeq = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(fromPosSeq);
             fromPosNav = SyncToNavigator(fromPosNav, var_inflMsa);
-            // Unlike the check in oo, an attribute-7 value of "0" is still passed on to nn here.
+            // Unlike the check in WriteInflAffixWordClassAndFields, an attribute-7 value of "0" is
+            // still passed on to nn here.
             if (fromPosNav.MoveToAttribute(xmlquery.GetAtomizedName(7), xmlquery.GetAtomizedName(1))) {
                 fromPosSeq.AddClone(fromPosNav);
             }

@@ -17,7 +17,7 @@ namespace System.Xml.Xsl.CompiledQuery {
         /// Writes one named template per item returned by affixTemplates; with an empty list
         /// nothing at all is written, not even the header comment.
         /// </summary>
-        private static void qa(XmlQueryRuntime runtime) {
+        private static void WriteInflectionalTemplates(XmlQueryRuntime runtime) {
             XPathNavigator commentPathNav = null; XPathNavigator namePathNav = null; XPathNavigator fullAnalysisNav = null;
             XPathNavigator fullParentNav = null; XPathNavigator fullGrandparentNav = null;
             XPathNavigator affixParentNav = null; XPathNavigator affixGrandparentNav = null; XPathNavigator pathNav = null;
@@ -63,15 +63,16 @@ namespace System.Xml.Xsl.CompiledQuery {
                 // over from an earlier pass.
                 fullSequence = XmlQueryNodeSequence.CreateOrReuse(fullSequence);
                 fullParentNav = SyncToNavigator(fullParentNav, templateNode);
-                // The grandparent is added only when both parent steps succeed; otherwise qv gets
-                // an empty sequence.
+                // The grandparent is added only when both parent steps succeed; otherwise
+                // WriteSlotMorphVariables gets an empty sequence.
                 if (fullParentNav.MoveToParent()) {
                     fullGrandparentNav = SyncToNavigator(fullGrandparentNav, fullParentNav);
                     if (fullGrandparentNav.MoveToParent()) fullSequence.AddClone(fullGrandparentNav);
                 }
-                qv(runtime, templateNode, templateNode, fullSequence, "N");
+                WriteSlotMorphVariables(runtime, templateNode, templateNode, fullSequence, "N");
                 // The first end closes the seq element opened above and the second closes
-                // xsl:template, so qv must leave the output at the same nesting depth it found.
+                // xsl:template, so WriteSlotMorphVariables must leave the output at the same
+                // nesting depth it found.
                 output.WriteEndElement();
                 output.WriteEndElement();
                 // This builds the same grandparent sequence again, separately, for qz, which runs
@@ -106,13 +107,13 @@ namespace System.Xml.Xsl.CompiledQuery {
                     // The slot kind and the template's attribute value are passed as text
                     // result-tree fragments; when the attribute is absent, an empty string is
                     // passed instead.
-                    qu(runtime, prefixSlots[slotIdx], runtime.TextRtfConstruction("prefix", "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleWordGrammarDebuggingXSLT.xsl"), runtime.TextRtfConstruction(pathSequence.Count > 0 ? pathSequence[0].Value : "", "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleWordGrammarDebuggingXSLT.xsl"));
+                    WriteSlotTemplate(runtime, prefixSlots[slotIdx], runtime.TextRtfConstruction("prefix", "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleWordGrammarDebuggingXSLT.xsl"), runtime.TextRtfConstruction(pathSequence.Count > 0 ? pathSequence[0].Value : "", "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleWordGrammarDebuggingXSLT.xsl"));
                 }
                 // Suffix slots are passed straight from the iterator in document order, with no
                 // sort step, unlike the prefix slots above.
                 suffixSlotIterator.Create(templateNode, runtime.GetAtomizedName(32), runtime.GetAtomizedName(1));
                 while (suffixSlotIterator.MoveNext()) {
-                    qu(runtime, suffixSlotIterator.Current, runtime.TextRtfConstruction("suffix", "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleWordGrammarDebuggingXSLT.xsl"), runtime.TextRtfConstruction(pathSequence.Count > 0 ? pathSequence[0].Value : "", "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleWordGrammarDebuggingXSLT.xsl"));
+                    WriteSlotTemplate(runtime, suffixSlotIterator.Current, runtime.TextRtfConstruction("suffix", "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleWordGrammarDebuggingXSLT.xsl"), runtime.TextRtfConstruction(pathSequence.Count > 0 ? pathSequence[0].Value : "", "file:///d:/a/FieldWorks/FieldWorks/Src/Transforms/Application/FxtM3ParserToXAmpleWordGrammarDebuggingXSLT.xsl"));
                 }
             }
         }
@@ -122,7 +123,7 @@ namespace System.Xml.Xsl.CompiledQuery {
         /// siblings, then a full element wrapping the stem, then the following siblings, so the
         /// stem keeps its position in the sequence.
         /// </summary>
-        private static void qb(XmlQueryRuntime runtime) {
+        private static void WriteUninflectedStemProduction(XmlQueryRuntime runtime) {
             XmlQueryOutput output=runtime.Output;
             output.WriteStartComment();
             output.WriteCommentString("\n\t\t - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - -\n\t\t UninflectedStemProduction\n\t\t Params: none\n\t\t - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - -\n\t  ");
@@ -251,7 +252,7 @@ namespace System.Xml.Xsl.CompiledQuery {
         /// '0' or empty, or when both are equal; after that it adds one branch per part of speech
         /// that has subcategories.
         /// </summary>
-        private static void qc(XmlQueryRuntime runtime) {
+        private static void WriteTestCompatibleCategories(XmlQueryRuntime runtime) {
             XmlQueryOutput output=runtime.Output;
             output.WriteStartComment();
             output.WriteCommentString("\n\t\t - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - -\n\t\t TestCompatibleCategories\n\t\t Params: firstCat\n\t\t secondCat\n\t\t - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - -\n\t  ");
@@ -365,7 +366,7 @@ namespace System.Xml.Xsl.CompiledQuery {
         /// Writes the template named TestCompatibleProdRestricts, while its header comment says
         /// TestProdRestricts; callers must use the name given in the name attribute.
         /// </summary>
-        private static void qd(XmlQueryRuntime runtime) {
+        private static void WriteTestCompatibleProdRestricts(XmlQueryRuntime runtime) {
             XmlQueryOutput output=runtime.Output;
             output.WriteStartComment();
             output.WriteCommentString("\n\t\t\t- - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - -\n\t\t\tTestProdRestricts\n\t\t\tParams: stemProdRestricts\n\t\t\tmemberProdRestricts\n\t\t\t- - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - -\n\t\t");
