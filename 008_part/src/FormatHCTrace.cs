@@ -14,9 +14,10 @@ public static partial class FormatHCTrace {
     /// <summary>
     /// Renders one trace step as a clickable "interblock" table: its id, a row with the rule name,
     /// a row with the rule text or "Compound rule", then the rows written by aj. The opening text
-    /// of the colour style comes before p, so p must supply the colour value.
+    /// of the colour style comes before WriteStepColor, so WriteStepColor must supply the colour
+    /// value.
     /// </summary>
-    private static void w(XmlQueryRuntime runtime, XPathNavigator context, String curTemplate) {
+    private static void WriteTraceStep(XmlQueryRuntime runtime, XPathNavigator context, String curTemplate) {
         XmlQueryItemSequence fs = null;
         ElementContentIterator iter1 = default(ElementContentIterator);
         XPathNavigator ctx_in = null;
@@ -49,9 +50,9 @@ public static partial class FormatHCTrace {
         output.WriteEndAttributeUnchecked();
         output.WriteStartAttributeUnchecked("style");
         output.WriteStringUnchecked("cursor:pointer;color:");
-        // p writes the colour value into the open style attribute. It has to come before the
-        // optional text-align text so the declarations end up in order.
-        p(runtime, context);
+        // WriteStepColor writes the colour value into the open style attribute. It has to come
+        // before the optional text-align text so the declarations end up in order.
+        WriteStepColor(runtime, context);
         XsltLibrary runtimeXsltFunctions = runtime.XsltFunctions;
         double eqnumLeft = (double)0;
         IList<XPathItem> eqnumRight = prmVernacularRTL(runtime);
@@ -228,7 +229,7 @@ public static partial class FormatHCTrace {
     /// the form, the gloss and the nested steps. The id comes from the context's own attribute 35,
     /// or is empty when that attribute is missing.
     /// </summary>
-    private static void x(XmlQueryRuntime runtime, XPathNavigator context) {
+    private static void WriteSuccessfulStep(XmlQueryRuntime runtime, XPathNavigator context) {
         XmlQueryItemSequence fs = null;
         XPathNavigator ctx_if = null;
         XmlQueryItemSequence ctx_in = null;
@@ -399,9 +400,9 @@ public static partial class FormatHCTrace {
     /// <summary>
     /// Writes the sentence explaining why a rule did not apply because of exception features. The
     /// first part lists the stem's features, or says it has none. The second part lists the
-    /// features the rule needs, with r placing separators and a closing ".".
+    /// features the rule needs, with WriteListSeparator placing separators and a closing ".".
     /// </summary>
-    private static void aa(XmlQueryRuntime runtime, XPathNavigator reason) {
+    private static void WriteExceptionFeaturesReason(XmlQueryRuntime runtime, XPathNavigator reason) {
         ElementContentIterator iter1 = default(ElementContentIterator);
         NodeKindContentIterator iter2 = default(NodeKindContentIterator);
         XmlQueryNodeSequence a2 = null;
@@ -444,10 +445,10 @@ public static partial class FormatHCTrace {
                 XPathNavigator a4 = ((IList<XPathNavigator>)a2)[wnumInd];
                 wnumVal++;
                 output.WriteString(a4.Value);
-                // r gets the 1-based position, the total and the separators " and " and ",". For
-                // example, with 3 features it is called with (1,3), (2,3) and (3,3), which lets it
-                // choose the separator for each position.
-                r(runtime, (double)wnumVal, XsltConvert.ToDouble(((ICollection<XPathNavigator>)a2).Count), la = XmlQueryItemSequence.CreateOrReuse(la, (XPathItem)XmlILStorageConverter.StringToAtomicValue(" and ", 1, runtime)), ",");
+                // WriteListSeparator gets the 1-based position, the total and the separators
+                // " and " and ",". For example, with 3 features it is called with (1,3), (2,3) and
+                // (3,3), which lets it choose the separator for each position.
+                WriteListSeparator(runtime, (double)wnumVal, XsltConvert.ToDouble(((ICollection<XPathNavigator>)a2).Count), la = XmlQueryItemSequence.CreateOrReuse(la, (XPathItem)XmlILStorageConverter.StringToAtomicValue(" and ", 1, runtime)), ",");
             }
         }
         output.WriteString(" but this rule only applies when the stem has at least one of the following ");
@@ -478,8 +479,8 @@ public static partial class FormatHCTrace {
                 }
             }
             // If attribute 44 is "required", the separator is " and "; if it is "excluded", the
-            // separator is " or ". Any other value gives an empty fragment, so r gets no joining
-            // word.
+            // separator is " or ". Any other value gives an empty fragment, so WriteListSeparator
+            // gets no joining word.
             if (isRequired) {
                 output.WriteStringUnchecked(" and ");
             } else {
@@ -498,16 +499,16 @@ public static partial class FormatHCTrace {
             separator = XmlQueryNodeSequence.CreateOrReuse(separator, runtime.EndRtfConstruction(out output));
             // The list ends with "." so the sentence closes after the last required feature. With
             // no name-46 children, nothing follows the ": ".
-            r(runtime, (double)wnumVal0, XsltConvert.ToDouble(((ICollection<XPathNavigator>)cope).Count), separator, ".");
+            WriteListSeparator(runtime, (double)wnumVal0, XsltConvert.ToDouble(((ICollection<XPathNavigator>)cope).Count), separator, ".");
         }
     }
 
     /// <summary>
     /// Builds the outer borderless table. It starts from the document root, takes every name-31
-    /// child of each name-0 root element, and renders each one as a row through ac, whatever the
-    /// context node was.
+    /// child of each name-0 root element, and renders each one as a row through WriteOuterTableRow,
+    /// whatever the context node was.
     /// </summary>
-    private static void ab(XmlQueryRuntime runtime, XPathNavigator context) {
+    private static void WriteOuterTable(XmlQueryRuntime runtime, XPathNavigator context) {
         XPathNavigator ctx_iw = null;
         ElementContentIterator iter1 = default(ElementContentIterator);
         ElementContentIterator iter2 = default(ElementContentIterator);
@@ -522,7 +523,7 @@ public static partial class FormatHCTrace {
         while (iter1.MoveNext()) {
             iter2.Create(iter1.Current, runtime.GetAtomizedName(31), runtime.GetAtomizedName(1));
             while (iter2.MoveNext()) {
-                ac(runtime, iter2.Current);
+                WriteOuterTableRow(runtime, iter2.Current);
             }
         }
         output.WriteEndElement();
@@ -530,9 +531,9 @@ public static partial class FormatHCTrace {
 
     /// <summary>
     /// Renders one row containing a bordered table with one top-aligned cell for each name-47
-    /// child, each drawn by x. With no such children the inner row is empty.
+    /// child, each drawn by WriteSuccessfulStep. With no such children the inner row is empty.
     /// </summary>
-    private static void ac(XmlQueryRuntime runtime, XPathNavigator context) {
+    private static void WriteOuterTableRow(XmlQueryRuntime runtime, XPathNavigator context) {
         ElementContentIterator iter1 = default(ElementContentIterator);
         XmlQueryOutput output = runtime.Output;
         output.WriteStartElementLocalName("tr");
@@ -550,7 +551,7 @@ public static partial class FormatHCTrace {
             output.WriteStartAttributeUnchecked("valign");
             output.WriteStringUnchecked("top");
             output.WriteEndAttributeUnchecked();
-            x(runtime, iter1.Current);
+            WriteSuccessfulStep(runtime, iter1.Current);
             output.WriteEndElement();
         }
         output.WriteEndElement();
