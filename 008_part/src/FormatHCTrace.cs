@@ -18,21 +18,21 @@ public static partial class FormatHCTrace {
     /// value.
     /// </summary>
     private static void WriteTraceStep(XmlQueryRuntime runtime, XPathNavigator context, String curTemplate) {
-        XmlQueryItemSequence fs = null;
+        XmlQueryItemSequence yesValue = null;
         ElementContentIterator iter1 = default(ElementContentIterator);
-        XPathNavigator ctx_in = null;
+        XPathNavigator typeAttr = null;
         ElementContentIterator iter2 = default(ElementContentIterator);
-        XPathNavigator ctx_is = null;
+        XPathNavigator idAttr = null;
         ElementContentIterator iter3 = default(ElementContentIterator);
-        XPathNavigator ctx_iv = null;
-        XmlQueryItemSequence ja = null;
+        XPathNavigator compoundIdAttr = null;
+        XmlQueryItemSequence yesValue0 = null;
         ElementContentIterator iter4 = default(ElementContentIterator);
-        XPathNavigator ctx_jc = null;
+        XPathNavigator typeAttr0 = null;
         ElementContentIterator iter5 = default(ElementContentIterator);
         ElementContentIterator iter6 = default(ElementContentIterator);
-        XmlQueryItemSequence jf = null;
+        XmlQueryItemSequence yesValue1 = null;
         ElementContentIterator iter7 = default(ElementContentIterator);
-        XPathNavigator ctx_jh = null;
+        XPathNavigator typeAttr1 = null;
         ElementContentIterator iter8 = default(ElementContentIterator);
         ElementContentIterator iter9 = default(ElementContentIterator);
         ElementContentIterator iter10 = default(ElementContentIterator);
@@ -54,10 +54,10 @@ public static partial class FormatHCTrace {
         // before the optional text-align text so the declarations end up in order.
         WriteStepColor(runtime, context);
         XsltLibrary runtimeXsltFunctions = runtime.XsltFunctions;
-        double eqnumLeft = (double)0;
-        IList<XPathItem> eqnumRight = prmVernacularRTL(runtime);
-        fs = XmlQueryItemSequence.CreateOrReuse(fs, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
-        bool cond1 = runtimeXsltFunctions.EqualityOperator(eqnumLeft, eqnumRight, fs);
+        double equalOperator = (double)0;
+        IList<XPathItem> vernacularRtl = prmVernacularRTL(runtime);
+        yesValue = XmlQueryItemSequence.CreateOrReuse(yesValue, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        bool cond1 = runtimeXsltFunctions.EqualityOperator(equalOperator, vernacularRtl, yesValue);
         if (cond1) {
             // Right-aligns the table text only when prmVernacularRTL equals "Y". The comparison
             // goes through the XSLT equality operator, so it is true if any item in the
@@ -73,8 +73,8 @@ public static partial class FormatHCTrace {
         // different child.
         iter1.Create(context, runtime.GetAtomizedName(22), runtime.GetAtomizedName(1));
         while (iter1.MoveNext()) {
-            ctx_in = SyncToNavigator(ctx_in, iter1.Current);
-            if (ctx_in.MoveToAttribute(runtime.GetAtomizedName(23), runtime.GetAtomizedName(1)) && string.Equals(ctx_in.Value, "compound")) {
+            typeAttr = SyncToNavigator(typeAttr, iter1.Current);
+            if (typeAttr.MoveToAttribute(runtime.GetAtomizedName(23), runtime.GetAtomizedName(1)) && string.Equals(typeAttr.Value, "compound")) {
                 isCompound = true;
                 break;
             }
@@ -87,29 +87,29 @@ public static partial class FormatHCTrace {
         if (isCompound) {
             iter3.Create(context, runtime.GetAtomizedName(22), runtime.GetAtomizedName(1));
             while (iter3.MoveNext()) {
-                ctx_iv = SyncToNavigator(ctx_iv, iter3.Current);
-                if (ctx_iv.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1))) {
-                    idValue = ctx_iv.Value;
+                compoundIdAttr = SyncToNavigator(compoundIdAttr, iter3.Current);
+                if (compoundIdAttr.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1))) {
+                    idValue = compoundIdAttr.Value;
                     break;
                 }
             }
         } else {
             iter2.Create(context, runtime.GetAtomizedName(34), runtime.GetAtomizedName(1));
             while (iter2.MoveNext()) {
-                ctx_is = SyncToNavigator(ctx_is, iter2.Current);
-                if (ctx_is.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1))) {
-                    idValue = ctx_is.Value;
+                idAttr = SyncToNavigator(idAttr, iter2.Current);
+                if (idAttr.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1))) {
+                    idValue = idAttr.Value;
                     break;
                 }
             }
         }
         val1.WriteStringUnchecked(idValue);
         output.WriteEndAttributeUnchecked();
-        String local = context.Prefix;
-        String local0 = context.LocalName;
+        String prefix = context.Prefix;
+        String localName = context.LocalName;
         // Builds the qualified name as "prefix:local" when a prefix exists, so the comparison
         // succeeds only for an unprefixed WordSynthesisTrace element.
-        Boolean cond2 = string.Equals(local.Length > 0 ? local + ":" + local0 : local0, "WordSynthesisTrace");
+        Boolean cond2 = string.Equals(prefix.Length > 0 ? prefix + ":" + localName : localName, "WordSynthesisTrace");
         if (cond2) {
             // Only a synthesis trace gets this explanatory first row. Any other step goes straight
             // to the rule-name row, which is written with checked calls because the element
@@ -127,10 +127,10 @@ public static partial class FormatHCTrace {
         output.WriteStartElementLocalName("td");
         output.WriteStartAttributeUnchecked("style");
         XsltLibrary runtimeXsltFunctions0 = runtime.XsltFunctions;
-        double eqnumLeft0 = (double)0;
-        IList<XPathItem> eqnumRight0 = prmVernacularRTL(runtime);
-        ja = XmlQueryItemSequence.CreateOrReuse(ja, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
-        Boolean cond3 = runtimeXsltFunctions0.EqualityOperator(eqnumLeft0, eqnumRight0, ja);
+        double equalOperator0 = (double)0;
+        IList<XPathItem> vernacularRtl0 = prmVernacularRTL(runtime);
+        yesValue0 = XmlQueryItemSequence.CreateOrReuse(yesValue0, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond3 = runtimeXsltFunctions0.EqualityOperator(equalOperator0, vernacularRtl0, yesValue0);
         if (cond3) {
             output.WriteStringUnchecked("direction:rtl");
         }
@@ -141,8 +141,8 @@ public static partial class FormatHCTrace {
         bool isCompound0 = false;
         iter4.Create(context, runtime.GetAtomizedName(22), runtime.GetAtomizedName(1));
         while (iter4.MoveNext()) {
-            ctx_jc = SyncToNavigator(ctx_jc, iter4.Current);
-            if (ctx_jc.MoveToAttribute(runtime.GetAtomizedName(23), runtime.GetAtomizedName(1)) && string.Equals(ctx_jc.Value, "compound")) {
+            typeAttr0 = SyncToNavigator(typeAttr0, iter4.Current);
+            if (typeAttr0.MoveToAttribute(runtime.GetAtomizedName(23), runtime.GetAtomizedName(1)) && string.Equals(typeAttr0.Value, "compound")) {
                 isCompound0 = true;
                 break;
             }
@@ -172,10 +172,10 @@ public static partial class FormatHCTrace {
         output.WriteStartElementUnchecked("td");
         output.WriteStartAttributeUnchecked("style");
         XsltLibrary runtimeXsltFunctions1 = runtime.XsltFunctions;
-        double eqnumLeft1 = (double)0;
-        IList<XPathItem> eqnumRight1 = prmVernacularRTL(runtime);
-        jf = XmlQueryItemSequence.CreateOrReuse(jf, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
-        Boolean cond4 = runtimeXsltFunctions1.EqualityOperator(eqnumLeft1, eqnumRight1, jf);
+        double equalOperator1 = (double)0;
+        IList<XPathItem> vernacularRtl1 = prmVernacularRTL(runtime);
+        yesValue1 = XmlQueryItemSequence.CreateOrReuse(yesValue1, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond4 = runtimeXsltFunctions1.EqualityOperator(equalOperator1, vernacularRtl1, yesValue1);
         if (cond4) {
             output.WriteStringUnchecked("direction:rtl");
         }
@@ -186,8 +186,8 @@ public static partial class FormatHCTrace {
         bool isCompound1 = false;
         iter7.Create(context, runtime.GetAtomizedName(22), runtime.GetAtomizedName(1));
         while (iter7.MoveNext()) {
-            ctx_jh = SyncToNavigator(ctx_jh, iter7.Current);
-            if (ctx_jh.MoveToAttribute(runtime.GetAtomizedName(23), runtime.GetAtomizedName(1)) && string.Equals(ctx_jh.Value, "compound")) {
+            typeAttr1 = SyncToNavigator(typeAttr1, iter7.Current);
+            if (typeAttr1.MoveToAttribute(runtime.GetAtomizedName(23), runtime.GetAtomizedName(1)) && string.Equals(typeAttr1.Value, "compound")) {
                 isCompound1 = true;
                 break;
             }
@@ -230,20 +230,20 @@ public static partial class FormatHCTrace {
     /// or is empty when that attribute is missing.
     /// </summary>
     private static void WriteSuccessfulStep(XmlQueryRuntime runtime, XPathNavigator context) {
-        XmlQueryItemSequence fs = null;
-        XPathNavigator ctx_if = null;
-        XmlQueryItemSequence ctx_in = null;
+        XmlQueryItemSequence yesValue = null;
+        XPathNavigator idAttr = null;
+        XmlQueryItemSequence yesValue0 = null;
         ElementContentIterator iter1 = default(ElementContentIterator);
-        XmlQueryItemSequence iv = null;
+        XmlQueryItemSequence yesValue1 = null;
         ElementContentIterator iter2 = default(ElementContentIterator);
         ElementContentIterator iter3 = default(ElementContentIterator);
-        XmlQueryItemSequence jd = null;
+        XmlQueryItemSequence yesValue2 = null;
         ElementContentIterator iter4 = default(ElementContentIterator);
         ElementContentIterator iter5 = default(ElementContentIterator);
         ElementContentIterator iter6 = default(ElementContentIterator);
         ElementContentIterator iter7 = default(ElementContentIterator);
-        XmlQueryItemSequence ka = null;
-        XmlQueryNodeSequence ctx_ke = null;
+        XmlQueryItemSequence yesValue3 = null;
+        XmlQueryNodeSequence nestedSteps = null;
         ElementContentIterator iter8 = default(ElementContentIterator);
         XmlQueryOutput output = runtime.Output;
         output.WriteStartElementLocalName("span");
@@ -262,18 +262,18 @@ public static partial class FormatHCTrace {
         output.WriteStringUnchecked("cursor:pointer;color:");
         output.WriteStringUnchecked(sSuccessColor(runtime).Value);
         XsltLibrary runtimeXsltFunctions = runtime.XsltFunctions;
-        double eqnumLeft = (double)0;
-        IList<XPathItem> eqnumRight = prmVernacularRTL(runtime);
-        fs = XmlQueryItemSequence.CreateOrReuse(fs, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
-        Boolean cond1 = runtimeXsltFunctions.EqualityOperator(eqnumLeft, eqnumRight, fs);
+        double equalOperator = (double)0;
+        IList<XPathItem> vernacularRtl = prmVernacularRTL(runtime);
+        yesValue = XmlQueryItemSequence.CreateOrReuse(yesValue, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond1 = runtimeXsltFunctions.EqualityOperator(equalOperator, vernacularRtl, yesValue);
         if (cond1) {
             output.WriteStringUnchecked("; text-align:right;");
         }
         output.WriteEndAttributeUnchecked();
         output.WriteStartAttributeUnchecked("id");
         XmlQueryOutput val1 = output;
-        ctx_if = SyncToNavigator(ctx_if, context);
-        val1.WriteStringUnchecked(ctx_if.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1)) ? ctx_if.Value : "");
+        idAttr = SyncToNavigator(idAttr, context);
+        val1.WriteStringUnchecked(idAttr.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1)) ? idAttr.Value : "");
         output.WriteEndAttributeUnchecked();
         output.StartElementContentUnchecked();
         output.WriteStartElementUnchecked("tr");
@@ -281,10 +281,10 @@ public static partial class FormatHCTrace {
         output.WriteStartElementUnchecked("td");
         output.WriteStartAttributeUnchecked("style");
         XsltLibrary runtimeXsltFunctions0 = runtime.XsltFunctions;
-        double eqnumLeft0 = (double)0;
-        IList<XPathItem> eqnumRight0 = prmVernacularRTL(runtime);
-        ctx_in = XmlQueryItemSequence.CreateOrReuse(ctx_in, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
-        Boolean cond2 = runtimeXsltFunctions0.EqualityOperator(eqnumLeft0, eqnumRight0, ctx_in);
+        double equalOperator0 = (double)0;
+        IList<XPathItem> vernacularRtl0 = prmVernacularRTL(runtime);
+        yesValue0 = XmlQueryItemSequence.CreateOrReuse(yesValue0, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond2 = runtimeXsltFunctions0.EqualityOperator(equalOperator0, vernacularRtl0, yesValue0);
         if (cond2) {
             output.WriteStringUnchecked("direction:rtl");
         }
@@ -302,10 +302,10 @@ public static partial class FormatHCTrace {
         output.WriteStartElementUnchecked("td");
         output.WriteStartAttributeUnchecked("style");
         XsltLibrary runtimeXsltFunctions1 = runtime.XsltFunctions;
-        double eqnumLeft1 = (double)0;
-        IList<XPathItem> eqnumRight1 = prmVernacularRTL(runtime);
-        iv = XmlQueryItemSequence.CreateOrReuse(iv, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
-        Boolean cond3 = runtimeXsltFunctions1.EqualityOperator(eqnumLeft1, eqnumRight1, iv);
+        double equalOperator1 = (double)0;
+        IList<XPathItem> vernacularRtl1 = prmVernacularRTL(runtime);
+        yesValue1 = XmlQueryItemSequence.CreateOrReuse(yesValue1, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond3 = runtimeXsltFunctions1.EqualityOperator(equalOperator1, vernacularRtl1, yesValue1);
         if (cond3) {
             output.WriteStringUnchecked("direction:rtl");
         }
@@ -330,12 +330,12 @@ public static partial class FormatHCTrace {
         output.WriteStartElementUnchecked("td");
         output.WriteStartAttributeUnchecked("style");
         XsltLibrary runtimeXsltFunctions2 = runtime.XsltFunctions;
-        double eqnumLeft2 = (double)0;
-        IList<XPathItem> eqnumRight2 = prmVernacularRTL(runtime);
-        jd = XmlQueryItemSequence.CreateOrReuse(jd, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        double equalOperator2 = (double)0;
+        IList<XPathItem> vernacularRtl2 = prmVernacularRTL(runtime);
+        yesValue2 = XmlQueryItemSequence.CreateOrReuse(yesValue2, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
         // This row uses direction:ltr when the vernacular is right-to-left, because it holds the
         // gloss rather than vernacular text. o supplies the rest of the style in place of q.
-        Boolean cond4 = runtimeXsltFunctions2.EqualityOperator(eqnumLeft2, eqnumRight2, jd);
+        Boolean cond4 = runtimeXsltFunctions2.EqualityOperator(equalOperator2, vernacularRtl2, yesValue2);
         if (cond4) {
             output.WriteStringUnchecked("direction:ltr");
         }
@@ -343,18 +343,18 @@ public static partial class FormatHCTrace {
         output.WriteEndAttributeUnchecked();
         output.StartElementContentUnchecked();
         XmlQueryOutput val4 = output;
-        String globalVarValue = "";
+        String firstGloss = "";
         iter4.Create(context, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
         while (iter4.MoveNext()) {
             iter5.Create(iter4.Current, runtime.GetAtomizedName(39), runtime.GetAtomizedName(1));
             if (iter5.MoveNext()) {
-                globalVarValue = iter5.Current.Value;
+                firstGloss = iter5.Current.Value;
                 break;
             }
         }
         // The search is done twice: once to test for a non-empty value and once to write it. An
         // empty value writes a non-breaking space instead, so the cell keeps its height.
-        if (globalVarValue.Length > 0) {
+        if (firstGloss.Length > 0) {
             String glossValue = "";
             iter6.Create(context, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
             while (iter6.MoveNext()) {
@@ -373,10 +373,10 @@ public static partial class FormatHCTrace {
         output.WriteStartElementUnchecked("tr");
         output.WriteStartElementLocalName("td");
         XsltLibrary runtimeXsltFunctions3 = runtime.XsltFunctions;
-        double eqnumLeft3 = (double)0;
-        IList<XPathItem> eqnumRight3 = prmVernacularRTL(runtime);
-        ka = XmlQueryItemSequence.CreateOrReuse(ka, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
-        Boolean cond5 = runtimeXsltFunctions3.EqualityOperator(eqnumLeft3, eqnumRight3, ka);
+        double equalOperator3 = (double)0;
+        IList<XPathItem> vernacularRtl3 = prmVernacularRTL(runtime);
+        yesValue3 = XmlQueryItemSequence.CreateOrReuse(yesValue3, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        Boolean cond5 = runtimeXsltFunctions3.EqualityOperator(equalOperator3, vernacularRtl3, yesValue3);
         if (cond5) {
             output.WriteStartAttributeUnchecked("style");
             output.WriteStringUnchecked("direction:ltr");
@@ -384,13 +384,13 @@ public static partial class FormatHCTrace {
         }
         // Collects every name-37 child into one reused sequence and passes it to t, which renders
         // the nested content in the last row.
-        ctx_ke = XmlQueryNodeSequence.CreateOrReuse(ctx_ke);
-        XmlQueryNodeSequence val5 = ctx_ke;
+        nestedSteps = XmlQueryNodeSequence.CreateOrReuse(nestedSteps);
+        XmlQueryNodeSequence val5 = nestedSteps;
         iter8.Create(context, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
         while (iter8.MoveNext()) {
             val5.AddClone(iter8.Current);
         }
-        t(runtime, ctx_ke);
+        t(runtime, nestedSteps);
         output.WriteEndElement();
         output.WriteEndElementUnchecked("tr");
         output.WriteEndElementUnchecked("table");
@@ -405,10 +405,10 @@ public static partial class FormatHCTrace {
     private static void WriteExceptionFeaturesReason(XmlQueryRuntime runtime, XPathNavigator reason) {
         ElementContentIterator iter1 = default(ElementContentIterator);
         NodeKindContentIterator iter2 = default(NodeKindContentIterator);
-        XmlQueryNodeSequence a2 = null;
+        XmlQueryNodeSequence stemFeatures = null;
         ElementContentIterator iter3 = default(ElementContentIterator);
-        XmlQueryItemSequence la = null;
-        XmlQueryNodeSequence cope = null;
+        XmlQueryItemSequence andSeparator = null;
+        XmlQueryNodeSequence requiredFeatures = null;
         ElementContentIterator iter4 = default(ElementContentIterator);
         XmlQueryNodeSequence separator = null;
         ElementContentIterator iter5 = default(ElementContentIterator);
@@ -433,39 +433,39 @@ public static partial class FormatHCTrace {
             output.WriteString("The stem has the following ");
             output.WriteString("exception features");
             output.WriteString(": ");
-            a2 = XmlQueryNodeSequence.CreateOrReuse(a2);
-            XmlQueryNodeSequence val1 = a2;
+            stemFeatures = XmlQueryNodeSequence.CreateOrReuse(stemFeatures);
+            XmlQueryNodeSequence val1 = stemFeatures;
             iter3.Create(reason, runtime.GetAtomizedName(45), runtime.GetAtomizedName(1));
             while (iter3.MoveNext()) {
                 val1.AddClone(iter3.Current);
             }
-            int wnumVal = (int)0;
-            int wnumInd = -1;
-            while (++wnumInd < ((ICollection<XPathNavigator>)a2).Count) {
-                XPathNavigator a4 = ((IList<XPathNavigator>)a2)[wnumInd];
-                wnumVal++;
-                output.WriteString(a4.Value);
+            int position = (int)0;
+            int index = -1;
+            while (++index < ((ICollection<XPathNavigator>)stemFeatures).Count) {
+                XPathNavigator stemFeature = ((IList<XPathNavigator>)stemFeatures)[index];
+                position++;
+                output.WriteString(stemFeature.Value);
                 // WriteListSeparator gets the 1-based position, the total and the separators
                 // " and " and ",". For example, with 3 features it is called with (1,3), (2,3) and
                 // (3,3), which lets it choose the separator for each position.
-                WriteListSeparator(runtime, (double)wnumVal, XsltConvert.ToDouble(((ICollection<XPathNavigator>)a2).Count), la = XmlQueryItemSequence.CreateOrReuse(la, (XPathItem)XmlILStorageConverter.StringToAtomicValue(" and ", 1, runtime)), ",");
+                WriteListSeparator(runtime, (double)position, XsltConvert.ToDouble(((ICollection<XPathNavigator>)stemFeatures).Count), andSeparator = XmlQueryItemSequence.CreateOrReuse(andSeparator, (XPathItem)XmlILStorageConverter.StringToAtomicValue(" and ", 1, runtime)), ",");
             }
         }
         output.WriteString(" but this rule only applies when the stem has at least one of the following ");
         output.WriteString("exception features");
         output.WriteString(": ");
-        cope = XmlQueryNodeSequence.CreateOrReuse(cope);
-        XmlQueryNodeSequence val2 = cope;
+        requiredFeatures = XmlQueryNodeSequence.CreateOrReuse(requiredFeatures);
+        XmlQueryNodeSequence val2 = requiredFeatures;
         iter4.Create(reason, runtime.GetAtomizedName(46), runtime.GetAtomizedName(1));
         while (iter4.MoveNext()) {
             val2.AddClone(iter4.Current);
         }
-        int wnumVal0 = (int)0;
-        int wnumInd0 = -1;
-        while (++wnumInd0 < ((ICollection<XPathNavigator>)cope).Count) {
-            XPathNavigator cop = ((IList<XPathNavigator>)cope)[wnumInd0];
-            wnumVal0++;
-            output.WriteString(cop.Value);
+        int position0 = (int)0;
+        int index0 = -1;
+        while (++index0 < ((ICollection<XPathNavigator>)requiredFeatures).Count) {
+            XPathNavigator requiredFeature = ((IList<XPathNavigator>)requiredFeatures)[index0];
+            position0++;
+            output.WriteString(requiredFeature.Value);
             // Sets up the separator as a result tree fragment. While it is being built, output
             // points at the fragment rather than the page, until EndRtfConstruction gives back the
             // real writer.
@@ -499,7 +499,7 @@ public static partial class FormatHCTrace {
             separator = XmlQueryNodeSequence.CreateOrReuse(separator, runtime.EndRtfConstruction(out output));
             // The list ends with "." so the sentence closes after the last required feature. With
             // no name-46 children, nothing follows the ": ".
-            WriteListSeparator(runtime, (double)wnumVal0, XsltConvert.ToDouble(((ICollection<XPathNavigator>)cope).Count), separator, ".");
+            WriteListSeparator(runtime, (double)position0, XsltConvert.ToDouble(((ICollection<XPathNavigator>)requiredFeatures).Count), separator, ".");
         }
     }
 
@@ -509,7 +509,7 @@ public static partial class FormatHCTrace {
     /// whatever the context node was.
     /// </summary>
     private static void WriteOuterTable(XmlQueryRuntime runtime, XPathNavigator context) {
-        XPathNavigator ctx_iw = null;
+        XPathNavigator root = null;
         ElementContentIterator iter1 = default(ElementContentIterator);
         ElementContentIterator iter2 = default(ElementContentIterator);
         XmlQueryOutput output = runtime.Output;
@@ -517,9 +517,9 @@ public static partial class FormatHCTrace {
         output.WriteStartAttributeUnchecked("border");
         output.WriteStringUnchecked("0");
         output.WriteEndAttributeUnchecked();
-        ctx_iw = SyncToNavigator(ctx_iw, context);
-        ctx_iw.MoveToRoot();
-        iter1.Create(ctx_iw, runtime.GetAtomizedName(0), runtime.GetAtomizedName(1));
+        root = SyncToNavigator(root, context);
+        root.MoveToRoot();
+        iter1.Create(root, runtime.GetAtomizedName(0), runtime.GetAtomizedName(1));
         while (iter1.MoveNext()) {
             iter2.Create(iter1.Current, runtime.GetAtomizedName(31), runtime.GetAtomizedName(1));
             while (iter2.MoveNext()) {
