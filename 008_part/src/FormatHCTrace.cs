@@ -54,9 +54,9 @@ public static partial class FormatHCTrace {
         // before the optional text-align text so the declarations end up in order.
         WriteStepColor(runtime, context);
         XsltLibrary runtimeXsltFunctions = runtime.XsltFunctions;
-        double equalOperator = (double)0;
+        double equalOperator = 0;
         IList<XPathItem> vernacularRtl = prmVernacularRTL(runtime);
-        yesValue = XmlQueryItemSequence.CreateOrReuse(yesValue, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        yesValue = XmlQueryItemSequence.CreateOrReuse(yesValue, XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
         bool cond1 = runtimeXsltFunctions.EqualityOperator(equalOperator, vernacularRtl, yesValue);
         if (cond1) {
             // Right-aligns the table text only when prmVernacularRTL equals "Y". The comparison
@@ -66,7 +66,6 @@ public static partial class FormatHCTrace {
         }
         output.WriteEndAttributeUnchecked();
         output.WriteStartAttributeUnchecked("id");
-        XmlQueryOutput val1 = output;
         bool isCompound = false;
         // Checks the child elements with name 22 for a type value (name 23) of "compound". The
         // same check is repeated further down, and each branch reads the id and rule name from a
@@ -103,7 +102,7 @@ public static partial class FormatHCTrace {
                 }
             }
         }
-        val1.WriteStringUnchecked(idValue);
+        output.WriteStringUnchecked(idValue);
         output.WriteEndAttributeUnchecked();
         String prefix = context.Prefix;
         String localName = context.LocalName;
@@ -127,9 +126,9 @@ public static partial class FormatHCTrace {
         output.WriteStartElementLocalName("td");
         output.WriteStartAttributeUnchecked("style");
         XsltLibrary runtimeXsltFunctions0 = runtime.XsltFunctions;
-        double equalOperator0 = (double)0;
+        double equalOperator0 = 0;
         IList<XPathItem> vernacularRtl0 = prmVernacularRTL(runtime);
-        yesValue0 = XmlQueryItemSequence.CreateOrReuse(yesValue0, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        yesValue0 = XmlQueryItemSequence.CreateOrReuse(yesValue0, XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
         Boolean cond3 = runtimeXsltFunctions0.EqualityOperator(equalOperator0, vernacularRtl0, yesValue0);
         if (cond3) {
             output.WriteStringUnchecked("direction:rtl");
@@ -151,7 +150,6 @@ public static partial class FormatHCTrace {
         // child found under any name-34 child, or an empty string when none exists.
         if (!isCompound0) {
             output.StartElementContentUnchecked();
-            XmlQueryOutput val2 = output;
             String ruleName = "";
             iter5.Create(context, runtime.GetAtomizedName(34), runtime.GetAtomizedName(1));
             while (iter5.MoveNext()) {
@@ -161,7 +159,7 @@ public static partial class FormatHCTrace {
                     break;
                 }
             }
-            val2.WriteStringUnchecked(ruleName);
+            output.WriteStringUnchecked(ruleName);
         }
         // Closes the td and tr opened with WriteStartElementLocalName. The checked calls are
         // needed here because whether element content was started depends on the compound branch.
@@ -172,9 +170,9 @@ public static partial class FormatHCTrace {
         output.WriteStartElementUnchecked("td");
         output.WriteStartAttributeUnchecked("style");
         XsltLibrary runtimeXsltFunctions1 = runtime.XsltFunctions;
-        double equalOperator1 = (double)0;
+        double equalOperator1 = 0;
         IList<XPathItem> vernacularRtl1 = prmVernacularRTL(runtime);
-        yesValue1 = XmlQueryItemSequence.CreateOrReuse(yesValue1, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        yesValue1 = XmlQueryItemSequence.CreateOrReuse(yesValue1, XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
         Boolean cond4 = runtimeXsltFunctions1.EqualityOperator(equalOperator1, vernacularRtl1, yesValue1);
         if (cond4) {
             output.WriteStringUnchecked("direction:rtl");
@@ -182,7 +180,6 @@ public static partial class FormatHCTrace {
         q(runtime);
         output.WriteEndAttributeUnchecked();
         output.StartElementContentUnchecked();
-        XmlQueryOutput val3 = output;
         bool isCompound1 = false;
         iter7.Create(context, runtime.GetAtomizedName(22), runtime.GetAtomizedName(1));
         while (iter7.MoveNext()) {
@@ -214,7 +211,7 @@ public static partial class FormatHCTrace {
                 }
             }
         }
-        val3.WriteStringUnchecked(ruleText);
+        output.WriteStringUnchecked(ruleText);
         output.WriteEndElementUnchecked("td");
         output.WriteEndElementUnchecked("tr");
         // aj writes the remaining rows for this step inside the same table. It must run before the
@@ -262,18 +259,17 @@ public static partial class FormatHCTrace {
         output.WriteStringUnchecked("cursor:pointer;color:");
         output.WriteStringUnchecked(sSuccessColor(runtime).Value);
         XsltLibrary runtimeXsltFunctions = runtime.XsltFunctions;
-        double equalOperator = (double)0;
+        double equalOperator = 0;
         IList<XPathItem> vernacularRtl = prmVernacularRTL(runtime);
-        yesValue = XmlQueryItemSequence.CreateOrReuse(yesValue, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        yesValue = XmlQueryItemSequence.CreateOrReuse(yesValue, XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
         Boolean cond1 = runtimeXsltFunctions.EqualityOperator(equalOperator, vernacularRtl, yesValue);
         if (cond1) {
             output.WriteStringUnchecked("; text-align:right;");
         }
         output.WriteEndAttributeUnchecked();
         output.WriteStartAttributeUnchecked("id");
-        XmlQueryOutput val1 = output;
         idAttr = SyncToNavigator(idAttr, context);
-        val1.WriteStringUnchecked(idAttr.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1)) ? idAttr.Value : "");
+        output.WriteStringUnchecked(idAttr.MoveToAttribute(runtime.GetAtomizedName(35), runtime.GetAtomizedName(1)) ? idAttr.Value : "");
         output.WriteEndAttributeUnchecked();
         output.StartElementContentUnchecked();
         output.WriteStartElementUnchecked("tr");
@@ -281,9 +277,9 @@ public static partial class FormatHCTrace {
         output.WriteStartElementUnchecked("td");
         output.WriteStartAttributeUnchecked("style");
         XsltLibrary runtimeXsltFunctions0 = runtime.XsltFunctions;
-        double equalOperator0 = (double)0;
+        double equalOperator0 = 0;
         IList<XPathItem> vernacularRtl0 = prmVernacularRTL(runtime);
-        yesValue0 = XmlQueryItemSequence.CreateOrReuse(yesValue0, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        yesValue0 = XmlQueryItemSequence.CreateOrReuse(yesValue0, XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
         Boolean cond2 = runtimeXsltFunctions0.EqualityOperator(equalOperator0, vernacularRtl0, yesValue0);
         if (cond2) {
             output.WriteStringUnchecked("direction:rtl");
@@ -291,10 +287,9 @@ public static partial class FormatHCTrace {
         q(runtime);
         output.WriteEndAttributeUnchecked();
         output.StartElementContentUnchecked();
-        XmlQueryOutput val2 = output;
         iter1.Create(context, runtime.GetAtomizedName(36), runtime.GetAtomizedName(1));
         // Writes the first name-36 child's text, or an empty string when there is none.
-        val2.WriteStringUnchecked(iter1.MoveNext() ? iter1.Current.Value : "");
+        output.WriteStringUnchecked(iter1.MoveNext() ? iter1.Current.Value : "");
         output.WriteEndElementUnchecked("td");
         output.WriteEndElementUnchecked("tr");
         output.WriteStartElementUnchecked("tr");
@@ -302,9 +297,9 @@ public static partial class FormatHCTrace {
         output.WriteStartElementUnchecked("td");
         output.WriteStartAttributeUnchecked("style");
         XsltLibrary runtimeXsltFunctions1 = runtime.XsltFunctions;
-        double equalOperator1 = (double)0;
+        double equalOperator1 = 0;
         IList<XPathItem> vernacularRtl1 = prmVernacularRTL(runtime);
-        yesValue1 = XmlQueryItemSequence.CreateOrReuse(yesValue1, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        yesValue1 = XmlQueryItemSequence.CreateOrReuse(yesValue1, XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
         Boolean cond3 = runtimeXsltFunctions1.EqualityOperator(equalOperator1, vernacularRtl1, yesValue1);
         if (cond3) {
             output.WriteStringUnchecked("direction:rtl");
@@ -312,7 +307,6 @@ public static partial class FormatHCTrace {
         q(runtime);
         output.WriteEndAttributeUnchecked();
         output.StartElementContentUnchecked();
-        XmlQueryOutput val3 = output;
         String formValue = "";
         iter2.Create(context, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
         while (iter2.MoveNext()) {
@@ -322,7 +316,7 @@ public static partial class FormatHCTrace {
                 break;
             }
         }
-        val3.WriteStringUnchecked(formValue);
+        output.WriteStringUnchecked(formValue);
         output.WriteEndElementUnchecked("td");
         output.WriteEndElementUnchecked("tr");
         output.WriteStartElementUnchecked("tr");
@@ -330,9 +324,9 @@ public static partial class FormatHCTrace {
         output.WriteStartElementUnchecked("td");
         output.WriteStartAttributeUnchecked("style");
         XsltLibrary runtimeXsltFunctions2 = runtime.XsltFunctions;
-        double equalOperator2 = (double)0;
+        double equalOperator2 = 0;
         IList<XPathItem> vernacularRtl2 = prmVernacularRTL(runtime);
-        yesValue2 = XmlQueryItemSequence.CreateOrReuse(yesValue2, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        yesValue2 = XmlQueryItemSequence.CreateOrReuse(yesValue2, XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
         // This row uses direction:ltr when the vernacular is right-to-left, because it holds the
         // gloss rather than vernacular text. o supplies the rest of the style in place of q.
         Boolean cond4 = runtimeXsltFunctions2.EqualityOperator(equalOperator2, vernacularRtl2, yesValue2);
@@ -342,7 +336,6 @@ public static partial class FormatHCTrace {
         o(runtime);
         output.WriteEndAttributeUnchecked();
         output.StartElementContentUnchecked();
-        XmlQueryOutput val4 = output;
         String firstGloss = "";
         iter4.Create(context, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
         while (iter4.MoveNext()) {
@@ -364,18 +357,18 @@ public static partial class FormatHCTrace {
                     break;
                 }
             }
-            val4.WriteStringUnchecked(glossValue);
+            output.WriteStringUnchecked(glossValue);
         } else {
-            val4.WriteStringUnchecked("\u00A0");
+            output.WriteStringUnchecked("\u00A0");
         }
         output.WriteEndElementUnchecked("td");
         output.WriteEndElementUnchecked("tr");
         output.WriteStartElementUnchecked("tr");
         output.WriteStartElementLocalName("td");
         XsltLibrary runtimeXsltFunctions3 = runtime.XsltFunctions;
-        double equalOperator3 = (double)0;
+        double equalOperator3 = 0;
         IList<XPathItem> vernacularRtl3 = prmVernacularRTL(runtime);
-        yesValue3 = XmlQueryItemSequence.CreateOrReuse(yesValue3, (XPathItem)XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
+        yesValue3 = XmlQueryItemSequence.CreateOrReuse(yesValue3, XmlILStorageConverter.StringToAtomicValue("Y", 1, runtime));
         Boolean cond5 = runtimeXsltFunctions3.EqualityOperator(equalOperator3, vernacularRtl3, yesValue3);
         if (cond5) {
             output.WriteStartAttributeUnchecked("style");
@@ -385,10 +378,9 @@ public static partial class FormatHCTrace {
         // Collects every name-37 child into one reused sequence and passes it to t, which renders
         // the nested content in the last row.
         nestedSteps = XmlQueryNodeSequence.CreateOrReuse(nestedSteps);
-        XmlQueryNodeSequence val5 = nestedSteps;
         iter8.Create(context, runtime.GetAtomizedName(37), runtime.GetAtomizedName(1));
         while (iter8.MoveNext()) {
-            val5.AddClone(iter8.Current);
+            nestedSteps.AddClone(iter8.Current);
         }
         t(runtime, nestedSteps);
         output.WriteEndElement();
@@ -434,36 +426,34 @@ public static partial class FormatHCTrace {
             output.WriteString("exception features");
             output.WriteString(": ");
             stemFeatures = XmlQueryNodeSequence.CreateOrReuse(stemFeatures);
-            XmlQueryNodeSequence val1 = stemFeatures;
             iter3.Create(reason, runtime.GetAtomizedName(45), runtime.GetAtomizedName(1));
             while (iter3.MoveNext()) {
-                val1.AddClone(iter3.Current);
+                stemFeatures.AddClone(iter3.Current);
             }
-            int position = (int)0;
+            int position = 0;
             int index = -1;
-            while (++index < ((ICollection<XPathNavigator>)stemFeatures).Count) {
-                XPathNavigator stemFeature = ((IList<XPathNavigator>)stemFeatures)[index];
+            while (++index < stemFeatures.Count) {
+                XPathNavigator stemFeature = stemFeatures[index];
                 position++;
                 output.WriteString(stemFeature.Value);
                 // WriteListSeparator gets the 1-based position, the total and the separators
                 // " and " and ",". For example, with 3 features it is called with (1,3), (2,3) and
                 // (3,3), which lets it choose the separator for each position.
-                WriteListSeparator(runtime, (double)position, XsltConvert.ToDouble(((ICollection<XPathNavigator>)stemFeatures).Count), andSeparator = XmlQueryItemSequence.CreateOrReuse(andSeparator, (XPathItem)XmlILStorageConverter.StringToAtomicValue(" and ", 1, runtime)), ",");
+                WriteListSeparator(runtime, (double)position, XsltConvert.ToDouble(stemFeatures.Count), andSeparator = XmlQueryItemSequence.CreateOrReuse(andSeparator, XmlILStorageConverter.StringToAtomicValue(" and ", 1, runtime)), ",");
             }
         }
         output.WriteString(" but this rule only applies when the stem has at least one of the following ");
         output.WriteString("exception features");
         output.WriteString(": ");
         requiredFeatures = XmlQueryNodeSequence.CreateOrReuse(requiredFeatures);
-        XmlQueryNodeSequence val2 = requiredFeatures;
         iter4.Create(reason, runtime.GetAtomizedName(46), runtime.GetAtomizedName(1));
         while (iter4.MoveNext()) {
-            val2.AddClone(iter4.Current);
+            requiredFeatures.AddClone(iter4.Current);
         }
-        int position0 = (int)0;
+        int position0 = 0;
         int index0 = -1;
-        while (++index0 < ((ICollection<XPathNavigator>)requiredFeatures).Count) {
-            XPathNavigator requiredFeature = ((IList<XPathNavigator>)requiredFeatures)[index0];
+        while (++index0 < requiredFeatures.Count) {
+            XPathNavigator requiredFeature = requiredFeatures[index0];
             position0++;
             output.WriteString(requiredFeature.Value);
             // Sets up the separator as a result tree fragment. While it is being built, output
@@ -499,7 +489,7 @@ public static partial class FormatHCTrace {
             separator = XmlQueryNodeSequence.CreateOrReuse(separator, runtime.EndRtfConstruction(out output));
             // The list ends with "." so the sentence closes after the last required feature. With
             // no name-46 children, nothing follows the ": ".
-            WriteListSeparator(runtime, (double)position0, XsltConvert.ToDouble(((ICollection<XPathNavigator>)requiredFeatures).Count), separator, ".");
+            WriteListSeparator(runtime, (double)position0, XsltConvert.ToDouble(requiredFeatures.Count), separator, ".");
         }
     }
 
