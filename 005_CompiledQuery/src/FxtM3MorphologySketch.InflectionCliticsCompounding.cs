@@ -356,7 +356,7 @@ public static partial class FxtM3MorphologySketch {
       }
       _iterCurr0++;
     }
-    double _resTest = XsltConvert.ToDouble(((ICollection<XPathNavigator>)countLeIR).Count);
+    double _resTest = XsltConvert.ToDouble(countLeIR.Count);
     _output.WriteStartElementUnchecked("p");
     _output.StartElementContentUnchecked();
     _output.WriteStringUnchecked("In this analysis of  ");
@@ -452,7 +452,7 @@ public static partial class FxtM3MorphologySketch {
           break;
       }
     }
-    double _resTest = XsltConvert.ToDouble(((ICollection<XPathNavigator>)_seq).Count);
+    double _resTest = XsltConvert.ToDouble(_seq.Count);
     _output.WriteStartElementUnchecked("p");
     _output.StartElementContentUnchecked();
     _output.WriteStringUnchecked("In this analysis of  ");
@@ -464,7 +464,7 @@ public static partial class FxtM3MorphologySketch {
       _output.WriteStringUnchecked("is one form of compounding.");
     else {
       _output.WriteStringUnchecked("are ");
-      _output.WriteStringUnchecked(XsltConvert.ToString(XsltConvert.ToDouble(((ICollection<XPathNavigator>)_seq).Count)));
+      _output.WriteStringUnchecked(XsltConvert.ToString(XsltConvert.ToDouble(_seq.Count)));
       _output.WriteStringUnchecked(" forms of compounding.");
     }
     _output.WriteEndElementUnchecked(/*p*/"p");

@@ -24,12 +24,12 @@ public static partial class FxtM3MorphologySketch {
         // with an empty namespace URI. XmlQualifiedName.Equals compares both the local name and
         // the namespace. An index that arrives with a non-empty namespace therefore matches none
         // of these branches and falls through to the undefined-key error.
-        if(((bool)(index.Equals(new XmlQualifiedName("StemNamesID", ""))))) {
+        if(index.Equals(new XmlQualifiedName("StemNamesID", ""))) {
             int stemNames_2i = -1;
             // The p argument is passed through unchanged as the value to match. The navigators are
             // converted to an XPathItem list so they can be written with WriteItem, and the list
             // is built in full before any output is written.
-            IList<XPathItem> stemNames_2_copy = XmlILStorageConverter.NavigatorsToItems(StemNamesID(runtime, input, ((string)(p))));
+            IList<XPathItem> stemNames_2_copy = XmlILStorageConverter.NavigatorsToItems(StemNamesID(runtime, input, p));
             // The index starts at -1 and is raised at the top of the body, so the first pass reads
             // element 0. The loop ends after element Count - 1. With an empty list, -1 < -1 is
             // false and the body never runs. Every branch below follows this same pattern.
@@ -44,9 +44,9 @@ public static partial class FxtM3MorphologySketch {
             // Each further key is tested only after all earlier names have failed, so a key's
             // position in this chain sets how many comparisons it costs. To add a key, add one
             // more else-if with the same shape and keep the undefined-key error as the final else.
-            if(((bool)(index.Equals(new XmlQualifiedName("SlotsID", ""))))) {
+            if(index.Equals(new XmlQualifiedName("SlotsID", ""))) {
                 int slots_3i = -1;
-                IList<XPathItem> slots_3_copy = XmlILStorageConverter.NavigatorsToItems(SlotsID(runtime, input, ((string)(p))));
+                IList<XPathItem> slots_3_copy = XmlILStorageConverter.NavigatorsToItems(SlotsID(runtime, input, p));
                 for (
                 ; (slots_3i < (slots_3_copy.Count - 1)); 
                 ) {
@@ -55,9 +55,9 @@ public static partial class FxtM3MorphologySketch {
                     seq.WriteItem(slots_3);
                 }
             } else {
-                if(((bool)(index.Equals(new XmlQualifiedName("SensesMsa", ""))))) {
+                if(index.Equals(new XmlQualifiedName("SensesMsa", ""))) {
                     int sensesMsa_4i = -1;
-                    IList<XPathItem> sensesMsa_4_copy = XmlILStorageConverter.NavigatorsToItems(SensesMsa(runtime, input, ((string)(p))));
+                    IList<XPathItem> sensesMsa_4_copy = XmlILStorageConverter.NavigatorsToItems(SensesMsa(runtime, input, p));
                     for (
                     ; (sensesMsa_4i < (sensesMsa_4_copy.Count - 1)); 
                     ) {
@@ -66,9 +66,9 @@ public static partial class FxtM3MorphologySketch {
                         seq.WriteItem(sensesMsa_4);
                     }
                 } else {
-                    if(((bool)(index.Equals(new XmlQualifiedName("SensesID", ""))))) {
+                    if(index.Equals(new XmlQualifiedName("SensesID", ""))) {
                         int senses_5i = -1;
-                        IList<XPathItem> senses_5_copy = XmlILStorageConverter.NavigatorsToItems(SensesID(runtime, input, ((string)(p))));
+                        IList<XPathItem> senses_5_copy = XmlILStorageConverter.NavigatorsToItems(SensesID(runtime, input, p));
                         for (
                         ; (senses_5i < (senses_5_copy.Count - 1)); 
                         ) {
@@ -77,9 +77,9 @@ public static partial class FxtM3MorphologySketch {
                             seq.WriteItem(senses_5);
                         }
                     } else {
-                        if(((bool)(index.Equals(new XmlQualifiedName("PhonRuleFeatsID", ""))))) {
+                        if(index.Equals(new XmlQualifiedName("PhonRuleFeatsID", ""))) {
                             int phonRuleFeats_6i = -1;
-                            IList<XPathItem> phonRuleFeats_6_copy = XmlILStorageConverter.NavigatorsToItems(PhonRuleFeatsID(runtime, input, ((string)(p))));
+                            IList<XPathItem> phonRuleFeats_6_copy = XmlILStorageConverter.NavigatorsToItems(PhonRuleFeatsID(runtime, input, p));
                             for (
                             ; (phonRuleFeats_6i < (phonRuleFeats_6_copy.Count - 1)); 
                             ) {
@@ -88,9 +88,9 @@ public static partial class FxtM3MorphologySketch {
                                 seq.WriteItem(phonRuleFeats_6);
                             }
                         } else {
-                            if(((bool)(index.Equals(new XmlQualifiedName("PhonemesID", ""))))) {
+                            if(index.Equals(new XmlQualifiedName("PhonemesID", ""))) {
                                 int phonemes_7i = -1;
-                                IList<XPathItem> phonemes_7_copy = XmlILStorageConverter.NavigatorsToItems(PhonemesID(runtime, input, ((string)(p))));
+                                IList<XPathItem> phonemes_7_copy = XmlILStorageConverter.NavigatorsToItems(PhonemesID(runtime, input, p));
                                 for (
                                 ; (phonemes_7i < (phonemes_7_copy.Count - 1)); 
                                 ) {
@@ -99,9 +99,9 @@ public static partial class FxtM3MorphologySketch {
                                     seq.WriteItem(phonemes_7);
                                 }
                             } else {
-                                if(((bool)(index.Equals(new XmlQualifiedName("PhFeatureConstraintsID", ""))))) {
+                                if(index.Equals(new XmlQualifiedName("PhFeatureConstraintsID", ""))) {
                                     int phFeatureConstraints_8i = -1;
-                                    IList<XPathItem> phFeatureConstraints_8_copy = XmlILStorageConverter.NavigatorsToItems(PhFeatureConstraintsID(runtime, input, ((string)(p))));
+                                    IList<XPathItem> phFeatureConstraints_8_copy = XmlILStorageConverter.NavigatorsToItems(PhFeatureConstraintsID(runtime, input, p));
                                     for (
                                     ; (phFeatureConstraints_8i < (phFeatureConstraints_8_copy.Count - 1)); 
                                     ) {
@@ -110,9 +110,9 @@ public static partial class FxtM3MorphologySketch {
                                         seq.WriteItem(phFeatureConstraints_8);
                                     }
                                 } else {
-                                    if(((bool)(index.Equals(new XmlQualifiedName("PhEnvironmentsID", ""))))) {
+                                    if(index.Equals(new XmlQualifiedName("PhEnvironmentsID", ""))) {
                                         int phEnvironments_9i = -1;
-                                        IList<XPathItem> phEnvironments_9_copy = XmlILStorageConverter.NavigatorsToItems(PhEnvironmentsID(runtime, input, ((string)(p))));
+                                        IList<XPathItem> phEnvironments_9_copy = XmlILStorageConverter.NavigatorsToItems(PhEnvironmentsID(runtime, input, p));
                                         for (
                                         ; (phEnvironments_9i < (phEnvironments_9_copy.Count - 1)); 
                                         ) {
@@ -126,9 +126,9 @@ public static partial class FxtM3MorphologySketch {
                                         // where the method name is the key name with no extra
                                         // suffix. Match the method name exactly rather than
                                         // building it from the key name.
-                                        if(((bool)(index.Equals(new XmlQualifiedName("POSID", ""))))) {
+                                        if(index.Equals(new XmlQualifiedName("POSID", ""))) {
                                             int pOSID_10i = -1;
-                                            IList<XPathItem> pOSID_10_copy = XmlILStorageConverter.NavigatorsToItems(POSID(runtime, input, ((string)(p))));
+                                            IList<XPathItem> pOSID_10_copy = XmlILStorageConverter.NavigatorsToItems(POSID(runtime, input, p));
                                             for (
                                             ; (pOSID_10i < (pOSID_10_copy.Count - 1)); 
                                             ) {
@@ -137,9 +137,9 @@ public static partial class FxtM3MorphologySketch {
                                                 seq.WriteItem(pOSID_10);
                                             }
                                         } else {
-                                            if(((bool)(index.Equals(new XmlQualifiedName("NaturalClassesID", ""))))) {
+                                            if(index.Equals(new XmlQualifiedName("NaturalClassesID", ""))) {
                                                 int naturalClasses_11i = -1;
-                                                IList<XPathItem> naturalClasses_11_copy = XmlILStorageConverter.NavigatorsToItems(NaturalClassesID(runtime, input, ((string)(p))));
+                                                IList<XPathItem> naturalClasses_11_copy = XmlILStorageConverter.NavigatorsToItems(NaturalClassesID(runtime, input, p));
                                                 for (
                                                 ; (naturalClasses_11i < (naturalClasses_11_copy.Count - 1)); 
                                                 ) {
@@ -148,9 +148,9 @@ public static partial class FxtM3MorphologySketch {
                                                     seq.WriteItem(naturalClasses_11);
                                                 }
                                             } else {
-                                                if(((bool)(index.Equals(new XmlQualifiedName("MsaID", ""))))) {
+                                                if(index.Equals(new XmlQualifiedName("MsaID", ""))) {
                                                     int msa_12i = -1;
-                                                    IList<XPathItem> msa_12_copy = XmlILStorageConverter.NavigatorsToItems(MsaID(runtime, input, ((string)(p))));
+                                                    IList<XPathItem> msa_12_copy = XmlILStorageConverter.NavigatorsToItems(MsaID(runtime, input, p));
                                                     for (
                                                     ; (msa_12i < (msa_12_copy.Count - 1)); 
                                                     ) {
@@ -159,9 +159,9 @@ public static partial class FxtM3MorphologySketch {
                                                         seq.WriteItem(msa_12);
                                                     }
                                                 } else {
-                                                    if(((bool)(index.Equals(new XmlQualifiedName("MorphTypeID", ""))))) {
+                                                    if(index.Equals(new XmlQualifiedName("MorphTypeID", ""))) {
                                                         int morphType_13i = -1;
-                                                        IList<XPathItem> morphType_13_copy = XmlILStorageConverter.NavigatorsToItems(MorphTypeID(runtime, input, ((string)(p))));
+                                                        IList<XPathItem> morphType_13_copy = XmlILStorageConverter.NavigatorsToItems(MorphTypeID(runtime, input, p));
                                                         for (
                                                         ; (morphType_13i < (morphType_13_copy.Count - 1)); 
                                                         ) {
@@ -170,9 +170,9 @@ public static partial class FxtM3MorphologySketch {
                                                             seq.WriteItem(morphType_13);
                                                         }
                                                     } else {
-                                                        if(((bool)(index.Equals(new XmlQualifiedName("MoFormsID", ""))))) {
+                                                        if(index.Equals(new XmlQualifiedName("MoFormsID", ""))) {
                                                             int moForms_14i = -1;
-                                                            IList<XPathItem> moForms_14_copy = XmlILStorageConverter.NavigatorsToItems(MoFormsID(runtime, input, ((string)(p))));
+                                                            IList<XPathItem> moForms_14_copy = XmlILStorageConverter.NavigatorsToItems(MoFormsID(runtime, input, p));
                                                             for (
                                                             ; (moForms_14i < (moForms_14_copy.Count - 1)); 
                                                             ) {
@@ -184,9 +184,9 @@ public static partial class FxtM3MorphologySketch {
                                                             // LexEntrySense, LexEntryMsa and LexAllos have no ID
                                                             // suffix, and each calls a method with exactly the
                                                             // same name as the key.
-                                                            if(((bool)(index.Equals(new XmlQualifiedName("LexEntrySense", ""))))) {
+                                                            if(index.Equals(new XmlQualifiedName("LexEntrySense", ""))) {
                                                                 int lexEntrySense_15i = -1;
-                                                                IList<XPathItem> lexEntrySense_15_copy = XmlILStorageConverter.NavigatorsToItems(LexEntrySense(runtime, input, ((string)(p))));
+                                                                IList<XPathItem> lexEntrySense_15_copy = XmlILStorageConverter.NavigatorsToItems(LexEntrySense(runtime, input, p));
                                                                 for (
                                                                 ; (lexEntrySense_15i < (lexEntrySense_15_copy.Count - 1)); 
                                                                 ) {
@@ -195,9 +195,9 @@ public static partial class FxtM3MorphologySketch {
                                                                     seq.WriteItem(lexEntrySense_15);
                                                                 }
                                                             } else {
-                                                                if(((bool)(index.Equals(new XmlQualifiedName("LexEntryMsa", ""))))) {
+                                                                if(index.Equals(new XmlQualifiedName("LexEntryMsa", ""))) {
                                                                     int lexEntryMsa_16i = -1;
-                                                                    IList<XPathItem> lexEntryMsa_16_copy = XmlILStorageConverter.NavigatorsToItems(LexEntryMsa(runtime, input, ((string)(p))));
+                                                                    IList<XPathItem> lexEntryMsa_16_copy = XmlILStorageConverter.NavigatorsToItems(LexEntryMsa(runtime, input, p));
                                                                     for (
                                                                     ; (lexEntryMsa_16i < (lexEntryMsa_16_copy.Count - 1)); 
                                                                     ) {
@@ -206,9 +206,9 @@ public static partial class FxtM3MorphologySketch {
                                                                         seq.WriteItem(lexEntryMsa_16);
                                                                     }
                                                                 } else {
-                                                                    if(((bool)(index.Equals(new XmlQualifiedName("LexAllos", ""))))) {
+                                                                    if(index.Equals(new XmlQualifiedName("LexAllos", ""))) {
                                                                         int lexAllos_17i = -1;
-                                                                        IList<XPathItem> lexAllos_17_copy = XmlILStorageConverter.NavigatorsToItems(LexAllos(runtime, input, ((string)(p))));
+                                                                        IList<XPathItem> lexAllos_17_copy = XmlILStorageConverter.NavigatorsToItems(LexAllos(runtime, input, p));
                                                                         for (
                                                                         ; (lexAllos_17i < (lexAllos_17_copy.Count - 1)); 
                                                                         ) {
@@ -217,9 +217,9 @@ public static partial class FxtM3MorphologySketch {
                                                                             seq.WriteItem(lexAllos_17);
                                                                         }
                                                                     } else {
-                                                                        if(((bool)(index.Equals(new XmlQualifiedName("InflAffixMsaID", ""))))) {
+                                                                        if(index.Equals(new XmlQualifiedName("InflAffixMsaID", ""))) {
                                                                             int inflAffixMsa_18i = -1;
-                                                                            IList<XPathItem> inflAffixMsa_18_copy = XmlILStorageConverter.NavigatorsToItems(InflAffixMsaID(runtime, input, ((string)(p))));
+                                                                            IList<XPathItem> inflAffixMsa_18_copy = XmlILStorageConverter.NavigatorsToItems(InflAffixMsaID(runtime, input, p));
                                                                             for (
                                                                             ; (inflAffixMsa_18i < (inflAffixMsa_18_copy.Count - 1)); 
                                                                             ) {
@@ -228,9 +228,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                 seq.WriteItem(inflAffixMsa_18);
                                                                             }
                                                                         } else {
-                                                                            if(((bool)(index.Equals(new XmlQualifiedName("InflectionClassesID", ""))))) {
+                                                                            if(index.Equals(new XmlQualifiedName("InflectionClassesID", ""))) {
                                                                                 int inflectionClasses_19i = -1;
-                                                                                IList<XPathItem> inflectionClasses_19_copy = XmlILStorageConverter.NavigatorsToItems(InflectionClassesID(runtime, input, ((string)(p))));
+                                                                                IList<XPathItem> inflectionClasses_19_copy = XmlILStorageConverter.NavigatorsToItems(InflectionClassesID(runtime, input, p));
                                                                                 for (
                                                                                 ; (inflectionClasses_19i < (inflectionClasses_19_copy.Count - 1)); 
                                                                                 ) {
@@ -239,9 +239,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                     seq.WriteItem(inflectionClasses_19);
                                                                                 }
                                                                             } else {
-                                                                                if(((bool)(index.Equals(new XmlQualifiedName("InflectableFeatsID", ""))))) {
+                                                                                if(index.Equals(new XmlQualifiedName("InflectableFeatsID", ""))) {
                                                                                     int inflectableFeats_20i = -1;
-                                                                                    IList<XPathItem> inflectableFeats_20_copy = XmlILStorageConverter.NavigatorsToItems(InflectableFeatsID(runtime, input, ((string)(p))));
+                                                                                    IList<XPathItem> inflectableFeats_20_copy = XmlILStorageConverter.NavigatorsToItems(InflectableFeatsID(runtime, input, p));
                                                                                     for (
                                                                                     ; (inflectableFeats_20i < (inflectableFeats_20_copy.Count - 1)); 
                                                                                     ) {
@@ -250,9 +250,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                         seq.WriteItem(inflectableFeats_20);
                                                                                     }
                                                                                 } else {
-                                                                                    if(((bool)(index.Equals(new XmlQualifiedName("ExceptionFeaturesID", ""))))) {
+                                                                                    if(index.Equals(new XmlQualifiedName("ExceptionFeaturesID", ""))) {
                                                                                         int exceptionFeatures_21i = -1;
-                                                                                        IList<XPathItem> exceptionFeatures_21_copy = XmlILStorageConverter.NavigatorsToItems(ExceptionFeaturesID(runtime, input, ((string)(p))));
+                                                                                        IList<XPathItem> exceptionFeatures_21_copy = XmlILStorageConverter.NavigatorsToItems(ExceptionFeaturesID(runtime, input, p));
                                                                                         for (
                                                                                         ; (exceptionFeatures_21i < (exceptionFeatures_21_copy.Count - 1)); 
                                                                                         ) {
@@ -261,9 +261,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                             seq.WriteItem(exceptionFeatures_21);
                                                                                         }
                                                                                     } else {
-                                                                                        if(((bool)(index.Equals(new XmlQualifiedName("FsSymFeatValsID", ""))))) {
+                                                                                        if(index.Equals(new XmlQualifiedName("FsSymFeatValsID", ""))) {
                                                                                             int fsSymFeatVals_22i = -1;
-                                                                                            IList<XPathItem> fsSymFeatVals_22_copy = XmlILStorageConverter.NavigatorsToItems(FsSymFeatValsID(runtime, input, ((string)(p))));
+                                                                                            IList<XPathItem> fsSymFeatVals_22_copy = XmlILStorageConverter.NavigatorsToItems(FsSymFeatValsID(runtime, input, p));
                                                                                             for (
                                                                                             ; (fsSymFeatVals_22i < (fsSymFeatVals_22_copy.Count - 1)); 
                                                                                             ) {
@@ -272,9 +272,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                                 seq.WriteItem(fsSymFeatVals_22);
                                                                                             }
                                                                                         } else {
-                                                                                            if(((bool)(index.Equals(new XmlQualifiedName("FsFeatStrucsID", ""))))) {
+                                                                                            if(index.Equals(new XmlQualifiedName("FsFeatStrucsID", ""))) {
                                                                                                 int fsFeatStrucs_23i = -1;
-                                                                                                IList<XPathItem> fsFeatStrucs_23_copy = XmlILStorageConverter.NavigatorsToItems(FsFeatStrucsID(runtime, input, ((string)(p))));
+                                                                                                IList<XPathItem> fsFeatStrucs_23_copy = XmlILStorageConverter.NavigatorsToItems(FsFeatStrucsID(runtime, input, p));
                                                                                                 for (
                                                                                                 ; (fsFeatStrucs_23i < (fsFeatStrucs_23_copy.Count - 1)); 
                                                                                                 ) {
@@ -283,9 +283,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                                     seq.WriteItem(fsFeatStrucs_23);
                                                                                                 }
                                                                                             } else {
-                                                                                                if(((bool)(index.Equals(new XmlQualifiedName("FsComplexFeaturesID", ""))))) {
+                                                                                                if(index.Equals(new XmlQualifiedName("FsComplexFeaturesID", ""))) {
                                                                                                     int fsComplexFeatures_24i = -1;
-                                                                                                    IList<XPathItem> fsComplexFeatures_24_copy = XmlILStorageConverter.NavigatorsToItems(FsComplexFeaturesID(runtime, input, ((string)(p))));
+                                                                                                    IList<XPathItem> fsComplexFeatures_24_copy = XmlILStorageConverter.NavigatorsToItems(FsComplexFeaturesID(runtime, input, p));
                                                                                                     for (
                                                                                                     ; (fsComplexFeatures_24i < (fsComplexFeatures_24_copy.Count - 1)); 
                                                                                                     ) {
@@ -294,9 +294,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                                         seq.WriteItem(fsComplexFeatures_24);
                                                                                                     }
                                                                                                 } else {
-                                                                                                    if(((bool)(index.Equals(new XmlQualifiedName("FsClosedFeaturesID", ""))))) {
+                                                                                                    if(index.Equals(new XmlQualifiedName("FsClosedFeaturesID", ""))) {
                                                                                                         int fsClosedFeatures_25i = -1;
-                                                                                                        IList<XPathItem> fsClosedFeatures_25_copy = XmlILStorageConverter.NavigatorsToItems(FsClosedFeaturesID(runtime, input, ((string)(p))));
+                                                                                                        IList<XPathItem> fsClosedFeatures_25_copy = XmlILStorageConverter.NavigatorsToItems(FsClosedFeaturesID(runtime, input, p));
                                                                                                         for (
                                                                                                         ; (fsClosedFeatures_25i < (fsClosedFeatures_25_copy.Count - 1)); 
                                                                                                         ) {
@@ -305,9 +305,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                                             seq.WriteItem(fsClosedFeatures_25);
                                                                                                         }
                                                                                                     } else {
-                                                                                                        if(((bool)(index.Equals(new XmlQualifiedName("ContextsID", ""))))) {
+                                                                                                        if(index.Equals(new XmlQualifiedName("ContextsID", ""))) {
                                                                                                             int contexts_26i = -1;
-                                                                                                            IList<XPathItem> contexts_26_copy = XmlILStorageConverter.NavigatorsToItems(ContextsID(runtime, input, ((string)(p))));
+                                                                                                            IList<XPathItem> contexts_26_copy = XmlILStorageConverter.NavigatorsToItems(ContextsID(runtime, input, p));
                                                                                                             for (
                                                                                                             ; (contexts_26i < (contexts_26_copy.Count - 1)); 
                                                                                                             ) {
@@ -316,9 +316,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                                                 seq.WriteItem(contexts_26);
                                                                                                             }
                                                                                                         } else {
-                                                                                                            if(((bool)(index.Equals(new XmlQualifiedName("BoundaryMarkersID", ""))))) {
+                                                                                                            if(index.Equals(new XmlQualifiedName("BoundaryMarkersID", ""))) {
                                                                                                                 int boundaryMarkers_27i = -1;
-                                                                                                                IList<XPathItem> boundaryMarkers_27_copy = XmlILStorageConverter.NavigatorsToItems(BoundaryMarkersID(runtime, input, ((string)(p))));
+                                                                                                                IList<XPathItem> boundaryMarkers_27_copy = XmlILStorageConverter.NavigatorsToItems(BoundaryMarkersID(runtime, input, p));
                                                                                                                 for (
                                                                                                                 ; (boundaryMarkers_27i < (boundaryMarkers_27_copy.Count - 1)); 
                                                                                                                 ) {
@@ -327,9 +327,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                                                     seq.WriteItem(boundaryMarkers_27);
                                                                                                                 }
                                                                                                             } else {
-                                                                                                                if(((bool)(index.Equals(new XmlQualifiedName("BearableFeaturesID", ""))))) {
+                                                                                                                if(index.Equals(new XmlQualifiedName("BearableFeaturesID", ""))) {
                                                                                                                     int bearableFeatures_28i = -1;
-                                                                                                                    IList<XPathItem> bearableFeatures_28_copy = XmlILStorageConverter.NavigatorsToItems(BearableFeaturesID(runtime, input, ((string)(p))));
+                                                                                                                    IList<XPathItem> bearableFeatures_28_copy = XmlILStorageConverter.NavigatorsToItems(BearableFeaturesID(runtime, input, p));
                                                                                                                     for (
                                                                                                                     ; (bearableFeatures_28i < (bearableFeatures_28_copy.Count - 1)); 
                                                                                                                     ) {
@@ -341,9 +341,9 @@ public static partial class FxtM3MorphologySketch {
                                                                                                                     // The key name and the method it calls differ here:
                                                                                                                     // AdhocGroup is answered by GroupForCommon. Renaming
                                                                                                                     // either one means updating this mapping by hand.
-                                                                                                                    if(((bool)(index.Equals(new XmlQualifiedName("AdhocGroup", ""))))) {
+                                                                                                                    if(index.Equals(new XmlQualifiedName("AdhocGroup", ""))) {
                                                                                                                         int groupForCommon_29i = -1;
-                                                                                                                        IList<XPathItem> groupForCommon_29_copy = XmlILStorageConverter.NavigatorsToItems(GroupForCommon(runtime, input, ((string)(p))));
+                                                                                                                        IList<XPathItem> groupForCommon_29_copy = XmlILStorageConverter.NavigatorsToItems(GroupForCommon(runtime, input, p));
                                                                                                                         for (
                                                                                                                         ; (groupForCommon_29i < (groupForCommon_29_copy.Count - 1)); 
                                                                                                                         ) {

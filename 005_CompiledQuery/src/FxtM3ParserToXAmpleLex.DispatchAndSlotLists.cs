@@ -114,19 +114,19 @@ public static partial class FxtM3ParserToXAmpleLex
             case 1:
                 // Each template gets its parameter defaults here as one-item sequences of an empty
                 // string, because this entry point receives no caller values.
-                XmlQueryItemSequence mwFirst = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); string mwText = ""; XmlQueryItemSequence mwSecond = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence mwThird = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); 
+                XmlQueryItemSequence mwFirst = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); string mwText = ""; XmlQueryItemSequence mwSecond = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence mwThird = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); 
                 mw(runtime, contextNode, mwFirst, mwText, mwSecond, mwThird);
                 break;
             case 2:
-                XmlQueryItemSequence mxFirst = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence mxSecond = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence mxThird = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); 
+                XmlQueryItemSequence mxFirst = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence mxSecond = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence mxThird = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); 
                 mx(runtime, contextNode, mxFirst, mxSecond, mxThird);
                 break;
             case 3:
-                XmlQueryItemSequence myFirst = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence mySecond = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence myThird = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); 
+                XmlQueryItemSequence myFirst = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence mySecond = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence myThird = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); 
                 my(runtime, contextNode, myFirst, mySecond, myThird);
                 break;
             case 4:
-                XmlQueryItemSequence mzFirst = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XPathNavigator mzNode = contextNode; XmlQueryItemSequence mzSecond = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence mzThird = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); 
+                XmlQueryItemSequence mzFirst = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XPathNavigator mzNode = contextNode; XmlQueryItemSequence mzSecond = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); XmlQueryItemSequence mzThird = XmlQueryItemSequence.CreateOrReuse(null, XmlILStorageConverter.StringToAtomicValue("", 2, runtime)); 
                 mz(runtime, contextNode, mzFirst, mzNode, mzSecond, mzThird);
                 break;
             case 5:
