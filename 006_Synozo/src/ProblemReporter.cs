@@ -166,7 +166,7 @@ namespace Synozo
 					foreach (StackFrame f in realStackTrace.GetFrames())
 					{
 						string match = f.ToString();
-						// LT-9561: C++ crash reports so many unknown frames we have to omit them
+						// C++ crash reports so many unknown frames we have to omit them
 						if (!match.Contains("filename unknown"))
 							sb.AppendFormat("          {0}", match);
 					}

@@ -1469,7 +1469,7 @@ namespace Synozo
 			string zipPath = Path.Combine(Directory, Name + ".zip");
 			if (File.Exists(zipPath))
 			{
-				// BL-3005 - Now that zipped files are no longer read-only,
+				// Now that zipped files are no longer read-only,
 				// any zip file that exists might not be read-only, which
 				// will cause DeleteDirectory() to fail.
 				FileUtilities.MakeFileWritable(zipPath);

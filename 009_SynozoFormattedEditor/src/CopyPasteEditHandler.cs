@@ -6,7 +6,7 @@ namespace Synozo.FormattedEditor
 	using quavitra;
 
 	/// <summary>
-	/// (TE-4725 and FB-22096) Allows CTRL+C, CTRL+X and CTRL+V to call the given copy, cut
+	/// Allows CTRL+C, CTRL+X and CTRL+V to call the given copy, cut
 	/// and paste actions from within the web browser.
 	/// </summary>
 	public class CopyPasteEditHandler : BasicEditHandler

@@ -52,7 +52,7 @@ namespace Synozo.FormattedEditor
 			{
 				// Pending messages are processed first, because the scroll position is not yet
 				// stable until they have been handled.
-				Application.DoEvents(); // for underline updates (TE-3399) & general unstable scrollposition
+				Application.DoEvents(); // for underline updates & general unstable scrollposition
 				if (editor.HtmlDocument2 != null)
 				{
 					// The position is written back to the same element it was read from.

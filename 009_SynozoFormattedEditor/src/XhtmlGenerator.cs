@@ -16,7 +16,7 @@ namespace Synozo.FormattedEditor
     }
 
     /// <summary>
-    /// Generates XHTML from HTML as per CWHT-364
+    /// Generates XHTML from HTML
     /// </summary>
     public class XHtmlGenerator
     {
@@ -99,7 +99,7 @@ namespace Synozo.FormattedEditor
             else if (node.nodeType == 1) // Element node
             {
                 string nodeName = node.nodeName.ToLowerInvariant(); // Always lowercase tags
-                // Blank nodeName puts LittleXhtmlise into an infinite loop (TE-11134).
+                // Blank nodeName puts LittleXhtmlise into an infinite loop.
                 if (nodeName.Length == 0)
                     nodeName = "empty";
                 // EncodeLocalName escapes characters that are not legal in XML names, so the start
@@ -167,7 +167,7 @@ namespace Synozo.FormattedEditor
             cleaner = entityRegex.Replace(cleaner, new MatchEvaluator(EvaluateEntity));
             // XmlWriter takes care of escaping for us, so we don't have to escape strings.
             cleaner = cleaner.Replace("\r\n", ""); // Get rid of pilcrows
-            // Weird characters is a problem for TE-10296
+            // Weird characters are a problem
             cleaner = RemoveInvalidCharacters(cleaner);
             return cleaner;
         }
@@ -243,7 +243,7 @@ namespace Synozo.FormattedEditor
             // Group 10 is "/>" or ">". Anything already self-closing is never pushed.
             string closeTag = match.Groups[10].Value;
             if (openQMark.Length > 0)
-                return ""; // Remove any Windows-garbage XML Stuff (TE-11112)
+                return ""; // Remove any Windows-garbage XML Stuff
             tagName = tagName.ToLowerInvariant();
 
             // Push the new tag on the stack, if it's an opening tag

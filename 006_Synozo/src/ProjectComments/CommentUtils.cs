@@ -18,7 +18,7 @@ namespace Synozo.ProjectComments
 			// The manager comes from the notes project, while word breaking uses the text project.
 			CommentManager cm = CommentManager.GetCommentManager(noteScrText.Name);
 
-			// NT-1849 - Prevent creating invalid Scripture anchors
+			// Prevent creating invalid Scripture anchors
 			if (selection == null || selection.SelectedText.Contains(@"\"))
 			{
                 System.Windows.Forms.MessageBox.Show(Localizer.Str("Invalid selection. Selected text must be a simple word or phrase with no markers."),
@@ -28,7 +28,7 @@ namespace Synozo.ProjectComments
 				return;
 			}
 
-			// PG-216 - Prevent creating invalid Scripture anchors for out of range versification
+			// Prevent creating invalid Scripture anchors for out of range versification
 			// This prevents us from allowing a verse that cannot have notes due to invalid VerseRefs
 			if (!selection.VerseRef.Valid)
 			{

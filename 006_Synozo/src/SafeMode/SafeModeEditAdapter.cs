@@ -121,7 +121,7 @@ namespace Synozo.SafeMode
 				}
 
 				// Return true if the ctrl is a context menu so that its parent form will
-				// know if it should also do edit mode right-clicking. (TE-8748)
+				// know if it should also do edit mode right-clicking.
 				return (ctrl is ContextMenuStrip);
 			}
 

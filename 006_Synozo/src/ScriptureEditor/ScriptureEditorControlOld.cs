@@ -488,7 +488,7 @@ namespace Synozo.ScriptureEditor
 			{
 				try
 				{
-					// case TN-1569: heavy cut & paste action or bad timing led to an exception.
+					// Heavy cut & paste action or bad timing led to an exception.
 					return (Editable && Clipboard.ContainsText());
 				}
 				catch (Exception)
@@ -1046,7 +1046,7 @@ namespace Synozo.ScriptureEditor
 		void annotationSource_AnnotationsChanged(object sender, AnnotationsChangedEventArgs e)
 		{
 			if (scrText != null &&
-				!this.IsDisposed && // TE-5491
+				!this.IsDisposed &&
 				(e.ScrTextName == null || e.ScrTextName == scrText.Name))
 			{
                 // Only the main pane reformats on annotation changes.
@@ -1105,7 +1105,7 @@ namespace Synozo.ScriptureEditor
 					AddFootnoteContextMenuItems(e.ContextMenuStrip);
 				}
 			}
-			// Make sure the menu event works safe mode (TE-1765)
+			// Make sure the menu event works safe mode
 			SafeModeEditAdapter.StoreRelevantComponents(e.ContextMenuStrip);
 			SafeModeManager.Default.SetupControl(e.ContextMenuStrip);
 		}
@@ -1583,7 +1583,7 @@ namespace Synozo.ScriptureEditor
 		{
 			if (selection == null || selection.VerseRef == null || selection.VerseRef.BookNum <= 0
 				|| selection.VerseRef.BookNum > Canon.LastBook || selection.VerseRef.ChapterNum <= 0)
-				return false;   // Who knows how this happens (TN-1538) but we can't handle it.
+				return false;   // Who knows how this happens but we can't handle it.
             var verseRef = new VerseRef(selection.VerseRef);
             verseRef.ChangeVersificationWithRanges(scrText.Versification);
             // Only the first verse of a range is kept for lookup, so "3-5" becomes "3". The same
@@ -1707,7 +1707,7 @@ namespace Synozo.ScriptureEditor
 				}
 				if (foundSpecificSelection && secondaryViewControls.Count > 0)
 					EditorControl.Focus();	// in case we have specified a selection by character position,
-				// put focus in the main view window where the selection is (TE-164)
+				// put focus in the main view window where the selection is
                 
                 PerformInternalReferenceChange(range.select);
 			}

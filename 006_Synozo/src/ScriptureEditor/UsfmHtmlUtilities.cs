@@ -427,7 +427,7 @@ namespace Synozo.ScriptureEditor
 					selection = HtmlUtilities.GetRangeFromPointers(selStartPtr, endSelPtr);
 				}
 
-				// (PG-1284 Dropped footnote) If the selection is empty and includes a byte order mark, skip it.
+				// If the selection is empty and includes a byte order mark, skip it, so that no footnote is dropped.
 				if (selection.text == null)
 				{
 					var testRange = selection.duplicate();

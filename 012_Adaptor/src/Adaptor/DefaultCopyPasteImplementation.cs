@@ -8,7 +8,7 @@ using Adaptor.GeckoExtenstions;
 namespace Adaptor
 {
 	/// <summary>
-	/// Gecko current does not yet have support for clipboard operations yet : Issue 630 - https://bugzilla.mozilla.org/show_bug.cgi?id=596675
+	/// Gecko current does not yet have support for clipboard operations yet.
 	/// This class provides the required clipboard facilitys using javascript.
 	/// </summary>
 	public class DefaultCopyPasteImplementation : IHtmlEditorCopyPaste

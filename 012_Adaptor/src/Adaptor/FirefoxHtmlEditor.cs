@@ -337,7 +337,7 @@ namespace Adaptor
 		}
 
 		/// <summary>
-		/// Must implemented for proper POR-5658/GP_693 handling
+		/// Must be implemented.
 		/// </summary>
 		public void UpdateDebugInfo()
 		{
@@ -565,7 +565,7 @@ namespace Adaptor
 			// file is kept for deletion on dispose.
 			if (File.Exists(m_tempFile))
 			{
-				// This stops the document being loaded twice, a minor annoyance (PT-9230).
+				// This stops the document being loaded twice, a minor annoyance.
 				this.Stop();
 				Application.Idle -= HandleApplicationIdle;
 				_tempFilesToDeletedOnDispose.Add(m_tempFile);
@@ -621,15 +621,15 @@ namespace Adaptor
 		/// <summary>
 		/// Delete the temporary file - but only after a set number
 		/// of temp files have been created. If we delete them immediately
-		/// we hit the problem described in jira issue PT-7454. On the other
+		/// we hit a problem in GeckoFX with deleting a temp file too soon. On the other
 		/// hand if we don't delete the temp file then cleanup might not happen
 		/// for a long time. So, once more than 10 files are recorded, the
 		/// 6 oldest ones are deleted.
 		/// </summary>
 		private void DeleteTempFileLater()
 		{
-			// "There's a problem with deleting a temp file too soon with GeckoFX
-			// which leads to PT-7454.  However, it is reasonable to delete the
+			// "There's a problem with deleting a temp file too soon with GeckoFX.
+			// However, it is reasonable to delete the
 			// file after some time, in order to not leave lots of rubbish"
 
 			if (_tempFilesToDeletedOnDispose.Count > 10)
@@ -1566,7 +1566,7 @@ namespace Adaptor
 		/// clobbered when it all unwinds.
 		///
 		/// Have to be careful about attempting to call this though because each call still has a
-		/// side effect of setting X11 input focus which can lead to window manager burps (PT-12063).
+		/// side effect of setting X11 input focus which can lead to window manager burps.
 		/// </summary>
 		internal void Linux_EnsureFormIsActive()
 		{
@@ -1596,7 +1596,7 @@ namespace Adaptor
 				SetWinformFocus();
 
 				// Only want to request this initially as requesting X11 input focus can cause the parent
-				// forms to reactivate themselves even though they've been deactivated by winforms (PT-12063).
+				// forms to reactivate themselves even though they've been deactivated by winforms.
 				SetX11InputFocus();
 				return;
 			}
@@ -1637,7 +1637,7 @@ namespace Adaptor
 			SetWinformFocus();
 
 			// Only want to request this initially as requesting X11 input focus can cause the parent
-			// forms to reactivate themselves even though they've been deactivated by winforms (PT-12063).
+			// forms to reactivate themselves even though they've been deactivated by winforms.
 			SetX11InputFocus();
 			_inEnsureFormIsActive = false;
 		}
@@ -1773,7 +1773,7 @@ namespace Adaptor
 		}
 
 		/// <summary>
-		/// This ends up being critical for fixing PT-12051.  The calling application, if it's modal, will
+		/// This ends up being critical.  The calling application, if it's modal, will
 		/// intercept keypresses as part of its modal handling.  We can post the keypress message here
 		/// and allow it to percolate up the window handling chain until it gets processed.
 		///
@@ -1866,7 +1866,6 @@ namespace Adaptor
 				return false;
 			}
 
-			// PT-12654
 			if (args.CtrlKey)
 			{
 				// Both cases are tested because Shift or Caps Lock changes KeyChar.

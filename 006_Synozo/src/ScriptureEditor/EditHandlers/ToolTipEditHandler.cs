@@ -112,7 +112,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
 					// If the bottom point is outside the bounds of the working area display the tool tip on the top of the verse.
 					if (lowPt > wrkArea.Bottom)
 						ctrlLoc = new Point(point2.X + 10, point2.Y - size.Height - 5); // Display at the top of the verse.
-					// Handle the extra case for issue 2678. ToolTip Popup extends past the bottom of the text box causing scroll bars to appear.
+					// Handle the extra case where the ToolTip Popup extends past the bottom of the text box causing scroll bars to appear.
 					// The same problem occurs for HTML tool tips but is handled elsewhere and this code breaks the situation where the tooltip is above the top of the text box.
 					else if (_useHtmlToolTips && ctrlLoc.Y + size.Height > htmlEditor.Control.Height)
 						ctrlLoc = new Point(point2.X + 10, Math.Max(point2.Y - size.Height - 5, 0)); // Display at top of the verse but not above the top of the Editor
