@@ -509,8 +509,7 @@ namespace Synozo
 			try
 			{
 				var dirInfo = new DirectoryInfo(folder);
-				var files = dirInfo.GetFiles(fileFilter);
-				return files;
+				return dirInfo.GetFiles(fileFilter);
 			}
 			catch (Exception)
 			{
@@ -533,8 +532,7 @@ namespace Synozo
 		public static IEnumerable<DirectoryInfo> GetFolders(string folder, string folderFilter)
 		{
 			var dirInfo = new DirectoryInfo(folder);
-			DirectoryInfo[] folders = dirInfo.GetDirectories(folderFilter);
-			return folders;
+			return dirInfo.GetDirectories(folderFilter);
 		}
 
 		/// ------------------------------------------------------------------------------------

@@ -272,8 +272,7 @@ namespace Synozo
 			}
             // The table is filled in place, and badChapterNumber receives the chapter that caused
             // the first error.
-            ChapterStatus newStatus =ScanForChapterOffsets(data, chapterOffsets, ref badChapterNumber);
-			return newStatus;
+            return ScanForChapterOffsets(data, chapterOffsets, ref badChapterNumber);
 		}
 
 		// This is favoured over using a regular expression because of the performance 

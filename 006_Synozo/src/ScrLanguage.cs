@@ -247,8 +247,7 @@ namespace Synozo
 		        // An empty setting means "/".
 		        if (s == "")
 		        	s = "/";
-		var result = s[0];
-		return result;
+		return s[0];
 	        }
             set { SetParameterValue("General.separator", value.ToString()); }
         }
@@ -310,8 +309,7 @@ namespace Synozo
                 // Lines are ordered by the numeric part of the key. A non-numeric suffix parses to
                 // -1, so such lines sort first.
                 var items = ldsfile.ReadSection("Characters").Where(x => x.Key.StartsWith("Chr")).OrderBy(x => SafeParse(x.Key.Substring(3))).Select(x => x.Value);
-                string result = String.Join("\r\n", items.ToArray()) + "\r\n";
-		        return result;
+                return String.Join("\r\n", items.ToArray()) + "\r\n";
 	        }
 		    set
 		        {

@@ -1608,8 +1608,7 @@ namespace Synozo
 			int start = offset;
 			while (offset < text.Length && !char.IsWhiteSpace(text[offset]) && text[offset] != '\\')
 				++offset;
-			string cv = text.Substring(start, offset-start);
-			return cv;
+			return text.Substring(start, offset-start);
 		}
 
 		public string GetVerseText(VerseRef vref)
@@ -1822,8 +1821,7 @@ namespace Synozo
 			if (figureAccess == null)
 				figureAccess = new FigureAccessHelper(this);
 
-			string fullPath = figureAccess.MakeSureFigureIsAccessible(fileName);
-			return fullPath;
+			return figureAccess.MakeSureFigureIsAccessible(fileName);
 		}
 
 		/// <summary>

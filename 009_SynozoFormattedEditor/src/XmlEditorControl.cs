@@ -144,8 +144,7 @@ namespace Synozo.FormattedEditor
 				{
 					xslForward.Transform(XmlReader.Create(new StringReader(source as string)), args, writer, xmlResolver);
 					writer.Flush();
-					string result = sw.ToString();
-					return result;
+					return sw.ToString();
 				}
 				catch (Exception ex)
 				{

@@ -665,8 +665,7 @@ public static partial class StringUtils {
 			if (i < stringToEscape.Length)
 				backBuilder.Append(Uri.EscapeDataString(stringToEscape.Substring(i)));
 		}
-		string result = backBuilder.ToString();
-		return result;
+		return backBuilder.ToString();
 	}
 
 	/// <summary>

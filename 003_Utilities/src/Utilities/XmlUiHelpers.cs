@@ -20,8 +20,7 @@ namespace Utilities
 			string cssUrlReplacement = "url(file:///" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "$1") + ")";
 			// Backslashes become forward slashes so the file URL uses URL separators.
 			cssUrlReplacement = Regex.Replace(cssUrlReplacement, "\\\\", "/");
-			string output = CssUrlRE.Replace(css, cssUrlReplacement);
-			return output;
+			return CssUrlRE.Replace(css, cssUrlReplacement);
 		}
 
 		public static string PatchCssFile(string filename)

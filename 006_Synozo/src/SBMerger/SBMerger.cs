@@ -480,8 +480,7 @@ namespace Synozo.SBMerger
 
 		private string ExtractNoteType(string noteRef)
 		{
-			var noteType = Regex.Match(noteRef, @"\\f (\D+)").Groups[1].Value;
-			return noteType;
+			return Regex.Match(noteRef, @"\\f (\D+)").Groups[1].Value;
 		}
 
 		private string[] ParseNotes(string text)

@@ -123,8 +123,7 @@ namespace Synozo.ScriptureEditor
 
         static IHTMLTxtRange GetSelectionRange(FormattedEditorControl editorControl)
         {
-            IHTMLTxtRange r = editorControl.HtmlEditor.HtmlDocument2.GetSelection().createRange() as IHTMLTxtRange;
-            return r;
+            return editorControl.HtmlEditor.HtmlDocument2.GetSelection().createRange() as IHTMLTxtRange;
         }
 
         private void uiMarkerGrid_KeyDown(object sender, KeyEventArgs e)

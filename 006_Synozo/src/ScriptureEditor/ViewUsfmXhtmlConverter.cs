@@ -131,8 +131,7 @@ namespace Synozo.ScriptureEditor
             XmlDocument usx = ConvertUsfmToUsx(usfm);
             ValidateUsxStyles(usx);
             AnnotateUsx(usx, bookNum);
-            string xhtml = ConvertUsxToXhtml(usx, Canon.BookNumberToId(bookNum));
-            return xhtml;
+            return ConvertUsxToXhtml(usx, Canon.BookNumberToId(bookNum));
         }
 
         /// <summary>

@@ -372,8 +372,7 @@ namespace Synozo.TextCollection
 					{
 						if (element.className == "versetext")
 						{
-							ScrText text = ScrTextCollection.Get(((((element as IHTMLDOMNode).childNodes.item(0) as IHTMLDOMNode).nodeValue).ToString()));
-							return text;
+							return ScrTextCollection.Get(((((element as IHTMLDOMNode).childNodes.item(0) as IHTMLDOMNode).nodeValue).ToString()));
 						}
 					}
 				}

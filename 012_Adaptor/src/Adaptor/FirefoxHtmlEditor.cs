@@ -128,8 +128,7 @@ namespace Adaptor
 			// PromptFactory, so it applies to prompts from every browser instance.
 			PromptFactory.PromptServiceCreator = (Func<nsIPromptService2>)(() =>
 			{
-				var promptService = new FilteredPromptService();
-				return promptService;
+				return new FilteredPromptService();
 			});
 		}
 
@@ -1146,8 +1145,7 @@ namespace Adaptor
 
 				// The bounding rectangle is taken as relative to this control's client area. Only
 				// the first range counts.
-				Point location = PointToScreen(selRange.BoundingClientRect.Location);
-				return location;
+				return PointToScreen(selRange.BoundingClientRect.Location);
 			}
 		}
 
