@@ -258,7 +258,7 @@ td {
 		{
 			get
 			{
-				return (Adaptor.IHtmlEditorAdaptor)uiHtmlEditor;
+				return uiHtmlEditor;
 			}
 		}
 

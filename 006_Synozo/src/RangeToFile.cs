@@ -247,7 +247,7 @@ namespace Synozo
 			{
 				if (chapterOffsets[i] >= 0)
 				{
-					return (int) chapterOffsets[i];
+					return chapterOffsets[i];
 				}
 			}
 			return iSize();

@@ -904,7 +904,7 @@ namespace Synozo
 					return langId;
 				}
 
-				return new LanguageId((string)null);
+				return new LanguageId(null);
 			}
 			set
 			{

@@ -79,7 +79,7 @@ namespace Synozo
 			List<object> list = new List<object>();
 			foreach (object item in items)
 			{
-				list.Add((object)item);
+				list.Add(item);
 			}
 			list.Sort(delegate(object a, object b) 
 			{

@@ -122,7 +122,7 @@ namespace Synozo
                     fileMembers.Add(m);
             }
 
-            List<ZipMember> resultMembers = Extract(fileMembers, (Tick1)null);
+            List<ZipMember> resultMembers = Extract(fileMembers, null);
 
             foreach (ZipMember m in resultMembers)
             {
@@ -175,7 +175,7 @@ namespace Synozo
             List<ZipMember> zipMembers = new List<ZipMember>();
             zipMembers.Add(zipMember);
 
-            Extract(zipMembers, (Tick1)null);
+            Extract(zipMembers, null);
 
             // A null Data after extraction means the named entry was not found or could not be
             // read.

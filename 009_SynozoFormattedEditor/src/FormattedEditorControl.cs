@@ -908,8 +908,8 @@ namespace Synozo.FormattedEditor
 
       public void SetFocus()
       {
-         if (!((Control)uiHtmlEditor).Focused)
-            ((Control)uiHtmlEditor).Select();
+         if (!uiHtmlEditor.Focused)
+            uiHtmlEditor.Select();
       }
 
       readonly ZoomEditHandler zoomEditHandler;

@@ -38,7 +38,7 @@ namespace Synozo.FormattedEditor
 		/// </summary>
 		public static void PreventControlSelection(IHtmlEditorAdaptor htmlEditor)
 		{
-			((IHtmlEditorAdaptorEvents)htmlEditor).HtmlEvent += PreventControlSelectionHandler;
+			htmlEditor.HtmlEvent += PreventControlSelectionHandler;
 		}
 
 		/// <summary>

@@ -203,7 +203,7 @@ namespace Gecko
 			}
 			catch (DomException e)
 			{
-				throw new COMException(e.Message, unchecked((int)0x80530000) | (int)e.Code);
+				throw new COMException(e.Message, unchecked((int)0x80530000) | e.Code);
 			}
 		}
 

@@ -220,7 +220,7 @@ namespace Synozo.Languages
 			}
 
 			// The cast selects the colon-form constructor, which leaves every field empty.
-			return new LanguageId((string)null);
+			return new LanguageId(null);
 		}
 
 		public override string ToString()

@@ -252,7 +252,7 @@ namespace LogosResources {
                             vRight = this.txtString.Text.Substring(0, this.txtString.SelectionStart);
                         }
                         // Process input and get cursor position
-                        vScratch = (string)AutoCorrectModule.ProcessKey(vRight, e.KeyChar);
+                        vScratch = AutoCorrectModule.ProcessKey(vRight, e.KeyChar);
                         this.txtString.Text = (vScratch + vLeft);
                         this.txtString.SelectionStart = vScratch.Length;
                         // Processing input separately seems to stop a click on another field.

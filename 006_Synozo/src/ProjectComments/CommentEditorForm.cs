@@ -902,7 +902,7 @@ namespace Synozo.ProjectComments
 				if (HtmlEditorFactory.IsFireFox())
 					range.collapse(false);
 				range.select();
-				((Control)uiXmlEditorControl).Focus();
+				uiXmlEditorControl.Focus();
 			});
 			UpdateState();
 			inDisplayThread = false;

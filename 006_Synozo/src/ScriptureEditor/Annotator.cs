@@ -137,7 +137,7 @@ namespace Synozo.ScriptureEditor
 				{
 					nodes.Add(node);
 					// Cloned because curVerse keeps changing while the stored references must not.
-					verses.Add((VerseRef)curVerse.Clone());
+					verses.Add(curVerse.Clone());
 				}
 			}
 		}

@@ -17,7 +17,7 @@ namespace Adaptor
 			m_adaptor = adaptor;
 			m_selection = selection;
 			// Setup a listener to listen for changes to the selection within the GeckoFx Window:
-			((nsISelectionPrivate) m_selection.DomSelection).AddSelectionListener((nsISelectionListener)this);
+			((nsISelectionPrivate) m_selection.DomSelection).AddSelectionListener(this);
 		}
 
 		/// <summary>

@@ -129,7 +129,7 @@ namespace Adaptor
 		/// </summary>
 		IHTMLTxtRange IHTMLTextAreaElement.createTextRange()
 		{
-			return new HtmlTextAreaRangeObjectAdaptor((FirefoxHtmlEditor) m_firefoxHtmlEditor, this);
+			return new HtmlTextAreaRangeObjectAdaptor(m_firefoxHtmlEditor, this);
 		}
 
 		#endregion

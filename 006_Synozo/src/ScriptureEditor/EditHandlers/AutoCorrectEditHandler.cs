@@ -42,10 +42,10 @@ namespace Synozo.ScriptureEditor.EditHandlers
 		public override int PreHandleEvent(int inEvtDispId, IHTMLEventObj e)
 		{
 			if (e.EventType != "keydown" || e.keyCode != (int)CharKeys.SPACE)
-				return (int)HRESULT.S_FALSE;
+				return HRESULT.S_FALSE;
 
 			ApplyCorrections();
-			return (int)HRESULT.S_FALSE;
+			return HRESULT.S_FALSE;
 		}
 
 		/// <summary>
@@ -56,21 +56,21 @@ namespace Synozo.ScriptureEditor.EditHandlers
 		public override int PostEditorEventNotify(int inEvtDispId, IHTMLEventObj e)
 		{
 			if (e.EventType != "keypress")
-				return (int)HRESULT.S_FALSE;
+				return HRESULT.S_FALSE;
 
 			// This is recorded before the other checks, so a content change caused by a backspace
 			// does not trigger a correction.
 			_lastKeyPressWasBackspace = e.keyCode == (int) CharKeys.BACKSPACE;
 			if (_lastKeyPressWasBackspace)
-				return (int) HRESULT.S_FALSE;
+				return HRESULT.S_FALSE;
 
 			// Firefox is already corrected from keydown and ContentChanged, so skipping here
 			// avoids a second pass.
 			if (HtmlEditorFactory.IsFireFox())
-				return (int)HRESULT.S_FALSE;
+				return HRESULT.S_FALSE;
 
 			ApplyCorrections();
-			return (int)HRESULT.S_FALSE;
+			return HRESULT.S_FALSE;
 		}
 
 		private void ApplyCorrections()

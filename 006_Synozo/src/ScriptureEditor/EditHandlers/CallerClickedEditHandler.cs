@@ -29,24 +29,24 @@ namespace Synozo.ScriptureEditor.EditHandlers
 				// Only the left button (1) navigates. Other buttons fall through untouched.
 				if (e.Button != 1)
 				{
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 				}
 				IHTMLElement caller = UsfmHtmlUtilities.GetCallerElement(e.SrcElement);
 				if (caller == null)
 				{
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 				}
 				// The position is counted from the verse element before the caller. Without one
 				// there is no reference to go to.
 				IHTMLElement verseRef = VerseRefHtmlUtilities.FindVerseRefElement(caller.GetStartPointer());
 				if (verseRef == null)
 				{
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 				}
 				VerseRef goToRef = VerseRefHtmlUtilities.GetReferenceForElement(verseRef, context.Reference.Book, context.ScriptureText.Versification);
 				if (goToRef == null)
 				{
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 				}
 
 				// Get USFM of non-editable text before this caller
@@ -64,7 +64,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
 				// happens.
 				if (tokens.Count == 0)
 				{
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 				}
 				int usfmOffsetAfterCaller = 0;
 				// The last token never counts. Summing stops after the first paragraph token other
@@ -97,7 +97,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
 				}
 			}
 
-			return (int)HRESULT.S_FALSE;
+			return HRESULT.S_FALSE;
 		}
 	}
 }

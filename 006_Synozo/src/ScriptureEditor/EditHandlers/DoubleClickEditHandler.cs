@@ -36,10 +36,10 @@ namespace Synozo.ScriptureEditor.EditHandlers
 				IHTMLTxtRange txtRange = HtmlUtilities.GetSelection(htmlEditor.HtmlDocument2);
 				// These early returns leave the flag set, so the next mouseup is checked again.
 				if (txtRange == null)
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 
 				if (txtRange.text == null)
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 
 				if (txtRange.text.EndsWith(" "))
 				{
@@ -48,7 +48,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
 				}
 				inDoubleClick = false;
 			}
-			return (int)HRESULT.S_FALSE;
+			return HRESULT.S_FALSE;
 		}
 	}
 }

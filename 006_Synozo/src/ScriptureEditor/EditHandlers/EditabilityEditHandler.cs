@@ -62,26 +62,26 @@ namespace Synozo.ScriptureEditor.EditHandlers
 				IHTMLTxtRange txtRange = HtmlUtilities.GetSelection(editorControl.HtmlEditor.HtmlDocument2);
 				if (txtRange == null)
 				{
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 				}
 				if (EditabilityUtils.CanBackspace(txtRange, DefaultEditability))
 				{
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 				}
-				return (int)HRESULT.S_OK;
+				return HRESULT.S_OK;
 			}
 			if (e.EventType == "keydown" && e.keyCode == (int)CharKeys.DELETE)
 			{
 				IHTMLTxtRange txtRange = HtmlUtilities.GetSelection(editorControl.HtmlEditor.HtmlDocument2);
 				if (txtRange == null)
 				{
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 				}
 				if (EditabilityUtils.CanDelete(txtRange, DefaultEditability))
 				{
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 				}
-				return (int)HRESULT.S_OK;
+				return HRESULT.S_OK;
 			}
 			// Other edits replace the whole selection, so everything inside it must be erasable.
 			if (ReadOnlyEditHandler.IsEditEvent(e))
@@ -90,15 +90,15 @@ namespace Synozo.ScriptureEditor.EditHandlers
 				if (txtRange == null)
 				{
 					// With no selection, the default editability decides.
-					return DefaultEditability ? (int)HRESULT.S_FALSE : (int)HRESULT.S_OK;
+					return DefaultEditability ? HRESULT.S_FALSE : HRESULT.S_OK;
 				}
 				if (!EditabilityUtils.CanErase(txtRange, DefaultEditability))
 				{
-					return (int)HRESULT.S_OK;
+					return HRESULT.S_OK;
 				}
-				return (int)HRESULT.S_FALSE;
+				return HRESULT.S_FALSE;
 			}
-			return (int)HRESULT.S_FALSE;
+			return HRESULT.S_FALSE;
 		}
 	}
 }

@@ -27,13 +27,13 @@ namespace Synozo.ScriptureEditor.EditHandlers
 				// Contains is a substring match, so any class name containing "notecallee"
 				// qualifies.
 				if (e.SrcElement == null || e.SrcElement.className == null || !e.SrcElement.className.Contains("notecallee"))
-					return (int)HRESULT.S_FALSE;
+					return HRESULT.S_FALSE;
 
 				if (e.EventType.Equals("mousedown"))
 				{
 					string[] usfm = GetCallerUSFM(GetCallerUSFMNode(e.SrcElement));
 					if(usfm == null)
-						return (int)HRESULT.S_FALSE;
+						return HRESULT.S_FALSE;
 					// presents a dialog for entering caller to the left
 					using (NoteCallerForm noteCallerForm = new NoteCallerForm(usfm[1]))
 					{
@@ -48,7 +48,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
 					editorControl.Cursor = Cursors.Hand;
 				}
 			}
-			return (int)HRESULT.S_FALSE;
+			return HRESULT.S_FALSE;
 		}
 
 		private IHTMLDOMNode GetCallerUSFMNode(IHTMLElement element)

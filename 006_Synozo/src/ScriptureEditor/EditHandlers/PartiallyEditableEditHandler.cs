@@ -34,7 +34,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
         public override void Bind()
         {
             base.Bind();
-            ((IHtmlEditorAdaptorEvents)editorControl.HtmlEditor).HtmlEvent += HtmlEditor_HtmlEvent;
+            editorControl.HtmlEditor.HtmlEvent += HtmlEditor_HtmlEvent;
         }
 
         private void HtmlEditor_HtmlEvent(object s, HtmlEventArgs e)
@@ -299,7 +299,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
         public override void Unbind()
         {
             base.Unbind();
-            ((IHtmlEditorAdaptorEvents)editorControl.HtmlEditor).HtmlEvent -= HtmlEditor_HtmlEvent;
+            editorControl.HtmlEditor.HtmlEvent -= HtmlEditor_HtmlEvent;
         }
     }
 }
