@@ -42,22 +42,22 @@ namespace Synozo.FormattedEditor
 		public virtual int PreHandleEvent(int inEvtDispId, IHTMLEventObj e)
 		{
 			// Returning 1 lets the editor keep processing the event; 0 marks it as handled.
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 
 		public virtual int PostHandleEvent(int inEvtDispId, IHTMLEventObj e)
 		{
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 
 		public virtual int TranslateAccelerator(int inEvtDispId, IHTMLEventObj e)
 		{
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 
 		public virtual int PostEditorEventNotify(int inEvtDispId, IHTMLEventObj e)
 		{
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 
 		#endregion

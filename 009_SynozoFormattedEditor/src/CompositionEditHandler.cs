@@ -24,7 +24,7 @@ namespace Synozo.FormattedEditor
 				editorControl.DisableReformat();
 			if (e.EventType == "endComposition")
 				editorControl.EnableReformat();
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 	}
 }

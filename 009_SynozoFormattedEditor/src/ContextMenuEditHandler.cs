@@ -41,7 +41,7 @@ namespace Synozo.FormattedEditor
 		{
 			// When disabled, returning 1 leaves the editor to show its own context menu.
 			if (!enabled)
-				return 1;
+				return HRESULT.S_FALSE;
 
 			if (e.EventType == "contextmenu")
 			{
@@ -58,7 +58,7 @@ namespace Synozo.FormattedEditor
 
 				// Clean up multiple separators should they exist
 				if (menu.Items.Count == 0)
-					return 0;
+					return HRESULT.S_OK;
 				// Separators can be added by several subscribers, so a leading or trailing one and
 				// any adjacent pair are dropped. With items [sep, A, sep, sep, B, sep] the result
 				// is [A, sep, B].
@@ -79,10 +79,10 @@ namespace Synozo.FormattedEditor
 				((Control)htmlEditor).ContextMenuStrip = menu;
 				// Returning 0 stops the editor's built-in menu from also appearing.
 				menu.Show(Control.MousePosition);
-				return 0;
+				return HRESULT.S_OK;
 			}
 
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 	}
 

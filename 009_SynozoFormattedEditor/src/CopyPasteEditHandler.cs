@@ -32,24 +32,24 @@ namespace Synozo.FormattedEditor
 				{
 					copyAction();
 					// Returning 0 keeps the browser from also running its own clipboard command.
-					return 0;
+					return HRESULT.S_OK;
 				}
 					
 				if (e.keyCode == 88 && e.CtrlKey && !e.AltKey) // CTRL+X
 				{
 					cutAction();
-					return 0;
+					return HRESULT.S_OK;
 				}
 
 				if (e.keyCode == 86 && e.CtrlKey && !e.AltKey) // CTRL+V
 				{
 					pasteAction();
-					return 0;
+					return HRESULT.S_OK;
 				}
 			}
 
 			// Every other key is left to the editor.
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 	}
 }

@@ -21,18 +21,18 @@ namespace Synozo.FormattedEditor
 				if ((Keys)e.keyCode == Keys.Z && e.CtrlKey && !e.AltKey)
 				{
 					Undo();
-					return 0;
+					return HRESULT.S_OK;
 				}
 
 				if ((Keys)e.keyCode == Keys.Y && e.CtrlKey && !e.AltKey)
 				{
 					Redo();
-					return 0;
+					return HRESULT.S_OK;
 				}
 			}
 
 			// Returning 1 lets the editor handle the key itself.
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 
 		private void Undo()

@@ -31,16 +31,16 @@ namespace Synozo.FormattedEditor
 						// Each step scales by 1.1, so two zoom-ins from 1.0 give 1.21; zoom-out
 						// divides by the same factor so the steps cancel.
 						editorControl.Zoom *= 1.1;
-						return 0;
+						return HRESULT.S_OK;
 					case FormZoomer.ZoomAction.ZoomOut:
 						editorControl.Zoom /= 1.1;
-						return 0;
+						return HRESULT.S_OK;
 					case FormZoomer.ZoomAction.ZoomReset:
 						editorControl.Zoom = 1.0;
-						return 0;
+						return HRESULT.S_OK;
 				}
 			}
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 	}
 }

@@ -141,7 +141,7 @@ namespace Synozo.ProjectComments
             statusItems.AddToComboBox(uiStatuses);
             // Index 4 is "Unreviewed", which exists only when consultant notes are visible;
             // otherwise index 0 is "Unresolved".
-            uiStatuses.SelectedIndex = areConsultantNotesVisible ? 4 : 0; // show unreviewed, or unresolved.
+            uiStatuses.SelectedIndex = areConsultantNotesVisible ? statusUnreviewedIndex : 0; // show unreviewed, or unresolved.
 
             uiXmlEditorControl.HtmlEditor.BeforeNavigate += HtmlEditor_BeforeNavigate;
 

@@ -26,10 +26,10 @@ namespace quavitra
 				_comboBox.ShowContextMenu();
 
 				// Tell WebBrowser the command has been handled.
-				return 0; // S_OK
+				return HRESULT.S_OK;
 			}
 			// Return values of 0 indicate success. Return values of 1 indicate failure.
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 
 		/// <summary>
@@ -37,7 +37,7 @@ namespace quavitra
 		/// </summary>
 		public int PostHandleEvent(int inEvtDispId, IHTMLEventObj pIEventObj)
 		{
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 
 		public int TranslateAccelerator(int inEvtDispId, IHTMLEventObj e)
@@ -53,40 +53,40 @@ namespace quavitra
 				{
 					case FormZoomer.ZoomAction.ZoomIn:
 						_comboBox.ZoomLarger();
-						return 0; // S_OK
+						return HRESULT.S_OK;
 					case FormZoomer.ZoomAction.ZoomOut:
 						_comboBox.ZoomSmaller();
-						return 0; // S_OK
+						return HRESULT.S_OK;
 					case FormZoomer.ZoomAction.ZoomReset:
 						_comboBox.ZoomActual();
-						return 0; // S_OK
+						return HRESULT.S_OK;
 				}
 			    }
 				if (e.keyCode == 9) // tab
 				{
 					// Passes false when Shift is held.
 					_comboBox.Tab(!e.ShiftKey);
-					return 0; // S_OK
+					return HRESULT.S_OK;
 				}
 				if (e.AltKey && (e.CtrlKey == false) && (e.keyCode == 88))
 				{
 					_comboBox.AltX();
-					return 0;
+					return HRESULT.S_OK;
 				}
 				// Enter is consumed only when the combo box reports it handled it. Otherwise 1
 				// lets the browser handle it.
 				if ((e.keyCode == 13) && (_comboBox.EnterPressed()))
 				{
-					return 0; // S_OK
+					return HRESULT.S_OK;
 				}
 				if ((e.CtrlKey == true) && (e.AltKey == false) && (e.keyCode == 70))
 				{
 					// swallow Ctrl+F rather than let IE have its way
-					return 0; // S_OK
+					return HRESULT.S_OK;
 				}
 			}
 			// Return values of 0 indicate success. Return values of 1 indicate failure.
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 
 		/// <summary>
@@ -94,7 +94,7 @@ namespace quavitra
 		/// </summary>
 		public int PostEditorEventNotify(int inEvtDispId, IHTMLEventObj pIEventObj)
 		{
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 	}
 }

@@ -20,14 +20,14 @@ namespace quavitra
 		    if (pIEventObj.EventType == "contextmenu")
 		    {
 			    _textBox.ShowContextMenu();
-			    return 0;
+			    return HRESULT.S_OK;
 		    }
-			return 1;
+			return HRESULT.S_FALSE;
         }
 
         public int PostHandleEvent(int inEvtDispId, IHTMLEventObj pIEventObj)
         {
-            return 1;
+            return HRESULT.S_FALSE;
         }
 
         public int TranslateAccelerator(int inEvtDispId, IHTMLEventObj e) {
@@ -41,13 +41,13 @@ namespace quavitra
 					{
 						case FormZoomer.ZoomAction.ZoomIn:
 							_textBox.ZoomLarger();
-							return 0;
+							return HRESULT.S_OK;
 						case FormZoomer.ZoomAction.ZoomOut:
 							_textBox.ZoomSmaller();
-							return 0;
+							return HRESULT.S_OK;
 						case FormZoomer.ZoomAction.ZoomActual:
 							_textBox.ZoomActual();
-							return 0;
+							return HRESULT.S_OK;
 					}
 				}
 
@@ -55,34 +55,34 @@ namespace quavitra
 				// engine processes it.
 				if (e.keyCode == 13 && _textBox.EnterPressed())
 				{
-					return 0;
+					return HRESULT.S_OK;
 				}
 
 				if (e.keyCode == 27)
 				{
 					_textBox.EscapePressed();
-					return 0;
+					return HRESULT.S_OK;
 				}
 
 				if (e.keyCode == 9)
 				{
 					// Shift+Tab passes false to move backwards.
 					_textBox.Tab(!e.ShiftKey);
-					return 0;
+					return HRESULT.S_OK;
 				}
 
 				if (e.AltKey && !e.CtrlKey && e.keyCode == 88)
 				{
 					_textBox.AltX();
-					return 0;
+					return HRESULT.S_OK;
 				}
 			}
-            return 1;
+            return HRESULT.S_FALSE;
         }
 
         public int PostEditorEventNotify(int inEvtDispId, IHTMLEventObj pIEventObj)
         {
-            return 1;
+            return HRESULT.S_FALSE;
         }
 
     }

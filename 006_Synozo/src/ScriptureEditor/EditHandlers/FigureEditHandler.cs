@@ -52,7 +52,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
 						}
 					}
 					// The click is consumed even when the dialog is cancelled.
-					return 0;
+					return HRESULT.S_OK;
 				}
 			}
 

@@ -41,13 +41,13 @@ namespace Synozo.ScriptureEditor.EditHandlers
                 IHTMLTxtRange tr = HtmlUtilities.GetSelection(htmlEditor.HtmlDocument2);
                 // Without a selection range the key is swallowed.
                 if (tr == null)
-                    return 0;
+                    return HRESULT.S_OK;
 
                 // Ctrl+Space with no Alt or Shift clears character styles at the selection.
                 if (e.keyCode == 32 && e.CtrlKey && !e.AltKey && !e.ShiftKey)
                 {
                     HandleCtrlSpace(tr);
-                    return 0;
+                    return HRESULT.S_OK;
                 }
 
                 // if it's the enter key, replace the enter with a line-break
@@ -55,23 +55,23 @@ namespace Synozo.ScriptureEditor.EditHandlers
                 {
                     // Enter is still swallowed when not allowed, so no break is typed.
                     if (!allowEnter)
-                        return 0;
+                        return HRESULT.S_OK;
 
                     InsertEnter(tr);
-                    return 0;   // event handled
+                    return HRESULT.S_OK;   // event handled
                 }
 
                 // hide the backslash key
                 else if (e.keyCode == 92 && !allowBackslash)
                 {
-                    return 0;   // event handled
+                    return HRESULT.S_OK;   // event handled
                 }
             }
             if (e.EventType == "keydown")
             {
                 IHTMLTxtRange tr = HtmlUtilities.GetSelection(htmlEditor.HtmlDocument2);
                 if (tr == null)
-                    return 0;
+                    return HRESULT.S_OK;
 
                 // When the selected HTML contains table cell markup, the selected text is cleared
                 // and the document reformatted, in place of the editor's own delete. The "is
@@ -84,12 +84,12 @@ namespace Synozo.ScriptureEditor.EditHandlers
                         tr.collapse(true);  // to start
                         tr.select();
                         editorControl.Reformat();
-                        return 0;           // event handled
+                        return HRESULT.S_OK;           // event handled
                     }
                 }
             }
 
-            return 1;   // event not handled
+            return HRESULT.S_FALSE;   // event not handled
         }
 
         private void HandleCtrlSpace(IHTMLTxtRange tr)
@@ -143,7 +143,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
             {
                 if (e.CtrlKey && e.keyCode == 80)  // 'P'
                 {
-                    return 0;
+                    return HRESULT.S_OK;
                 }
                 else if (e.keyCode == 90 && e.CtrlKey && !e.ShiftKey && !e.AltKey)  // 'Z' - key
                 {
@@ -153,7 +153,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
                     // The solution is for the Editor to handle the Ctrl-Z itself.  To make this simple,
                     // we'll just invoke the standard HtmlEditor.Undo here.
                     editorControl.Undo();
-                    return 0;
+                    return HRESULT.S_OK;
                 }
                 else if (e.keyCode == 89 && e.CtrlKey && !e.ShiftKey && !e.AltKey)  // 'Y' - key
                 {
@@ -163,16 +163,16 @@ namespace Synozo.ScriptureEditor.EditHandlers
                     // The solution is for the Editor to handle the Ctrl-Y itself.  To make this simple,
                     // we'll just invoke the standard HtmlEditor.Redo here.
                     editorControl.Redo();
-                    return 0;
+                    return HRESULT.S_OK;
                 }
                 else if (e.keyCode == 67 && e.CtrlKey && !e.ShiftKey && !e.AltKey)  // 'C' - key
                 {
                     editorControl.Copy();
-                    return 0;
+                    return HRESULT.S_OK;
                 }
             }
 
-            return 1;
+            return HRESULT.S_FALSE;
         }
 
         /// <summary>

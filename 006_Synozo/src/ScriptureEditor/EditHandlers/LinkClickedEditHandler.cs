@@ -27,7 +27,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
             {
                 var link = GetLink(e.SrcElement);
                 if (link == null)
-                    return 1;
+                    return HRESULT.S_FALSE;
 
                 if (link.StartsWith("link:prj:"))
                 {
@@ -40,7 +40,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
                     if (pieces.Length == 0 || pieces.Length == 2 || pieces.Length > 4)
                     {
                         MessageBox.Show(Localizer.Str("Project link format must be 'Project', 'Book.Chapter.Verse', or 'Project.Book.Chapter.Verse'"), Localizer.Str("Synozo"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        return 1;
+                        return HRESULT.S_FALSE;
                     }
                     if (pieces.Length == 1 || pieces.Length == 4)
                     {
@@ -48,7 +48,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
                         if (scrText == null)
                         {
                             MessageBox.Show(string.Format(Localizer.Str("{0} not installed"), pieces[0]), Localizer.Str("Synozo"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            return 1;
+                            return HRESULT.S_FALSE;
                         }
                     }
                     if (pieces.Length == 3 || pieces.Length == 4)
@@ -67,12 +67,12 @@ namespace Synozo.ScriptureEditor.EditHandlers
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.Message, Localizer.Str("Synozo"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            return 1;
+                            return HRESULT.S_FALSE;
                         }
                         if (!verseRef.Valid)
                         {
                             MessageBox.Show(string.Format(Localizer.Str("Invalid reference: {0}"), vRef), Localizer.Str("Synozo"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            return 1;
+                            return HRESULT.S_FALSE;
                         }
                     }
                     // scrText is null for 3-piece links and verseRef is null for 1-piece links, so
@@ -82,7 +82,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
                         LinkClickedEventArgs args = new LinkClickedEventArgs(scrText, verseRef);
                         LinkClicked(this, args);
                     }
-                    return 0;
+                    return HRESULT.S_OK;
                 }
                 else if (link.StartsWith("link:fig:"))
                 {
@@ -91,7 +91,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
                     FigureDisplayForm frm = new FigureDisplayForm(context.ScriptureText, name);
                     // Shown modeless, with the editor control as owner.
                     frm.Show(editorControl);
-                    return 0;
+                    return HRESULT.S_OK;
                 }
             }
             else if (e.EventType.Equals("mousemove"))
@@ -100,7 +100,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
                 if (link != null)
                     editorControl.Cursor = Cursors.Hand;
             }
-            return 1;
+            return HRESULT.S_FALSE;
         }
 
         /// <summary>

@@ -45,14 +45,14 @@ namespace Synozo.ScriptureEditor.EditHandlers
         {
             // Returning 1 leaves the key to normal editing. Returning 0 consumes it.
             if (!enabled || !editorControl.Editable)
-                return 1;
+                return HRESULT.S_FALSE;
 
             if (e.EventType.Equals("keypress") && paraMarkerItemSource != null && onEnter)
             {
                 IHTMLTxtRange range = HtmlUtilities.GetSelection(htmlEditor.HtmlDocument2);
 
                 if (range == null)
-                    return 1;
+                    return HRESULT.S_FALSE;
 
                 if (e.keyCode == (int)Keys.Enter)
                 {
@@ -86,25 +86,25 @@ namespace Synozo.ScriptureEditor.EditHandlers
                     }
 
                     ShowDropdown(paraMarkerItemSource.GetTags(context.SelectionStyleTags));
-                    return 0;
+                    return HRESULT.S_OK;
                 }
             }
 
             if (e.EventType.Equals("keypress") && onBackslash && e.keyCode == (int)'\\')
                 return HandleBackslash();
 
-            return 1;
+            return HRESULT.S_FALSE;
         }
 
         public int HandleBackslash()
         {
             if (!onBackslash)
-                return 1;
+                return HRESULT.S_FALSE;
 
             IHTMLTxtRange range = HtmlUtilities.GetSelection(htmlEditor.HtmlDocument2);
 
             if (range == null)
-                return 1;
+                return HRESULT.S_FALSE;
 
             // A null text means the caret has no selection.
             if (range.text == null)
@@ -142,7 +142,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
                     ShowDropdown(charMarkerItemSource.GetTags(context.SelectionStyleTags));
             }
 
-            return 0;
+            return HRESULT.S_OK;
         }
 
         private void InsertNote(string marker)

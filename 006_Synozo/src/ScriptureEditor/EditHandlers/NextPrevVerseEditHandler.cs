@@ -22,15 +22,15 @@ namespace Synozo.ScriptureEditor.EditHandlers
                 // Handle Ctrl+Up
                 if (e.keyCode == VK_UP && e.CtrlKey && !e.ShiftKey && !e.AltKey)
                 {
-                    return 0;
+                    return quavitra.HRESULT.S_OK;
                 }
                 // Handle Ctrl+Down
                 else if (e.keyCode == VK_DOWN && e.CtrlKey && !e.ShiftKey && !e.AltKey)
                 {
-                    return 0;
+                    return quavitra.HRESULT.S_OK;
                 }
             }
-            return 1;
+            return quavitra.HRESULT.S_FALSE;
         }
     }
 }

@@ -224,12 +224,12 @@ namespace Synozo.ScriptureEditor.EditHandlers
             {
                 IHTMLTxtRange range = HtmlUtilities.GetSelection(editorControl.HtmlEditor.HtmlDocument2);
                 if (range == null)
-                    return 0;
+                    return HRESULT.S_OK;
                 if (e.ShiftKey)
                     MoveToPrevEditableRange(range);
                 else
                     MoveToNextEditableRange(range);
-                return 0;
+                return HRESULT.S_OK;
             }
 
             return HandleEvent(e);
@@ -248,52 +248,52 @@ namespace Synozo.ScriptureEditor.EditHandlers
             // Disable the tab key since it can cause the editor to navigate to another page
             if (e.EventType == "keydown" && e.keyCode == 0x09)
             {
-                return 0;
+                return HRESULT.S_OK;
             }
             if (e.EventType == "keydown" && e.keyCode == 46 && editable) // del
             {
                 IHTMLTxtRange range = HtmlUtilities.GetSelection(editorControl.HtmlEditor.HtmlDocument2);
                 if (range == null)
-                    return 1;
+                    return HRESULT.S_FALSE;
                 if (range.text != null)
-                    return 1;
+                    return HRESULT.S_FALSE;
                 // Delete is blocked when the next character lies outside the current editable
                 // element.
                 IHTMLTxtRange endRange = range.duplicate();
                 endRange.moveEnd("character", 1);
                 if (!IsRangeEditable(endRange))
-                    return 0;
+                    return HRESULT.S_OK;
             }
             if (e.EventType == "keydown" && e.keyCode == 8 && editable) // bs
             {
                 IHTMLTxtRange range = HtmlUtilities.GetSelection(editorControl.HtmlEditor.HtmlDocument2);
                 if (range == null)
-                    return 1;
+                    return HRESULT.S_FALSE;
                 if (range.text != null)
-                    return 1;
+                    return HRESULT.S_FALSE;
                 // Backspace is blocked when the previous character lies outside the current
                 // editable element.
                 IHTMLTxtRange startRange = range.duplicate();
                 startRange.moveStart("character", -1);
                 if (!IsRangeEditable(startRange))
-                    return 0;
+                    return HRESULT.S_OK;
             }
 
             if (editable)
-                return 1;
+                return HRESULT.S_FALSE;
 
             // Outside editable text only the arrow key-downs, codes 0x25 to 0x28, get through. All
             // other key-downs and every keypress are swallowed, while other event types pass.
             if (e.EventType == "keydown")
             {
                 if (e.keyCode >= 0x25 && e.keyCode <= 0x28) // arrows
-                    return 1;
-                return 0;
+                    return HRESULT.S_FALSE;
+                return HRESULT.S_OK;
             }
             if (e.EventType == "keypress")
-                return 0;
+                return HRESULT.S_OK;
 
-            return 1;
+            return HRESULT.S_FALSE;
         }
 
         public override void Unbind()

@@ -95,7 +95,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
 
 					// If the tool tip is empty return without showing it
 					if (string.IsNullOrEmpty(toolTipText))
-						return 1;
+						return HRESULT.S_FALSE;
 
 					// The size depends on toolTipText, so it must be measured after GetTipText has
 					// set it.
@@ -185,7 +185,7 @@ namespace Synozo.ScriptureEditor.EditHandlers
 				}
 			}
 
-			return 1;
+			return HRESULT.S_FALSE;
 		}
 
 		/// <summary>
