@@ -112,8 +112,8 @@ namespace Synozo.Checking
 
 			foreach (CheckType c in messages.Keys)
 			{
-				string sbHuh = "";
-				string sbParrot = "";
+				string failedBookNames = "";
+				string failedBookIds = "";
 
 				foreach (int bookNum in books.SelectedBookNumbers)
 				{
@@ -125,8 +125,8 @@ namespace Synozo.Checking
 					// A book with no stored status counts as failed, the same as one with errors.
 					if ((cs == null) || !cs.Successful)
 					{
-						sbHuh += ", " + Canon.BookNumberToName(bookNum);
-						sbParrot += ", " + Canon.BookNumberToId(bookNum);
+						failedBookNames += ", " + Canon.BookNumberToName(bookNum);
+						failedBookIds += ", " + Canon.BookNumberToId(bookNum);
 					}
 					else
 					{
@@ -138,18 +138,18 @@ namespace Synozo.Checking
 						// check, because the stored hash no longer matches.
 						if (cs.MD5 != textMd5Cache[bookNum])
 						{
-							sbHuh += ", " + Canon.BookNumberToName(bookNum);
-							sbParrot += ", " + Canon.BookNumberToId(bookNum);
+							failedBookNames += ", " + Canon.BookNumberToName(bookNum);
+							failedBookIds += ", " + Canon.BookNumberToId(bookNum);
 						}
 					}
 				}
 
-				if (sbHuh.Length > 0)
+				if (failedBookNames.Length > 0)
 				{
 					// Substring(1) drops only the first comma. With two bad books the message gets
 					// " A, B", so the list starts with a space after the message text.
-					errors.Add(messages[c] + sbHuh.Substring(1));
-					Trace.TraceInformation("### {0} errors in: {1}", c.ToString(), sbParrot.Substring(1));
+					errors.Add(messages[c] + failedBookNames.Substring(1));
+					Trace.TraceInformation("### {0} errors in: {1}", c.ToString(), failedBookIds.Substring(1));
 				}
 			}
 

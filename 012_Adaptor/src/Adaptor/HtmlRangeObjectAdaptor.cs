@@ -422,10 +422,10 @@ namespace Adaptor
 				m_rangeDefinition.Start.LeftNode.GetNodeLength() == m_rangeDefinition.Start.LocalTextOffset)
 			{
 				var tempRange = m_rangeDefinition.Range.CloneRange();
-				var yum = m_rangeDefinition.Start.LeftNode.GetDocumentOrderNextNode();
-				if (yum != null)
+				var nextNode = m_rangeDefinition.Start.LeftNode.GetDocumentOrderNextNode();
+				if (nextNode != null)
 				{
-					tempRange.SetStart(yum,0);
+					tempRange.SetStart(nextNode,0);
 				}
 				else
 				{
