@@ -585,7 +585,7 @@ namespace Adaptor
 				if (value.Contains("\n") || value.Contains("\r"))
 					value = value.Replace(' ', '\xA0');
 
-				value = value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+				value = Utilities.StringUtils.EscapeHtml(value);
 
 				// Stick br back in for the newlines
 				value = value.Replace("\r\n", "<br>");

@@ -464,9 +464,8 @@ namespace Adaptor
 				return false;
 			}
 
-			var value = new StringBuilder(str);
+			var value = new StringBuilder(Utilities.StringUtils.EscapeHtml(str));
 
-			value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 			value.Replace("\x0D\x0A", "<br>");
 			value.Replace("\x0A\x20", "<br>&nbsp;");
 			value.Replace("\x0D\x20", "<br>&nbsp;");
@@ -559,11 +558,11 @@ namespace Adaptor
 
 				if (startNode.Element.Equals(end.Node))
 				{
-					return GeckoNodeExtenstions.EscapeText(startNode.Element.TextContent.Substring(localStartOffset, localEndOffset - localStartOffset));
+					return Utilities.StringUtils.EscapeHtml(startNode.Element.TextContent.Substring(localStartOffset, localEndOffset - localStartOffset));
 				}
 				if (startNode.Element.TagName.ToLowerInvariant() == "body" && start.Node.Equals(end.Node))
 				{
-					return GeckoNodeExtenstions.EscapeText(start.Node.TextContent.Substring(Offset - start.StartOffset, Length));
+					return Utilities.StringUtils.EscapeHtml(start.Node.TextContent.Substring(Offset - start.StartOffset, Length));
 				}
 				var htmlTextBuilder = new StringBuilder();
 				var localLength = Length;
@@ -609,7 +608,7 @@ namespace Adaptor
 							}
 							else
 							{
-								htmlTextBuilder.Append(GeckoNodeExtenstions.EscapeText(element.TextContent));
+								htmlTextBuilder.Append(Utilities.StringUtils.EscapeHtml(element.TextContent));
 							}
 						}
 					}
@@ -631,7 +630,7 @@ namespace Adaptor
 							markUp = markUp.Substring(0, localLength);
 						}
 						localLength -= markUp.Length;
-						htmlTextBuilder.Append(GeckoNodeExtenstions.EscapeText(markUp));
+						htmlTextBuilder.Append(Utilities.StringUtils.EscapeHtml(markUp));
 					}
 					if (localLength <= 0 || endNode.Element.Equals(node))
 					{

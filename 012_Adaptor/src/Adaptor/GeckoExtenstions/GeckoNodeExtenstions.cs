@@ -284,7 +284,7 @@ namespace Adaptor.GeckoExtenstions
 					result.Append(((GeckoHtmlElement)node).OuterHtml);
 					break;
 				case NodeType.Text:
-					result.Append(EscapeText(node.TextContent));
+					result.Append(Utilities.StringUtils.EscapeHtml(node.TextContent));
 					break;
 			}
 
@@ -294,10 +294,5 @@ namespace Adaptor.GeckoExtenstions
 		return result.ToString();
 
 	}	
-
-	internal static string EscapeText(string text)
-	{
-		return text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
-	}
 	}
 }
