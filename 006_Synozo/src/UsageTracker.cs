@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Linq;
@@ -91,8 +92,8 @@ namespace Synozo
 				var idsToRemove = new List<string>();
 				try
 				{
-					using (var connection = new SqlConnection(
-						@"Data Source=usage-db.example;Initial Catalog=""SynozoUsage"";User Id=SynozoUsageUser;Password=<password>;Connect Timeout=45"))
+					// The login comes from the program's settings, not from the program itself.
+					using (var connection = new SqlConnection(ConfigurationManager.AppSettings["UsageDbConnection"]))
 					{
 						connection.Open();
 						// A server row is matched on the same five fields as UsageDataItem.Key; a

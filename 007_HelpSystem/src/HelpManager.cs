@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
@@ -104,7 +105,8 @@ namespace HelpSystem
 		private DataTableSynchronizer CreateHelpSynchronizer()
 		{
 			// Create DataTableSynchronizer
-			const string CONNSTR = "Data Source=helpdb.example;Initial Catalog=\"SynozoHelp\";User Id=<DB_USER>;Password=<DB_PASSWORD>;Connect Timeout=45";
+			// The login comes from the program's settings, not from the program itself.
+			string CONNSTR = ConfigurationManager.AppSettings["HelpDbConnection"];
 			DbProviderFactory factory = SqlClientFactory.Instance;
 			return new DataTableSynchronizer(dataSet.HelpItems, string.Format("SELECT * FROM HelpItems WHERE Application='{0}'", (application ?? "").Replace("'", "''")), CONNSTR, factory);
 		}
