@@ -850,18 +850,17 @@ namespace Adaptor
 
 		public void SetPosTop(float p)
 		{
-			m_wrappedElement.Style.SetPropertyValue("Top", p.ToString());
+			m_wrappedElement.Style.SetPropertyValue("Top", p + "px");
 		}
 
 		public float GetPosTop()
 		{
-			// Unset or unparsable values read as 0, so a value with a unit such as "12px" also
-			// gives 0.
+			// Unset or unparsable values read as 0; a value in pixels, such as "12px", gives 12.
 			string val = m_wrappedElement.Style.GetPropertyValue("Top");
 			if(string.IsNullOrEmpty(val))
 				return 0;
 			float topVal;
-			if (!float.TryParse(val, out topVal))
+			if (!float.TryParse(val.Replace("px", ""), out topVal))
 				return 0;
 			return topVal;
 		}

@@ -708,6 +708,9 @@ namespace Adaptor
                         node = calculateNextLeftNode.CachedNode;
                         scope = calculateNextLeftNode.Scope;
                         MarkupPointerLocation.FlipScope(ref scope);
+                        // A text node on the left is passed whole, so the pointer is at its end.
+                        if (scope == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_Text)
+                            localTextOffset = node.GetNodeLength();
                     }
                     break;
 
@@ -770,8 +773,9 @@ namespace Adaptor
             }
 
             // The offset local to the node is the global offset minus the node's start. For
-            // example, global offset 12 in a node starting at 10 gives 2.
-            int localOffset = offset - nodeInfo.StartOffset;
+            // example, global offset 12 in a node starting at 10 gives 2. Element positions
+            // carry no local text offset, so the end of a container element gives 0.
+            int localOffset = scope == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_ExitScope ? 0 : offset - nodeInfo.StartOffset;
 
             m_location = new MarkupPointerLocation
                              {
@@ -1328,9 +1332,15 @@ namespace Adaptor
             {
                 currentElement = m_location.RightNode.CachedNode.ParentElement;
             }
+            else if ((m_location.LeftNode.Scope == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_EnterScope && m_location.Heading == Heading.Right)
+                || (m_location.LeftNode.Scope == MARKUP_CONTEXT_TYPE.CONTEXT_TYPE_ExitScope && m_location.Heading == Heading.Left))
+            {
+                // Just inside the left element's start tag, that element is the scope.
+                currentElement = m_location.LeftNode.CachedNode.Node as GeckoHtmlElement ?? m_location.LeftNode.CachedNode.ParentElement;
+            }
             else
             {
-                currentElement = m_location.LeftNode.CachedNode.Node as GeckoHtmlElement ?? m_location.LeftNode.CachedNode.ParentElement;
+                currentElement = m_location.LeftNode.CachedNode.ParentElement;
             }
 
             ppElemCurrent = HTMLElementAdaptor.CreateElementAdaptor(m_FirefoxHtmlEditor, currentElement);

@@ -166,6 +166,9 @@ namespace Synozo.Tests.Adaptor
 				first.SetAttribute("style", "color:red;color:blue;background:url(http://example.org/a.png)");
 				editor.DocumentHTML.GetElementByID("first").style.SetAttribute("Color", "green", 0);
 				Assert.Equal("color:green;background:url(http://example.org/a.png);", first.GetAttribute("style"));
+				// a position is set in pixels, which is valid CSS
+				editor.DocumentHTML.GetElementByID("first").style.SetPosTop(-12);
+				Assert.Equal("-12px", first.Style.GetPropertyValue("top"));
 			});
 		}
 
@@ -190,6 +193,10 @@ namespace Synozo.Tests.Adaptor
 				after.IsLeftOf(inside, ref afterIsLeft);
 				Assert.True(insideIsLeft);
 				Assert.False(afterIsLeft);
+				// facing left after the end tag, the pointer is still in the paragraph, not the <i>
+				IHTMLElement scope = null;
+				after.CurrentScope(ref scope);
+				Assert.Equal("second", scope.id);
 			});
 		}
 
