@@ -78,6 +78,15 @@ namespace Synozo.ScriptureEditor
 								else
 									cchMax = maxUsfmLength - usfmAfter.Length;
 								HtmlUtilities.IMarkupPointer_Right(startAt, true, out markupContextType, out context, ref cchMax, out str);
+								// A stop pointer inside this text is passed by reading it whole: step
+								// back and take the text a character at a time as above.
+								stopAt.IsLeftOf(startAt, ref isLeftOf);
+								if (isLeftOf)
+								{
+									cchMax = str.Length;
+									HtmlUtilities.IMarkupPointer_Left(startAt, true, out markupContextType, out context, ref cchMax, out str);
+									continue;
+								}
 								usfmAfter.Append(PostprocessUsfm(str.Substring(0, str.Length - 5)));
 							}
 						}

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using quavitra;
+using Synozo.FormattedEditor;
 using Synozo.ScriptureEditor;
 using Synozo.Tests.Adaptor;
 using Synozo.Tests.FormattedEditor;
@@ -259,6 +260,27 @@ namespace Synozo.Tests.Synozo.Editor
 			var selection = new UsfmSelection("\\p \\v 1 A\\f + \\ft note\\f* plain ", "text", " here\\x - \\xt Gen 1:1\\x* end.");
 			var deleted = new StyleApplicator(Stylesheet).DeleteNote(selection);
 			Assert.Equal("\\p \\v 1 A\\f + \\ft note\\f* plain text here\\x - \\xt Gen 1:1\\x* end.", deleted.Before + deleted.Selection + deleted.After);
+		}
+
+		[Fact]
+		public void UsfmBeforeACaretInATypedEmptyNoteEndsAtTheCaret()
+		{
+			// an empty note's editable text is padded with one no-break space before and five after
+			var editor = new HtmlEditorAdaptor { IsDesignMode = true };
+			editor.LoadDocument("<html><body>x<span class=\"editabletext\">\u00A0abcd\u00A0\u00A0\u00A0\u00A0\u00A0</span></body></html>");
+			EditorHost.Run(editor, () => editor.ReadyState == "complete", () =>
+			{
+				IHTMLElement body = editor.HtmlDocument2.GetBody();
+				IHTMLTxtRange caret = ((IHTMLBodyElement)body).createTextRange();
+				caret.move("character", 4);
+				var services = (IMarkupServices2)body.document;
+				IMarkupPointer stop, end;
+				services.CreateMarkupPointer(out stop);
+				services.CreateMarkupPointer(out end);
+				services.MovePointersToRange(caret, stop, end);
+
+				Assert.Equal("xab", UsfmHtmlUtilities.GetUsfmAfter(HtmlUtilities.GetStartPointer(body), stop));
+			});
 		}
 
 		[Fact]
