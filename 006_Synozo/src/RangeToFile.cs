@@ -99,10 +99,12 @@ namespace Synozo
 			
 			DateTime tmp = File.GetLastWriteTime(fileName);
 			// Updates the stored time while checking, so two calls in a row report a change only
-			// once.
+			// once. The data read before the change is dropped, so the next read loads the file
+			// as it is now.
 			if (tmp != writeTime)
 			{
 				writeTime = tmp;
+				data = null;
 				return true;
 			}
 			return false;

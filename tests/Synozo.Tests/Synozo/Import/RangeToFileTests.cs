@@ -42,6 +42,12 @@ namespace Synozo.Tests.Synozo.Import
 			Assert.Equal(text.IndexOf("\\c 10"), range.iChapterEndOffset(2));
 			Assert.Equal(text.Length, range.iChapterEndOffset(10));
 			Assert.Equal(10, range.iMaxChapter());
+
+			// a file changed on disk is scanned again as it is now
+			string longer = "\\id MAT changed\r\n" + text.Substring("\\id MAT\r\n".Length);
+			File.WriteAllText(range.FileName, longer, Encoding.ASCII);
+			File.SetLastWriteTime(range.FileName, DateTime.Now.AddMinutes(1));
+			Assert.Equal(longer.IndexOf("\\c 2"), range.iChapterOffset(2));
 		}
 
 		[Fact]
