@@ -658,9 +658,11 @@ public static partial class StringUtils {
 		StringBuilder backBuilder = new StringBuilder();
 		{
 			int i = 0;
-			for(; i < stringToEscape.Length - pieceSize; i += pieceSize)
+			for(int length; i < stringToEscape.Length - pieceSize; i += length)
 			{
-				backBuilder.Append(Uri.EscapeDataString(stringToEscape.Substring(i, pieceSize)));
+				// A piece never ends between the two halves of a surrogate pair.
+				length = char.IsHighSurrogate(stringToEscape[i + pieceSize - 1]) ? pieceSize - 1 : pieceSize;
+				backBuilder.Append(Uri.EscapeDataString(stringToEscape.Substring(i, length)));
 			}
 			if (i < stringToEscape.Length)
 				backBuilder.Append(Uri.EscapeDataString(stringToEscape.Substring(i)));
