@@ -87,7 +87,9 @@ namespace Synozo.ScriptureEditor
 									HtmlUtilities.IMarkupPointer_Left(startAt, true, out markupContextType, out context, ref cchMax, out str);
 									continue;
 								}
-								usfmAfter.Append(PostprocessUsfm(str.Substring(0, str.Length - 5)));
+								// Only a read that reached the padding drops it; one cut short by
+								// maxUsfmLength holds text alone.
+								usfmAfter.Append(PostprocessUsfm(str.EndsWith("\u00A0\u00A0\u00A0\u00A0\u00A0") ? str.Substring(0, str.Length - 5) : str));
 							}
 						}
 					}

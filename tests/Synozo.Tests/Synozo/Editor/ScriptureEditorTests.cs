@@ -280,6 +280,10 @@ namespace Synozo.Tests.Synozo.Editor
 				services.MovePointersToRange(caret, stop, end);
 
 				Assert.Equal("xab", UsfmHtmlUtilities.GetUsfmAfter(HtmlUtilities.GetStartPointer(body), stop));
+				// a USFM position sought inside that text lands between its characters
+				IMarkupPointer seek = HtmlUtilities.GetStartPointer(body);
+				Assert.True(UsfmHtmlUtilities.SeekUsfmPosition(seek, 3, HtmlUtilities.GetEndPointer(body)));
+				Assert.StartsWith("cd", UsfmHtmlUtilities.GetUsfmAfter(seek, null));
 			});
 		}
 
