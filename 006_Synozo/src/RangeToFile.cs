@@ -104,7 +104,7 @@ namespace Synozo
 			if (tmp != writeTime)
 			{
 				writeTime = tmp;
-				data = null;
+				FreeData();
 				return true;
 			}
 			return false;

@@ -106,9 +106,9 @@ namespace HelpSystem
 		{
 			// Create DataTableSynchronizer
 			// The login comes from the program's settings, not from the program itself.
-			string CONNSTR = ConfigurationManager.AppSettings["HelpDbConnection"];
+			string connectionString = ConfigurationManager.AppSettings["HelpDbConnection"];
 			DbProviderFactory factory = SqlClientFactory.Instance;
-			return new DataTableSynchronizer(dataSet.HelpItems, string.Format("SELECT * FROM HelpItems WHERE Application='{0}'", (application ?? "").Replace("'", "''")), CONNSTR, factory);
+			return new DataTableSynchronizer(dataSet.HelpItems, string.Format("SELECT * FROM HelpItems WHERE Application='{0}'", (application ?? "").Replace("'", "''")), connectionString, factory);
 		}
 
 		private void HelpItems_ColumnChanged(object sender, DataColumnChangeEventArgs e)
